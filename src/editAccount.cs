@@ -1,0 +1,423 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System;
+using System.Collections;
+using Boo.Lang;
+using UnityEngine.SceneManagement;
+using UnityScript.Lang;
+using SimpleJSON;
+
+[Serializable]
+public class editAccount : MonoBehaviour
+{
+    private string URL_main_address;
+    public InputField username;
+    public InputField email;
+    public InputField nickname;
+    public Dropdown Dropdown_language;
+    public ScrollerController Dropdown_country;
+    public InputField school_name;
+    public ScrollerController DropdownSchool;
+    public Button btnAddSchoolEdit;
+    public Button btnChooseSchool;
+    public RawImage imgWarning;
+    public Text txtWarning;
+    public Image warningTrue;
+    public Image warningFalse;
+    public Button btn_back;
+    public Button btn_register;
+    public GameObject Panel_principal;
+    public GameObject Panel_principal_Account;
+    private JSONNode userData;
+    private JSONNode countryData;
+    private JSONNode schoolData;
+    private JSONNode countryOriginData;
+    private JSONNode languageData;
+    private registar go_Register;
+    private bool flagUpdate;
+    private internetConnection InternetConnectionScript;
+    private language LANG_SETTINGS;
+    private TeacherData teacherScript;
+    private LoadingEffect loadingEffectScript;
+    public editAccount()
+    {
+        URL_main_address = "http://203.0.113.10/milageapp/";
+    }
+    public virtual void Awake()
+    {
+        loadingEffectScript = GameObject.FindWithTag("LoadingEffect").GetComponent<LoadingEffect>();
+        go_Register = GetComponent<registar>();
+        if (PlayerPrefs.GetString("prevScene") == "choose_worksheet")
+        {
+            go_Register.enabled = false;
+            Panel_principal.SetActive(false);
+            Panel_principal_Account.SetActive(true);
+        }
+
+        URL_main_address = PlayerPrefs.GetString("url_main_address");
+    }
+    public virtual IEnumerator Start()
+    {
+        LANG_SETTINGS = GetComponents<language>()[1];
+        teacherScript = gameObject.AddComponent<TeacherData>();
+        DropdownSchool.filterLabel = LANG_SETTINGS.getText("Filter");
+        Dropdown_country.filterLabel = LANG_SETTINGS.getText("Filter");
+        InternetConnectionScript = GetComponent<internetConnection>();
+        warningTrue.gameObject.SetActive(false);
+        warningFalse.gameObject.SetActive(false);
+        imgWarning.gameObject.SetActive(false);
+        school_name.gameObject.SetActive(false);
+        btn_register.interactable = false;
+        btnChooseSchool.gameObject.SetActive(false);
+        userData = teacherScript.getData();
+        yield return StartCoroutine(loadLanguages());
+        yield return StartCoroutine(loadCountries());
+        loadUser();
+    }
+    public virtual void loadUser()
+    {
+        print(Runtime.RuntimeServices.op_Addition("userData:", userData.ToString()));
+        username.text = getUserData("teacher_name");
+        email.text = getUserData("email");
+        nickname.text = getUserData("nickname");
+        for (int num = 0; num < Dropdown_language.options.Count; num++)
+        {
+            if (getLanguageData("language", num) == getUserData("application_language"))
+            {
+                Dropdown_language.value = num;
+                break;
+            }
+        }
+        Dropdown_language.RefreshShownValue();
+        flagUpdate = true;
+    }
+    public virtual string getUserData(string key)
+    {
+        if (userData == null) return string.Empty;
+        JSONNode node = userData[key];
+        return node != null ? (string)node : string.Empty;
+    }
+    public virtual string getLanguageData(string key, int val)
+    {
+        if (languageData == null) return string.Empty;
+        JSONNode node = languageData["languages"][val][key];
+        return node != null ? (string)node : string.Empty;
+    }
+    public virtual IEnumerator loadLanguages()
+    {
+        Dropdown_language.options.Clear();
+        string uRL = Runtime.RuntimeServices.op_Addition(URL_main_address, "get_languages?");
+        WWW wWW = new WWW(uRL);
+        yield return wWW;
+        if (wWW.error != null)
+        {
+            UnityEngine.Debug.Log(wWW.error);
+            yield break;
+        }
+
+        languageData = JSON.Parse(WWW.UnEscapeURL(wWW.text));
+        for (int num = languageData["languages"].Count, num2 = 0; num2 < num; num2++)
+        {
+            Dropdown_language.options.Add(new Dropdown.OptionData(getLanguageData("language", num2)));
+        }
+
+        Dropdown_language.RefreshShownValue();
+    }
+    public virtual IEnumerator loadCountries()
+    {
+        string uRL = Runtime.RuntimeServices.op_Addition(URL_main_address, "get_countries");
+        WWW wWW = new WWW(uRL);
+        yield return wWW;
+        if (wWW.error != null)
+        {
+            UnityEngine.Debug.Log(wWW.error);
+            yield break;
+        }
+
+        countryData = JSON.Parse(WWW.UnEscapeURL(wWW.text));
+        print(Runtime.RuntimeServices.op_Addition("countryData:", countryData.ToString()));
+        IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(countryData["countries"]);
+        while (enumerator.MoveNext())
+        {
+            object current = enumerator.Current;
+            if (!(current is JSONNode))
+            {
+                current = Runtime.RuntimeServices.Coerce(current, typeof(JSONNode));
+            }
+
+            JSONNode jSONNode = (JSONNode)current;
+            string strB = (string)jSONNode["id"];
+            UnityRuntimeServices.Update(enumerator, jSONNode);
+            if (strB == getUserData("code_country"))
+            {
+                jSONNode["isOn"] = (JSONNode)"true";
+                UnityRuntimeServices.Update(enumerator, jSONNode);
+            }
+        }
+
+        Dropdown_country.currentFilter = ScrollerController.DropdownFilter.StartsWith;
+        Dropdown_country.onChange_callback = onChangeDD_Country;
+        Dropdown_country.setData(countryData["countries"], "country", false);
+    }
+    public virtual string getCountryData(string key, int val)
+    {
+        if (countryData == null) return string.Empty;
+        JSONNode node = countryData["countries"][val][key];
+        return node != null ? (string)node : string.Empty;
+    }
+    public virtual void onChangeDD_Languages(int val)
+    {
+        if (Dropdown_language.options[0].text == LANG_SETTINGS.getText("txtlanguage"))
+        {
+            Dropdown_language.options.RemoveAt(0);
+            Dropdown_language.value--;
+        }
+    }
+    public virtual void onChangeDD_Country(int val)
+    {
+        StartCoroutine(loadSchool(val));
+        if (!DropdownSchool.gameObject.activeInHierarchy)
+        {
+            onClick_AddSelectSchool();
+        }
+
+        if (bool.Parse(Dropdown_country.selectedValue("add_schools")))
+        {
+            btnAddSchoolEdit.gameObject.SetActive(true);
+        }
+        else
+        {
+            btnAddSchoolEdit.gameObject.SetActive(false);
+            btnChooseSchool.gameObject.SetActive(false);
+        }
+    }
+    public virtual void onClick_AddSelectSchool()
+    {
+        if (DropdownSchool.gameObject.activeInHierarchy)
+        {
+            DropdownSchool.gameObject.SetActive(false);
+            btnAddSchoolEdit.gameObject.SetActive(false);
+            btnChooseSchool.gameObject.SetActive(true);
+            school_name.gameObject.SetActive(true);
+        }
+        else
+        {
+            DropdownSchool.gameObject.SetActive(true);
+            btnAddSchoolEdit.gameObject.SetActive(true);
+            btnChooseSchool.gameObject.SetActive(false);
+            school_name.gameObject.SetActive(false);
+        }
+    }
+    public virtual IEnumerator loadSchool(int val)
+    {
+        string uRL = Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(URL_main_address, "get_schools?code_country="), getCountryData("id", val));
+        print(Runtime.RuntimeServices.op_Addition("url:", uRL));
+        WWW wWW = new WWW(uRL);
+        yield return wWW;
+        if (wWW.error != null)
+        {
+            UnityEngine.Debug.Log(wWW.error);
+            yield break;
+        }
+
+        schoolData = JSON.Parse(WWW.UnEscapeURL(wWW.text));
+        string b = (string)Dropdown_country.selectedItem["id"];
+        if (b == getUserData("code_country"))
+        {
+            IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(schoolData["schools"]);
+            while (enumerator.MoveNext())
+            {
+                object current = enumerator.Current;
+                if (!(current is JSONNode))
+                {
+                    current = Runtime.RuntimeServices.Coerce(current, typeof(JSONNode));
+                }
+
+                JSONNode jSONNode = (JSONNode)current;
+                string strB = (string)jSONNode["id_school"];
+                UnityRuntimeServices.Update(enumerator, jSONNode);
+                if (strB == getUserData("id_school"))
+                {
+                    jSONNode["isOn"] = (JSONNode)"true";
+                    UnityRuntimeServices.Update(enumerator, jSONNode);
+                    print(Runtime.RuntimeServices.op_Addition("loadData:", jSONNode.ToString()));
+                    UnityRuntimeServices.Update(enumerator, jSONNode);
+                }
+            }
+        }
+
+        DropdownSchool.defaultLabel = LANG_SETTINGS.getText("btnChooseSchool");
+        DropdownSchool.setData(schoolData["schools"], "school_name", false);
+    }
+    public virtual string getSchoolData(string key, int val)
+    {
+        if (schoolData == null) return string.Empty;
+        JSONNode node = schoolData["schools"][val][key];
+        return node != null ? (string)node : string.Empty;
+    }
+    public virtual void OnClickSubmitEdit()
+    {
+        print(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition("selection:", (string)DropdownSchool.selectedItem["id_school"]), " userData:"), getUserData("id_school")));
+        if (username.text != string.Empty && email.text != string.Empty && nickname.text != string.Empty)
+        {
+            bool schoolChosen = school_name.gameObject.activeInHierarchy
+                ? school_name.text != string.Empty
+                : !string.IsNullOrEmpty((string)DropdownSchool.selectedItem["id_school"]);
+            if (schoolChosen)
+            {
+                btn_back.gameObject.SetActive(false);
+                StartCoroutine(EditAccount());
+                warningTrue.gameObject.SetActive(true);
+                warningFalse.gameObject.SetActive(false);
+                imgWarning.gameObject.SetActive(true);
+                txtWarning.text = LANG_SETTINGS.getText("txtwarningedit");
+                flagUpdate = false;
+                btn_register.interactable = false;
+                return;
+            }
+        }
+
+        warningTrue.gameObject.SetActive(false);
+        warningFalse.gameObject.SetActive(true);
+        imgWarning.gameObject.SetActive(true);
+        txtWarning.text = LANG_SETTINGS.getText("btn_register");
+        StartCoroutine(disable_imgWarning());
+    }
+    public virtual IEnumerator setApplicationLanguage(string language)
+    {
+        string uRL = Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(URL_main_address, "translate_language?language="), language);
+        print(Runtime.RuntimeServices.op_Addition("url", uRL));
+        WWW wWW = new WWW(uRL);
+        yield return wWW;
+        if (wWW.error != null)
+        {
+            UnityEngine.Debug.Log(wWW.error);
+            txtWarning.text = "Server temporarily Down for Maintenance.";
+            imgWarning.gameObject.SetActive(true);
+            warningFalse.gameObject.SetActive(true);
+            warningTrue.gameObject.SetActive(false);
+            yield break;
+        }
+
+        print(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition("lang_data: setApplication ", language), "  "), wWW.text));
+        PlayerPrefs.SetString("langData", wWW.text);
+        PlayerPrefs.SetString("language_labels_app", language);
+    }
+    public virtual IEnumerator EditAccount()
+    {
+        StartCoroutine(InternetConnectionScript.showHide_blockerConnectionError());
+        string text = Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(URL_main_address, "register_user?email="), getUserData("email")), "&name="), WWW.EscapeURL(username.text)), (!school_name.gameObject.activeInHierarchy) ? Runtime.RuntimeServices.op_Addition("&id_school=", (object)int.Parse((string)DropdownSchool.selectedItem["id_school"])) : Runtime.RuntimeServices.op_Addition("&school_name=", WWW.EscapeURL(school_name.text))), "&cod_country="), (string)Dropdown_country.selectedItem["id"]), "&nickname="), WWW.EscapeURL(nickname.text)), "&what_todo=EDIT"), "&id_user="), getUserData("id_teacher")), "&language="), getLanguageData("language", Dropdown_language.value));
+        print(Runtime.RuntimeServices.op_Addition("URL:", text));
+        WWW wWWRegister = new WWW(text);
+        yield return wWWRegister;
+        if (wWWRegister.error != null || string.IsNullOrEmpty(wWWRegister.text))
+        {
+            print(wWWRegister.error);
+        }
+        else
+        {
+            print(Runtime.RuntimeServices.op_Addition("editUser_Reply:", wWWRegister.text));
+            string uRL = Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(URL_main_address, "refresh_form_subjects?email="), getUserData("email")), "&pass="), WWW.EscapeURL(PlayerPrefs.GetString("user_password")));
+            loadingEffectScript.numImagesLoading++;
+            WWW wWWRefresh = new WWW(uRL);
+            yield return wWWRefresh;
+            loadingEffectScript.numImagesLoading--;
+            print(Runtime.RuntimeServices.op_Addition("RefreshRecebeDados:", Runtime.RuntimeServices.op_Addition(URL_main_address, "refresh_form_subjects")));
+            if (wWWRefresh.error != null)
+            {
+                print(wWWRefresh.error);
+            }
+            else
+            {
+                JSONNode jSONNode = JSON.Parse(WWW.UnEscapeURL(wWWRefresh.text));
+                string a = null;
+                a = (string)jSONNode["teacher"]["status"];
+                string str = PlayerPrefs.GetString("current_id_school");
+                if (jSONNode["teacher"]["id_school"] != str)
+                {
+                    PlayerPrefs.SetString("first_time_upload_logo_school", "true");
+                }
+
+                PlayerPrefs.SetString("app_language", (string)jSONNode["teacher"]["code_country"]);
+                PlayerPrefs.SetString("country_name", (string)jSONNode["teacher"]["country_name"]);
+                string strA = null;
+                strA = PlayerPrefs.GetString("language_labels_app");
+                if (strA == (string)jSONNode["teacher"]["application_language"])
+                {
+                    print("Mesma lingua, não faz nada");
+                }
+                else
+                {
+                    yield return StartCoroutine(setApplicationLanguage((string)jSONNode["teacher"]["application_language"]));
+                }
+
+                PlayerPrefs.SetString("current_username", (string)jSONNode["teacher"]["nickname"]);
+                PlayerPrefs.SetString("current_id_school", (string)jSONNode["teacher"]["id_school"]);
+                PlayerPrefs.SetString("TeacherData", jSONNode["teacher"].ToString());
+                teacherScript.cleanData();
+                if (a == "Ok")
+                {
+                    PlayerPrefs.SetString("recebeDados", wWWRefresh.text);
+                }
+
+                print(Runtime.RuntimeServices.op_Addition("RefreshRecebeDados_Reply:", wWWRefresh.text));
+                StartCoroutine(voltar());
+            }
+        }
+    }
+    public virtual IEnumerator disable_imgWarning()
+    {
+        yield return new WaitForSeconds(2f);
+        imgWarning.gameObject.SetActive(false);
+    }
+    public virtual IEnumerator voltar()
+    {
+        yield return new WaitForSeconds(2f);
+        onClick_voltar();
+    }
+    public virtual void onClick_voltar()
+    {
+        SceneManager.LoadScene("choose_worksheet");
+    }
+    public virtual void Update()
+    {
+        bool operandValue = true;
+        if (flagUpdate == operandValue)
+        {
+            btn_register.interactable = isModifiedAnyField();
+        }
+    }
+    public virtual bool isModifiedAnyField()
+    {
+        bool flag = DropdownSchool.selectedItem != null;
+        if (flag)
+        {
+            flag = username.text != getUserData("teacher_name");
+
+            if (!flag)
+            {
+                flag = nickname.text != getUserData("nickname");
+            }
+
+            if (!flag)
+            {
+                flag = getLanguageData("language", Dropdown_language.value) != getUserData("application_language");
+            }
+
+            if (!flag)
+            {
+                flag = Dropdown_country.selectedValue("id") != getUserData("code_country");
+            }
+
+            if (!flag)
+            {
+                flag = (school_name.gameObject.activeInHierarchy ? (school_name.text != string.Empty) : (DropdownSchool.selectedValue("id_school") != getUserData("id_school")));
+            }
+        }
+
+        return flag;
+    }
+    public virtual void Main()
+    {
+    }
+}
