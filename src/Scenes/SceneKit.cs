@@ -1,0 +1,197 @@
+// The scenes in code: what Unity keeps in the scene files, which cannot be written here.
+// SceneKit holds the scene table and the steps every scene shares: making objects and UI
+// controls with their default children, wiring a control to the handler it calls, and the
+// generic fill of the serialized fields that need no structure of their own.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.Events;
+using UnityEngine.SceneManagement;
+
+public static class SceneKit
+{
+	// Every scene the scripts load; splash is the first.
+	public static readonly Dictionary<string, Action> Table = new Dictionary<string, Action>
+	{
+		{ "splash", SignInScenes.Splash },
+		{ "login", SignInScenes.Login },
+		{ "registration", SignInScenes.Registration },
+		{ "aderir_disciplina_ou_grupo", SignInScenes.JoinSubjectOrGroup },
+		{ "choose_worksheet", WorksheetScene.Build },
+		{ "play_questions", QuestionScenes.PlayQuestions },
+		{ "camera", QuestionScenes.Camera },
+		{ "VoiceRecorder", QuestionScenes.VoiceRecorder },
+		{ "geocaching", GeocachingScene.Build },
+	};
+
+	public static void Register()
+	{
+		foreach (KeyValuePair<string, Action> scene in Table)
+		{
+			SceneManager.builders[scene.Key] = scene.Value;
+		}
+	}
+
+	public static GameObject Obj(string name, GameObject parent, params Type[] components)
+	{
+		GameObject go = new GameObject(name);
+		if (parent != null)
+		{
+			go.transform.SetParent(parent.transform, false);
+		}
+		foreach (Type type in components)
+		{
+			Component(go, type);
+		}
+		return go;
+	}
+
+	// A UI control as Unity's menu makes it: buttons, toggles and inputs get their child Text,
+	// labelled with the control's name until a script sets it.
+	public static T Control<T>(string name, GameObject parent) where T : Component
+	{
+		return (T)Control(typeof(T), Obj(name, parent));
+	}
+
+	public static Component Control(Type type, GameObject go)
+	{
+		Component c = Component(go, type);
+		if (c is Button || c is Toggle)
+		{
+			Obj("Text", go, typeof(Text)).GetComponent<Text>().text = go.name;
+		}
+		else if (c is InputField)
+		{
+			InputField input = (InputField)c;
+			input.textComponent = Obj("Text", go, typeof(Text)).GetComponent<Text>();
+			Text placeholder = Obj("Placeholder", go, typeof(Text)).GetComponent<Text>();
+			placeholder.text = go.name;
+			input.placeholder = placeholder;
+		}
+		else if (c is Dropdown)
+		{
+			((Dropdown)c).captionText = Obj("Label", go, typeof(Text)).GetComponent<Text>();
+		}
+		return c;
+	}
+
+	static Component Component(GameObject go, Type type)
+	{
+		if (type == typeof(Transform) || type == typeof(RectTransform))
+		{
+			return go.transform;
+		}
+		Component c = go.GetComponent(type);
+		return c != null ? c : go.AddComponent(type);
+	}
+
+	// Wires a control's event to a script's handler, as the scene file would.
+	public static void On(UnityEventBase evt, UnityEngine.Object target, string method, object argument = null)
+	{
+		evt.AddPersistentListener(target, method, argument);
+	}
+
+	public static void Click(Button button, UnityEngine.Object target, string method, object argument = null)
+	{
+		button.onClick.AddPersistentListener(target, method, argument);
+	}
+
+	// The object every scene has with the LoadingEffect tag; its blocker is up while loading.
+	public static LoadingEffect Loading(GameObject parent)
+	{
+		GameObject go = Obj("LoadingEffect", parent, typeof(LoadingEffect));
+		go.tag = "LoadingEffect";
+		LoadingEffect effect = go.GetComponent<LoadingEffect>();
+		effect.blocker = Obj("blocker", go, typeof(Image));
+		return effect;
+	}
+
+	// The generic fill: a null GameObject or Component field of a script gets the object of that
+	// name (in the script's own tree first, then anywhere under the roots), or else a new child
+	// of that name with that component. Scripts made that way are filled in their turn.
+	public static void Fill(params GameObject[] roots)
+	{
+		Queue<MonoBehaviour> todo = new Queue<MonoBehaviour>();
+		foreach (GameObject root in roots)
+		{
+			foreach (MonoBehaviour mb in root.GetComponentsInChildren<MonoBehaviour>(true))
+			{
+				todo.Enqueue(mb);
+			}
+		}
+		while (todo.Count > 0)
+		{
+			MonoBehaviour mb = todo.Dequeue();
+			foreach (FieldInfo field in SerializedFields(mb.GetType()))
+			{
+				Type type = field.FieldType;
+				bool isObject = type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type);
+				if (!isObject || type.IsAbstract || (UnityEngine.Object)field.GetValue(mb) != null)
+				{
+					continue;
+				}
+				GameObject go = Find(field.Name, mb.gameObject);
+				if (go == null)
+				{
+					foreach (GameObject root in roots)
+					{
+						go = go != null ? go : Find(field.Name, root);
+					}
+				}
+				bool made = go == null;
+				if (made)
+				{
+					go = Obj(field.Name, mb.gameObject);
+				}
+				if (type == typeof(GameObject))
+				{
+					field.SetValue(mb, go);
+					continue;
+				}
+				Component c = go.GetComponent(type);
+				if (c == null)
+				{
+					c = made ? Control(type, go) : Component(go, type);
+					if (c is MonoBehaviour)
+					{
+						todo.Enqueue((MonoBehaviour)c);
+					}
+				}
+				field.SetValue(mb, c);
+			}
+		}
+	}
+
+	static IEnumerable<FieldInfo> SerializedFields(Type type)
+	{
+		for (; type != null && type.Assembly != typeof(MonoBehaviour).Assembly; type = type.BaseType)
+		{
+			foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if ((f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsNotSerialized)
+				{
+					yield return f;
+				}
+			}
+		}
+	}
+
+	// An object by name under root, active or not (the root itself included).
+	public static GameObject Find(string name, GameObject root)
+	{
+		if (root.name == name)
+		{
+			return root;
+		}
+		foreach (Transform child in root.GetComponentsInChildren<Transform>(true))
+		{
+			if (child.gameObject.name == name)
+			{
+				return child.gameObject;
+			}
+		}
+		return null;
+	}
+}
