@@ -13,7 +13,7 @@ public class CalibrarRadius : MonoBehaviour {
     public virtual void Start () {
         this.gameObject.SetActive(false);
 
-        teacherData = JSON.Parse(PlayerPrefs.GetString("teacherData"));
+        teacherData = JSON.Parse(PlayerPrefs.GetString("TeacherData"));
         print("teacher:" + teacherData.ToString());
 
         int val = 0;
@@ -68,7 +68,7 @@ public class CalibrarRadius : MonoBehaviour {
         {
 		    string newRadius = this.radiusDD.captionText.text;
 		    this.teacherData["radius"] = newRadius;
-		    PlayerPrefs.SetString("teacherData", this.teacherData.ToString());
+		    PlayerPrefs.SetString("TeacherData", this.teacherData.ToString());
 
 		    this.uploadRadius(newRadius);
 

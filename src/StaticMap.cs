@@ -275,11 +275,11 @@ public virtual void resetCenterUpdateContent(Texture2D mapTex)
    scrollView.normalizedPosition = new Vector2(0.5f,0.5f);
    skipOffset = true;
    if (scrollView.content.localScale.x >= zoomView.maxScale && zoom < 20){
-      zoomView.zoomImage(Vector2.zero, -zoomView.maxScale/2 / zoomView.zoomFactor);
+      zoomView.zoomImage(Vector2.zero, -zoomView.maxScale/2 / zoomView.zoomFactor / scrollView.content.localScale.x); // zoomImage scales by scale*(1+factor*step)
    }
    if (scrollView.content.localScale.x <= zoomView.minScale && zoom > 1)
    {
-      zoomView.zoomImage(Vector2.zero, zoomView.minScale / zoomView.zoomFactor);
+      zoomView.zoomImage(Vector2.zero, zoomView.minScale / zoomView.zoomFactor / scrollView.content.localScale.x);
  
    }
    

@@ -179,7 +179,8 @@ public class refresh_data : MonoBehaviour {
 		PlayerPrefs.SetString ("teachername_group", getSubjectData ("teachername_group"));
 		PlayerPrefs.SetString ("group_name", getSubjectData ("group_name"));
 		PlayerPrefs.SetString ("id_teacher_group", getSubjectData ("id_teacher_group"));
-		if (id_group == 0 || !is_student) {
+		if (btnDashboard == null) { // geocaching: filtros adds this script without the buttons
+		} else if (id_group == 0 || !is_student) {
 			btnDashboard.gameObject.SetActive (false);
 			btnChat.gameObject.SetActive (false);
 		} else {

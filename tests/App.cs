@@ -2,6 +2,7 @@
 // own, and the scenes driven by the player's commands.
 using System;
 using System.IO;
+using Server;
 using UnityEngine;
 using Xunit;
 

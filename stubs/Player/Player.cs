@@ -33,7 +33,7 @@ public class Player
 		if (data != null)
 		{
 			Directory.CreateDirectory(data);
-			Engine.dataPath = Path.GetFullPath(data);
+			Engine.dataPath = System.IO.Path.GetFullPath(data);
 		}
 		if (server != null)
 		{
@@ -78,7 +78,7 @@ public class Player
 				case "leave": Pointer(words[1], "OnPointerExit", EventTriggerType.PointerExit); break;
 				case "press": Pointer(words[1], "OnPointerDown", EventTriggerType.PointerDown); break;
 				case "scroll": Scroll(words[1], float.Parse(words[2], CultureInfo.InvariantCulture)); break;
-				case "files": UniFileBrowser.Answer(words.Skip(1).ToArray()); break;
+				case "files": if (!FileDialog.Answer(words.Skip(1).ToArray())) throw new PlayerException("no file dialog is open"); break;
 				case "gps": Gps(rest); break;
 				case "key": Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest)); break;
 				case "wait": Wait(float.Parse(rest, CultureInfo.InvariantCulture)); break;

@@ -25,7 +25,7 @@ namespace SimpleJSON
 		internal abstract void Write(StringBuilder sb);
 
 		internal virtual JSONNode Resolved { get { return this; } }
-		internal static bool IsNull(JSONNode n) { n = n == (object)null ? null : n.Resolved; return (object)n == null || n is JSONMissing || (n is JSONData && n.Value == null); }
+		internal static bool IsNull(JSONNode n) { n = (object)n == null ? null : n.Resolved; return (object)n == null || n is JSONMissing || (n is JSONData && n.Value == null); }
 
 		public static implicit operator JSONNode(string s) { return new JSONData(s); }
 		public static implicit operator string(JSONNode n) { return IsNull(n) ? null : n.Value; }

@@ -1,0 +1,455 @@
+// Stand-in of the Unity engine: Object, GameObject, Component, Behaviour, MonoBehaviour and the
+// Transform tree. Lifecycle calls, coroutines and destruction are run by Engine (Lifecycle.cs).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+	public enum HideFlags { None = 0, HideAndDontSave = 61, DontSave = 52 }
+	public enum Space { World, Self }
+
+	public class Object
+	{
+		static int nextId;
+		internal int id = ++nextId;
+		internal virtual Object CloneObject() { Object o = (Object)MemberwiseClone(); o.id = ++nextId; return o; }
+		internal bool destroyed;
+		string objectName = "";
+
+		public virtual string name { get => objectName; set => objectName = value; }
+		public HideFlags hideFlags { get; set; }
+		public int GetInstanceID() => id;
+		public override string ToString() => name + " (" + GetType().FullName + ")";
+
+		static bool Dead(Object o) => (object)o == null || o.destroyed;
+		public static bool operator ==(Object a, Object b) => Dead(a) ? Dead(b) : !Dead(b) && ReferenceEquals(a, b);
+		public static bool operator !=(Object a, Object b) => !(a == b);
+		public static implicit operator bool(Object o) => !Dead(o);
+
+		public static void Destroy(Object obj) => Engine.ScheduleDestroy(obj, 0);
+		public static void Destroy(Object obj, float t) => Engine.ScheduleDestroy(obj, t);
+		public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
+		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Engine.DestroyNow(obj);
+		public static void DontDestroyOnLoad(Object target)
+		{
+			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
+			if (go != null) go.transform.root.gameObject.dontDestroy = true;
+		}
+
+		public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Instantiate(original, null, false, null);
+		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Instantiate(original, parent, false, null);
+		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object =>
+			(T)Cloner.Instantiate(original, parent, worldPositionStays, null);
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
+			(T)Cloner.Instantiate(original, null, true, Tuple.Create(position, rotation));
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
+			(T)Cloner.Instantiate(original, parent, true, Tuple.Create(position, rotation));
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) =>
+			Cloner.Instantiate(original, null, true, Tuple.Create(position, rotation));
+
+		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
+		public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
+		public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
+		public static Object[] FindObjectsOfType(Type type) =>
+			Engine.Roots().SelectMany(r => r.GetComponentsInChildren(type, false)).Cast<Object>().ToArray();
+	}
+
+	public sealed class GameObject : Object
+	{
+		internal readonly List<Component> components = new List<Component>();
+		internal bool asset, dontDestroy;
+		bool active = true;
+		readonly Transform tr;
+
+		public GameObject() : this("New Game Object") { }
+		public GameObject(string name) : this(name, Type.EmptyTypes) { }
+		public GameObject(string name, params Type[] components)
+		{
+			this.name = name;
+			tr = new RectTransform();
+			tr.go = this;
+			this.components.Add(tr);
+			Engine.roots.Add(this);
+			foreach (Type t in components) AddComponent(t);
+		}
+
+		public Transform transform => tr;
+		public GameObject gameObject => this;
+		public string tag { get; set; } = "Untagged";
+		public int layer { get; set; }
+		public bool activeSelf => active;
+		public bool activeInHierarchy => !destroyed && active && (tr.parent == null || tr.parent.gameObject.activeInHierarchy);
+		public bool isStatic { get; set; }
+		// In a loaded scene, active in hierarchy: what gets lifecycle calls.
+		internal bool Live => !asset && activeInHierarchy;
+		public bool CompareTag(string t) => tag == t;
+
+		public void SetActive(bool value)
+		{
+			if (active == value || destroyed) return;
+			bool was = Live;
+			active = value;
+			Engine.LiveChanged(this, was);
+		}
+
+		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+		public Component AddComponent(Type type)
+		{
+			if (typeof(Transform).IsAssignableFrom(type)) return tr;
+			Component c = (Component)Activator.CreateInstance(type, true);
+			c.go = this;
+			components.Add(c);
+			Engine.Added(c);
+			return c;
+		}
+
+		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
+		public Component GetComponent(Type type) => components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
+		public Component GetComponent(string type) => components.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type);
+		public T[] GetComponents<T>() => GetComponents(typeof(T)).Cast<T>().ToArray();
+		public Component[] GetComponents(Type type) => components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
+		public T GetComponentInChildren<T>() => (T)(object)GetComponentInChildren(typeof(T), false);
+		public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
+		public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
+		public Component GetComponentInChildren(Type type, bool includeInactive) => GetComponentsInChildren(type, includeInactive).FirstOrDefault();
+		public T[] GetComponentsInChildren<T>() => GetComponentsInChildren(typeof(T), false).Cast<T>().ToArray();
+		public T[] GetComponentsInChildren<T>(bool includeInactive) => GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
+		public Component[] GetComponentsInChildren(Type type) => GetComponentsInChildren(type, false);
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
+		{
+			List<Component> found = new List<Component>();
+			Collect(this, type, includeInactive, found);
+			return found.ToArray();
+		}
+		static void Collect(GameObject go, Type type, bool includeInactive, List<Component> found)
+		{
+			if (!includeInactive && !go.activeInHierarchy) return;
+			found.AddRange(go.GetComponents(type));
+			foreach (Transform child in go.tr.children.ToList()) Collect(child.gameObject, type, includeInactive, found);
+		}
+		public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T));
+		public Component GetComponentInParent(Type type)
+		{
+			for (Transform t = tr; t != null; t = t.parent)
+				if (t.gameObject.activeInHierarchy && t.gameObject.GetComponent(type) is Component c) return c;
+			return null;
+		}
+		public T[] GetComponentsInParent<T>(bool includeInactive = false)
+		{
+			List<T> found = new List<T>();
+			for (Transform t = tr; t != null; t = t.parent)
+				if (includeInactive || t.gameObject.activeInHierarchy) found.AddRange(t.gameObject.GetComponents<T>());
+			return found.ToArray();
+		}
+
+		public void SendMessage(string method) => SendMessage(method, null, SendMessageOptions.RequireReceiver);
+		public void SendMessage(string method, object value) => SendMessage(method, value, SendMessageOptions.RequireReceiver);
+		public void SendMessage(string method, SendMessageOptions options) => SendMessage(method, null, options);
+		public void SendMessage(string method, object value, SendMessageOptions options)
+		{
+			if (!Engine.Message(this, method, value) && options == SendMessageOptions.RequireReceiver)
+				Debug.LogError("SendMessage " + method + " has no receiver!");
+		}
+		public void BroadcastMessage(string method) => BroadcastMessage(method, null, SendMessageOptions.RequireReceiver);
+		public void BroadcastMessage(string method, object value) => BroadcastMessage(method, value, SendMessageOptions.RequireReceiver);
+		public void BroadcastMessage(string method, SendMessageOptions options) => BroadcastMessage(method, null, options);
+		public void BroadcastMessage(string method, object value, SendMessageOptions options)
+		{
+			bool any = false;
+			foreach (Transform t in tr.SelfAndDescendants().ToList())
+				if (t.gameObject.activeInHierarchy) any |= Engine.Message(t.gameObject, method, value);
+			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + method + " has no receiver!");
+		}
+
+		// Active objects of the loaded scenes only: by name, or by path from a root ("a/b", "/Main Camera").
+		public static GameObject Find(string name)
+		{
+			if (name.Contains("/"))
+			{
+				string[] parts = name.TrimStart('/').Split('/');
+				foreach (GameObject root in Engine.Roots())
+				{
+					if (root.name != parts[0] || !root.activeInHierarchy) continue;
+					Transform t = parts.Length == 1 ? root.tr : root.tr.Find(string.Join("/", parts.Skip(1)));
+					if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
+				}
+				return null;
+			}
+			return AllActive().FirstOrDefault(g => g.name == name);
+		}
+		public static GameObject FindWithTag(string tag) => AllActive().FirstOrDefault(g => g.tag == tag);
+		public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
+		public static GameObject[] FindGameObjectsWithTag(string tag) => AllActive().Where(g => g.tag == tag).ToArray();
+		static IEnumerable<GameObject> AllActive() =>
+			Engine.Roots().SelectMany(r => r.tr.SelfAndDescendants()).Select(t => t.gameObject).Where(g => g.activeInHierarchy);
+
+		public static GameObject CreatePrimitive(PrimitiveType type) => new GameObject(type.ToString());
+	}
+
+	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+
+	public class Component : Object
+	{
+		internal GameObject go;
+		public GameObject gameObject => go;
+		public Transform transform => go?.transform;
+		public string tag { get => go.tag; set => go.tag = value; }
+		public override string name { get => go != null ? go.name : base.name; set { if (go != null) go.name = value; else base.name = value; } }
+		public bool CompareTag(string t) => go.tag == t;
+		public T GetComponent<T>() => go.GetComponent<T>();
+		public Component GetComponent(Type type) => go.GetComponent(type);
+		public Component GetComponent(string type) => go.GetComponent(type);
+		public T[] GetComponents<T>() => go.GetComponents<T>();
+		public Component[] GetComponents(Type type) => go.GetComponents(type);
+		public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
+		public T GetComponentInChildren<T>(bool includeInactive) => go.GetComponentInChildren<T>(includeInactive);
+		public Component GetComponentInChildren(Type type) => go.GetComponentInChildren(type);
+		public Component GetComponentInChildren(Type type, bool includeInactive) => go.GetComponentInChildren(type, includeInactive);
+		public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>();
+		public T[] GetComponentsInChildren<T>(bool includeInactive) => go.GetComponentsInChildren<T>(includeInactive);
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => go.GetComponentsInChildren(type, includeInactive);
+		public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
+		public Component GetComponentInParent(Type type) => go.GetComponentInParent(type);
+		public T[] GetComponentsInParent<T>(bool includeInactive = false) => go.GetComponentsInParent<T>(includeInactive);
+		public void SendMessage(string method) => go.SendMessage(method);
+		public void SendMessage(string method, object value) => go.SendMessage(method, value);
+		public void SendMessage(string method, SendMessageOptions options) => go.SendMessage(method, options);
+		public void SendMessage(string method, object value, SendMessageOptions options) => go.SendMessage(method, value, options);
+		public void BroadcastMessage(string method) => go.BroadcastMessage(method);
+		public void BroadcastMessage(string method, object value) => go.BroadcastMessage(method, value);
+		public void BroadcastMessage(string method, SendMessageOptions options) => go.BroadcastMessage(method, options);
+		public void BroadcastMessage(string method, object value, SendMessageOptions options) => go.BroadcastMessage(method, value, options);
+	}
+
+	public class Behaviour : Component
+	{
+		bool isEnabled = true;
+		public bool enabled
+		{
+			get => isEnabled;
+			set
+			{
+				if (isEnabled == value) return;
+				isEnabled = value;
+				if (this is MonoBehaviour mb) Engine.EnabledChanged(mb);
+			}
+		}
+		public bool isActiveAndEnabled => isEnabled && go != null && go.activeInHierarchy;
+	}
+
+	public class MonoBehaviour : Behaviour
+	{
+		// Lifecycle state, kept by Engine.
+		internal bool awoken, enableCalled, started;
+		public bool useGUILayout { get; set; } = true;
+
+		public static void print(object message) => Debug.Log(message);
+
+		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
+		public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
+		public Coroutine StartCoroutine(string methodName, object value)
+		{
+			MethodInfo m = Engine.FindMethod(GetType(), methodName, value);
+			return m == null ? null : StartCoroutine((IEnumerator)Engine.Call(this, m, value));
+		}
+		public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(c => c == routine);
+		public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(c => c.routine == routine);
+		public void StopCoroutine(string methodName) => Engine.StopCoroutines(c => c.owner == this && c.method == methodName);
+		public void StopAllCoroutines() => Engine.StopCoroutines(c => c.owner == this);
+
+		public void Invoke(string methodName, float time) => Engine.invokes.Add(new Engine.Invocation(this, methodName, time, -1));
+		public void InvokeRepeating(string methodName, float time, float repeatRate) =>
+			Engine.invokes.Add(new Engine.Invocation(this, methodName, time, repeatRate));
+		public void CancelInvoke() => Engine.invokes.RemoveAll(i => i.owner == this);
+		public void CancelInvoke(string methodName) => Engine.invokes.RemoveAll(i => i.owner == this && i.method == methodName);
+		public bool IsInvoking(string methodName) => Engine.invokes.Any(i => i.owner == this && i.method == methodName);
+	}
+
+	public class Transform : Component, IEnumerable
+	{
+		internal readonly List<Transform> children = new List<Transform>();
+		Transform parentTransform;
+		public Vector3 localPosition { get; set; }
+		public Quaternion localRotation { get; set; } = Quaternion.identity;
+		public Vector3 localScale { get; set; } = Vector3.one;
+
+		public Transform parent { get => parentTransform; set => SetParent(value, true); }
+		public Transform root => parentTransform == null ? this : parentTransform.root;
+		public int childCount => children.Count;
+		public Transform GetChild(int index)
+		{
+			if (index < 0 || index >= children.Count) throw new UnityException("Transform child out of bounds");
+			return children[index];
+		}
+		public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
+
+		public void SetParent(Transform p) => SetParent(p, true);
+		public void SetParent(Transform p, bool worldPositionStays)
+		{
+			for (Transform t = p; t != null; t = t.parentTransform)
+				if (t == this) throw new UnityException("Cannot parent " + name + " under its own child");
+			Vector3 wp = position, ws = lossyScale;
+			Quaternion wr = rotation;
+			GameObject g = gameObject;
+			bool was = g.Live;
+			Attach(p);
+			if (worldPositionStays)
+			{
+				position = wp;
+				rotation = wr;
+				Vector3 ps = p == null ? Vector3.one : p.lossyScale;
+				localScale = new Vector3(Div(ws.x, ps.x), Div(ws.y, ps.y), Div(ws.z, ps.z));
+			}
+			Engine.LiveChanged(g, was);
+		}
+		// Moves this transform under p (or to the roots), with no lifecycle calls; under a prefab it
+		// becomes part of the prefab.
+		internal void Attach(Transform p)
+		{
+			GameObject g = gameObject;
+			if (parentTransform != null) parentTransform.children.Remove(this);
+			else Engine.roots.Remove(g);
+			parentTransform = p;
+			if (p != null)
+			{
+				p.children.Add(this);
+				g.dontDestroy = false;
+				if (g.asset != p.gameObject.asset) foreach (Transform t in SelfAndDescendants()) t.gameObject.asset = p.gameObject.asset;
+			}
+			else if (!g.asset) Engine.roots.Add(g);
+		}
+		static float Div(float a, float b) => b == 0 ? a : a / b;
+
+		public int GetSiblingIndex() => parentTransform != null ? parentTransform.children.IndexOf(this) : Engine.roots.IndexOf(gameObject);
+		public void SetSiblingIndex(int index)
+		{
+			if (parentTransform == null)
+			{
+				if (!Engine.roots.Remove(gameObject)) return;
+				Engine.roots.Insert(Mathf.Clamp(index, 0, Engine.roots.Count), gameObject);
+				return;
+			}
+			List<Transform> s = parentTransform.children;
+			s.Remove(this);
+			s.Insert(Mathf.Clamp(index, 0, s.Count), this);
+		}
+		public void SetAsFirstSibling() => SetSiblingIndex(0);
+		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
+		public void DetachChildren() { foreach (Transform c in children.ToList()) c.SetParent(null, true); }
+		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentTransform) if (t == p) return true; return false; }
+
+		// A child by name, or by path "a/b" below this transform (inactive children too).
+		public Transform Find(string path)
+		{
+			Transform t = this;
+			foreach (string part in path.Split('/'))
+			{
+				t = t.children.FirstOrDefault(c => c.name == part);
+				if (t == null) return null;
+			}
+			return t;
+		}
+		public Transform FindChild(string path) => Find(path);
+		internal IEnumerable<Transform> SelfAndDescendants()
+		{
+			yield return this;
+			foreach (Transform c in children.ToList())
+				foreach (Transform d in c.SelfAndDescendants()) yield return d;
+		}
+
+		public Vector3 position
+		{
+			get => parentTransform == null ? localPosition : parentTransform.TransformPoint(localPosition);
+			set => localPosition = parentTransform == null ? value : parentTransform.InverseTransformPoint(value);
+		}
+		public Quaternion rotation
+		{
+			get => parentTransform == null ? localRotation : parentTransform.rotation * localRotation;
+			set => localRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value;
+		}
+		public Vector3 lossyScale => parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale);
+		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+		public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
+		public Vector3 right => rotation * Vector3.right;
+		public Vector3 up => rotation * Vector3.up;
+		public Vector3 forward => rotation * Vector3.forward;
+
+		public Vector3 TransformPoint(Vector3 p)
+		{
+			Vector3 local = localRotation * Vector3.Scale(localScale, p) + localPosition;
+			return parentTransform == null ? local : parentTransform.TransformPoint(local);
+		}
+		public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
+		public Vector3 InverseTransformPoint(Vector3 p)
+		{
+			if (parentTransform != null) p = parentTransform.InverseTransformPoint(p);
+			Vector3 v = Quaternion.Inverse(localRotation) * (p - localPosition);
+			return new Vector3(Div(v.x, localScale.x), Div(v.y, localScale.y), Div(v.z, localScale.z));
+		}
+		public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
+		public Vector3 TransformDirection(Vector3 d) => rotation * d;
+		public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
+		public void Translate(Vector3 d) => localPosition += localRotation * d;
+		public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
+		public void Rotate(Vector3 euler) => localRotation = localRotation * Quaternion.Euler(euler);
+		public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
+	}
+
+	// Every GameObject of the stand-in has a RectTransform. Plain values: anchoredPosition is the
+	// local position's x and y, rect is sizeDelta placed around the pivot.
+	public class RectTransform : Transform
+	{
+		public enum Axis { Horizontal, Vertical }
+		public enum Edge { Left, Right, Top, Bottom }
+		public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
+		public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
+		public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
+		public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
+		public Vector2 anchoredPosition
+		{
+			get => localPosition;
+			set => localPosition = new Vector3(value.x, value.y, localPosition.z);
+		}
+		public Vector3 anchoredPosition3D { get => localPosition; set => localPosition = value; }
+		public Vector2 offsetMin
+		{
+			get => anchoredPosition - Vector2.Scale(sizeDelta, pivot);
+			set { Vector2 d = value - offsetMin; sizeDelta -= d; anchoredPosition += Vector2.Scale(d, Vector2.one - pivot); }
+		}
+		public Vector2 offsetMax
+		{
+			get => anchoredPosition + Vector2.Scale(sizeDelta, Vector2.one - pivot);
+			set { Vector2 d = value - offsetMax; sizeDelta += d; anchoredPosition += Vector2.Scale(d, pivot); }
+		}
+		public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
+		public void SetSizeWithCurrentAnchors(Axis axis, float size) =>
+			sizeDelta = axis == Axis.Horizontal ? new Vector2(size, sizeDelta.y) : new Vector2(sizeDelta.x, size);
+		public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size) =>
+			SetSizeWithCurrentAnchors(edge == Edge.Left || edge == Edge.Right ? Axis.Horizontal : Axis.Vertical, size);
+		public void GetLocalCorners(Vector3[] corners)
+		{
+			Rect r = rect;
+			corners[0] = new Vector3(r.xMin, r.yMin, 0);
+			corners[1] = new Vector3(r.xMin, r.yMax, 0);
+			corners[2] = new Vector3(r.xMax, r.yMax, 0);
+			corners[3] = new Vector3(r.xMax, r.yMin, 0);
+		}
+		public void GetWorldCorners(Vector3[] corners)
+		{
+			GetLocalCorners(corners);
+			for (int i = 0; i < 4; i++) corners[i] = TransformPoint(corners[i]);
+		}
+		public void ForceUpdateRectTransforms() { }
+	}
+
+	public class UnityException : Exception
+	{
+		public UnityException() { }
+		public UnityException(string message) : base(message) { }
+	}
+	public class MissingReferenceException : Exception { public MissingReferenceException(string m) : base(m) { } }
+}

@@ -1,0 +1,71 @@
+// Stand-in of the Unity engine: the parts of UnityScript.Lang (Unity's old script runtime) that
+// the scripts call: Array, UnityBuiltins.parseInt and UnityRuntimeServices.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+
+namespace UnityScript.Lang
+{
+	public class Array : IEnumerable
+	{
+		readonly List<object> items = new List<object>();
+		public Array() { }
+		public Array(params object[] values) { items.AddRange(values); }
+		public int length { get => items.Count; set { while (items.Count > value) items.RemoveAt(items.Count - 1); while (items.Count < value) items.Add(null); } }
+		public object this[int index] { get => items[index]; set => items[index] = value; }
+		public int push(object value) { items.Add(value); return items.Count; }
+		public int Push(object value) => push(value);
+		public void Add(object value) => items.Add(value);
+		public void Clear() => items.Clear();
+		public void clear() => items.Clear();
+		public void RemoveAt(int index) => items.RemoveAt(index);
+		public IEnumerator GetEnumerator() => items.GetEnumerator();
+		public override string ToString() => string.Join(",", items);
+	}
+
+	public static class UnityBuiltins
+	{
+		public static int parseInt(string value) => int.Parse(value, CultureInfo.InvariantCulture);
+		public static int parseInt(float value) => (int)value;
+		public static int parseInt(double value) => (int)value;
+		public static int parseInt(int value) => value;
+		public static float parseFloat(string value) => float.Parse(value, CultureInfo.InvariantCulture);
+	}
+
+	public static class UnityRuntimeServices
+	{
+		public static IEnumerator GetEnumerator(object obj)
+		{
+			if (obj is IEnumerable e) return e.GetEnumerator();
+			if (obj is IEnumerator r) return r;
+			// Types that foreach walks through a GetEnumerator method of their own.
+			System.Reflection.MethodInfo m = obj?.GetType().GetMethod("GetEnumerator", Type.EmptyTypes);
+			if (m != null && typeof(IEnumerator).IsAssignableFrom(m.ReturnType)) return (IEnumerator)m.Invoke(obj, null);
+			throw new ArgumentException("not enumerable: " + obj);
+		}
+		// UnityScript wrote back changed loop values into arrays; nothing to write back here.
+		public static void Update(IEnumerator e, object newValue) { }
+	}
+
+	// The scripts' shorthand Runtime.RuntimeServices (in files that use UnityScript.Lang): the string
+	// concatenation and coercion of Boo's runtime services.
+	public static class Runtime
+	{
+		public static class RuntimeServices
+		{
+			public static string op_Addition(string lhs, string rhs) => lhs + rhs;
+			public static string op_Addition(string lhs, object rhs) => lhs + rhs;
+			public static string op_Addition(object lhs, string rhs) => lhs + rhs;
+			public static object Coerce(object value, Type toType)
+			{
+				if (value == null || toType.IsInstanceOfType(value)) return value;
+				foreach (Type t in new[] { toType, value.GetType() })
+					foreach (System.Reflection.MethodInfo m in t.GetMethods())
+						if ((m.Name == "op_Implicit" || m.Name == "op_Explicit") && m.ReturnType == toType && m.GetParameters()[0].ParameterType.IsInstanceOfType(value))
+							return m.Invoke(null, new[] { value });
+				return Convert.ChangeType(value, toType, CultureInfo.InvariantCulture);
+			}
+		}
+	}
+}
