@@ -16,7 +16,7 @@ public class Privacy : MonoBehaviour
 		public Text txtPolicy;
 		public Button btnAccept;
 
-		private string URL_main_address = "http://203.0.113.10/milageapp/";
+		private string URL_main_address = string.Empty;
 
 		// the language asked for last, and the one whose text is shown
 		private string policyLanguage = string.Empty;

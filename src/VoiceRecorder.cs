@@ -25,7 +25,7 @@ public class VoiceRecorder : MonoBehaviour
 	public int maxRecordSeconds = 120;
 	public int frequency = 16000;
 
-	private string URL_main_address = "http://203.0.113.10/milageapp/";
+	private string URL_main_address = string.Empty;
 	private appConstants GLOBALS;
 	private language LANG_SETTINGS;
 
@@ -38,14 +38,16 @@ public class VoiceRecorder : MonoBehaviour
 
 	public virtual void Awake()
 	{
+		// appConstants' server address is the url_main_address preference
 		GLOBALS = GetComponent<appConstants>();
-		if (GLOBALS != null)
-			URL_main_address = GLOBALS.ServerAddress();
+		URL_main_address = (GLOBALS != null) ? GLOBALS.ServerAddress() : PlayerPrefs.GetString("url_main_address");
 		LANG_SETTINGS = GetComponent<language>();
 	}
 
 	public virtual void Start()
 	{
+		// as the camera does: play_questions reopens on the same sub-question
+		play_questions.returnFromCamera = true;
 		txtStatus.text = milis2mmss(0);
 		updateButtons();
 	}
@@ -145,7 +147,7 @@ public class VoiceRecorder : MonoBehaviour
 		form.AddField("worksheet_completed", PlayerPrefs.GetString("IdWorksheetCompleted"));
 		form.AddField("multiplechoicevalue", PlayerPrefs.GetString("IdMultipleChoiceValue"));
 		form.AddField("what_type_open_answer", "RECORD_SOUND");
-		form.AddBinaryData("imageAnswer", wavData, "voiceMILAGE.wav", "audio/wav");
+		form.AddBinaryData("imageAnswer", wavData, "voiceAnswer.wav", "audio/wav");
 
 		print("uploadVoiceAnswer:" + url + " wav:" + wavData.Length + " bytes");
 		WWW w = new WWW(url, form);

@@ -2226,7 +2226,7 @@ print ("viewState:"+viewState+" sub:"+subViewState);
 			w = null;
 
 			// cache text local
-			textAnswerManager.storeData (getTextualAnswer (true), Encoding.UTF8.GetBytes (textAnswer));
+			textAnswerManager.storeData (getTextualAnswer (true), Encoding.UTF8.GetBytes (WWW.EscapeURL (textAnswer)));
 		}
 	}
 

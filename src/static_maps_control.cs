@@ -20,8 +20,8 @@ public class static_maps_control : MonoBehaviour {
 	// template of a worksheet's circle and marker; hidden, each worksheet gets a copy
 	public GameObject geoCirclePrefab;
 
-	private string URL_main_address = "http://203.0.113.10/milageapp/";
-	private appConstants MILAGE_GLOBALS;
+	private string URL_main_address = string.Empty;
+	private appConstants GLOBALS;
 	private filtros filtrosScript;
 
 	private List<GeoCircle> circles = new List<GeoCircle>();
@@ -33,9 +33,9 @@ public class static_maps_control : MonoBehaviour {
 
 
 	public virtual void Awake () {
-		MILAGE_GLOBALS = GetComponent<appConstants>();
-		if (MILAGE_GLOBALS != null)
-			URL_main_address = MILAGE_GLOBALS.ServerAddress();
+		// appConstants' server address is the url_main_address preference
+		GLOBALS = GetComponent<appConstants>();
+		URL_main_address = (GLOBALS != null) ? GLOBALS.ServerAddress() : PlayerPrefs.GetString("url_main_address");
 
 		geoCirclePrefab.SetActive(false);
 

@@ -52,20 +52,19 @@ public static class GeocachingScene
 
 		GameObject timeout = SceneKit.Obj("timeoutPanel", mapObj);
 		map.timeoutPanel = timeout;
-		SceneKit.Click(SceneKit.Control<Button>("btnRetry", timeout), map, "onClick_Retry");
+		Btn("btnRetry", timeout, "Retry", map, "onClick_Retry");
 
 		// go to an address (under the map, which it moves) and home
 		GameObject gotoObj = SceneKit.Obj("GotoAddress", mapObj, typeof(GotoAddress));
 		GotoAddress gotoAddr = gotoObj.GetComponent<GotoAddress>();
-		SceneKit.Click(SceneKit.Control<Button>("btnGoto", gotoObj), gotoAddr, "openPanel");
-		gotoAddr.btnHome = SceneKit.Control<Button>("btnHome", gotoObj);
-		SceneKit.Click(gotoAddr.btnHome, gotoAddr, "onClick_btnHome");
+		Btn("btnGoto", gotoObj, "Go to address", gotoAddr, "openPanel");
+		gotoAddr.btnHome = Btn("btnHome", gotoObj, "Home", gotoAddr, "onClick_btnHome");
 		gotoAddr.panelGoto = SceneKit.Obj("panelGoto", gotoObj);
 		gotoAddr.inputAddr = SceneKit.Control<InputField>("inputAddr", gotoAddr.panelGoto);
 		SceneKit.On(gotoAddr.inputAddr.onValueChanged, gotoAddr, "onValueChanged_Address");
 		SceneKit.On(gotoAddr.inputAddr.onEndEdit, gotoAddr, "onEndEdit_Address");
-		SceneKit.Click(SceneKit.Control<Button>("btnSearch", gotoAddr.panelGoto), gotoAddr, "onClick_btnSearch");
-		SceneKit.Click(SceneKit.Control<Button>("btnCloseGoto", gotoAddr.panelGoto), gotoAddr, "closePanel");
+		Btn("btnSearch", gotoAddr.panelGoto, "Search", gotoAddr, "onClick_btnSearch");
+		Btn("btnCloseGoto", gotoAddr.panelGoto, "Close", gotoAddr, "closePanel");
 		Button destino = SceneKit.Control<Button>("Destino", gotoAddr.panelGoto);
 		Destino d = destino.gameObject.AddComponent<Destino>();
 		d.button = destino;
@@ -74,11 +73,12 @@ public static class GeocachingScene
 
 		// the map's buttons
 		GameObject bar = SceneKit.Obj("panelButtons", canvas);
-		SceneKit.Click(SceneKit.Control<Button>("btnBack", bar), maps, "onClick_btnBack");
-		SceneKit.Click(SceneKit.Control<Button>("btnZoomIn", bar), zoom, "stepIn");
-		SceneKit.Click(SceneKit.Control<Button>("btnZoomOut", bar), zoom, "stepOut");
+		Btn("btnBack", bar, "Back", maps, "onClick_btnBack");
+		Btn("btnZoomIn", bar, "+", zoom, "stepIn");
+		Btn("btnZoomOut", bar, "-", zoom, "stepOut");
 		Button btnCalibrate = SceneKit.Control<Button>("btn_calibrar", bar);
 		Button btnOffline = SceneKit.Control<Button>("btnOfflineMap", bar);
+		btnOffline.GetComponentInChildren<Text>().text = "Save map offline";
 
 		// calibrate the radius: a panel that hides itself at start
 		GameObject calibObj = SceneKit.Obj("CalibrarRadius", canvas, typeof(CalibrarRadius));
@@ -87,7 +87,7 @@ public static class GeocachingScene
 		Text lblRadius = Label("lbl_radius", calibObj);
 		calib.radiusDD = SceneKit.Control<Dropdown>("radiusDD", calibObj);
 		SceneKit.On(calib.radiusDD.onValueChanged, calib, "onDropdownChanged_radius");
-		SceneKit.Click(SceneKit.Control<Button>("btnCloseRadius", calibObj), calib, "closePanel");
+		Btn("btnCloseRadius", calibObj, "OK", calib, "closePanel");
 		SceneKit.Click(btnCalibrate, calib, "OnClick_btn_calibrar");
 
 		// save the map offline: the blocker holds the save panel and the progress panel
@@ -101,11 +101,11 @@ public static class GeocachingScene
 		offline.extraZoomDepth.options.Add(new Dropdown.OptionData("1"));
 		offline.extraZoomDepth.options.Add(new Dropdown.OptionData("2"));
 		offline.extraZoomDepth.captionText.text = "0";
-		SceneKit.Click(SceneKit.Control<Button>("btnSaveMap", offline.saveMapPanel), offline, "onClick_Save");
-		SceneKit.Click(SceneKit.Control<Button>("btnCloseSaveMap", offline.saveMapPanel), offline, "onClick_closePanel");
+		Btn("btnSaveMap", offline.saveMapPanel, "Save", offline, "onClick_Save");
+		Btn("btnCloseSaveMap", offline.saveMapPanel, "Close", offline, "onClick_closePanel");
 		GameObject progress = SceneKit.Obj("progressPanel", offline.blockerPanel, typeof(progress_Indicator));
 		offline.progressScript = progress.GetComponent<progress_Indicator>();
-		SceneKit.Click(SceneKit.Control<Button>("btnCancelSaveMap", progress), offline, "onClick_Cancel");
+		Btn("btnCancelSaveMap", progress, "Cancel", offline, "onClick_Cancel");
 		progress.SetActive(false);
 		SceneKit.Click(btnOffline, offline, "onClick_openPanel");
 
@@ -123,6 +123,14 @@ public static class GeocachingScene
 		lang.lbl_radius = lblRadius;
 		lang.txt_btn_calibrate = btnCalibrate.GetComponentInChildren<Text>();
 		lang.lbl_InputPlaceholderEndereco = (Text)gotoAddr.inputAddr.placeholder;
+	}
+
+	static Button Btn(string name, GameObject parent, string label, UnityEngine.Object target, string method)
+	{
+		Button button = SceneKit.Control<Button>(name, parent);
+		button.GetComponentInChildren<Text>().text = label;
+		SceneKit.Click(button, target, method);
+		return button;
 	}
 
 	static Text Label(string name, GameObject parent)
@@ -146,9 +154,10 @@ public static class GeocachingScene
 
 		circle.fichaLabel = SceneKit.Obj("fichaLabel", go, typeof(Image));
 		Label("fichaText", circle.fichaLabel);
-		circle.btn_openQuestions = SceneKit.Control<Button>("btn_openQuestions", circle.fichaLabel);
-		SceneKit.Click(circle.btn_openQuestions, circle, "onClick_openQuestions");
-		circle.fichaLabel.SetActive(false);
+		circle.btn_openQuestions = Btn("btn_openQuestions", circle.fichaLabel, "Open worksheet", circle, "onClick_openQuestions");
+		// the label stays active (Awake looks its Text up); its button works once the worksheet is
+		// activated (updateColider enables it)
+		circle.btn_openQuestions.enabled = false;
 
 		circle.rateStars = SceneKit.Obj("rateStars", go);
 		Stars(circle.rateStars);
@@ -159,13 +168,11 @@ public static class GeocachingScene
 		rate.SbarComment = SceneKit.Obj("SbarComment", rate.viewComments, typeof(ScrollRect)).GetComponent<ScrollRect>();
 		rate.sViewComment_content = SceneKit.Obj("sViewComment_content", rate.SbarComment.gameObject);
 		rate.SbarComment.content = (RectTransform)rate.sViewComment_content.transform;
-		rate.btnOldMsgs = SceneKit.Control<Button>("btnOldMsgs", rate.sViewComment_content);
-		SceneKit.Click(rate.btnOldMsgs, rate, "onClick_btn_msgsGetMore");
+		rate.btnOldMsgs = Btn("btnOldMsgs", rate.sViewComment_content, "Older comments", rate, "onClick_btn_msgsGetMore");
 		circle.userComment.SetActive(false);
 		rate.commentPrefab = CommentPrefab();
 
-		Button blocker = SceneKit.Control<Button>("blocker", go);
-		SceneKit.Click(blocker, circle, "onClick_blocker");
+		Button blocker = Btn("blocker", go, "Close", circle, "onClick_blocker");
 		SceneKit.Click(blocker, rate, "onClick_destroyComments");
 		circle.blocker = blocker.gameObject;
 		return go;

@@ -1,5 +1,7 @@
 // The scenes play_questions, camera and VoiceRecorder, built in code (see SceneKit).
 using System;
+using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
@@ -11,7 +13,7 @@ public static class QuestionScenes
 	// the videos, the voice answer's player, the PDFs, the rating panel and the chat.
 	public static void PlayQuestions()
 	{
-		GameObject root = SceneKit.Obj("Canvas", null, typeof(Canvas), typeof(appConstants), typeof(internetConnection),
+		GameObject root = SceneKit.Obj("Canvas", null, typeof(Canvas), typeof(appConstants), typeof(language), typeof(internetConnection),
 			typeof(play_questions), typeof(rateWorksheet), typeof(AudioController), typeof(chat));
 		play_questions pq = root.GetComponent<play_questions>();
 		GameObject slot = NavSlot();
@@ -207,11 +209,8 @@ public static class QuestionScenes
 		// AudioController's render targets: none, the player only plays sound
 		root.GetComponent<AudioController>().renderTarget = new GameObject[0];
 
-		SceneKit.Fill(root, slot, talk.prefabChatMsg, talk.prefabchatDate, talk.prefabchatNickname);
-
-		// language is added after the fill: only the labels this scene has are set, the rest stay
-		// empty as in the scene file.
-		language lang = root.AddComponent<language>();
+		// language: only the labels this scene has are set, the rest stay empty as in the scene file.
+		language lang = root.GetComponent<language>();
 		lang.blocker_connectionError = blockerText;
 		lang.txt_btn_sendChat = Label(talk.btnSendChat);
 		lang.txt_inputField_message = (Text)talk.InputFieldMessage.placeholder;
@@ -234,6 +233,8 @@ public static class QuestionScenes
 		lang.txt_warningStars = rate.txt_warningStars.GetComponent<Text>();
 		lang.txt_auto_eval_title = autoTitle;
 		lang.txt_peer_eval_title = peerTitle;
+
+		KeepEmpty(lang, () => SceneKit.Fill(root, slot, talk.prefabChatMsg, talk.prefabchatDate, talk.prefabchatNickname));
 	}
 
 	// camera: one photo, or several into the photo strip, then back to play_questions.
@@ -272,12 +273,34 @@ public static class QuestionScenes
 		rec.btnStop = Btn("btnStop", root, rec, "stop");
 		rec.btnSend = Btn("btnSend", root, rec, "send");
 		rec.btnCancel = Btn("btnCancel", root, rec, "cancel");
-		SceneKit.Fill(root);
-		root.AddComponent<language>();
+		KeepEmpty(root.AddComponent<language>(), () => SceneKit.Fill(root));
 	}
 
 
 	// ---- helpers
+
+	// Runs the fill while the script's empty label fields are held, so that they stay empty: the
+	// labels of other scenes (language) have no object in this one.
+	static void KeepEmpty(MonoBehaviour script, Action fill)
+	{
+		GameObject held = Engine.Prefab("held");
+		held.AddComponent<Text>();
+		held.AddComponent<Dropdown>();
+		List<FieldInfo> empty = new List<FieldInfo>();
+		foreach (FieldInfo f in script.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+		{
+			if (typeof(Component).IsAssignableFrom(f.FieldType) && (UnityEngine.Object)f.GetValue(script) == null)
+			{
+				f.SetValue(script, held.GetComponent(f.FieldType));
+				empty.Add(f);
+			}
+		}
+		fill();
+		foreach (FieldInfo f in empty)
+		{
+			f.SetValue(script, null);
+		}
+	}
 
 	static Button Btn(string name, GameObject parent, UnityEngine.Object target, string method, object argument = null)
 	{

@@ -2,7 +2,6 @@
 // The language components are added after the generic fill: their many label fields stay empty
 // where the scene has no such label (as in the scene files), instead of getting new objects.
 using System;
-using System.Collections.Generic;
 using EnhancedUI.EnhancedScroller;
 using UnityEngine;
 using UnityEngine.UI;
@@ -18,10 +17,8 @@ public static class SignInScenes
 		GameObject gps = SceneKit.Obj("panelValidateGPSPermission", canvas, typeof(Image));
 		splash.panelValidateGPSPermission = gps;
 		Text gpsMsg = Label("txt_gpsValidationMsg", gps, "Please turn on the location service.");
-		Button retry = SceneKit.Control<Button>("btn_gpsRetry", gps);
-		SceneKit.Click(retry, splash, "onClick_GPSRetry");
-		splash.btn_gpsClose = SceneKit.Control<Button>("btn_gpsClose", gps);
-		SceneKit.Click(splash.btn_gpsClose, splash, "onClick_GPSClose");
+		Button retry = Button("btn_gpsRetry", gps, "Continue", splash, "onClick_GPSRetry");
+		splash.btn_gpsClose = Button("btn_gpsClose", gps, "Exit", splash, "onClick_GPSClose");
 		SceneKit.Loading(canvas);
 		SceneKit.Fill(canvas);
 		language lang = canvas.AddComponent<language>();
@@ -320,7 +317,7 @@ public static class SignInScenes
 	{
 		internetConnection connection = canvas.GetComponent<internetConnection>();
 		connection.blocker_connectionError = SceneKit.Obj("blocker_connectionError", canvas, typeof(Image));
-		Button retry = Button("btn_retryConnection", connection.blocker_connectionError, "No connection. Tap to try again.", connection, "onClick_btn_blocker_connectionError");
+		Button("btn_retryConnection", connection.blocker_connectionError, "No connection. Tap to try again.", connection, "onClick_btn_blocker_connectionError");
 		connection.blocker_connectionError.SetActive(false);
 	}
 
@@ -342,6 +339,7 @@ public static class SignInScenes
 		list.inputFilter.textComponent = SceneKit.Obj("Text", filter, typeof(Text)).GetComponent<Text>();
 		SceneKit.On(list.inputFilter.onValueChanged, list, "onChange_Filter");
 		list.myScroller = SceneKit.Obj("scroller", panel, typeof(EnhancedScroller)).GetComponent<EnhancedScroller>();
+		list.myScroller.container = SceneKit.Obj("content", list.myScroller.gameObject);
 		list.CellViewPrefab = cell.GetComponent<ScrollerCell>();
 		return list;
 	}

@@ -74,9 +74,9 @@ public class Player
 				case "type": Type(words[1], words.Length > 2 ? rest.Substring(words[1].Length).TrimStart() : ""); break;
 				case "select": Select(words[1], int.Parse(words[2])); break;
 				case "toggle": Control<Toggle>(words[1]).isOn = words[2] == "on"; break;
-				case "hover": Pointer(words[1], "OnPointerEnter", EventTriggerType.PointerEnter); break;
-				case "leave": Pointer(words[1], "OnPointerExit", EventTriggerType.PointerExit); break;
-				case "press": Pointer(words[1], "OnPointerDown", EventTriggerType.PointerDown); break;
+				case "hover": Pointer(rest, "OnPointerEnter", EventTriggerType.PointerEnter); break;
+				case "leave": Pointer(rest, "OnPointerExit", EventTriggerType.PointerExit); break;
+				case "press": Pointer(rest, "OnPointerDown", EventTriggerType.PointerDown); break;
 				case "scroll": Scroll(words[1], float.Parse(words[2], CultureInfo.InvariantCulture)); break;
 				case "files": if (!FileDialog.Answer(words.Skip(1).ToArray())) throw new PlayerException("no file dialog is open"); break;
 				case "gps": Gps(rest); break;
@@ -91,13 +91,18 @@ public class Player
 			output.WriteLine(e.Message);
 			return;
 		}
+		catch (Exception e)
+		{
+			// As Unity's event system does: a script's error is logged and the app goes on.
+			Debug.LogException(e is System.Reflection.TargetInvocationException && e.InnerException != null ? e.InnerException : e);
+		}
 		Settle();
 	}
 
 	void Click(string name)
 	{
 		Button button = Control<Button>(name);
-		if (!button.interactable)
+		if (!button.interactable || !button.enabled)
 		{
 			throw new PlayerException(name + " cannot be pressed");
 		}
@@ -265,7 +270,9 @@ public class Player
 		if (button != null)
 		{
 			Text label = go.GetComponentInChildren<Text>();
-			return "[button" + (button.interactable ? "" : ", disabled") + "] " + (label != null ? label.text : "");
+			RawImage image = go.GetComponent<RawImage>();
+			string size = image != null && image.texture != null ? " [image " + image.texture.width + "x" + image.texture.height + "]" : "";
+			return "[button" + (button.interactable && button.enabled ? "" : ", disabled") + "] " + (label != null ? label.text : "") + size;
 		}
 		InputField input = go.GetComponent<InputField>();
 		if (input != null)

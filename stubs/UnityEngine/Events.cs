@@ -10,7 +10,6 @@ namespace UnityEngine.Events
 {
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
-	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
 	[Serializable]
 	public abstract class UnityEventBase
@@ -27,15 +26,12 @@ namespace UnityEngine.Events
 
 		/// <summary>
 		/// The stand-in's own member: wires the event to target's method by name, as a scene file does.
-		/// On Invoke the method is called with no parameter, with the event's argument, or with the
-		/// fixed argument given here. A destroyed target is skipped, as in Unity.
+		/// On Invoke (before the runtime listeners) the method is called with the fixed argument given
+		/// here, else with the event's argument, else with no parameter. A destroyed target is skipped,
+		/// an inactive one is called, as in Unity; a handler that is a coroutine is started as one.
 		/// </summary>
 		public void AddPersistentListener(Object target, string methodName, object argument = null) =>
 			persistentCalls.Add(new PersistentCall { target = target, method = methodName, argument = argument });
-
-		public int GetPersistentEventCount() => persistentCalls.Count;
-		public Object GetPersistentTarget(int index) => persistentCalls[index].target;
-		public string GetPersistentMethodName(int index) => persistentCalls[index].method;
 
 		protected void InvokePersistent(object arg, Type argType)
 		{
@@ -67,7 +63,6 @@ namespace UnityEngine.Events
 	{
 		readonly List<UnityAction> calls = new List<UnityAction>();
 		public void AddListener(UnityAction call) => calls.Add(call);
-		public void RemoveListener(UnityAction call) => calls.Remove(call);
 		public void RemoveAllListeners() => calls.Clear();
 		public void Invoke()
 		{
@@ -81,7 +76,6 @@ namespace UnityEngine.Events
 	{
 		readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
 		public void AddListener(UnityAction<T0> call) => calls.Add(call);
-		public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
 		public void RemoveAllListeners() => calls.Clear();
 		public void Invoke(T0 arg0)
 		{
@@ -99,11 +93,6 @@ namespace UnityEngine.EventSystems
 	public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
 	public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
 	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
-	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
-	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
-	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
-	public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
 	public interface IScrollHandler : IEventSystemHandler { void OnScroll(PointerEventData eventData); }
 
 	public class UIBehaviour : MonoBehaviour
@@ -111,39 +100,19 @@ namespace UnityEngine.EventSystems
 		public virtual bool IsActive() => isActiveAndEnabled;
 	}
 
-	public class EventSystem : UIBehaviour
-	{
-		public static EventSystem current { get; set; }
-		public GameObject currentSelectedGameObject { get; private set; }
-		public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
-		public bool IsPointerOverGameObject() => false;
-	}
+	public class EventSystem : UIBehaviour { }
 
 	public class BaseEventData
 	{
 		public BaseEventData(EventSystem eventSystem) { }
-		public bool used { get; private set; }
-		public void Use() => used = true;
-		public GameObject selectedObject { get; set; }
 	}
 
 	public class PointerEventData : BaseEventData
 	{
-		public enum InputButton { Left, Right, Middle }
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 		public Vector2 position { get; set; }
-		public Vector2 delta { get; set; }
-		public Vector2 pressPosition { get; set; }
 		public Vector2 scrollDelta { get; set; }
-		public InputButton button { get; set; }
-		public int clickCount { get; set; } = 1;
-		public int pointerId { get; set; }
-		public bool dragging { get; set; }
-		public GameObject pointerEnter { get; set; }
-		public GameObject pointerPress { get; set; }
-		public GameObject pointerDrag { get; set; }
 		public Camera enterEventCamera { get; set; }
-		public Camera pressEventCamera { get; set; }
 	}
 
 	public enum EventTriggerType
@@ -152,8 +121,8 @@ namespace UnityEngine.EventSystems
 		Move, InitializePotentialDrag, BeginDrag, EndDrag, Submit, Cancel,
 	}
 
-	public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler,
-		IPointerClickHandler, IBeginDragHandler, IDragHandler, IEndDragHandler, IScrollHandler
+	// Calls the callbacks of its entries for the pointer events it gets.
+	public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IScrollHandler
 	{
 		[Serializable]
 		public class TriggerEvent : UnityEvent<BaseEventData> { }
@@ -174,11 +143,6 @@ namespace UnityEngine.EventSystems
 		public virtual void OnPointerEnter(PointerEventData eventData) => Execute(EventTriggerType.PointerEnter, eventData);
 		public virtual void OnPointerExit(PointerEventData eventData) => Execute(EventTriggerType.PointerExit, eventData);
 		public virtual void OnPointerDown(PointerEventData eventData) => Execute(EventTriggerType.PointerDown, eventData);
-		public virtual void OnPointerUp(PointerEventData eventData) => Execute(EventTriggerType.PointerUp, eventData);
-		public virtual void OnPointerClick(PointerEventData eventData) => Execute(EventTriggerType.PointerClick, eventData);
-		public virtual void OnBeginDrag(PointerEventData eventData) => Execute(EventTriggerType.BeginDrag, eventData);
-		public virtual void OnDrag(PointerEventData eventData) => Execute(EventTriggerType.Drag, eventData);
-		public virtual void OnEndDrag(PointerEventData eventData) => Execute(EventTriggerType.EndDrag, eventData);
 		public virtual void OnScroll(PointerEventData eventData) => Execute(EventTriggerType.Scroll, eventData);
 	}
 }

@@ -19,11 +19,13 @@ namespace UnityEngine
 		{ typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(Transform), typeof(RectTransform) };
 		const BindingFlags Fields = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-		internal static Object Instantiate(Object original, Transform parent, bool worldPositionStays, Tuple<Vector3, Quaternion> at)
+		// Without a parent the copy is a root of the scene where the original stands; under a parent it
+		// keeps the original's local position.
+		internal static Object Instantiate(Object original, Transform parent)
 		{
 			if ((object)original == null || original.destroyed) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject source = original as GameObject ?? (original as Component)?.gameObject;
-			if (source == null) return original.CloneObject();
+			if (source == null) throw new ArgumentException("The stand-in copies GameObjects and components only.");
 			Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			GameObject copy = CopyTree(source, null, map);
 			foreach (KeyValuePair<object, object> pair in map.ToList())
@@ -31,24 +33,11 @@ namespace UnityEngine
 			copy.name = source.name + "(Clone)";
 			Transform t = copy.transform;
 			foreach (Transform d in t.SelfAndDescendants()) d.gameObject.asset = false;
-			if (parent == null)
-			{
-				Engine.roots.Add(copy);
-				if (!worldPositionStays && at == null) t.localPosition = source.transform.localPosition;
-			}
+			if (parent != null) t.Attach(parent);
 			else
 			{
-				t.Attach(parent);
-				if (worldPositionStays && at == null)
-				{
-					t.position = source.transform.position;
-					t.rotation = source.transform.rotation;
-				}
-			}
-			if (at != null)
-			{
-				t.position = at.Item1;
-				t.rotation = at.Item2;
+				Engine.roots.Add(copy);
+				t.position = source.transform.position;
 			}
 			if (!Engine.building && copy.Live) Engine.ActivateTree(copy);
 			return (Object)map[original];
@@ -59,21 +48,15 @@ namespace UnityEngine
 		{
 			GameObject copy = Engine.Prefab(source.name);
 			copy.tag = source.tag;
-			copy.layer = source.layer;
 			if (!source.activeSelf) copy.SetActive(false);
 			map[source] = copy;
-			Transform from = source.transform, to = copy.transform;
+			RectTransform from = (RectTransform)source.transform, to = (RectTransform)copy.transform;
 			map[from] = to;
 			to.localPosition = from.localPosition;
 			to.localRotation = from.localRotation;
 			to.localScale = from.localScale;
-			if (from is RectTransform rf && to is RectTransform rt)
-			{
-				rt.sizeDelta = rf.sizeDelta;
-				rt.pivot = rf.pivot;
-				rt.anchorMin = rf.anchorMin;
-				rt.anchorMax = rf.anchorMax;
-			}
+			to.sizeDelta = from.sizeDelta;
+			to.pivot = from.pivot;
 			if (parent != null) to.Attach(parent);
 			foreach (Component c in source.components)
 			{

@@ -44,7 +44,7 @@ namespace UnityEngine
 		// ---- control surface ----
 		public static float frameTime = 1f / 30f;
 		public static bool quitRequested;
-		/// <summary>Exceptions the scripts threw inside lifecycle calls and coroutines (also logged).</summary>
+		/// <summary>The last exceptions (up to 100) the scripts threw in lifecycle calls, coroutines and messages; each is also logged.</summary>
 		public static readonly List<Exception> errors = new List<Exception>();
 
 		static string data;
@@ -66,10 +66,7 @@ namespace UnityEngine
 
 		public static void PressKey(KeyCode key) => keysPending.Add(key);
 
-		public static void SetGps(double lat, double lon)
-		{
-			gps = new LocationInfo { latitude = (float)lat, longitude = (float)lon, horizontalAccuracy = 5, verticalAccuracy = 5, timestamp = 1.7e9 + time };
-		}
+		public static void SetGps(double lat, double lon) => gps = new LocationInfo { latitude = (float)lat, longitude = (float)lon };
 
 		public static void Reset()
 		{
@@ -84,6 +81,8 @@ namespace UnityEngine
 			keysDown.Clear();
 			gps = null;
 			Input.location.Stop();
+			WebCamTexture.playing.Clear();
+			Microphone.recordings.Clear();
 			time = 0;
 			frameCount = 0;
 			pendingScene = null;
@@ -120,10 +119,10 @@ namespace UnityEngine
 		internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		internal static readonly List<Invocation> invokes = new List<Invocation>();
-		static readonly List<(Object obj, double at)> destroyQueue = new List<(Object, double)>();
+		static readonly List<Object> destroyQueue = new List<Object>();
 		internal static readonly HashSet<KeyCode> keysPending = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>();
 		internal static LocationInfo? gps;
-		internal static double time, sceneStart;
+		internal static double time;
 		internal static int frameCount;
 		internal static bool building;
 		internal static string pendingScene, sceneName = "";
@@ -236,10 +235,16 @@ namespace UnityEngine
 			}
 			catch (Exception e)
 			{
-				errors.Add(e);
-				Debug.LogException(e);
+				Report(e);
 				return null;
 			}
+		}
+
+		static void Report(Exception e)
+		{
+			if (errors.Count == 100) errors.RemoveAt(0);
+			errors.Add(e);
+			Debug.LogException(e);
 		}
 
 		// Reflection call with the script's own exception (not the reflection wrapper).
@@ -265,7 +270,7 @@ namespace UnityEngine
 			return arg;
 		}
 
-		// A method by name for SendMessage, Invoke and persistent calls: with one parameter that takes
+		// A method by name for BroadcastMessage, Invoke and persistent calls: with one parameter that takes
 		// the value when one is given, else with none.
 		internal static MethodInfo FindMethod(Type t, string name, object value, Type argType = null)
 		{
@@ -340,8 +345,7 @@ namespace UnityEngine
 				}
 				catch (Exception e)
 				{
-					errors.Add(e);
-					Debug.LogException(e);
+					Report(e);
 					c.done = true;
 					return;
 				}
@@ -405,20 +409,19 @@ namespace UnityEngine
 		}
 
 		// ---- destruction ----
-		internal static void ScheduleDestroy(Object obj, float delay)
+		internal static void ScheduleDestroy(Object obj)
 		{
-			if ((object)obj == null || obj.destroyed) return;
-			destroyQueue.Add((obj, time + delay));
+			if ((object)obj != null && !obj.destroyed) destroyQueue.Add(obj);
 		}
 
+		// OnDestroy may destroy more; those go in the same frame.
 		static void ProcessDestroys()
 		{
-			for (int pass = 0; pass < 100; pass++)
+			for (int pass = 0; pass < 100 && destroyQueue.Count > 0; pass++)
 			{
-				List<(Object obj, double at)> due = destroyQueue.Where(d => d.at <= time + 1e-9).ToList();
-				if (due.Count == 0) return;
-				destroyQueue.RemoveAll(d => d.at <= time + 1e-9);
-				foreach ((Object obj, double _) in due) DestroyNow(obj);
+				List<Object> due = destroyQueue.ToList();
+				destroyQueue.Clear();
+				foreach (Object obj in due) DestroyNow(obj);
 			}
 		}
 
@@ -473,7 +476,7 @@ namespace UnityEngine
 				{
 					CircleCollider2D a = all[i], b = all[j];
 					if (a.gameObject == b.gameObject) continue;
-					if (Vector2.Distance(a.WorldCenter, b.WorldCenter) > a.WorldRadius + b.WorldRadius) continue;
+					if ((a.WorldCenter - b.WorldCenter).magnitude > a.WorldRadius + b.WorldRadius) continue;
 					(int, int) key = a.id < b.id ? (a.id, b.id) : (b.id, a.id);
 					now.Add(key);
 					if (!overlaps.Contains(key)) entered.Add((a, b));
@@ -493,9 +496,8 @@ namespace UnityEngine
 			string name = pendingScene;
 			pendingScene = null;
 			foreach (GameObject r in roots.ToList()) if (!r.dontDestroy) DestroyNow(r);
-			destroyQueue.RemoveAll(d => d.obj.destroyed);
+			destroyQueue.RemoveAll(d => d.destroyed);
 			sceneName = name;
-			sceneStart = time;
 			building = true;
 			try
 			{
@@ -517,9 +519,6 @@ namespace UnityEngine.SceneManagement
 	public struct Scene
 	{
 		public string name { get; internal set; }
-		public int buildIndex => SceneManager.builders.Keys.ToList().IndexOf(name);
-		public bool isLoaded => name == Engine.sceneName;
-		public bool IsValid() => !string.IsNullOrEmpty(name);
 	}
 
 	public static class SceneManager
@@ -535,8 +534,6 @@ namespace UnityEngine.SceneManagement
 			Engine.pendingScene = sceneName;
 		}
 		public static void LoadScene(string sceneName, LoadSceneMode mode) => LoadScene(sceneName);
-		public static void LoadScene(int index) => LoadScene(builders.Keys.ElementAtOrDefault(index) ?? ("#" + index));
 		public static Scene GetActiveScene() => new Scene { name = Engine.sceneName };
-		public static int sceneCountInBuildSettings => builders.Count;
 	}
 }

@@ -9,16 +9,12 @@ using SkiaSharp;
 
 namespace UnityEngine
 {
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, BGRA32 = 14 }
-	public enum FilterMode { Point, Bilinear, Trilinear }
-	public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
+	public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
 
 	public class Texture : Object
 	{
-		public virtual int width { get; set; }
-		public virtual int height { get; set; }
-		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-		public TextureWrapMode wrapMode { get; set; }
+		public virtual int width { get; protected set; }
+		public virtual int height { get; protected set; }
 	}
 
 	// Pixels as Color32, row by row from the bottom, as Unity keeps them.
@@ -26,16 +22,13 @@ namespace UnityEngine
 	{
 		internal Color32[] pixels;
 		int w, h;
-		public TextureFormat format { get; private set; }
 
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 		public Texture2D(int width, int height, TextureFormat format, bool mipChain)
 		{
-			this.format = format;
 			Allocate(width, height);
 			Fill(new Color32(205, 205, 205, 205));
 		}
-		public Texture2D(int width, int height, TextureFormat format, bool mipChain, bool linear) : this(width, height, format, mipChain) { }
 
 		void Allocate(int width, int height)
 		{
@@ -45,15 +38,11 @@ namespace UnityEngine
 		}
 		void Fill(Color32 c) { for (int i = 0; i < pixels.Length; i++) pixels[i] = c; }
 
-		public override int width { get => w; set { } }
-		public override int height { get => h; set { } }
-		public bool isReadable => true;
-		public int mipmapCount => 1;
+		public override int width => w;
+		public override int height => h;
 
-		static Texture2D white, black;
-		public static Texture2D whiteTexture => white ??= Solid(new Color32(255, 255, 255, 255));
-		public static Texture2D blackTexture => black ??= Solid(new Color32(0, 0, 0, 255));
-		static Texture2D Solid(Color32 c) { Texture2D t = new Texture2D(4, 4); t.Fill(c); return t; }
+		static Texture2D white;
+		public static Texture2D whiteTexture { get { if (white == null) { white = new Texture2D(4, 4); white.Fill(new Color32(255, 255, 255, 255)); } return white; } }
 
 		// Unity's texture for bytes that are no image: 8×8, a red "?" on white.
 		internal static Texture2D QuestionMark()
@@ -67,65 +56,25 @@ namespace UnityEngine
 			return t;
 		}
 
-		internal void CopyFrom(Texture2D o)
-		{
-			w = o.w;
-			h = o.h;
-			pixels = (Color32[])o.pixels.Clone();
-		}
-		internal override Object CloneObject()
-		{
-			Texture2D t = (Texture2D)base.CloneObject();
-			t.pixels = (Color32[])pixels.Clone();
-			return t;
-		}
-
-		public Color32[] GetPixels32() => (Color32[])pixels.Clone();
 		public Color[] GetPixels() => pixels.Select(p => (Color)p).ToArray();
-		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
-		{
-			Color[] block = new Color[blockWidth * blockHeight];
-			for (int j = 0; j < blockHeight; j++)
-				for (int i = 0; i < blockWidth; i++) block[j * blockWidth + i] = pixels[(y + j) * w + x + i];
-			return block;
-		}
-		public void SetPixels32(Color32[] colors) => Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length));
-		public void SetPixels(Color[] colors) { for (int i = 0; i < Math.Min(colors.Length, pixels.Length); i++) pixels[i] = colors[i]; }
-		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
-		{
-			for (int j = 0; j < blockHeight; j++)
-				for (int i = 0; i < blockWidth; i++) pixels[(y + j) * w + x + i] = colors[j * blockWidth + i];
-		}
-		public Color GetPixel(int x, int y) => pixels[Mathf.Clamp(y, 0, h - 1) * w + Mathf.Clamp(x, 0, w - 1)];
-		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < w && y < h) pixels[y * w + x] = c; }
-		public void Apply() { }
 		public void Apply(bool updateMipmaps) { }
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
-		public bool Resize(int width, int height) { Allocate(width, height); return true; }
-		public bool Resize(int width, int height, TextureFormat format, bool hasMipMap) { this.format = format; return Resize(width, height); }
-		public bool Reinitialize(int width, int height) => Resize(width, height);
 
 		// Copies from the screen: the camera's grey frame where a camera plays, else black.
-		public void ReadPixels(Rect source, int destX, int destY) => ReadPixels(source, destX, destY, false);
-		public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps)
+		public void ReadPixels(Rect source, int destX, int destY)
 		{
-			Color32 c = WebCamTexture.playing > 0 ? WebCamTexture.Grey : new Color32(0, 0, 0, 255);
+			Color32 c = WebCamTexture.playing.Count > 0 ? WebCamTexture.Grey : new Color32(0, 0, 0, 255);
 			for (int y = 0; y < (int)source.height; y++)
 				for (int x = 0; x < (int)source.width; x++)
 					if (destX + x < w && destY + y < h) pixels[(destY + y) * w + destX + x] = c;
 		}
 
 		// Decodes PNG or JPEG bytes and takes the image's size; false (texture unchanged) when they are no image.
-		public bool LoadImage(byte[] data) => LoadImage(data, false);
-		public bool LoadImage(byte[] data, bool markNonReadable)
+		public bool LoadImage(byte[] data)
 		{
 			if (data == null || data.Length == 0) return false;
-			SKBitmap decoded;
-			try { decoded = SKBitmap.Decode(data); }
-			catch (ArgumentException) { return false; }
-			if (decoded == null) return false;
-			using SKBitmap owned = decoded;
-			using SKBitmap rgba = decoded.Copy(SKColorType.Rgba8888);
+			using SKCodec codec = SKCodec.Create(new SKMemoryStream(data));
+			if (codec == null) return false;
+			using SKBitmap rgba = SKBitmap.Decode(codec, new SKImageInfo(codec.Info.Width, codec.Info.Height, SKColorType.Rgba8888, SKAlphaType.Unpremul));
 			if (rgba == null) return false;
 			byte[] b = rgba.Bytes;
 			int stride = rgba.RowBytes;
@@ -141,7 +90,6 @@ namespace UnityEngine
 
 		public byte[] EncodeToPNG() => Encode(SKEncodedImageFormat.Png, 100);
 		public byte[] EncodeToJPG() => Encode(SKEncodedImageFormat.Jpeg, 75);
-		public byte[] EncodeToJPG(int quality) => Encode(SKEncodedImageFormat.Jpeg, quality);
 		byte[] Encode(SKEncodedImageFormat format, int quality)
 		{
 			byte[] b = new byte[w * h * 4];
@@ -160,14 +108,7 @@ namespace UnityEngine
 		}
 	}
 
-	public class Sprite : Object
-	{
-		public Texture2D texture { get; private set; }
-		public Rect rect { get; private set; }
-		public Vector2 pivot { get; private set; }
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect, pivot = pivot };
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) => Create(texture, rect, pivot);
-	}
+	public class Sprite : Object { }
 
 	public struct WebCamDevice
 	{
@@ -178,14 +119,10 @@ namespace UnityEngine
 	// One rear camera; its frame is plain grey.
 	public class WebCamTexture : Texture
 	{
-		internal static int playing;
+		internal static readonly HashSet<WebCamTexture> playing = new HashSet<WebCamTexture>();
 		internal static readonly Color32 Grey = new Color32(128, 128, 128, 255);
 		public static WebCamDevice[] devices => new[] { new WebCamDevice { name = "Camera 0", isFrontFacing = false } };
 
-		public WebCamTexture() : this(null, 640, 480, 30) { }
-		public WebCamTexture(string deviceName) : this(deviceName, 640, 480, 30) { }
-		public WebCamTexture(int requestedWidth, int requestedHeight) : this(null, requestedWidth, requestedHeight, 30) { }
-		public WebCamTexture(string deviceName, int requestedWidth, int requestedHeight) : this(deviceName, requestedWidth, requestedHeight, 30) { }
 		public WebCamTexture(string deviceName, int requestedWidth, int requestedHeight, int requestedFPS)
 		{
 			this.deviceName = deviceName ?? devices[0].name;
@@ -193,16 +130,12 @@ namespace UnityEngine
 			height = requestedHeight;
 		}
 
-		public string deviceName { get; set; }
-		public bool isPlaying { get; private set; }
+		public string deviceName { get; }
+		public bool isPlaying => playing.Contains(this);
 		public int videoRotationAngle => 0;
-		public bool videoVerticallyMirrored => false;
-		public bool didUpdateThisFrame => isPlaying;
-		public void Play() { if (!isPlaying) { isPlaying = true; playing++; } }
-		public void Stop() { if (isPlaying) { isPlaying = false; playing--; } }
-		public void Pause() => Stop();
+		public void Play() => playing.Add(this);
+		public void Stop() => playing.Remove(this);
 		public Color[] GetPixels() => Enumerable.Repeat((Color)Grey, width * height).ToArray();
-		public Color32[] GetPixels32() => Enumerable.Repeat(Grey, width * height).ToArray();
 	}
 
 	// Silence: a clip keeps the samples it is given, zeros otherwise.
@@ -222,18 +155,13 @@ namespace UnityEngine
 			for (int i = 0; i < buffer.Length; i++) buffer[i] = data.Length == 0 ? 0 : data[(offsetSamples * channels + i) % data.Length];
 			return true;
 		}
-		public bool SetData(float[] buffer, int offsetSamples)
-		{
-			for (int i = 0; i < buffer.Length && data.Length > 0; i++) data[(offsetSamples * channels + i) % data.Length] = buffer[i];
-			return true;
-		}
 	}
 
 	// One microphone; it records silence into a clip of the asked length.
 	public static class Microphone
 	{
-		sealed class Recording { public AudioClip clip; public double start; public bool loop; }
-		static readonly Dictionary<string, Recording> recordings = new Dictionary<string, Recording>();
+		internal sealed class Recording { public AudioClip clip; public double start; public bool loop; }
+		internal static readonly Dictionary<string, Recording> recordings = new Dictionary<string, Recording>();
 		public static string[] devices => new[] { "Microphone" };
 		static string Key(string device) => string.IsNullOrEmpty(device) ? devices[0] : device;
 
@@ -252,56 +180,28 @@ namespace UnityEngine
 			int p = (int)((Engine.time - r.start) * r.clip.frequency);
 			return r.loop ? p % Math.Max(1, r.clip.samples) : Math.Min(p, r.clip.samples);
 		}
-		public static void GetDeviceCaps(string deviceName, out int minFreq, out int maxFreq) { minFreq = 0; maxFreq = 0; }
 	}
 
-	public class GUIStyle { }
-	public class GUISkin { }
-
+	// Nothing is drawn.
 	public static class GUI
 	{
-		public static Color color { get; set; } = Color.white;
-		public static int depth { get; set; }
-		public static Matrix4x4 matrix { get; set; }
 		public static void DrawTexture(Rect position, Texture image) { }
-		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { }
-		public static void Label(Rect position, string text) { }
-		public static void Box(Rect position, string text) { }
 	}
-	public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
-	public struct Matrix4x4 { }
 
 	public static class GUIUtility
 	{
 		public static void RotateAroundPivot(float angle, Vector2 pivotPoint) { }
-		public static void ScaleAroundPivot(Vector2 scale, Vector2 pivotPoint) { }
 	}
 
-	// Plain math: screen, world and viewport points are the same.
+	// The camera of a screen-space canvas: screen and world points are the same.
 	public class Camera : Behaviour
 	{
 		public static Camera main => GameObject.FindWithTag("MainCamera")?.GetComponent<Camera>() ?? GameObject.Find("Main Camera")?.GetComponent<Camera>();
-		public bool orthographic { get; set; } = true;
-		public float orthographicSize { get; set; } = 5;
-		public float fieldOfView { get; set; } = 60;
-		public Color backgroundColor { get; set; }
-		public int pixelWidth => Screen.width;
-		public int pixelHeight => Screen.height;
-		public Vector3 ScreenToWorldPoint(Vector3 p) => p;
-		public Vector3 WorldToScreenPoint(Vector3 p) => p;
-		public Vector3 ScreenToViewportPoint(Vector3 p) => new Vector3(p.x / Screen.width, p.y / Screen.height, p.z);
-		public Vector3 ViewportToScreenPoint(Vector3 p) => new Vector3(p.x * Screen.width, p.y * Screen.height, p.z);
 	}
-
-	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
 
 	public class Canvas : Behaviour
 	{
 		public static void ForceUpdateCanvases() { }
-		public RenderMode renderMode { get; set; }
-		public Camera worldCamera { get; set; }
-		public float scaleFactor { get; set; } = 1;
-		public int sortingOrder { get; set; }
 		public bool overrideSorting { get; set; }
 	}
 
@@ -312,8 +212,6 @@ namespace UnityEngine
 			localPoint = rect.InverseTransformPoint(screenPoint);
 			return true;
 		}
-		public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) => rect.rect.Contains((Vector2)rect.InverseTransformPoint(screenPoint));
-		public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam) => RectangleContainsScreenPoint(rect, screenPoint);
 		public static Rect PixelAdjustRect(RectTransform rectTransform, Canvas canvas) => rectTransform.rect;
 	}
 
@@ -321,7 +219,6 @@ namespace UnityEngine
 	{
 		public bool isTrigger { get; set; }
 		public Vector2 offset { get; set; }
-		public Rigidbody2D attachedRigidbody => GetComponentInParent<Rigidbody2D>();
 	}
 
 	// Overlaps are checked every frame at transform.position (plus the offset), radius × the object's scale.
@@ -330,16 +227,5 @@ namespace UnityEngine
 		public float radius { get; set; } = 0.5f;
 		internal Vector2 WorldCenter => transform.TransformPoint(offset);
 		internal float WorldRadius { get { Vector3 s = transform.lossyScale; return radius * Math.Max(Math.Abs(s.x), Math.Abs(s.y)); } }
-	}
-
-	public enum RigidbodyType2D { Dynamic, Kinematic, Static }
-
-	public class Rigidbody2D : Component
-	{
-		public RigidbodyType2D bodyType { get; set; }
-		public bool isKinematic { get => bodyType == RigidbodyType2D.Kinematic; set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; }
-		public float gravityScale { get; set; } = 1;
-		public bool simulated { get; set; } = true;
-		public Vector2 velocity { get; set; }
 	}
 }

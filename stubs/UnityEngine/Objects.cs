@@ -9,20 +9,15 @@ using System.Reflection;
 namespace UnityEngine
 {
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-	public enum HideFlags { None = 0, HideAndDontSave = 61, DontSave = 52 }
-	public enum Space { World, Self }
 
 	public class Object
 	{
 		static int nextId;
-		internal int id = ++nextId;
-		internal virtual Object CloneObject() { Object o = (Object)MemberwiseClone(); o.id = ++nextId; return o; }
+		internal readonly int id = ++nextId;
 		internal bool destroyed;
 		string objectName = "";
 
 		public virtual string name { get => objectName; set => objectName = value; }
-		public HideFlags hideFlags { get; set; }
-		public int GetInstanceID() => id;
 		public override string ToString() => name + " (" + GetType().FullName + ")";
 
 		static bool Dead(Object o) => (object)o == null || o.destroyed;
@@ -30,32 +25,16 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b) => !(a == b);
 		public static implicit operator bool(Object o) => !Dead(o);
 
-		public static void Destroy(Object obj) => Engine.ScheduleDestroy(obj, 0);
-		public static void Destroy(Object obj, float t) => Engine.ScheduleDestroy(obj, t);
-		public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Engine.DestroyNow(obj);
+		public static void Destroy(Object obj) => Engine.ScheduleDestroy(obj);
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
 			if (go != null) go.transform.root.gameObject.dontDestroy = true;
 		}
 
-		public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Instantiate(original, null, false, null);
-		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Instantiate(original, parent, false, null);
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object =>
-			(T)Cloner.Instantiate(original, parent, worldPositionStays, null);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
-			(T)Cloner.Instantiate(original, null, true, Tuple.Create(position, rotation));
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
-			(T)Cloner.Instantiate(original, parent, true, Tuple.Create(position, rotation));
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) =>
-			Cloner.Instantiate(original, null, true, Tuple.Create(position, rotation));
-
-		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
-		public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
-		public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
-		public static Object[] FindObjectsOfType(Type type) =>
-			Engine.Roots().SelectMany(r => r.GetComponentsInChildren(type, false)).Cast<Object>().ToArray();
+		// A copy of a GameObject (or of a component's object, giving the copy's component): see Instantiate.cs.
+		public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Instantiate(original, null);
+		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Instantiate(original, parent);
 	}
 
 	public sealed class GameObject : Object
@@ -80,13 +59,10 @@ namespace UnityEngine
 		public Transform transform => tr;
 		public GameObject gameObject => this;
 		public string tag { get; set; } = "Untagged";
-		public int layer { get; set; }
 		public bool activeSelf => active;
 		public bool activeInHierarchy => !destroyed && active && (tr.parent == null || tr.parent.gameObject.activeInHierarchy);
-		public bool isStatic { get; set; }
 		// In a loaded scene, active in hierarchy: what gets lifecycle calls.
 		internal bool Live => !asset && activeInHierarchy;
-		public bool CompareTag(string t) => tag == t;
 
 		public void SetActive(bool value)
 		{
@@ -138,24 +114,9 @@ namespace UnityEngine
 				if (t.gameObject.activeInHierarchy && t.gameObject.GetComponent(type) is Component c) return c;
 			return null;
 		}
-		public T[] GetComponentsInParent<T>(bool includeInactive = false)
-		{
-			List<T> found = new List<T>();
-			for (Transform t = tr; t != null; t = t.parent)
-				if (includeInactive || t.gameObject.activeInHierarchy) found.AddRange(t.gameObject.GetComponents<T>());
-			return found.ToArray();
-		}
 
-		public void SendMessage(string method) => SendMessage(method, null, SendMessageOptions.RequireReceiver);
-		public void SendMessage(string method, object value) => SendMessage(method, value, SendMessageOptions.RequireReceiver);
-		public void SendMessage(string method, SendMessageOptions options) => SendMessage(method, null, options);
-		public void SendMessage(string method, object value, SendMessageOptions options)
-		{
-			if (!Engine.Message(this, method, value) && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessage " + method + " has no receiver!");
-		}
-		public void BroadcastMessage(string method) => BroadcastMessage(method, null, SendMessageOptions.RequireReceiver);
-		public void BroadcastMessage(string method, object value) => BroadcastMessage(method, value, SendMessageOptions.RequireReceiver);
+		// Calls the method (with the value, or with no parameter) on every script of this object and
+		// of its active children.
 		public void BroadcastMessage(string method, SendMessageOptions options) => BroadcastMessage(method, null, options);
 		public void BroadcastMessage(string method, object value, SendMessageOptions options)
 		{
@@ -183,14 +144,9 @@ namespace UnityEngine
 		}
 		public static GameObject FindWithTag(string tag) => AllActive().FirstOrDefault(g => g.tag == tag);
 		public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
-		public static GameObject[] FindGameObjectsWithTag(string tag) => AllActive().Where(g => g.tag == tag).ToArray();
 		static IEnumerable<GameObject> AllActive() =>
 			Engine.Roots().SelectMany(r => r.tr.SelfAndDescendants()).Select(t => t.gameObject).Where(g => g.activeInHierarchy);
-
-		public static GameObject CreatePrimitive(PrimitiveType type) => new GameObject(type.ToString());
 	}
-
-	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 
 	public class Component : Object
 	{
@@ -199,7 +155,6 @@ namespace UnityEngine
 		public Transform transform => go?.transform;
 		public string tag { get => go.tag; set => go.tag = value; }
 		public override string name { get => go != null ? go.name : base.name; set { if (go != null) go.name = value; else base.name = value; } }
-		public bool CompareTag(string t) => go.tag == t;
 		public T GetComponent<T>() => go.GetComponent<T>();
 		public Component GetComponent(Type type) => go.GetComponent(type);
 		public Component GetComponent(string type) => go.GetComponent(type);
@@ -214,13 +169,6 @@ namespace UnityEngine
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => go.GetComponentsInChildren(type, includeInactive);
 		public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
 		public Component GetComponentInParent(Type type) => go.GetComponentInParent(type);
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) => go.GetComponentsInParent<T>(includeInactive);
-		public void SendMessage(string method) => go.SendMessage(method);
-		public void SendMessage(string method, object value) => go.SendMessage(method, value);
-		public void SendMessage(string method, SendMessageOptions options) => go.SendMessage(method, options);
-		public void SendMessage(string method, object value, SendMessageOptions options) => go.SendMessage(method, value, options);
-		public void BroadcastMessage(string method) => go.BroadcastMessage(method);
-		public void BroadcastMessage(string method, object value) => go.BroadcastMessage(method, value);
 		public void BroadcastMessage(string method, SendMessageOptions options) => go.BroadcastMessage(method, options);
 		public void BroadcastMessage(string method, object value, SendMessageOptions options) => go.BroadcastMessage(method, value, options);
 	}
@@ -245,7 +193,6 @@ namespace UnityEngine
 	{
 		// Lifecycle state, kept by Engine.
 		internal bool awoken, enableCalled, started;
-		public bool useGUILayout { get; set; } = true;
 
 		public static void print(object message) => Debug.Log(message);
 
@@ -254,7 +201,7 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(string methodName, object value)
 		{
 			MethodInfo m = Engine.FindMethod(GetType(), methodName, value);
-			return m == null ? null : StartCoroutine((IEnumerator)Engine.Call(this, m, value));
+			return Engine.Call(this, m, value) is IEnumerator routine ? Engine.StartCoroutine(this, routine, methodName) : null;
 		}
 		public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(c => c == routine);
 		public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(c => c.routine == routine);
@@ -266,7 +213,6 @@ namespace UnityEngine
 			Engine.invokes.Add(new Engine.Invocation(this, methodName, time, repeatRate));
 		public void CancelInvoke() => Engine.invokes.RemoveAll(i => i.owner == this);
 		public void CancelInvoke(string methodName) => Engine.invokes.RemoveAll(i => i.owner == this && i.method == methodName);
-		public bool IsInvoking(string methodName) => Engine.invokes.Any(i => i.owner == this && i.method == methodName);
 	}
 
 	public class Transform : Component, IEnumerable
@@ -290,17 +236,16 @@ namespace UnityEngine
 		public void SetParent(Transform p) => SetParent(p, true);
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
+			if (p == parentTransform) return;
 			for (Transform t = p; t != null; t = t.parentTransform)
 				if (t == this) throw new UnityException("Cannot parent " + name + " under its own child");
 			Vector3 wp = position, ws = lossyScale;
-			Quaternion wr = rotation;
 			GameObject g = gameObject;
 			bool was = g.Live;
 			Attach(p);
 			if (worldPositionStays)
 			{
 				position = wp;
-				rotation = wr;
 				Vector3 ps = p == null ? Vector3.one : p.lossyScale;
 				localScale = new Vector3(Div(ws.x, ps.x), Div(ws.y, ps.y), Div(ws.z, ps.z));
 			}
@@ -339,8 +284,6 @@ namespace UnityEngine
 		}
 		public void SetAsFirstSibling() => SetSiblingIndex(0);
 		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-		public void DetachChildren() { foreach (Transform c in children.ToList()) c.SetParent(null, true); }
-		public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentTransform) if (t == p) return true; return false; }
 
 		// A child by name, or by path "a/b" below this transform (inactive children too).
 		public Transform Find(string path)
@@ -353,7 +296,6 @@ namespace UnityEngine
 			}
 			return t;
 		}
-		public Transform FindChild(string path) => Find(path);
 		internal IEnumerable<Transform> SelfAndDescendants()
 		{
 			yield return this;
@@ -361,95 +303,46 @@ namespace UnityEngine
 				foreach (Transform d in c.SelfAndDescendants()) yield return d;
 		}
 
+		// Positions go through the parents' scales and positions (rotation is kept but turns nothing).
 		public Vector3 position
 		{
 			get => parentTransform == null ? localPosition : parentTransform.TransformPoint(localPosition);
 			set => localPosition = parentTransform == null ? value : parentTransform.InverseTransformPoint(value);
 		}
-		public Quaternion rotation
-		{
-			get => parentTransform == null ? localRotation : parentTransform.rotation * localRotation;
-			set => localRotation = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value;
-		}
+		public Quaternion rotation { get => localRotation; set => localRotation = value; }
 		public Vector3 lossyScale => parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale);
-		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-		public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
-		public Vector3 right => rotation * Vector3.right;
-		public Vector3 up => rotation * Vector3.up;
-		public Vector3 forward => rotation * Vector3.forward;
-
 		public Vector3 TransformPoint(Vector3 p)
 		{
-			Vector3 local = localRotation * Vector3.Scale(localScale, p) + localPosition;
+			Vector3 local = Vector3.Scale(localScale, p) + localPosition;
 			return parentTransform == null ? local : parentTransform.TransformPoint(local);
 		}
-		public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
 		public Vector3 InverseTransformPoint(Vector3 p)
 		{
 			if (parentTransform != null) p = parentTransform.InverseTransformPoint(p);
-			Vector3 v = Quaternion.Inverse(localRotation) * (p - localPosition);
+			Vector3 v = p - localPosition;
 			return new Vector3(Div(v.x, localScale.x), Div(v.y, localScale.y), Div(v.z, localScale.z));
 		}
-		public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
-		public Vector3 TransformDirection(Vector3 d) => rotation * d;
-		public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-		public void Translate(Vector3 d) => localPosition += localRotation * d;
-		public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
-		public void Rotate(Vector3 euler) => localRotation = localRotation * Quaternion.Euler(euler);
-		public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
 	}
 
-	// Every GameObject of the stand-in has a RectTransform. Plain values: anchoredPosition is the
-	// local position's x and y, rect is sizeDelta placed around the pivot.
+	// Every GameObject of the stand-in has a RectTransform, with plain values: rect is sizeDelta
+	// placed around the pivot.
 	public class RectTransform : Transform
 	{
-		public enum Axis { Horizontal, Vertical }
-		public enum Edge { Left, Right, Top, Bottom }
 		public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
 		public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
-		public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-		public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
-		public Vector2 anchoredPosition
-		{
-			get => localPosition;
-			set => localPosition = new Vector3(value.x, value.y, localPosition.z);
-		}
-		public Vector3 anchoredPosition3D { get => localPosition; set => localPosition = value; }
-		public Vector2 offsetMin
-		{
-			get => anchoredPosition - Vector2.Scale(sizeDelta, pivot);
-			set { Vector2 d = value - offsetMin; sizeDelta -= d; anchoredPosition += Vector2.Scale(d, Vector2.one - pivot); }
-		}
-		public Vector2 offsetMax
-		{
-			get => anchoredPosition + Vector2.Scale(sizeDelta, Vector2.one - pivot);
-			set { Vector2 d = value - offsetMax; sizeDelta += d; anchoredPosition += Vector2.Scale(d, pivot); }
-		}
 		public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
-		public void SetSizeWithCurrentAnchors(Axis axis, float size) =>
-			sizeDelta = axis == Axis.Horizontal ? new Vector2(size, sizeDelta.y) : new Vector2(sizeDelta.x, size);
-		public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size) =>
-			SetSizeWithCurrentAnchors(edge == Edge.Left || edge == Edge.Right ? Axis.Horizontal : Axis.Vertical, size);
-		public void GetLocalCorners(Vector3[] corners)
-		{
-			Rect r = rect;
-			corners[0] = new Vector3(r.xMin, r.yMin, 0);
-			corners[1] = new Vector3(r.xMin, r.yMax, 0);
-			corners[2] = new Vector3(r.xMax, r.yMax, 0);
-			corners[3] = new Vector3(r.xMax, r.yMin, 0);
-		}
 		public void GetWorldCorners(Vector3[] corners)
 		{
-			GetLocalCorners(corners);
-			for (int i = 0; i < 4; i++) corners[i] = TransformPoint(corners[i]);
+			Rect r = rect;
+			corners[0] = TransformPoint(new Vector3(r.x, r.y, 0));
+			corners[1] = TransformPoint(new Vector3(r.x, r.y + r.height, 0));
+			corners[2] = TransformPoint(new Vector3(r.x + r.width, r.y + r.height, 0));
+			corners[3] = TransformPoint(new Vector3(r.x + r.width, r.y, 0));
 		}
-		public void ForceUpdateRectTransforms() { }
 	}
 
 	public class UnityException : Exception
 	{
-		public UnityException() { }
 		public UnityException(string message) : base(message) { }
 	}
-	public class MissingReferenceException : Exception { public MissingReferenceException(string m) : base(m) { } }
 }

@@ -83,54 +83,33 @@ namespace UnityEngine
 	{
 		public static float time => (float)Engine.time;
 		public static float deltaTime => Engine.frameTime;
-		public static float unscaledDeltaTime => Engine.frameTime;
 		public static float realtimeSinceStartup => (float)Engine.time;
-		public static float timeSinceLevelLoad => (float)(Engine.time - Engine.sceneStart);
 		public static int frameCount => Engine.frameCount;
-		public static float timeScale { get; set; } = 1;
 	}
 
 	public static class Debug
 	{
 		public static void Log(object message) => Console.Error.WriteLine(message == null ? "Null" : message.ToString());
-		public static void Log(object message, Object context) => Log(message);
 		public static void LogWarning(object message) => Log(message);
-		public static void LogWarning(object message, Object context) => Log(message);
 		public static void LogError(object message) => Log(message);
-		public static void LogError(object message, Object context) => Log(message);
 		public static void LogException(Exception e) => Console.Error.WriteLine(e);
-		public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
-		public static void LogErrorFormat(string format, params object[] args) => Log(string.Format(format, args));
 	}
-
-	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation, Landscape = LandscapeLeft }
 
 	public static class Screen
 	{
 		public static int width => 1080;
 		public static int height => 1920;
-		public static float dpi => 420;
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
 	}
 
 	public enum KeyCode
 	{
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		Delete = 127, UpArrow = 273, DownArrow, RightArrow, LeftArrow, Home = 278, End = 279, Menu = 319,
-		Mouse0 = 323, Mouse1, Mouse2,
+		None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, Menu = 319,
 	}
-
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 deltaPosition { get; set; }
-		public TouchPhase phase { get; set; }
-		public int tapCount { get; set; }
 	}
 
 	// No touches; keys come from Engine.PressKey, the location from Engine.SetGps.
@@ -138,14 +117,8 @@ namespace UnityEngine
 	{
 		public static readonly LocationService location = new LocationService();
 		public static bool GetKeyDown(KeyCode key) => Engine.keysDown.Contains(key);
-		public static bool GetKey(KeyCode key) => Engine.keysDown.Contains(key);
-		public static bool GetKeyUp(KeyCode key) => false;
-		public static bool GetMouseButtonDown(int button) => false;
-		public static bool GetMouseButton(int button) => false;
-		public static bool GetMouseButtonUp(int button) => false;
 		public static Vector3 mousePosition => new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
 		public static int touchCount => 0;
-		public static Touch[] touches => new Touch[0];
 		public static Touch GetTouch(int index) => throw new ArgumentException("Index out of bounds.");
 	}
 
@@ -155,10 +128,6 @@ namespace UnityEngine
 	{
 		public float latitude { get; internal set; }
 		public float longitude { get; internal set; }
-		public float altitude { get; internal set; }
-		public float horizontalAccuracy { get; internal set; }
-		public float verticalAccuracy { get; internal set; }
-		public double timestamp { get; internal set; }
 	}
 
 	// With no GPS set (Engine.SetGps) location is off: not enabled, status Failed.
@@ -170,23 +139,13 @@ namespace UnityEngine
 			Engine.gps == null ? LocationServiceStatus.Failed : running ? LocationServiceStatus.Running : LocationServiceStatus.Stopped;
 		public LocationInfo lastData => running && Engine.gps != null ? Engine.gps.Value : default;
 		public void Start() => running = true;
-		public void Start(float desiredAccuracyInMeters) => Start();
-		public void Start(float desiredAccuracyInMeters, float updateDistanceInMeters) => Start();
 		public void Stop() => running = false;
 	}
 
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
 	public class HeaderAttribute : Attribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-	public class SpaceAttribute : Attribute { public readonly float height; public SpaceAttribute() { height = 8; } public SpaceAttribute(float height) { this.height = height; } }
+	public class SpaceAttribute : Attribute { public readonly float height; public SpaceAttribute(float height) { this.height = height; } }
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class SerializeField : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class HideInInspector : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class TooltipAttribute : Attribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class RangeAttribute : Attribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-	public sealed class RequireComponent : Attribute { public readonly Type m_Type0; public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; } }
 }

@@ -10,27 +10,18 @@ namespace UnityScript.Lang
 	public class Array : IEnumerable
 	{
 		readonly List<object> items = new List<object>();
-		public Array() { }
-		public Array(params object[] values) { items.AddRange(values); }
-		public int length { get => items.Count; set { while (items.Count > value) items.RemoveAt(items.Count - 1); while (items.Count < value) items.Add(null); } }
+		public int length => items.Count;
 		public object this[int index] { get => items[index]; set => items[index] = value; }
 		public int push(object value) { items.Add(value); return items.Count; }
-		public int Push(object value) => push(value);
-		public void Add(object value) => items.Add(value);
 		public void Clear() => items.Clear();
 		public void clear() => items.Clear();
-		public void RemoveAt(int index) => items.RemoveAt(index);
 		public IEnumerator GetEnumerator() => items.GetEnumerator();
-		public override string ToString() => string.Join(",", items);
 	}
 
 	public static class UnityBuiltins
 	{
 		public static int parseInt(string value) => int.Parse(value, CultureInfo.InvariantCulture);
 		public static int parseInt(float value) => (int)value;
-		public static int parseInt(double value) => (int)value;
-		public static int parseInt(int value) => value;
-		public static float parseFloat(string value) => float.Parse(value, CultureInfo.InvariantCulture);
 	}
 
 	public static class UnityRuntimeServices

@@ -29,14 +29,12 @@ namespace UnityEngine
 		string failure;
 
 		public string url { get; }
-		public Dictionary<string, string> responseHeaders { get; } = new Dictionary<string, string>();
 
-		public WWW(string url) : this(url, (byte[])null, null) { }
-		public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
-		public WWW(string url, byte[] postData) : this(url, postData, null) { }
-		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
+		public WWW(string url) : this(url, null) { }
+		public WWW(string url, WWWForm form)
 		{
 			this.url = url;
+			byte[] postData = form?.data;
 			string target = Map(url);
 			if (target == null)
 			{
@@ -49,7 +47,7 @@ namespace UnityEngine
 				try
 				{
 					if (target.StartsWith("file://", StringComparison.OrdinalIgnoreCase)) ReadFile(target.Substring(7));
-					else await Fetch(target, postData, headers);
+					else await Fetch(target, postData, form?.contentType);
 				}
 				catch (Exception e)
 				{
@@ -85,7 +83,8 @@ namespace UnityEngine
 			else Finish(null, "Couldn't open file " + path);
 		}
 
-		async Task Fetch(string target, byte[] postData, Dictionary<string, string> headers)
+		// A redirect is followed (up to 5) only where the mapping allows.
+		async Task Fetch(string target, byte[] postData, string contentType)
 		{
 			for (int hop = 0; ; hop++)
 			{
@@ -93,15 +92,8 @@ namespace UnityEngine
 				if (postData != null)
 				{
 					request.Content = new ByteArrayContent(postData);
-					request.Content.Headers.TryAddWithoutValidation("Content-Type", "application/x-www-form-urlencoded");
+					request.Content.Headers.TryAddWithoutValidation("Content-Type", contentType);
 				}
-				if (headers != null)
-					foreach (KeyValuePair<string, string> h in headers)
-						if (!request.Headers.TryAddWithoutValidation(h.Key, h.Value) && request.Content != null)
-						{
-							request.Content.Headers.Remove(h.Key);
-							request.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
-						}
 				using HttpResponseMessage response = await client.SendAsync(request);
 				int code = (int)response.StatusCode;
 				if (code >= 300 && code < 400 && response.Headers.Location != null && hop < 5)
@@ -111,9 +103,6 @@ namespace UnityEngine
 					if (code == 303) postData = null;
 					continue;
 				}
-				foreach (var h in response.Headers) responseHeaders[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-				foreach (var h in response.Content.Headers) responseHeaders[h.Key.ToUpperInvariant()] = string.Join(", ", h.Value);
-				responseHeaders["STATUS"] = "HTTP/1.1 " + code + " " + response.ReasonPhrase;
 				byte[] data = await response.Content.ReadAsByteArrayAsync();
 				Finish(data, code >= 400 ? code + " " + response.ReasonPhrase : null);
 				return;
@@ -131,7 +120,6 @@ namespace UnityEngine
 		public override bool keepWaiting => !done;
 		public string error => done ? failure : null;
 		public byte[] bytes => done ? body : new byte[0];
-		public int bytesDownloaded => bytes.Length;
 		public string text
 		{
 			get
@@ -153,14 +141,10 @@ namespace UnityEngine
 				return t;
 			}
 		}
-		public Texture2D textureNonReadable => texture;
-		public void LoadImageIntoTexture(Texture2D tex) { if (!tex.LoadImage(bytes)) tex.CopyFrom(Texture2D.QuestionMark()); }
 		public void Dispose() { }
 
-		public static string EscapeURL(string s) => EscapeURL(s, Encoding.UTF8);
-		public static string EscapeURL(string s, Encoding e) => s == null ? null : HttpUtility.UrlEncode(s, e);
-		public static string UnEscapeURL(string s) => UnEscapeURL(s, Encoding.UTF8);
-		public static string UnEscapeURL(string s, Encoding e) => s == null ? null : HttpUtility.UrlDecode(s, e);
+		public static string EscapeURL(string s) => s == null ? null : HttpUtility.UrlEncode(s, Encoding.UTF8);
+		public static string UnEscapeURL(string s) => s == null ? null : HttpUtility.UrlDecode(s, Encoding.UTF8);
 	}
 
 	// Always sent as multipart/form-data.
@@ -169,14 +153,12 @@ namespace UnityEngine
 		readonly string boundary = "----UnityStandIn" + Guid.NewGuid().ToString("N");
 		readonly MemoryStream body = new MemoryStream();
 
-		public Dictionary<string, string> headers => new Dictionary<string, string> { ["Content-Type"] = "multipart/form-data; boundary=" + boundary };
+		internal string contentType => "multipart/form-data; boundary=" + boundary;
 
-		public void AddField(string fieldName, string value) => AddField(fieldName, value, Encoding.UTF8);
-		public void AddField(string fieldName, string value, Encoding e) =>
-			Part("Content-Disposition: form-data; name=\"" + fieldName + "\"\r\nContent-Type: text/plain; charset=\"utf-8\"", e.GetBytes(value ?? ""));
+		public void AddField(string fieldName, string value) =>
+			Part("Content-Disposition: form-data; name=\"" + fieldName + "\"\r\nContent-Type: text/plain; charset=\"utf-8\"", Encoding.UTF8.GetBytes(value ?? ""));
 		public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString(System.Globalization.CultureInfo.InvariantCulture));
 		public void AddBinaryData(string fieldName, byte[] contents) => AddBinaryData(fieldName, contents, null, null);
-		public void AddBinaryData(string fieldName, byte[] contents, string fileName) => AddBinaryData(fieldName, contents, fileName, null);
 		public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType) =>
 			Part("Content-Disposition: form-data; name=\"" + fieldName + "\"; filename=\"" + (fileName ?? fieldName + ".dat") + "\"\r\nContent-Type: "
 				+ (mimeType ?? "application/octet-stream"), contents ?? new byte[0]);

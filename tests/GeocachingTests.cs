@@ -1,0 +1,252 @@
+// Geocaching (job 18): the map, the filters, the markers, the person and radius, activation by
+// walking into a circle, a marker's comments, addresses and the offline map.
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using SimpleJSON;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class GeocachingTests
+{
+	const string Lisbon = "38.7223,-9.1393";
+	const string Castle = "Integers at the castle";
+	const string Garden = "Fractions in the garden";
+
+	// A signed-in user (the preferences login saves) opening the geocaching scene.
+	static App Geocaching(string gps = Lisbon)
+	{
+		App app = new App(scene: "login");
+		string data = Get(app, "refresh_form_subjects?email=ana@example.com&pass=ana123&app=APP");
+		JSONNode teacher = JSON.Parse(data)["teacher"];
+		PlayerPrefs.SetString("recebeDados", data);
+		PlayerPrefs.SetString("TeacherData", teacher.ToString());
+		PlayerPrefs.SetString("current_id_user", teacher["id_teacher"]);
+		PlayerPrefs.SetString("is_student", teacher["is_student"]);
+		PlayerPrefs.SetString("user_email", "ana@example.com");
+		PlayerPrefs.SetString("user_password", "ana123");
+		PlayerPrefs.SetString("id_group", "1"); // saved by the worksheet screen, read by play_questions
+		PlayerPrefs.SetString("langData", Get(app, "translate_language?language=English"));
+		app.Restart("geocaching", gps);
+		return app;
+	}
+
+	static string Get(App app, string path)
+	{
+		using HttpClient http = new HttpClient();
+		return http.GetStringAsync(app.Server.BaseUrl + "milageapp/" + path).Result;
+	}
+
+	static T Find<T>(App app, string name) => app.Player.Find(name).GetComponent<T>();
+
+	static StaticMap Map(App app) => Find<StaticMap>(app, "StaticMap");
+
+	static string Ana(App app) => Get(app, "refresh_form_subjects?email=ana@example.com&pass=ana123&geocaching=ALL&app=APP");
+
+	[Fact]
+	public void MapOpensOnTheDeviceLocationAndZoomsByLevels()
+	{
+		using App app = Geocaching();
+		StaticMap map = Map(app);
+		Assert.Equal("38.722301,-9.1393", map.centerLocation.ToString());
+		Assert.Equal(1280, map.rawImage.texture.width);
+		Assert.Equal(5, map.zoom);
+
+		app.Run("scroll StaticMap 5");
+		Assert.Equal(5, map.zoom);
+		app.Run("scroll StaticMap 5");
+		Assert.Equal(6, map.zoom);
+		Assert.Equal(0.875f, map.scrollView.content.localScale.x, 3);
+
+		app.Run("scroll StaticMap -5");
+		Assert.Equal(5, map.zoom);
+		Assert.Equal(1.143f, map.scrollView.content.localScale.x, 3);
+
+		app.Run("click btnZoomIn", "click btnZoomIn");
+		Assert.Equal(6, map.zoom);
+
+		// the map image fails with no network; retry fetches it again
+		WWW.hosts.Remove("maps.googleapis.com");
+		Assert.Contains("timeoutPanel/btnRetry [button] Retry", app.Run("click btnHome", "show"));
+		WWW.hosts["maps.googleapis.com"] = app.Server.BaseUrl.TrimEnd('/');
+		Assert.DoesNotContain("timeoutPanel", app.Run("click btnRetry", "show"));
+	}
+
+	[Fact]
+	public void ProjectionRoundTripsAroundTheCentre()
+	{
+		using App app = Geocaching();
+		StaticMap map = Map(app);
+		Assert.Equal(Vector2.zero, map.XYAtLocation(map.centerLocation));
+		MapLocation castle = new MapLocation(38.7139, -9.1335);
+		Vector2 xy = map.XYAtLocation(castle);
+		Assert.True(xy.x > 0 && xy.y < 0);
+		MapLocation back = map.LocationAtXY(xy);
+		Assert.Equal(castle.latitude, back.latitude, 4);
+		Assert.Equal(castle.longitude, back.longitude, 4);
+		Vector2 p = new Vector2(120, -200);
+		Vector2 again = map.XYAtLocation(map.LocationAtXY(p));
+		Assert.Equal(p.x, again.x, 1);
+		Assert.Equal(p.y, again.y, 1);
+	}
+
+	[Fact]
+	public void FiltersLoadTheGeocachingWorksheetsAsMarkers()
+	{
+		using App app = Geocaching();
+		string all = app.Show();
+		Assert.Contains("yearDD [dropdown] All {0: Mathematics - 7th grade | 1: Mathematics - 8th grade | 2: All}", all);
+		Assert.DoesNotContain("chapterDD", all);
+		Assert.Contains(Castle + "/fichaLabel/btn_openQuestions", all);
+		Assert.Contains(Garden + "/fichaLabel/btn_openQuestions", all);
+
+		string year = app.Run("select yearDD 0", "show");
+		Assert.Contains("chapterDD [dropdown] All {0: Numbers | 1: Geometry | 2: All}", year);
+		Assert.DoesNotContain("themeDD", year);
+
+		string theme = app.Run("select chapterDD 0", "select themeDD 1", "show");
+		Assert.Contains("themeDD [dropdown] Fractions {0: Integers | 1: Fractions | 2: All}", theme);
+		Assert.Contains(Garden, theme);
+		Assert.DoesNotContain(Castle, theme);
+
+		Assert.DoesNotContain(Garden, app.Run("select themeDD 2", "select chapterDD 1", "show"));
+	}
+
+	[Fact]
+	public void MarkerTakesItsColourRatingAndPlace()
+	{
+		MapMarker m = new MapMarker("FF6F00", "6", "4.2", "true", Castle, new MapLocation("38.7139", "-9.1335"), "150");
+		Assert.Equal(new Color(1, 0x6F / 255f, 0, 1), m.color);
+		Assert.Equal(4.2, m.average_rating);
+		Assert.True(m.worksheet_activated);
+		Assert.Equal(150, m.radius);
+		Assert.Equal("&latitude=38.7139&longitude=-9.1335&radius=150", m.ToMilageURL());
+
+		MapMarker bad = new MapMarker("not a colour", "8", "", "false", Garden, new MapLocation(), "");
+		Assert.Equal(new Color(1, 0, 0, 0.4f), bad.color);
+		Assert.Equal(0, bad.average_rating);
+		Assert.False(bad.worksheet_activated);
+		Assert.Equal(10, bad.radius);
+		bad.setRadius(30000000);
+		Assert.Equal(20000000, bad.radius);
+	}
+
+	[Fact]
+	public void LocationsWrapTheLongitudeAndClampTheLatitude()
+	{
+		Assert.Equal("85,-170", new MapLocation(90, 190).ToString());
+		Assert.Equal("-85,170", new MapLocation(-100, -190).ToString());
+		Assert.Equal("10.123457,-9.5", new MapLocation("10.1234567", "-9.5").ToString());
+		Assert.Equal("0,0", new MapLocation("x", "").ToString());
+		Assert.Equal(-9.5, MapLocation.XToLon(MapLocation.LonToX(-9.5)), 9);
+	}
+
+	[Fact]
+	public void CalibrateOffersRadiusStepsAndSendsTheChoice()
+	{
+		using App app = Geocaching();
+		GeoPerson person = Find<GeoPerson>(app, "GeoPerson");
+		Assert.Equal("38.722301,-9.1393", person.getLocation().ToString());
+		Assert.Equal(25, person.geoRadius);
+
+		string open = app.Run("click btn_calibrar", "show");
+		Assert.Contains("radiusDD [dropdown] 20 {0: 20 | 1: 40 | 2: 60 | 3: 80 | 4: 100}", open);
+		RectTransform circle = (RectTransform)person.personCircle.transform;
+		float before = circle.sizeDelta.x;
+
+		app.Run("select radiusDD 2");
+		Assert.Equal(60, person.geoRadius);
+		Assert.Equal(before * 60 / 25, circle.sizeDelta.x, 2);
+
+		Assert.DoesNotContain("radiusDD", app.Run("click btnCloseRadius", "show"));
+		Assert.Equal("60", (string)JSON.Parse(PlayerPrefs.GetString("TeacherData"))["radius"]);
+		Assert.Equal("60", (string)JSON.Parse(Ana(app))["teacher"]["radius"]);
+	}
+
+	[Fact]
+	public void WalkingIntoACircleActivatesItsWorksheet()
+	{
+		using App app = Geocaching();
+		app.Run("gps 38.7160,-9.1335");
+		Assert.Equal("geocaching\n", app.Run("scene"));
+
+		app.Run("gps 38.7141,-9.1337");
+		Assert.Equal("play_questions\n", app.Run("scene"));
+		Assert.Equal("6", PlayerPrefs.GetString("current_id_worksheet"));
+		JSONNode castle = JSON.Parse(Ana(app))["worksheets"][0];
+		Assert.Equal("6", (string)castle["id_worksheet"]);
+		Assert.Equal("true", (string)castle["worksheet_activated"]);
+
+		// home comes back to the map; the castle's label now opens its questions
+		app.Run("click btnHome", "press " + Castle, "press " + Garden);
+		Assert.Equal("geocaching\n", app.Run("scene"));
+		Assert.True(Find<Button>(app, Castle + "/fichaLabel/btn_openQuestions").enabled);
+		Assert.False(Find<CircleCollider2D>(app, Castle).enabled);
+		Assert.DoesNotContain(Garden + "/fichaLabel/btn_openQuestions", app.Show());
+
+		app.Run("click " + Castle + "/fichaLabel/btn_openQuestions");
+		Assert.Equal("play_questions\n", app.Run("scene"));
+	}
+
+	[Fact]
+	public void MarkerShowsItsNameStarsAndComments()
+	{
+		using App app = Geocaching();
+		string marker = app.Run("press " + Castle, "show");
+		Assert.Contains(Castle + "/fichaLabel/fichaText \"" + Castle + "\"", marker);
+		string stars = string.Concat(Enumerable.Range(0, 5).Select(i => Find<Slider>(app, Castle + "/rateStars/stars/star" + i).value + " "));
+		Assert.Equal("20 20 20 20 4 ", stars);
+		Assert.Contains("sViewComment_content/0/comment \"Loved it.\"", marker);
+		Assert.Contains("sViewComment_content/0/nickname \"AnaS\"", marker);
+		Assert.Contains("sViewComment_content/0/date \"09/09/2024,18:01:02\"", marker);
+		Assert.Contains("sViewComment_content/2/comment \"A bit far from my school.\"", marker);
+		Assert.DoesNotContain("Nice view", marker);
+		Assert.Contains("btnOldMsgs [button] Older comments", marker);
+
+		string more = app.Run("click btnOldMsgs", "show");
+		Assert.Contains("comment \"Nice view, the photo question was fun.\"", more);
+		Assert.DoesNotContain("btnOldMsgs", more);
+
+		string closed = app.Run("click " + Castle + "/blocker", "show");
+		Assert.DoesNotContain("fichaText", closed);
+		Assert.DoesNotContain("comment", closed);
+	}
+
+	[Fact]
+	public void GoToAnAddressAndHome()
+	{
+		using App app = Geocaching();
+		StaticMap map = Map(app);
+		string found = app.Run("click btnGoto", "type inputAddr lisboa", "show");
+		Assert.Contains("Destino(Clone) [button] Castelo de São Jorge, Rua de Santa Cruz do Castelo, 1100-129 Lisboa, Portugal", found);
+		Assert.Contains("Destino(Clone) [button] Avenida da Liberdade, Lisboa, Portugal", found);
+
+		Assert.DoesNotContain("panelGoto", app.Run("click Destino(Clone)", "show"));
+		Assert.Equal("38.7139,-9.1335", map.centerLocation.ToString());
+
+		// no match: no choices, the panel stays; no network: the panel closes
+		string none = app.Run("click btnGoto", "type inputAddr Atlantis", "show");
+		Assert.Contains("panelGoto/inputAddr", none);
+		Assert.DoesNotContain("Destino(Clone)", none);
+		WWW.hosts.Remove("maps.googleapis.com");
+		Assert.DoesNotContain("panelGoto", app.Run("type inputAddr Porto", "show"));
+
+		WWW.hosts["maps.googleapis.com"] = app.Server.BaseUrl.TrimEnd('/');
+		app.Run("click btnHome");
+		Assert.Equal("38.722301,-9.1393", map.centerLocation.ToString());
+	}
+
+	[Fact]
+	public void SaveTheMapOffline()
+	{
+		using App app = Geocaching();
+		Assert.Contains("extraZoomDepth [dropdown] 0", app.Run("click btnOfflineMap", "show"));
+		string saved = app.Run("click btnSaveMap", "show");
+		Assert.DoesNotContain("Canvas/OfflineMap", saved);
+		byte[] png = File.ReadAllBytes(Path.Combine(app.Data, "MapCache", "map.png"));
+		Assert.Equal(0x89, png[0]);
+		Assert.Equal((byte)'P', png[1]);
+	}
+}
