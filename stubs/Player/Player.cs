@@ -94,7 +94,7 @@ public class Player
 		catch (Exception e)
 		{
 			// As Unity's event system does: a script's error is logged and the app goes on.
-			Debug.LogException(e is System.Reflection.TargetInvocationException && e.InnerException != null ? e.InnerException : e);
+			UnityEngine.Debug.LogException(e is System.Reflection.TargetInvocationException && e.InnerException != null ? e.InnerException : e);
 		}
 		Settle();
 	}
