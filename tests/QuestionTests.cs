@@ -215,7 +215,7 @@ public class QuestionTests
 		screen = app.Run("click btnSend", "show");
 		Assert.Contains("[play_questions]", screen);
 		Assert.Contains("AudioPlayer/playbut", screen);
-		Assert.Contains(" / 0:02\"", screen);
+		Assert.Contains("idalinea=7&", app.Player.Find("Canvas").GetComponent<AudioController>().audioPath);
 		Assert.Contains("slider_progressBar [slider 1]", screen);
 		screen = app.Run("type inputField_points 8", "click btn_submit_points_mulchoice", "show");
 		Assert.Contains("navSelectAlinea/content/b [button, disabled] b", screen);
@@ -308,7 +308,7 @@ public class QuestionTests
 		File.WriteAllBytes(pdf, new byte[] { 37, 80, 68, 70 });
 		string screen = app.Run("click btn_pdfAnswer", "click btn_selectFile", "files " + pdf, "click btn_submitUpload",
 			"type inputField_points 3", "click btn_submit_points_mulchoice", "show");
-		Assert.Contains("inputField_self_points [input] \"3\"", screen);
+		Assert.True(screen.Contains("inputField_self_points [input] \"3\""), screen);
 		Assert.DoesNotContain("panel_rateStars", screen);
 	}
 

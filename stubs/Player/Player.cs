@@ -78,6 +78,7 @@ public class Player
 				case "leave": Pointer(rest, "OnPointerExit", EventTriggerType.PointerExit); break;
 				case "press": Pointer(rest, "OnPointerDown", EventTriggerType.PointerDown); break;
 				case "scroll": Scroll(words[1], float.Parse(words[2], CultureInfo.InvariantCulture)); break;
+				case "drag": Drag(rest.Substring(0, Math.Max(0, rest.LastIndexOf(' '))).Trim(), words[words.Length - 1]); break;
 				case "files": if (!FileDialog.Answer(words.Skip(1).ToArray())) throw new PlayerException("no file dialog is open"); break;
 				case "gps": Gps(rest); break;
 				case "key": Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest)); break;
@@ -154,6 +155,27 @@ public class Player
 		{
 			handler.OnScroll(data);
 		}
+	}
+
+	// A drag on the object by DX,DY screen points: BeginDrag, then its scroll view's content follows
+	// the finger on the axes it scrolls, a frame reports the move to the listeners, then EndDrag.
+	void Drag(string name, string delta)
+	{
+		string[] parts = delta.Split(',');
+		if (name.Length == 0 || parts.Length != 2)
+		{
+			throw new PlayerException("drag NAME DX,DY");
+		}
+		Vector3 d = new Vector3(float.Parse(parts[0], CultureInfo.InvariantCulture), float.Parse(parts[1], CultureInfo.InvariantCulture), 0);
+		ScrollRect scroll = Find(name).GetComponent<ScrollRect>();
+		Pointer(name, "OnBeginDrag", EventTriggerType.BeginDrag);
+		if (scroll != null && scroll.content != null && scroll.IsActive())
+		{
+			scroll.content.position = scroll.content.position + new Vector3(scroll.horizontal ? d.x : 0, scroll.vertical ? d.y : 0, 0);
+		}
+		AwaitRequests();
+		Engine.Frame();
+		Pointer(name, "OnEndDrag", EventTriggerType.EndDrag);
 	}
 
 	void Gps(string latLon)

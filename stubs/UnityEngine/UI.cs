@@ -193,14 +193,18 @@ namespace UnityEngine.UI
 		}
 	}
 
-	// The scroll position is a plain value (0..1 a side, 1 = top). A change is reported by
-	// onValueChanged in the next LateUpdate, as Unity does; a scrollbar moved by a script moves the
-	// view. A scroll of the wheel moves by delta × sensitivity pixels of the content's overflow.
+	// The scroll position (0..1 a side, 1 = top). On an axis where the content (× its scale) is
+	// larger than the view, it is the content's place in the view, as in Unity: setting it moves the
+	// content and moving the content changes it; on other axes it is a plain value. A change (or a
+	// moved or scaled content) is reported by onValueChanged in the next LateUpdate, as Unity does;
+	// a scrollbar moved by a script moves the view. A scroll of the wheel moves by delta ×
+	// sensitivity pixels of the content's overflow.
 	public class ScrollRect : UIBehaviour, IScrollHandler
 	{
 		public enum MovementType { Unrestricted, Elastic, Clamped }
 		[Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
 		Vector2 position = new Vector2(0, 1), shown, barsShown;
+		Vector3 contentShown, scaleShown;
 		bool started;
 		public RectTransform content { get; set; }
 		public RectTransform viewport { get; set; }
@@ -211,9 +215,35 @@ namespace UnityEngine.UI
 		public Scrollbar horizontalScrollbar { get; set; }
 		public Scrollbar verticalScrollbar { get; set; }
 		public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
-		public Vector2 normalizedPosition { get => position; set => position = value; }
-		public float horizontalNormalizedPosition { get => position.x; set => position.x = value; }
-		public float verticalNormalizedPosition { get => position.y; set => position.y = value; }
+		public Vector2 normalizedPosition { get => new Vector2(Get(0), Get(1)); set { Set(0, value.x); Set(1, value.y); } }
+		public float horizontalNormalizedPosition { get => Get(0); set => Set(0, value); }
+		public float verticalNormalizedPosition { get => Get(1); set => Set(1, value); }
+
+		// On an axis (0 = x): the view's lower edge, the content's lower edge and how much of the
+		// content is hidden, in the view's space; false when the content does not overflow the view.
+		bool Overflow(int axis, out RectTransform view, out float viewMin, out float contentMin, out float hidden)
+		{
+			view = viewport != null ? viewport : transform as RectTransform;
+			viewMin = contentMin = hidden = 0;
+			if (content == null) return false;
+			Vector3[] corners = new Vector3[4];
+			content.GetWorldCorners(corners);
+			Vector3 a = view.InverseTransformPoint(corners[0]), b = view.InverseTransformPoint(corners[2]);
+			Rect r = view.rect;
+			viewMin = axis == 0 ? r.x : r.y;
+			contentMin = axis == 0 ? Math.Min(a.x, b.x) : Math.Min(a.y, b.y);
+			hidden = axis == 0 ? Math.Abs(b.x - a.x) - r.width : Math.Abs(b.y - a.y) - r.height;
+			return hidden > 0.01f;
+		}
+		float Get(int axis) => Overflow(axis, out _, out float viewMin, out float contentMin, out float hidden)
+			? (viewMin - contentMin) / hidden : axis == 0 ? position.x : position.y;
+		void Set(int axis, float value)
+		{
+			if (axis == 0) position.x = value; else position.y = value;
+			if (!Overflow(axis, out RectTransform view, out float viewMin, out float contentMin, out float hidden)) return;
+			float shift = viewMin - value * hidden - contentMin;
+			content.position = view.TransformPoint(view.InverseTransformPoint(content.position) + (axis == 0 ? new Vector3(shift, 0, 0) : new Vector3(0, shift, 0)));
+		}
 
 		public virtual void OnScroll(PointerEventData data)
 		{
@@ -223,24 +253,30 @@ namespace UnityEngine.UI
 				Math.Max(1, content.rect.width * content.localScale.x - view.rect.width), Math.Max(1, content.rect.height * content.localScale.y - view.rect.height));
 			Vector2 d = data.scrollDelta * scrollSensitivity;
 			if (vertical && !horizontal) d = new Vector2(0, Math.Abs(d.x) > Math.Abs(d.y) ? d.x : d.y);
-			Vector2 p = position + new Vector2(horizontal ? -d.x / overflow.x : 0, vertical ? d.y / overflow.y : 0);
-			position = movementType == MovementType.Unrestricted ? p : new Vector2(Mathf.Clamp01(p.x), Mathf.Clamp01(p.y));
+			Vector2 p = normalizedPosition + new Vector2(horizontal ? -d.x / overflow.x : 0, vertical ? d.y / overflow.y : 0);
+			normalizedPosition = movementType == MovementType.Unrestricted ? p : new Vector2(Mathf.Clamp01(p.x), Mathf.Clamp01(p.y));
 		}
 
 		protected virtual void LateUpdate()
 		{
 			Vector2 bars = new Vector2(horizontalScrollbar != null ? horizontalScrollbar.value : 0, verticalScrollbar != null ? verticalScrollbar.value : 0);
-			if (!started) { started = true; shown = position; barsShown = bars; }
-			if (horizontalScrollbar != null && bars.x != barsShown.x) position.x = bars.x;
-			if (verticalScrollbar != null && bars.y != barsShown.y) position.y = bars.y;
-			if (position.x != shown.x || position.y != shown.y)
+			if (!started) { started = true; Remember(); barsShown = bars; }
+			if (horizontalScrollbar != null && bars.x != barsShown.x) horizontalNormalizedPosition = bars.x;
+			if (verticalScrollbar != null && bars.y != barsShown.y) verticalNormalizedPosition = bars.y;
+			Vector2 now = normalizedPosition;
+			if (now.x != shown.x || now.y != shown.y || content != null && (!content.localPosition.Equals(contentShown) || !content.localScale.Equals(scaleShown)))
 			{
-				shown = position;
-				if (horizontalScrollbar != null) horizontalScrollbar.value = position.x;
-				if (verticalScrollbar != null) verticalScrollbar.value = position.y;
-				onValueChanged.Invoke(position);
+				if (horizontalScrollbar != null) horizontalScrollbar.value = now.x;
+				if (verticalScrollbar != null) verticalScrollbar.value = now.y;
+				onValueChanged.Invoke(now);
+				Remember(); // what the listeners set is not reported again
 			}
 			barsShown = new Vector2(horizontalScrollbar != null ? horizontalScrollbar.value : 0, verticalScrollbar != null ? verticalScrollbar.value : 0);
+		}
+		void Remember()
+		{
+			shown = normalizedPosition;
+			if (content != null) { contentShown = content.localPosition; scaleShown = content.localScale; }
 		}
 	}
 }
