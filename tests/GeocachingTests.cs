@@ -75,6 +75,26 @@ public class GeocachingTests
 	}
 
 	[Fact]
+	public void DraggingPansTheMap()
+	{
+		using App app = Geocaching();
+		StaticMap map = Map(app);
+		MapLocation start = new MapLocation(map.centerLocation);
+
+		// a short drag to the right moves the image under the view: its centre is now west
+		app.Run("drag StaticMap 50,0");
+		Assert.True(map.getViewCenter().longitude < start.longitude);
+		Assert.Equal(start.ToString(), map.centerLocation.ToString());
+
+		// left and down past the image's edge: the map asks for a new image east and north
+		app.Run("drag StaticMap -450,-200");
+		Assert.True(map.centerLocation.longitude > start.longitude + 1);
+		Assert.True(map.centerLocation.latitude > start.latitude + 1);
+		Assert.Equal(0.5f, map.scrollView.normalizedPosition.x, 3);
+		Assert.Equal(map.centerLocation.ToString(), map.getViewCenter().ToString());
+	}
+
+	[Fact]
 	public void ProjectionRoundTripsAroundTheCentre()
 	{
 		using App app = Geocaching();

@@ -144,7 +144,7 @@ public class QuestionTests
 
 		screen = app.Run("click btnConfirm", "click btn_selectFile", "files " + pdf, "show");
 		Assert.Contains("filePath [input] \"answer.pdf\"", screen);
-		screen = app.Run("click btn_submitUpload", "show");
+		screen = app.Run("click btn_submitUpload", "wait 0.1", "show");
 		Assert.Contains("panel_leftPDF/leftPDFViewer [pdf 15 bytes]", screen);
 		Assert.Contains("btn_submit_points_mulchoice", screen);
 		Assert.Contains("BigPDFViewer [pdf 15 bytes]", app.Run("click btn_expandPDF", "show"));
@@ -306,9 +306,9 @@ public class QuestionTests
 		Open("12", year: 1, app: app);
 		string pdf = Path.Combine(app.Data, "a.pdf");
 		File.WriteAllBytes(pdf, new byte[] { 37, 80, 68, 70 });
-		string screen = app.Run("click btn_pdfAnswer", "click btn_selectFile", "files " + pdf, "click btn_submitUpload",
+		string screen = app.Run("click btn_pdfAnswer", "click btn_selectFile", "files " + pdf, "click btn_submitUpload", "wait 0.1",
 			"type inputField_points 3", "click btn_submit_points_mulchoice", "show");
-		Assert.True(screen.Contains("inputField_self_points [input] \"3\""), screen);
+		Assert.Contains("inputField_self_points [input] \"3\"", screen);
 		Assert.DoesNotContain("panel_rateStars", screen);
 	}
 

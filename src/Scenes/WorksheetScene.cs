@@ -244,6 +244,8 @@ public static class WorksheetScene
 		SceneKit.On(script.InputFieldMessage.onValueChanged, script, "onValueChange_inputFieldMessage");
 		script.btnSendChat = Button("btnSendChat", panel, "Send", script, "btn_sendMessage");
 		script.btnSendChat.interactable = false;
+		Button close = Button("btnCloseChat", panel, "Close", script, "btnActiveOrDisable_PanelChat");
+		SceneKit.Click(close, script, "CancelInvoke");
 		script.btnChat = Find<Button>(canvas, "btnChat");
 
 		script.prefabChatMsg = Engine.Prefab("prefabChatMsg");

@@ -66,8 +66,11 @@ namespace UnityEngine.Events
 		public void RemoveAllListeners() => calls.Clear();
 		public void Invoke()
 		{
+			// The call list is taken before any call runs, as Unity does: a listener removed by an
+			// earlier call (closePanel's RemoveAllListeners) still runs in this invocation.
+			List<UnityAction> runtime = calls.ToList();
 			InvokePersistent(null, null);
-			foreach (UnityAction call in calls.ToList()) call();
+			foreach (UnityAction call in runtime) call();
 		}
 	}
 
@@ -79,8 +82,9 @@ namespace UnityEngine.Events
 		public void RemoveAllListeners() => calls.Clear();
 		public void Invoke(T0 arg0)
 		{
+			List<UnityAction<T0>> runtime = calls.ToList();
 			InvokePersistent(arg0, typeof(T0));
-			foreach (UnityAction<T0> call in calls.ToList()) call(arg0);
+			foreach (UnityAction<T0> call in runtime) call(arg0);
 		}
 	}
 }

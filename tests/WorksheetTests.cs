@@ -1,0 +1,249 @@
+// The worksheet screen (scene choose_worksheet): choosing a worksheet, the password, subjects and
+// groups, rankings, chat, offline mode, logout, the geocaching button and Escape.
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Server;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class WorksheetTests
+{
+	static App SignIn(string email = "ana@example.com", string password = "ana123", AppServer server = null)
+	{
+		App app = new App(scene: "login", server: server);
+		app.Run("type t_InputField_email " + email, "type t_InputField_password " + password, "click t_Button_entrar");
+		Assert.Equal("choose_worksheet\n", app.Run("scene"));
+		return app;
+	}
+
+	// A server whose seed has Ana's record changed.
+	static AppServer ServerWith(Action<JsonObject> changeAna)
+	{
+		string dir = Path.GetDirectoryName(typeof(AppServer).Assembly.Location);
+		JsonNode seed = JsonNode.Parse(File.ReadAllText(Path.Combine(dir, "seed.json")));
+		changeAna(seed["users"].AsArray().First(u => (string)u["email"] == "ana@example.com").AsObject());
+		string path = Path.Combine(Path.GetTempPath(), "seed-" + Guid.NewGuid().ToString("N") + ".json");
+		File.WriteAllText(path, seed.ToJsonString());
+		return AppServer.Start(0, path);
+	}
+
+	static string Pref(string key) => PlayerPrefs.GetString(key);
+
+	static bool Shown(App app, string name)
+	{
+		try { return app.Player.Find(name) != null; }
+		catch (PlayerException) { return false; }
+	}
+
+	// Job 9
+	[Fact]
+	public void Choose_FillsTheDropdownsColoursTheLevelsBlocksAndOpensAWorksheet()
+	{
+		using App app = SignIn();
+		string screen = app.Show();
+		Assert.Contains("years_dropdown [dropdown] Mathematics - 7th grade {0: Mathematics - 7th grade | 1: Mathematics - 8th grade}", screen);
+		Assert.Contains("chapters_dropdown [dropdown] Numbers {0: Numbers | 1: Geometry}", screen);
+		Assert.Contains("themes_dropdown [dropdown] Integers {0: Integers | 1: Fractions}", screen);
+		Assert.Contains("lbltotalPoints \"16\"", screen);
+		Color Level(string worksheet) => app.Player.Find(worksheet).GetComponent<Button>().image.color;
+		Assert.Equal(Color.green, Level("Integers - Beginner"));
+		Assert.Equal(Color.yellow, Level("Integers - Intermediate"));
+		Assert.Equal(Color.red, Level("Integers - Advanced"));
+		Assert.Equal(Color.cyan, Level("Integers - Exam"));
+		Assert.Equal(new Color(0.83f, 0.54f, 1f, 1f), Level("Integers - Revision"));
+
+		// The geocaching worksheet not yet activated: blocked, its notice on hover, no opening.
+		Assert.Contains("Integers at the castle/blocked [image", screen);
+		Assert.Contains("Integers at the castle/info/txt_blocked_geocaching \"Go to its place", app.Run("hover Integers at the castle", "show"));
+		Assert.DoesNotContain("txt_blocked_geocaching", app.Run("leave Integers at the castle", "show"));
+		Assert.Equal("choose_worksheet\n", app.Run("click Integers at the castle", "scene"));
+
+		// Each dropdown reloads the next ones.
+		screen = app.Run("select years_dropdown 1", "show");
+		Assert.Contains("chapters_dropdown [dropdown] Algebra {0: Algebra | 1: Functions}", screen);
+		Assert.Contains("themes_dropdown [dropdown] Equations {0: Equations}", screen);
+		Assert.Contains("content_worksheet/Equations - Beginner [button]", screen);
+		Assert.DoesNotContain("Integers", screen);
+		screen = app.Run("select years_dropdown 0", "select chapters_dropdown 1", "show");
+		Assert.Contains("themes_dropdown [dropdown] Triangles {0: Triangles}", screen);
+		Assert.Contains("content_worksheet/Triangles - Intermediate [button]", screen);
+
+		Assert.Equal("play_questions\n", app.Run("click Triangles - Intermediate", "scene"));
+		Assert.Equal(new[] { "1", "2", "3", "Geometry", "Triangles - Intermediate", "False" },
+			new[] { "id_year_vista1_5", "id_chapter_vista1_5", "id_theme_vista1_5", "current_chapter", "current_worksheet", "avaliarOutros" }.Select(Pref));
+		Assert.Equal(Pref("current_id_worksheet") + "001", Pref("current_id_assignment"));
+	}
+
+	// The two buttons: the pressed one cannot be pressed again and shows its mark; the choice is
+	// kept at the next start, and a subject without peer evaluation goes back to the exercises.
+	[Fact]
+	public void DoOrEvaluate_SwitchesTheListAndIsKeptAtTheNextStart()
+	{
+		using App app = SignIn();
+		Assert.Contains("btn_fazerExercicios [button, disabled]", app.Show());
+		Assert.True(Shown(app, "btn_fazerExercicios/imgTrue"));
+		Assert.False(Shown(app, "btn_avaliarOutros/imgTrue"));
+
+		string screen = app.Run("click btn_avaliarOutros", "show");
+		Assert.Contains("btn_fazerExercicios [button] Do exercises", screen);
+		Assert.Contains("btn_avaliarOutros [button, disabled]", screen);
+		Assert.Contains("content_worksheet/Integers - Beginner", screen);
+		Assert.DoesNotContain("Integers - Intermediate", screen);
+		Assert.DoesNotContain("btnOfflineMode", screen);
+		Assert.True(Shown(app, "btn_avaliarOutros/imgTrue"));
+
+		app.Restart("choose_worksheet");
+		Assert.Contains("btn_avaliarOutros [button, disabled]", app.Show());
+		Assert.DoesNotContain("Integers - Intermediate", app.Show());
+		app.Run("click Integers - Beginner");
+		Assert.Equal("True", Pref("avaliarOutros"));
+
+		app.Restart("choose_worksheet");
+		screen = app.Run("select years_dropdown 1", "show");
+		Assert.DoesNotContain("btn_avaliarOutros", screen);
+		Assert.Contains("btn_fazerExercicios [button, disabled]", screen);
+		Assert.Contains("Equations - Intermediate", screen);
+		Assert.Equal("false", Pref("btn_interactable"));
+	}
+
+	// The help and the geocaching button follow what the teacher uses.
+	[Fact]
+	public void Help_ShowsOnlyTheLevelsInUse()
+	{
+		using App app = SignIn(server: ServerWith(ana => { ana["exams"] = false; ana["geocaching"] = false; }));
+		string screen = app.Run("click btnHelp", "show");
+		Assert.Contains("panel_ajuda/txt_help_worksheet_levels", screen);
+		Assert.Contains("panel_ajuda/lblRepeatAjuda \"Revision\"", screen);
+		Assert.DoesNotContain("lblExamsAjuda", screen);
+		Assert.DoesNotContain("lblGeoCacheAjuda", screen);
+		Assert.DoesNotContain("btn_geocaching", screen);
+		Assert.DoesNotContain("panel_ajuda", app.Run("click panel_blocker", "show"));
+	}
+
+	// Job 10
+	[Fact]
+	public void Password_WarnsThenChangesItForTheNextSignIn()
+	{
+		using App app = SignIn();
+		app.Run("click btnConfiguration", "click btnChangePassword");
+		Assert.Contains("txtWarning \"Please fill in all the fields.\"", app.Run("click btnSubmitNewPassword", "show"));
+		Assert.Contains("txtWarning \"The passwords do not match.\"",
+			app.Run("type actualPassword ana123", "type newPassword new1", "type repeatPassword new2", "click btnSubmitNewPassword", "show"));
+		Assert.Contains("txtWarning \"The current password is wrong.\"",
+			app.Run("type actualPassword wrong", "type repeatPassword new1", "click btnSubmitNewPassword", "show"));
+		string screen = app.Run("type actualPassword ana123", "click btnSubmitNewPassword", "show");
+		Assert.Contains("txtWarning \"Password changed.\"", screen);
+		Assert.Contains("newPassword [input] \"\"", screen);
+		Assert.DoesNotContain("PanelConfiguration", app.Run("wait 2.1", "show"));
+
+		app.Run("click btnConfiguration", "click btnLogout");
+		app.Run("type t_InputField_email ana@example.com", "type t_InputField_password ana123", "click t_Button_entrar");
+		Assert.Equal("login\n", app.Run("scene"));
+		app.Run("type t_InputField_password new1", "click t_Button_entrar");
+		Assert.Equal("choose_worksheet\n", app.Run("scene"));
+	}
+
+	// Job 11
+	[Fact]
+	public void SubjectAndGroup_WarnThenJoinAndRefreshTheYears()
+	{
+		using App app = SignIn(server: ServerWith(ana => ana["group_codes"] = new JsonArray("7A-MATH")));
+		Assert.Contains("years_dropdown [dropdown] Mathematics - 7th grade {0: Mathematics - 7th grade}", app.Show());
+		app.Run("click btnConfiguration", "click btnJoinSubject");
+		string screen = app.Run("click btnAddSubject", "show");
+		Assert.Contains("Dropdown_subject [dropdown] Choose a subject {0: Choose a subject | 1: Mathematics - 7th grade | 2: Mathematics - 8th grade}", screen);
+		Assert.Contains("txtWarningSubject \"Choose a subject\"", screen);
+		Assert.DoesNotContain("txtWarningSubject", app.Run("wait 2.1", "show"));
+		screen = app.Run("select Dropdown_subject 2", "click btnAddSubject", "show");
+		Assert.Contains("txtWarningSubject \"Subject added.\"", screen);
+		Assert.Contains("years_dropdown [dropdown] Mathematics - 7th grade {0: Mathematics - 7th grade | 1: Mathematics - 8th grade}", screen);
+		Assert.DoesNotContain("Panel_joinSubject", app.Run("wait 2.1", "show"));
+
+		// The class group of the 8th grade: its chat appears with it.
+		Assert.DoesNotContain("btnChat", app.Run("select years_dropdown 1", "show"));
+		app.Run("click btnJoinGroup");
+		Assert.Contains("txtWarningGroup \"Please fill in the field.\"", app.Run("click btnAddGroup", "show"));
+		screen = app.Run("type InputField_group nope", "click btnAddGroup", "show");
+		Assert.Contains("InputField_group [input] \"NOPE\"", screen);
+		Assert.Contains("txtWarningGroup \"This group code does not exist.\"", screen);
+		screen = app.Run("type InputField_group 8b-math", "click btnAddGroup", "show");
+		Assert.Contains("txtWarningGroup \"Group added.\"", screen);
+		Assert.Contains("InputField_group [input] \"\"", screen);
+		Assert.DoesNotContain("Panel_joinGroup", app.Run("wait 2.1", "show"));
+		Assert.Contains("btnChat [button]", app.Run("select years_dropdown 1", "show"));
+	}
+
+	// Job 12
+	[Fact]
+	public void Rankings_BySchoolCountryWorldAndCompetition()
+	{
+		using App app = SignIn();
+		string screen = app.Run("click btnRanking", "show");
+		Assert.Contains("DropdownClassifications [dropdown] School {0: School | 1: Portugal | 2: World | 3: 7th grade challenge}", screen);
+		Assert.Contains("content_ranking/1/txtRank \"1\"", screen);
+		Assert.Contains("content_ranking/1/txtNickName \"BrunoC\"", screen);
+		Assert.Contains("content_ranking/1/txtPoints \"51\"", screen);
+		Assert.Contains("content_ranking/2/txtNickName \"AnaS\"", screen);
+		Assert.DoesNotContain("content_ranking/3/", screen);
+		Assert.Contains("content_ranking/4/txtNickName \"DianaR\"", app.Run("select DropdownClassifications 1", "show"));
+		Assert.Contains("content_ranking/5/txtNickName \"GaryB\"", app.Run("select DropdownClassifications 2", "show"));
+		screen = app.Run("select DropdownClassifications 3", "show");
+		Assert.Contains("content_ranking/4/txtNickName \"DianaR\"", screen);
+		Assert.DoesNotContain("content_ranking/5/", screen);
+
+		// A subject without competition has three rankings.
+		app.Run("click btnCloseRanking", "select DropdownClassifications 0", "select years_dropdown 1");
+		Assert.Contains("{0: School | 1: Portugal | 2: World}", app.Run("click btnRanking", "show"));
+	}
+
+	// Job 13
+	[Fact]
+	public void Chat_ReadsBothScopesAndSendsWithText()
+	{
+		using App app = SignIn();
+		string screen = app.Run("click btnChat", "show");
+		Assert.Contains("txtChatInfo \"Carla Mendes\"", screen);
+		Assert.Contains("content_chat/0/txtChatMsg \"Yes, I will do it today.\"", screen);
+		Assert.Contains("content_chat/0/chatDate \"2024/09/04,09:12:00\"", screen);
+		Assert.Contains("content_chat/1/chatName \"Carla Mendes\"", screen);
+		Assert.Contains("btnSendChat [button, disabled]", screen);
+
+		screen = app.Run("select DropdownChat 1", "show");
+		Assert.Contains("txtChatInfo \"7A Mathematics\"", screen);
+		Assert.Contains("content_chat/2/txtChatMsg \"Welcome to 7A! Start with the Integers worksheets.\"", screen);
+		Assert.DoesNotContain("Yes, I will do it today.", screen);
+
+		Assert.Contains("btnSendChat [button] Send", app.Run("type InputFieldMessage Hello class", "show"));
+		screen = app.Run("click btnSendChat", "show");
+		Assert.Contains("content_chat/novaMsg/txtChatMsg \"Hello class\"", screen);
+		Assert.Matches("novaMsg/chatDate \"\\d\\d:\\d\\d:\\d\\d\"", screen);
+		Assert.Contains("btnSendChat [button, disabled]", screen);
+		Assert.DoesNotContain("PanelChat", app.Run("click btnCloseChat", "show"));
+		Assert.Contains("content_chat/0/txtChatMsg \"Hello class\"", app.Run("click btnChat", "show"));
+
+		// Bruno, of the same class, reads it; Ana's chat with the teacher is not his.
+		app.Run("click btnCloseChat", "click btnConfiguration", "click btnLogout");
+		app.Run("type t_InputField_email bruno@example.com", "type t_InputField_password bruno123", "click t_Button_entrar", "click btnChat");
+		Assert.DoesNotContain("Yes, I will do it today.", app.Show());
+		Assert.Contains("content_chat/0/txtChatMsg \"Hello class\"", app.Run("select DropdownChat 1", "show"));
+	}
+
+	// Logout, the geocaching button and Escape
+	[Fact]
+	public void Logout_ForgetsTheSignIn_GeocachingOpensTheMap_EscapeQuits()
+	{
+		using App app = SignIn();
+		Assert.Equal("geocaching\n", app.Run("click btn_geocaching", "scene"));
+		app.Restart("choose_worksheet");
+		app.Run("key Escape");
+		Assert.True(app.Player.Quit);
+		app.Restart("choose_worksheet");
+		Assert.Equal("login\n", app.Run("click btnConfiguration", "click btnLogout", "scene"));
+		Assert.Equal("logout logout", Pref("user_email") + " " + Pref("user_password"));
+		app.Restart();
+		Assert.Equal("login\n", app.Run("wait 3", "scene"));
+	}
+}
