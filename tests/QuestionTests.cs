@@ -38,6 +38,7 @@ public class QuestionTests
 		play_questions.resetScene();
 		CtrlCamera.cameraState = CameraState.NONE;
 		app.Restart("play_questions");
+		app.Run("wait 0.1");
 		return app;
 	}
 

@@ -75,6 +75,7 @@ public class WorksheetTests
 		Assert.Equal(new[] { "1", "2", "3", "Geometry", "Triangles - Intermediate", "False" },
 			new[] { "id_year_vista1_5", "id_chapter_vista1_5", "id_theme_vista1_5", "current_chapter", "current_worksheet", "avaliarOutros" }.Select(Pref));
 		Assert.Equal(Pref("current_id_worksheet") + "001", Pref("current_id_assignment"));
+		Assert.Empty(Engine.errors);
 	}
 
 	// The two buttons: the pressed one cannot be pressed again and shows its mark; the choice is
@@ -107,6 +108,7 @@ public class WorksheetTests
 		Assert.Contains("btn_fazerExercicios [button, disabled]", screen);
 		Assert.Contains("Equations - Intermediate", screen);
 		Assert.Equal("false", Pref("btn_interactable"));
+		Assert.Empty(Engine.errors);
 	}
 
 	// The help and the geocaching button follow what the teacher uses.
@@ -121,6 +123,7 @@ public class WorksheetTests
 		Assert.DoesNotContain("lblGeoCacheAjuda", screen);
 		Assert.DoesNotContain("btn_geocaching", screen);
 		Assert.DoesNotContain("panel_ajuda", app.Run("click panel_blocker", "show"));
+		Assert.Empty(Engine.errors);
 	}
 
 	// Job 10
@@ -144,6 +147,7 @@ public class WorksheetTests
 		Assert.Equal("login\n", app.Run("scene"));
 		app.Run("type t_InputField_password new1", "click t_Button_entrar");
 		Assert.Equal("choose_worksheet\n", app.Run("scene"));
+		Assert.Empty(Engine.errors);
 	}
 
 	// Job 11
@@ -174,6 +178,7 @@ public class WorksheetTests
 		Assert.Contains("InputField_group [input] \"\"", screen);
 		Assert.DoesNotContain("Panel_joinGroup", app.Run("wait 2.1", "show"));
 		Assert.Contains("btnChat [button]", app.Run("select years_dropdown 1", "show"));
+		Assert.Empty(Engine.errors);
 	}
 
 	// Job 12
@@ -197,6 +202,7 @@ public class WorksheetTests
 		// A subject without competition has three rankings.
 		app.Run("click btnCloseRanking", "select DropdownClassifications 0", "select years_dropdown 1");
 		Assert.Contains("{0: School | 1: Portugal | 2: World}", app.Run("click btnRanking", "show"));
+		Assert.Empty(Engine.errors);
 	}
 
 	// Job 13
@@ -229,6 +235,120 @@ public class WorksheetTests
 		app.Run("type t_InputField_email bruno@example.com", "type t_InputField_password bruno123", "click t_Button_entrar", "click btnChat");
 		Assert.DoesNotContain("Yes, I will do it today.", app.Show());
 		Assert.Contains("content_chat/0/txtChatMsg \"Hello class\"", app.Run("select DropdownChat 1", "show"));
+		Assert.Empty(Engine.errors);
+	}
+
+	// Job 13: at the top of a long chat, the older messages are loaded above.
+	[Fact]
+	public void Chat_LoadsTheOlderMessagesAtTheTop()
+	{
+		using App app = SignIn();
+		app.Run("click btnChat", "select DropdownChat 1");
+		for (int i = 1; i <= 9; i++)
+		{
+			app.Run("type InputFieldMessage m" + i, "click btnSendChat");
+		}
+		string screen = app.Run("click btnCloseChat", "click btnChat", "show");
+		Assert.Contains("content_chat/10/txtChatMsg \"I finished Integers - Beginner.\"", screen);
+		Assert.DoesNotContain("Welcome to 7A!", screen);
+		Assert.DoesNotContain("btnOldMsgs", screen);
+		Assert.Contains("content_chat/btnOldMsgs [button]", app.Run("scroll ScrollbarChat -1", "scroll ScrollbarChat 1", "show"));
+		screen = app.Run("click btnOldMsgs", "show");
+		Assert.Contains("content_chat/1/txtChatMsg \"Welcome to 7A! Start with the Integers worksheets.\"", screen);
+		Assert.Single(System.Text.RegularExpressions.Regex.Matches(screen, "I finished Integers"));
+		Assert.Empty(Engine.errors);
+	}
+
+	// Job 14: the theme's worksheets are downloaded (not the blocked geocaching one) and the screen
+	// is locked to them, also at the next start; a worksheet answered offline is kept until the
+	// upload, which sends per worksheet its rating, then each answer followed by its points, and
+	// clears the offline data.
+	[Fact]
+	public void Offline_DownloadsAnswersOfflineAndUploadsInOrder()
+	{
+		using App app = SignIn();
+		StringWriter log = new StringWriter();
+		app.Server.Log = log;
+		string screen = app.Run("select themes_dropdown 1", "click btnOfflineMode", "show");
+		Assert.Contains("confirmMsg \"Download these worksheets to work offline?\"", screen);
+		screen = app.Run("click btnConfirm", "show");
+		string worksheets = Path.Combine(app.Data, "worksheets");
+		Assert.True(File.Exists(Path.Combine(worksheets, "worksheet_7", "question_11")));
+		Assert.False(Directory.Exists(Path.Combine(worksheets, "worksheet_8")));
+		Assert.Contains("content_worksheet/Fractions - Beginner", screen);
+		Assert.DoesNotContain("Fractions in the garden", screen);
+		foreach (string hidden in new[] { "btn_avaliarOutros", "btn_geocaching", "btnRanking", "btnChat", "btnConfiguration", "progress/" })
+		{
+			Assert.DoesNotContain(hidden, screen);
+		}
+		Assert.Contains("btnOfflineMode [button]", screen);
+		Assert.False(app.Player.Find("themes_dropdown").GetComponent<Dropdown>().interactable);
+
+		app.Restart();
+		Assert.Equal("choose_worksheet\n", app.Run("scene"));
+		app.Run("click Fractions - Beginner", "click btnA", "click btn_submit_points_mulchoice", "click navSelectAlinea/btnNext",
+			"click btn_writeAnswer", "type IF_writeAnswer half of six", "click btn_submitWriteAnswer",
+			"type inputField_points 4", "click btn_submit_points_mulchoice", "hover star2", "press star2", "click btn_submitStars", "click btnHome");
+		Assert.DoesNotContain("upload_", log.ToString());
+
+		screen = app.Run("click btnOfflineMode", "show");
+		Assert.Contains("confirmMsg \"Send the answers given offline?\"", screen);
+		screen = app.Run("click btnConfirm", "show");
+		string[] uploads = log.ToString().Split('\n').Where(l => l.Contains("/upload_")).Select(l => l.Split(' ')[1].Split('&')[0] + (l.Contains("idalinea=") ? " " + l.Split("idalinea=")[1].Split('&')[0] : "")).ToArray();
+		Assert.Equal(new[] { "/milageapp/upload_worksheet_rating?id_worksheet=7", "/milageapp/upload_problem_resolution",
+			"/milageapp/upload_evaluation_points?iduseranswer=1 17", "/milageapp/upload_problem_resolution",
+			"/milageapp/upload_evaluation_points?iduseranswer=1 18" }, uploads);
+		Assert.Contains("lbltotalPoints \"30\"", screen);
+		Assert.Contains("btnRanking [button]", screen);
+		Assert.Contains("Fractions in the garden", screen);
+		Assert.True(app.Player.Find("themes_dropdown").GetComponent<Dropdown>().interactable);
+		Assert.False(PlayerPrefs.HasKey("FichasOffline"));
+		Assert.False(Directory.Exists(worksheets));
+		Assert.Empty(Engine.errors);
+	}
+
+	// Job 14: with the server down, a download asks to try again or cancel, and cancel discards;
+	// an upload that fails asks whether to discard the offline answers.
+	[Fact]
+	public void Offline_ServerDownAsksToTryAgainOrDiscard()
+	{
+		using App app = SignIn();
+		int port = app.Server.Port;
+		app.Server.Stop();
+		string screen = app.Run("click btnOfflineMode", "click btnConfirm", "show");
+		Assert.Contains("confirmMsg \"Please check your internet connection and try again.\"", screen);
+		Assert.Contains("btnConfirm [button] Try again", screen);
+		Assert.Contains("btnCancel [button] Cancel", screen);
+		Assert.Contains("btnCancel [button] Cancel", app.Run("click btnConfirm", "show"));
+		screen = app.Run("click btnCancel", "show");
+		Assert.Contains("confirmMsg \"Please check your internet connection and try again.\"", screen);
+		Assert.DoesNotContain("btnCancel", screen);
+		Assert.False(PlayerPrefs.HasKey("FichasOffline"));
+		Assert.False(Directory.Exists(Path.Combine(app.Data, "worksheets")));
+
+		AppServer again = AppServer.Start(port);
+		try
+		{
+			app.Run("click btnConfirm", "click btnOfflineMode", "click btnConfirm");
+			Assert.True(PlayerPrefs.HasKey("FichasOffline"));
+			app.Restart();
+			app.Run("click Integers - Beginner", "click navSelectQuestion/btnNext", "click btnC", "click btn_submit_points_mulchoice", "click btnHome");
+			again.Stop();
+			screen = app.Run("click btnOfflineMode", "click btnConfirm", "show");
+			Assert.Contains("confirmMsg \"The upload failed. Discard the offline work?\"", screen);
+			Assert.Contains("btnConfirm [button] Yes", screen);
+			Assert.True(PlayerPrefs.HasKey("FichasOffline"));
+			app.Run("click btnCancel");
+			Assert.True(PlayerPrefs.HasKey("FichasOffline"));
+			app.Run("click btnOfflineMode", "click btnConfirm", "click btnConfirm");
+			Assert.False(PlayerPrefs.HasKey("FichasOffline"));
+			Assert.False(Directory.Exists(Path.Combine(app.Data, "worksheets")));
+		}
+		finally
+		{
+			again.Stop();
+		}
+		Assert.Empty(Engine.errors);
 	}
 
 	// Logout, the geocaching button and Escape
@@ -245,5 +365,6 @@ public class WorksheetTests
 		Assert.Equal("logout logout", Pref("user_email") + " " + Pref("user_password"));
 		app.Restart();
 		Assert.Equal("login\n", app.Run("wait 3", "scene"));
+		Assert.Empty(Engine.errors);
 	}
 }

@@ -234,7 +234,9 @@ public static class QuestionScenes
 		lang.txt_auto_eval_title = autoTitle;
 		lang.txt_peer_eval_title = peerTitle;
 
-		KeepEmpty(lang, () => SceneKit.Fill(root, slot, talk.prefabChatMsg, talk.prefabchatDate, talk.prefabchatNickname));
+		// the PDF viewers' supplier is set by play_questions at its start
+		MonoBehaviour[] empty = { lang, pq.leftPDFViewer, pq.centerPDFViewer, pq.rightPDFViewer, pq.BigPDFViewer, pq.linkPDFViewer };
+		KeepEmpty(empty, () => SceneKit.Fill(root, slot, talk.prefabChatMsg, talk.prefabchatDate, talk.prefabchatNickname));
 	}
 
 	// camera: one photo, or several into the photo strip, then back to play_questions.
@@ -273,32 +275,35 @@ public static class QuestionScenes
 		rec.btnStop = Btn("btnStop", root, rec, "stop");
 		rec.btnSend = Btn("btnSend", root, rec, "send");
 		rec.btnCancel = Btn("btnCancel", root, rec, "cancel");
-		KeepEmpty(root.AddComponent<language>(), () => SceneKit.Fill(root));
+		KeepEmpty(new MonoBehaviour[] { root.AddComponent<language>() }, () => SceneKit.Fill(root));
 	}
 
 
 	// ---- helpers
 
-	// Runs the fill while the script's empty label fields are held, so that they stay empty: the
-	// labels of other scenes (language) have no object in this one.
-	static void KeepEmpty(MonoBehaviour script, Action fill)
+	// Runs the fill while the scripts' empty object fields are held, so that they stay empty, as in
+	// the scene file: the labels of other scenes (language), what a script sets itself.
+	static void KeepEmpty(MonoBehaviour[] scripts, Action fill)
 	{
 		GameObject held = Engine.Prefab("held");
 		held.AddComponent<Text>();
 		held.AddComponent<Dropdown>();
-		List<FieldInfo> empty = new List<FieldInfo>();
-		foreach (FieldInfo f in script.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+		List<KeyValuePair<MonoBehaviour, FieldInfo>> empty = new List<KeyValuePair<MonoBehaviour, FieldInfo>>();
+		foreach (MonoBehaviour script in scripts)
 		{
-			if (typeof(Component).IsAssignableFrom(f.FieldType) && (UnityEngine.Object)f.GetValue(script) == null)
+			foreach (FieldInfo f in script.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
 			{
-				f.SetValue(script, held.GetComponent(f.FieldType));
-				empty.Add(f);
+				if (typeof(Component).IsAssignableFrom(f.FieldType) && (UnityEngine.Object)f.GetValue(script) == null)
+				{
+					f.SetValue(script, held.GetComponent(f.FieldType));
+					empty.Add(new KeyValuePair<MonoBehaviour, FieldInfo>(script, f));
+				}
 			}
 		}
 		fill();
-		foreach (FieldInfo f in empty)
+		foreach (KeyValuePair<MonoBehaviour, FieldInfo> e in empty)
 		{
-			f.SetValue(script, null);
+			e.Value.SetValue(e.Key, null);
 		}
 	}
 
@@ -424,13 +429,15 @@ public static class QuestionScenes
 	// The chat panel (closed at start by chat's Awake) and its message prefabs.
 	static void Chat(chat talk, GameObject root)
 	{
-		talk.btnChat = Btn("btnChat", root, talk, "btnActiveOrDisable_PanelChat");
+		talk.btnChat = Btn("btnChat", root, talk, "destroyPanelChat");
+		SceneKit.Click(talk.btnChat, talk, "btnActiveOrDisable_PanelChat");
 		SceneKit.Click(talk.btnChat, talk, "BtnGetChat");
 		talk.PanelChat = SceneKit.Obj("PanelChat", root);
 		talk.txtChatInfo = Txt("txtChatInfo", talk.PanelChat);
 		talk.DropdownChat = SceneKit.Control<Dropdown>("DropdownChat", talk.PanelChat);
 		talk.DropdownChat.options.Add(new Dropdown.OptionData("PRIVATE"));
 		talk.DropdownChat.options.Add(new Dropdown.OptionData("TEACHER"));
+		SceneKit.On(talk.DropdownChat.onValueChanged, talk, "destroyPanelChat");
 		SceneKit.On(talk.DropdownChat.onValueChanged, talk, "BtnGetChat");
 		talk.Dropdown_year = SceneKit.Control<Dropdown>("Dropdown_year", talk.PanelChat);
 		talk.Dropdown_year.gameObject.SetActive(false);
@@ -445,6 +452,7 @@ public static class QuestionScenes
 		SceneKit.On(talk.InputFieldMessage.onValueChanged, talk, "onValueChange_inputFieldMessage");
 		talk.btnSendChat = Btn("btnSendChat", talk.PanelChat, talk, "btn_sendMessage");
 		talk.btnSendChat.interactable = false;
+		Btn("btnCloseChat", talk.PanelChat, talk, "btnActiveOrDisable_PanelChat");
 		talk.prefabChatMsg = ChatPrefab("prefabChatMsg", "txtChatMsg");
 		talk.prefabChatMsg.AddComponent<Image>();
 		talk.prefabchatDate = ChatPrefab("prefabchatDate", "chatDate");

@@ -71,6 +71,7 @@ public static class WorksheetScene
 		choose.repeatPassword = Input("repeatPassword", password, "Repeat the new password");
 		Button submitPassword = Button("btnSubmitNewPassword", password, "Change", choose, "SubmitNewPassword");
 		choose.imgWarningAbout = SceneKit.Obj("imgWarningAbout", password, typeof(RawImage)).GetComponent<RawImage>();
+		choose.txtWarningAbout = Label("txtWarningAbout", choose.imgWarningAbout.gameObject, string.Empty);
 		choose.warningTrue = SceneKit.Obj("warningTrue", password, typeof(Image)).GetComponent<Image>();
 		choose.warningFalse = SceneKit.Obj("warningFalse", password, typeof(Image)).GetComponent<Image>();
 		choose.txtWarning = Label("txtWarning", password, string.Empty);
@@ -222,7 +223,8 @@ public static class WorksheetScene
 	}
 
 	// The chat panel: the chat's scope, its messages (the older-messages button first), the new
-	// message and its send button, which can be pressed only with text.
+	// message and its send button, which can be pressed only with text; its close button also
+	// stops the chat's periodic reload.
 	static void Chat(GameObject canvas, chat script, Dropdown years)
 	{
 		GameObject panel = Panel("PanelChat", canvas);

@@ -193,15 +193,16 @@ public class Player
 		}
 	}
 
-	// Frames run until no web request is in flight (three quiet frames, at least one frame);
-	// the game clock stands still while a request is under way.
+	// Frames run until no web request is in flight (three frames that make none and end with
+	// none under way, at least one frame); the game clock stands still while a request is under way.
 	public void Settle()
 	{
 		for (int quiet = 0; quiet < 3 && !Engine.quitRequested; )
 		{
 			AwaitRequests();
+			int started = WWW.started;
 			Engine.Frame();
-			quiet = WWW.inFlight == 0 ? quiet + 1 : 0;
+			quiet = WWW.inFlight == 0 && WWW.started == started ? quiet + 1 : 0;
 		}
 	}
 

@@ -20,6 +20,8 @@ namespace UnityEngine
 		public static Dictionary<string, string> hosts = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 		/// <summary>Requests not yet done.</summary>
 		public static int inFlight;
+		/// <summary>Requests made since the start.</summary>
+		public static int started;
 
 		static readonly HttpClient client = new HttpClient(new HttpClientHandler { UseProxy = false, AllowAutoRedirect = false })
 		{ Timeout = TimeSpan.FromSeconds(30) };
@@ -34,6 +36,7 @@ namespace UnityEngine
 		public WWW(string url, WWWForm form)
 		{
 			this.url = url;
+			started++;
 			byte[] postData = form?.data;
 			string target = Map(url);
 			if (target == null)
