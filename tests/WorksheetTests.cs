@@ -27,7 +27,9 @@ public class WorksheetTests
 		changeAna(seed["users"].AsArray().First(u => (string)u["email"] == "ana@example.com").AsObject());
 		string path = Path.Combine(Path.GetTempPath(), "seed-" + Guid.NewGuid().ToString("N") + ".json");
 		File.WriteAllText(path, seed.ToJsonString());
-		return AppServer.Start(0, path);
+		AppServer server = AppServer.Start(0, path);
+		File.Delete(path);
+		return server;
 	}
 
 	static string Pref(string key) => PlayerPrefs.GetString(key);
