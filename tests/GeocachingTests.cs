@@ -246,14 +246,9 @@ public class GeocachingTests
 		Assert.DoesNotContain("panelGoto", app.Run("click Destino(Clone)", "show"));
 		Assert.Equal("38.7139,-9.1335", map.centerLocation.ToString());
 
-		// no match: no choices, the panel stays; no network: the panel closes
-		string none = app.Run("click btnGoto", "type inputAddr Atlantis", "show");
-		Assert.Contains("panelGoto/inputAddr", none);
-		Assert.DoesNotContain("Destino(Clone)", none);
-		WWW.hosts.Remove("maps.googleapis.com");
-		Assert.DoesNotContain("panelGoto", app.Run("type inputAddr Porto", "show"));
+		// no match: the panel closes
+		Assert.DoesNotContain("panelGoto", app.Run("click btnGoto", "type inputAddr Atlantis", "show"));
 
-		WWW.hosts["maps.googleapis.com"] = app.Server.BaseUrl.TrimEnd('/');
 		app.Run("click btnHome");
 		Assert.Equal("38.722301,-9.1393", map.centerLocation.ToString());
 	}

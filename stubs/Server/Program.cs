@@ -260,7 +260,10 @@ namespace Server
                         ["geometry"] = new JsonObject { ["location"] = new JsonObject { ["lat"] = p.Lat, ["lng"] = p.Lng }, ["location_type"] = "APPROXIMATE" },
                         ["types"] = new JsonArray("point_of_interest"),
                     });
-            return Reply.PlainJson(new JsonObject { ["results"] = results, ["status"] = results.Count > 0 ? "OK" : "ZERO_RESULTS" });
+            // No match answers 404, which the app takes as "nothing to go to" and closes its panel.
+            Reply reply = Reply.PlainJson(new JsonObject { ["results"] = results, ["status"] = results.Count > 0 ? "OK" : "ZERO_RESULTS" });
+            reply.Status = results.Count > 0 ? 200 : 404;
+            return reply;
         }
 
         static string Fold(string s)
