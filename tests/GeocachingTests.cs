@@ -3,7 +3,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using SimpleJSON;
 using UnityEngine;
 using UnityEngine.UI;
@@ -19,31 +18,15 @@ public class GeocachingTests
 	static App Geocaching(string gps = Lisbon)
 	{
 		App app = new App(scene: "login");
-		string data = Get(app, "refresh_form_subjects?email=ana@example.com&pass=ana123&app=APP");
-		JSONNode teacher = JSON.Parse(data)["teacher"];
-		PlayerPrefs.SetString("recebeDados", data);
-		PlayerPrefs.SetString("TeacherData", teacher.ToString());
-		PlayerPrefs.SetString("current_id_user", teacher["id_teacher"]);
-		PlayerPrefs.SetString("is_student", teacher["is_student"]);
-		PlayerPrefs.SetString("user_email", "ana@example.com");
-		PlayerPrefs.SetString("user_password", "ana123");
+		app.SaveSignIn("ana@example.com", "ana123");
 		PlayerPrefs.SetString("id_group", "1"); // saved by the worksheet screen, read by play_questions
-		PlayerPrefs.SetString("langData", Get(app, "translate_language?language=English"));
 		app.Restart("geocaching", gps);
 		return app;
 	}
 
-	static string Get(App app, string path)
-	{
-		using HttpClient http = new HttpClient();
-		return http.GetStringAsync(app.Server.BaseUrl + "milageapp/" + path).Result;
-	}
+	static StaticMap Map(App app) => app.Find<StaticMap>("StaticMap");
 
-	static T Find<T>(App app, string name) => app.Player.Find(name).GetComponent<T>();
-
-	static StaticMap Map(App app) => Find<StaticMap>(app, "StaticMap");
-
-	static string Ana(App app) => Get(app, "refresh_form_subjects?email=ana@example.com&pass=ana123&geocaching=ALL&app=APP");
+	static string Ana(App app) => app.Get("refresh_form_subjects?email=ana@example.com&pass=ana123&geocaching=ALL&app=APP");
 
 	[Fact]
 	public void MapOpensOnTheDeviceLocationAndZoomsByLevels()
@@ -167,7 +150,7 @@ public class GeocachingTests
 	public void CalibrateOffersRadiusStepsAndSendsTheChoice()
 	{
 		using App app = Geocaching();
-		GeoPerson person = Find<GeoPerson>(app, "GeoPerson");
+		GeoPerson person = app.Find<GeoPerson>("GeoPerson");
 		Assert.Equal("38.722301,-9.1393", person.getLocation().ToString());
 		Assert.Equal(25, person.geoRadius);
 
@@ -202,8 +185,8 @@ public class GeocachingTests
 		// home comes back to the map; the castle's label now opens its questions
 		app.Run("click btnHome", "press " + Castle, "press " + Garden);
 		Assert.Equal("geocaching\n", app.Run("scene"));
-		Assert.True(Find<Button>(app, Castle + "/fichaLabel/btn_openQuestions").enabled);
-		Assert.False(Find<CircleCollider2D>(app, Castle).enabled);
+		Assert.True(app.Find<Button>(Castle + "/fichaLabel/btn_openQuestions").enabled);
+		Assert.False(app.Find<CircleCollider2D>(Castle).enabled);
 		Assert.DoesNotContain(Garden + "/fichaLabel/btn_openQuestions", app.Show());
 
 		app.Run("click " + Castle + "/fichaLabel/btn_openQuestions");
@@ -216,7 +199,7 @@ public class GeocachingTests
 		using App app = Geocaching();
 		string marker = app.Run("press " + Castle, "show");
 		Assert.Contains(Castle + "/fichaLabel/fichaText \"" + Castle + "\"", marker);
-		string stars = string.Concat(Enumerable.Range(0, 5).Select(i => Find<Slider>(app, Castle + "/rateStars/stars/star" + i).value + " "));
+		string stars = string.Concat(Enumerable.Range(0, 5).Select(i => app.Find<Slider>(Castle + "/rateStars/stars/star" + i).value + " "));
 		Assert.Equal("20 20 20 20 4 ", stars);
 		Assert.Contains("sViewComment_content/0/comment \"Loved it.\"", marker);
 		Assert.Contains("sViewComment_content/0/nickname \"AnaS\"", marker);

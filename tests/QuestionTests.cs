@@ -3,8 +3,6 @@
 // upload tried again, and the offline answer record.
 using System.IO;
 using System.Linq;
-using System.Net.Http;
-using Server;
 using SimpleJSON;
 using UnityEngine;
 using UnityEngine.UI;
@@ -13,18 +11,11 @@ using Xunit;
 public class QuestionTests
 {
 	// Opens play_questions on a worksheet as choose_worksheet leaves it, with the preferences of
-	// the user's sign-in (login) and of the chosen year and worksheet.
-	static App Open(string worksheet, int year = 0, bool peer = false, string email = "ana@example.com", string password = "ana123", App app = null)
+	// Ana's sign-in (login) and of the chosen year and worksheet.
+	static App Open(string worksheet, int year = 0, bool peer = false, App app = null)
 	{
 		app ??= new App(scene: "VoiceRecorder");
-		string api = app.Server.BaseUrl + "milageapp/";
-		string login = Get(api + "refresh_form_subjects?email=" + email + "&pass=" + password);
-		JSONNode data = JSON.Parse(login), y = data["years"][year];
-		PlayerPrefs.SetString("recebeDados", login);
-		PlayerPrefs.SetString("TeacherData", data["teacher"].ToString());
-		PlayerPrefs.SetString("langData", Get(api + "translate_language?language=English"));
-		PlayerPrefs.SetString("current_id_user", data["teacher"]["id_teacher"]);
-		PlayerPrefs.SetString("is_student", data["teacher"]["is_student"]);
+		JSONNode y = JSON.Parse(app.SaveSignIn("ana@example.com", "ana123"))["years"][year];
 		foreach (string key in new[] { "id_group", "id_teacher_group", "group_name", "teachername_group" })
 		{
 			PlayerPrefs.SetString(key, y[key]);
@@ -42,26 +33,12 @@ public class QuestionTests
 		return app;
 	}
 
-	static string Get(string url)
-	{
-		using HttpClient http = new HttpClient();
-		return http.GetStringAsync(url).Result;
-	}
-
 	// The server's record of a sub-question for a user.
 	static JSONNode Alinea(App app, string worksheet, string user, string alinea)
 	{
-		JSONNode data = JSON.Parse(Get(app.Server.BaseUrl + "milageapp/get_questions?idworksheet=" + worksheet + "&iduser=" + user));
+		JSONNode data = JSON.Parse(app.Get("get_questions?idworksheet=" + worksheet + "&iduser=" + user));
 		return data["questions"].Childs.SelectMany(q => q["alineas"].Childs).First(a => a["id_alinea"] == alinea);
 	}
-
-	static bool Shown(App app, string name)
-	{
-		try { return app.Player.Find(name) != null; }
-		catch (PlayerException) { return false; }
-	}
-
-	static T Get<T>(App app, string name) where T : Component => app.Player.Find(name).GetComponent<T>();
 
 	static readonly string[] Photo = { "click btn_camera_show", "click btn_TakeFotoSingle", "click btn_okFoto" };
 
@@ -83,7 +60,7 @@ public class QuestionTests
 		screen = app.Run("click btnC", "click btn_submit_points_mulchoice", "show");
 		Assert.Contains("img_chosenOption/Text \"C\"", screen);
 		Assert.Contains("inputField_self_points [input] \"0\"", screen);
-		Assert.Equal(Color.red, Get<RawImage>(app, "img_chosenOption").color);
+		Assert.Equal(Color.red, app.Find<RawImage>("img_chosenOption").color);
 		Assert.Contains("navSelectAlinea/content/a/checkMark/tick", screen);
 		Assert.DoesNotContain("navSelectQuestion/content/2/checkMark", screen);
 
@@ -92,12 +69,12 @@ public class QuestionTests
 		screen = app.Run("click btnV", "click btn_submit_points_mulchoice", "show");
 		Assert.Contains("img_chosenOption/Text \"T\"", screen);
 		Assert.Contains("inputField_self_points [input] \"5\"", screen);
-		Assert.Equal(Color.green, Get<RawImage>(app, "img_chosenOption").color);
+		Assert.Equal(Color.green, app.Find<RawImage>("img_chosenOption").color);
 		Assert.Contains("navSelectQuestion/content/2/checkMark/tick", screen);
 		Assert.Contains("slider_progressBar [slider 2]", screen);
-		Assert.Equal(6f, Get<Slider>(app, "slider_progressBar").maxValue);
+		Assert.Equal(6f, app.Find<Slider>("slider_progressBar").maxValue);
 
-		Assert.Equal("C", Get(app.Server.BaseUrl + "milageapp/get_resolution_image?iduser=1&idalinea=2&what_todo=MULTIPLECHOICE"));
+		Assert.Equal("C", app.Get("get_resolution_image?iduser=1&idalinea=2&what_todo=MULTIPLECHOICE"));
 		Assert.Equal("0", (string)Alinea(app, "1", "1", "2")["auto_evaluation"]);
 		Assert.Equal("5", (string)Alinea(app, "1", "1", "3")["auto_evaluation"]);
 	}
@@ -126,7 +103,7 @@ public class QuestionTests
 		JSONNode saved = Alinea(app, "1", "1", "4");
 		Assert.Equal("true", (string)saved["already_answered"]);
 		Assert.Equal("10", (string)saved["auto_evaluation"]);
-		Assert.Equal("-3 + 5 = 2", WWW.UnEscapeURL(Get(app.Server.BaseUrl + "milageapp/get_resolution_image?iduser=1&idalinea=4&what_todo=OPENANSWER")));
+		Assert.Equal("-3 + 5 = 2", WWW.UnEscapeURL(app.Get("get_resolution_image?iduser=1&idalinea=4&what_todo=OPENANSWER")));
 	}
 
 	// Job 15: the file dialog; a file over the teacher's limit is refused, a PDF is sent and shown.
@@ -187,12 +164,12 @@ public class QuestionTests
 			app.Run("click btn_TakeFotoMulti", "click btn_okFotoMulti");
 		}
 		string screen = app.Show();
-		Assert.Equal(4, Get<NavSelector>(app, "navSelectFotos").count());
+		Assert.Equal(4, app.Find<NavSelector>("navSelectFotos").count());
 		Assert.DoesNotContain("btn_TakeFotoMulti", screen);
 		Assert.Contains("btn_DeleteFoto", screen);
 		screen = app.Run("click navSelectFotos/content/1", "click btn_DeleteFoto", "show");
-		Assert.Equal(4, Get<NavSelector>(app, "navSelectFotos").count());
-		Assert.Equal(3, Get<NavSelector>(app, "navSelectFotos").getFotos().Count);
+		Assert.Equal(4, app.Find<NavSelector>("navSelectFotos").count());
+		Assert.Equal(3, app.Find<NavSelector>("navSelectFotos").getFotos().Count);
 		Assert.Contains("btn_TakeFotoMulti", screen);
 
 		screen = app.Run("click btn_ConfirmMultiAnswer", "show");
@@ -216,7 +193,7 @@ public class QuestionTests
 		screen = app.Run("click btnSend", "show");
 		Assert.Contains("[play_questions]", screen);
 		Assert.Contains("AudioPlayer/playbut", screen);
-		Assert.Contains("idalinea=7&", app.Player.Find("Canvas").GetComponent<AudioController>().audioPath);
+		Assert.Contains("idalinea=7&", app.Find<AudioController>("Canvas").audioPath);
 		Assert.Contains("slider_progressBar [slider 1]", screen);
 		screen = app.Run("type inputField_points 8", "click btn_submit_points_mulchoice", "show");
 		Assert.Contains("navSelectAlinea/content/b [button, disabled] b", screen);
@@ -292,7 +269,7 @@ public class QuestionTests
 		screen = app.Run("hover star4", "press star4", "leave star4", "type inputField_comment Nice one", "click btn_submitStars", "show");
 		Assert.DoesNotContain("panel_rateStars", screen);
 		Assert.Contains("panel_navigation", screen);
-		string ratings = Get(app.Server.BaseUrl + "milageapp/show_worksheet_ratings?id_worksheet=9");
+		string ratings = app.Get("show_worksheet_ratings?id_worksheet=9");
 		Assert.Contains("\"user_comment\":\"Nice one\"", ratings);
 		Assert.Contains("\"rating\":\"4\"", ratings);
 	}
@@ -319,24 +296,16 @@ public class QuestionTests
 	{
 		using App app = Open("7");
 		app.Run("click navSelectAlinea/btnNext", "click btn_writeAnswer", "type IF_writeAnswer half of six is three");
-		int port = app.Server.Port;
-		app.Server.Stop();
+		app.StopServer();
 		string screen = app.Run("click btn_submitWriteAnswer", "show");
 		Assert.Contains("confirmMsg \"Please check your internet connection and try again.\"", screen);
 		Assert.DoesNotContain("btn_submitWriteAnswer", screen);
 		Assert.Contains("btn_submitWriteAnswer", app.Run("click btnConfirm", "show"));
 
-		AppServer again = AppServer.Start(port);
-		try
-		{
-			screen = app.Run("click btn_submitWriteAnswer", "show");
-			Assert.Contains("textResponse \"half of six is three\"", screen);
-			Assert.Contains("slider_progressBar [slider 1]", screen);
-		}
-		finally
-		{
-			again.Stop();
-		}
+		app.StartServerAgain();
+		screen = app.Run("click btn_submitWriteAnswer", "show");
+		Assert.Contains("textResponse \"half of six is three\"", screen);
+		Assert.Contains("slider_progressBar [slider 1]", screen);
 	}
 
 	// Offline, answers, points and the rating are kept in the offline record (FichasOffline) and the
@@ -345,7 +314,7 @@ public class QuestionTests
 	public void Offline_AnswersPointsAndRatingAreKeptInTheOfflineRecord()
 	{
 		using App app = new App(scene: "VoiceRecorder");
-		string questions = Get(app.Server.BaseUrl + "milageapp/get_questions?idworksheet=7&iduser=1");
+		string questions = app.Get("get_questions?idworksheet=7&iduser=1");
 		PlayerPrefs.SetString("FichasOffline", "{\"worksheets\":[{\"id_worksheet\":\"7\",\"questions\":" + questions + "}]}");
 		PlayerPrefs.SetString("QuestionsOffline", questions);
 		string folder = Path.Combine(app.Data, "worksheets", "worksheet_7");

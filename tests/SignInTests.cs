@@ -3,7 +3,6 @@
 // registration, aderir_disciplina_ou_grupo).
 using System.IO;
 using System.Threading;
-using Server;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -11,20 +10,11 @@ using Xunit;
 
 public class SignInTests
 {
-	static string[] SignIn(string email, string password) =>
-		new[] { "type t_InputField_email " + email, "type t_InputField_password " + password, "click t_Button_entrar" };
-
 	static string[] Fill(string email, string confirmEmail, string password, string confirmPassword) => new[]
 	{
 		"type username Rita Lopes", "type nickname RitaL", "type email " + email, "type confirmemail " + confirmEmail,
 		"type password " + password, "type confirmpassword " + confirmPassword,
 	};
-
-	static bool Shown(App app, string name)
-	{
-		try { return app.Player.Find(name) != null; }
-		catch (PlayerException) { return false; }
-	}
 
 	// Job 1
 	[Fact]
@@ -57,8 +47,8 @@ public class SignInTests
 		using var app = new App(scene: "login");
 		Assert.Contains("imgLoginWarning/txtWarning \"Please fill in all the fields.\"", app.Run("click t_Button_entrar", "show"));
 		Assert.DoesNotContain("txtWarning", app.Run("wait 2.1", "show"));
-		Assert.Contains("\"Wrong e-mail or password.\"", app.Run(SignIn("ana@example.com", "wrong")) + app.Show());
-		Assert.Equal("choose_worksheet\n", app.Run(SignIn("ana@example.com", "ana123")) + app.Run("scene"));
+		Assert.Contains("\"Wrong e-mail or password.\"", app.SignIn("ana@example.com", "wrong") + app.Show());
+		Assert.Equal("choose_worksheet\n", app.SignIn("ana@example.com", "ana123") + app.Run("scene"));
 		Assert.Equal("ana@example.com", PlayerPrefs.GetString("user_email"));
 		Assert.Equal("1", PlayerPrefs.GetString("current_id_user"));
 
@@ -72,7 +62,7 @@ public class SignInTests
 	public void SignIn_LabelsInTheUsersLanguageUntilLogout_AndEscapeQuits()
 	{
 		using var app = new App(scene: "login");
-		app.Run(SignIn("bruno@example.com", "bruno123"));
+		app.SignIn("bruno@example.com", "bruno123");
 		Assert.Contains("Fazer exercícios", app.Show());
 		Assert.Equal("Portuguese", PlayerPrefs.GetString("language_labels_app"));
 
@@ -88,7 +78,7 @@ public class SignInTests
 	public void Validate_WrongCodeWarnsSendAgainMailsItRightCodeContinues()
 	{
 		using var app = new App(scene: "login");
-		string screen = app.Run(SignIn("diana@example.com", "diana123")) + app.Show();
+		string screen = app.SignIn("diana@example.com", "diana123") + app.Show();
 		Assert.Contains("panelValidateAccount/btnValidateAccount [button] Validate", screen);
 		Assert.Contains("\"Please validate your e-mail with the code we sent you.\"", screen);
 
@@ -108,7 +98,7 @@ public class SignInTests
 	public void Validate_PanelHidesWhenAnotherEmailIsTyped()
 	{
 		using var app = new App(scene: "login");
-		app.Run(SignIn("diana@example.com", "diana123"));
+		app.SignIn("diana@example.com", "diana123");
 		Assert.Contains("panelValidateAccount", app.Run("type t_InputField_email diana@example.com", "show"));
 		Assert.DoesNotContain("panelValidateAccount", app.Run("type t_InputField_email ana@example.com", "show"));
 	}
@@ -118,7 +108,7 @@ public class SignInTests
 	public void Privacy_UpdatedPolicyIsShownAndAcceptedOnce()
 	{
 		using var app = new App(scene: "login");
-		string screen = app.Run(SignIn("eva@example.com", "eva123")) + app.Show();
+		string screen = app.SignIn("eva@example.com", "eva123") + app.Show();
 		Assert.Contains("panelPrivacyUpdate/title_accept_privacy \"Privacy policy updated\"", screen);
 		Assert.Contains("panelPrivacyUpdate/privacy/txtPolicy \"We keep your name", screen);
 		Assert.Equal("choose_worksheet\n", app.Run("click btnAccept", "scene"));
@@ -172,7 +162,7 @@ public class SignInTests
 		Assert.Contains("\"Registration done. Check your e-mail for the validation code.\"", screen);
 		Assert.Contains("validation code is:", app.Mail);
 		Assert.Equal("login\n", app.Run("wait 2.1", "scene"));
-		Assert.Contains("panelValidateAccount", app.Run(SignIn("rita@example.com", "pw1")) + app.Show());
+		Assert.Contains("panelValidateAccount", app.SignIn("rita@example.com", "pw1") + app.Show());
 		Assert.Empty(Engine.errors);
 	}
 
@@ -200,22 +190,13 @@ public class SignInTests
 		app.Run("click t_btn_registar", "select Dropdown_language 1", "click Dropdown_country/btn_SelectedName", "click United Kingdom",
 			"click DropdownSchool/btn_SelectedName", "click Hilltop School");
 		app.Run(Fill("rita@example.com", "rita@example.com", "pw1", "pw1"));
-		int port = app.Server.Port;
-		app.Server.Stop();
+		app.StopServer();
 		Assert.Contains("blocker_connectionError/btn_retryConnection [button]", app.Run("click btn_register", "show"));
 		Assert.Contains("blocker_connectionError", app.Run("click btn_retryConnection", "show"));
 
-		AppServer again = AppServer.Start(port);
-		try
-		{
-			again.Mail = TextWriter.Null;
-			Assert.DoesNotContain("blocker_connectionError", app.Run("click btn_retryConnection", "show"));
-			Assert.Contains("\"Registration done.", app.Run("click btn_register", "show"));
-		}
-		finally
-		{
-			again.Stop();
-		}
+		app.StartServerAgain();
+		Assert.DoesNotContain("blocker_connectionError", app.Run("click btn_retryConnection", "show"));
+		Assert.Contains("\"Registration done.", app.Run("click btn_register", "show"));
 	}
 
 	// Job 7
@@ -223,7 +204,7 @@ public class SignInTests
 	public void EditAccount_FilledInSubmitAfterAChangeSavedBackToWorksheets()
 	{
 		using var app = new App(scene: "login");
-		app.Run(SignIn("ana@example.com", "ana123"));
+		app.SignIn("ana@example.com", "ana123");
 		app.Restart("registration");
 		string screen = app.Show();
 		Assert.Contains("panel_editAccount/username [input] \"Ana Silva\"", screen);
@@ -246,7 +227,7 @@ public class SignInTests
 	public void Join_SubjectThenGroupThenContinue()
 	{
 		using var app = new App(scene: "login");
-		app.Run(SignIn("gary@example.com", "gary123"));
+		app.SignIn("gary@example.com", "gary123");
 		Assert.Contains("btn_nextScene [button, disabled] Continue", app.Show());
 		string screen = app.Run("click btn_join_subject", "show");
 		Assert.Contains("Dropdown_subject [dropdown] Choose a subject {0: Choose a subject | 1: Mathematics - 7th grade | 2: Mathematics - 8th grade}", screen);

@@ -11,10 +11,11 @@ using Xunit;
 
 public class WorksheetTests
 {
-	static App SignIn(string email = "ana@example.com", string password = "ana123", AppServer server = null)
+	// Ana signed in through the login scene, on the worksheet screen.
+	static App AnaSignedIn(AppServer server = null)
 	{
 		App app = new App(scene: "login", server: server);
-		app.Run("type t_InputField_email " + email, "type t_InputField_password " + password, "click t_Button_entrar");
+		app.SignIn("ana@example.com", "ana123");
 		Assert.Equal("choose_worksheet\n", app.Run("scene"));
 		return app;
 	}
@@ -44,7 +45,7 @@ public class WorksheetTests
 	[Fact]
 	public void Choose_FillsTheDropdownsColoursTheLevelsBlocksAndOpensAWorksheet()
 	{
-		using App app = SignIn();
+		using App app = AnaSignedIn();
 		string screen = app.Show();
 		Assert.Contains("years_dropdown [dropdown] Mathematics - 7th grade {0: Mathematics - 7th grade | 1: Mathematics - 8th grade}", screen);
 		Assert.Contains("chapters_dropdown [dropdown] Numbers {0: Numbers | 1: Geometry}", screen);
@@ -85,7 +86,7 @@ public class WorksheetTests
 	[Fact]
 	public void DoOrEvaluate_SwitchesTheListAndIsKeptAtTheNextStart()
 	{
-		using App app = SignIn();
+		using App app = AnaSignedIn();
 		Assert.Contains("btn_fazerExercicios [button, disabled]", app.Show());
 		Assert.True(Shown(app, "btn_fazerExercicios/imgTrue"));
 		Assert.False(Shown(app, "btn_avaliarOutros/imgTrue"));
@@ -117,7 +118,7 @@ public class WorksheetTests
 	[Fact]
 	public void Help_ShowsOnlyTheLevelsInUse()
 	{
-		using App app = SignIn(server: ServerWith(ana => { ana["exams"] = false; ana["geocaching"] = false; }));
+		using App app = AnaSignedIn(server: ServerWith(ana => { ana["exams"] = false; ana["geocaching"] = false; }));
 		string screen = app.Run("click btnHelp", "show");
 		Assert.Contains("panel_ajuda/txt_help_worksheet_levels", screen);
 		Assert.Contains("panel_ajuda/lblRepeatAjuda \"Revision\"", screen);
@@ -132,7 +133,7 @@ public class WorksheetTests
 	[Fact]
 	public void Password_WarnsThenChangesItForTheNextSignIn()
 	{
-		using App app = SignIn();
+		using App app = AnaSignedIn();
 		app.Run("click btnConfiguration", "click btnChangePassword");
 		Assert.Contains("txtWarning \"Please fill in all the fields.\"", app.Run("click btnSubmitNewPassword", "show"));
 		Assert.Contains("txtWarning \"The passwords do not match.\"",
@@ -145,7 +146,7 @@ public class WorksheetTests
 		Assert.DoesNotContain("PanelConfiguration", app.Run("wait 2.1", "show"));
 
 		app.Run("click btnConfiguration", "click btnLogout");
-		app.Run("type t_InputField_email ana@example.com", "type t_InputField_password ana123", "click t_Button_entrar");
+		app.SignIn("ana@example.com", "ana123");
 		Assert.Equal("login\n", app.Run("scene"));
 		app.Run("type t_InputField_password new1", "click t_Button_entrar");
 		Assert.Equal("choose_worksheet\n", app.Run("scene"));
@@ -156,7 +157,7 @@ public class WorksheetTests
 	[Fact]
 	public void SubjectAndGroup_WarnThenJoinAndRefreshTheYears()
 	{
-		using App app = SignIn(server: ServerWith(ana => ana["group_codes"] = new JsonArray("7A-MATH")));
+		using App app = AnaSignedIn(server: ServerWith(ana => ana["group_codes"] = new JsonArray("7A-MATH")));
 		Assert.Contains("years_dropdown [dropdown] Mathematics - 7th grade {0: Mathematics - 7th grade}", app.Show());
 		app.Run("click btnConfiguration", "click btnJoinSubject");
 		string screen = app.Run("click btnAddSubject", "show");
@@ -187,7 +188,7 @@ public class WorksheetTests
 	[Fact]
 	public void Rankings_BySchoolCountryWorldAndCompetition()
 	{
-		using App app = SignIn();
+		using App app = AnaSignedIn();
 		string screen = app.Run("click btnRanking", "show");
 		Assert.Contains("DropdownClassifications [dropdown] School {0: School | 1: Portugal | 2: World | 3: 7th grade challenge}", screen);
 		Assert.Contains("content_ranking/1/txtRank \"1\"", screen);
@@ -211,7 +212,7 @@ public class WorksheetTests
 	[Fact]
 	public void Chat_ReadsBothScopesAndSendsWithText()
 	{
-		using App app = SignIn();
+		using App app = AnaSignedIn();
 		string screen = app.Run("click btnChat", "show");
 		Assert.Contains("txtChatInfo \"Carla Mendes\"", screen);
 		Assert.Contains("content_chat/0/txtChatMsg \"Yes, I will do it today.\"", screen);
@@ -234,7 +235,8 @@ public class WorksheetTests
 
 		// Bruno, of the same class, reads it; Ana's chat with the teacher is not his.
 		app.Run("click btnCloseChat", "click btnConfiguration", "click btnLogout");
-		app.Run("type t_InputField_email bruno@example.com", "type t_InputField_password bruno123", "click t_Button_entrar", "click btnChat");
+		app.SignIn("bruno@example.com", "bruno123");
+		app.Run("click btnChat");
 		Assert.DoesNotContain("Yes, I will do it today.", app.Show());
 		Assert.Contains("content_chat/0/txtChatMsg \"Hello class\"", app.Run("select DropdownChat 1", "show"));
 		Assert.Empty(Engine.errors);
@@ -244,7 +246,7 @@ public class WorksheetTests
 	[Fact]
 	public void Chat_LoadsTheOlderMessagesAtTheTop()
 	{
-		using App app = SignIn();
+		using App app = AnaSignedIn();
 		app.Run("click btnChat", "select DropdownChat 1");
 		for (int i = 1; i <= 9; i++)
 		{
@@ -268,7 +270,7 @@ public class WorksheetTests
 	[Fact]
 	public void Offline_DownloadsAnswersOfflineAndUploadsInOrder()
 	{
-		using App app = SignIn();
+		using App app = AnaSignedIn();
 		StringWriter log = new StringWriter();
 		app.Server.Log = log;
 		string screen = app.Run("select themes_dropdown 1", "click btnOfflineMode", "show");
@@ -314,9 +316,8 @@ public class WorksheetTests
 	[Fact]
 	public void Offline_ServerDownAsksToTryAgainOrDiscard()
 	{
-		using App app = SignIn();
-		int port = app.Server.Port;
-		app.Server.Stop();
+		using App app = AnaSignedIn();
+		app.StopServer();
 		string screen = app.Run("click btnOfflineMode", "click btnConfirm", "show");
 		Assert.Contains("confirmMsg \"Please check your internet connection and try again.\"", screen);
 		Assert.Contains("btnConfirm [button] Try again", screen);
@@ -328,28 +329,21 @@ public class WorksheetTests
 		Assert.False(PlayerPrefs.HasKey("FichasOffline"));
 		Assert.False(Directory.Exists(Path.Combine(app.Data, "worksheets")));
 
-		AppServer again = AppServer.Start(port);
-		try
-		{
-			app.Run("click btnConfirm", "click btnOfflineMode", "click btnConfirm");
-			Assert.True(PlayerPrefs.HasKey("FichasOffline"));
-			app.Restart();
-			app.Run("click Integers - Beginner", "click navSelectQuestion/btnNext", "click btnC", "click btn_submit_points_mulchoice", "click btnHome");
-			again.Stop();
-			screen = app.Run("click btnOfflineMode", "click btnConfirm", "show");
-			Assert.Contains("confirmMsg \"The upload failed. Discard the offline work?\"", screen);
-			Assert.Contains("btnConfirm [button] Yes", screen);
-			Assert.True(PlayerPrefs.HasKey("FichasOffline"));
-			app.Run("click btnCancel");
-			Assert.True(PlayerPrefs.HasKey("FichasOffline"));
-			app.Run("click btnOfflineMode", "click btnConfirm", "click btnConfirm");
-			Assert.False(PlayerPrefs.HasKey("FichasOffline"));
-			Assert.False(Directory.Exists(Path.Combine(app.Data, "worksheets")));
-		}
-		finally
-		{
-			again.Stop();
-		}
+		app.StartServerAgain();
+		app.Run("click btnConfirm", "click btnOfflineMode", "click btnConfirm");
+		Assert.True(PlayerPrefs.HasKey("FichasOffline"));
+		app.Restart();
+		app.Run("click Integers - Beginner", "click navSelectQuestion/btnNext", "click btnC", "click btn_submit_points_mulchoice", "click btnHome");
+		app.StopServer();
+		screen = app.Run("click btnOfflineMode", "click btnConfirm", "show");
+		Assert.Contains("confirmMsg \"The upload failed. Discard the offline work?\"", screen);
+		Assert.Contains("btnConfirm [button] Yes", screen);
+		Assert.True(PlayerPrefs.HasKey("FichasOffline"));
+		app.Run("click btnCancel");
+		Assert.True(PlayerPrefs.HasKey("FichasOffline"));
+		app.Run("click btnOfflineMode", "click btnConfirm", "click btnConfirm");
+		Assert.False(PlayerPrefs.HasKey("FichasOffline"));
+		Assert.False(Directory.Exists(Path.Combine(app.Data, "worksheets")));
 		Assert.Empty(Engine.errors);
 	}
 
@@ -357,7 +351,7 @@ public class WorksheetTests
 	[Fact]
 	public void Logout_ForgetsTheSignIn_GeocachingOpensTheMap_EscapeQuits()
 	{
-		using App app = SignIn();
+		using App app = AnaSignedIn();
 		Assert.Equal("geocaching\n", app.Run("click btn_geocaching", "scene"));
 		app.Restart("choose_worksheet");
 		app.Run("key Escape");
