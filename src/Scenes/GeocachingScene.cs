@@ -20,11 +20,11 @@ public static class GeocachingScene
 
 		// the filters: year, chapter and theme with their labels
 		GameObject panelFilters = SceneKit.Obj("panelFilters", canvas);
-		Text lblYear = Label("lbl_dd_year", panelFilters);
+		Text lblYear = SceneKit.Label("lbl_dd_year", panelFilters);
 		filters.yearDD = SceneKit.Control<Dropdown>("yearDD", panelFilters);
-		Text lblChapter = Label("lbl_dd_chapter", panelFilters);
+		Text lblChapter = SceneKit.Label("lbl_dd_chapter", panelFilters);
 		filters.chapterDD = SceneKit.Control<Dropdown>("chapterDD", panelFilters);
-		Text lblTheme = Label("lbl_dd_theme", panelFilters);
+		Text lblTheme = SceneKit.Label("lbl_dd_theme", panelFilters);
 		filters.themeDD = SceneKit.Control<Dropdown>("themeDD", panelFilters);
 
 		// the map: a scroll view whose content is the map image (the map's size in points), with
@@ -52,19 +52,19 @@ public static class GeocachingScene
 
 		GameObject timeout = SceneKit.Obj("timeoutPanel", mapObj);
 		map.timeoutPanel = timeout;
-		Btn("btnRetry", timeout, "Retry", map, "onClick_Retry");
+		SceneKit.Button("btnRetry", timeout, "Retry", map, "onClick_Retry");
 
 		// go to an address (under the map, which it moves) and home
 		GameObject gotoObj = SceneKit.Obj("GotoAddress", mapObj, typeof(GotoAddress));
 		GotoAddress gotoAddr = gotoObj.GetComponent<GotoAddress>();
-		Btn("btnGoto", gotoObj, "Go to address", gotoAddr, "openPanel");
-		gotoAddr.btnHome = Btn("btnHome", gotoObj, "Home", gotoAddr, "onClick_btnHome");
+		SceneKit.Button("btnGoto", gotoObj, "Go to address", gotoAddr, "openPanel");
+		gotoAddr.btnHome = SceneKit.Button("btnHome", gotoObj, "Home", gotoAddr, "onClick_btnHome");
 		gotoAddr.panelGoto = SceneKit.Obj("panelGoto", gotoObj);
 		gotoAddr.inputAddr = SceneKit.Control<InputField>("inputAddr", gotoAddr.panelGoto);
 		SceneKit.On(gotoAddr.inputAddr.onValueChanged, gotoAddr, "onValueChanged_Address");
 		SceneKit.On(gotoAddr.inputAddr.onEndEdit, gotoAddr, "onEndEdit_Address");
-		Btn("btnSearch", gotoAddr.panelGoto, "Search", gotoAddr, "onClick_btnSearch");
-		Btn("btnCloseGoto", gotoAddr.panelGoto, "Close", gotoAddr, "closePanel");
+		SceneKit.Button("btnSearch", gotoAddr.panelGoto, "Search", gotoAddr, "onClick_btnSearch");
+		SceneKit.Button("btnCloseGoto", gotoAddr.panelGoto, "Close", gotoAddr, "closePanel");
 		Button destino = SceneKit.Control<Button>("Destino", gotoAddr.panelGoto);
 		Destino d = destino.gameObject.AddComponent<Destino>();
 		d.button = destino;
@@ -73,9 +73,9 @@ public static class GeocachingScene
 
 		// the map's buttons
 		GameObject bar = SceneKit.Obj("panelButtons", canvas);
-		Btn("btnBack", bar, "Back", maps, "onClick_btnBack");
-		Btn("btnZoomIn", bar, "+", zoom, "stepIn");
-		Btn("btnZoomOut", bar, "-", zoom, "stepOut");
+		SceneKit.Button("btnBack", bar, "Back", maps, "onClick_btnBack");
+		SceneKit.Button("btnZoomIn", bar, "+", zoom, "stepIn");
+		SceneKit.Button("btnZoomOut", bar, "-", zoom, "stepOut");
 		Button btnCalibrate = SceneKit.Control<Button>("btn_calibrar", bar);
 		Button btnOffline = SceneKit.Control<Button>("btnOfflineMap", bar);
 		btnOffline.GetComponentInChildren<Text>().text = "Save map offline";
@@ -84,10 +84,10 @@ public static class GeocachingScene
 		GameObject calibObj = SceneKit.Obj("CalibrarRadius", canvas, typeof(CalibrarRadius));
 		CalibrarRadius calib = calibObj.GetComponent<CalibrarRadius>();
 		calib.person = person;
-		Text lblRadius = Label("lbl_radius", calibObj);
+		Text lblRadius = SceneKit.Label("lbl_radius", calibObj);
 		calib.radiusDD = SceneKit.Control<Dropdown>("radiusDD", calibObj);
 		SceneKit.On(calib.radiusDD.onValueChanged, calib, "onDropdownChanged_radius");
-		Btn("btnCloseRadius", calibObj, "OK", calib, "closePanel");
+		SceneKit.Button("btnCloseRadius", calibObj, "OK", calib, "closePanel");
 		SceneKit.Click(btnCalibrate, calib, "OnClick_btn_calibrar");
 
 		// save the map offline: the blocker holds the save panel and the progress panel
@@ -101,11 +101,11 @@ public static class GeocachingScene
 		offline.extraZoomDepth.options.Add(new Dropdown.OptionData("1"));
 		offline.extraZoomDepth.options.Add(new Dropdown.OptionData("2"));
 		offline.extraZoomDepth.captionText.text = "0";
-		Btn("btnSaveMap", offline.saveMapPanel, "Save", offline, "onClick_Save");
-		Btn("btnCloseSaveMap", offline.saveMapPanel, "Close", offline, "onClick_closePanel");
+		SceneKit.Button("btnSaveMap", offline.saveMapPanel, "Save", offline, "onClick_Save");
+		SceneKit.Button("btnCloseSaveMap", offline.saveMapPanel, "Close", offline, "onClick_closePanel");
 		GameObject progress = SceneKit.Obj("progressPanel", offline.blockerPanel, typeof(progress_Indicator));
 		offline.progressScript = progress.GetComponent<progress_Indicator>();
-		Btn("btnCancelSaveMap", progress, "Cancel", offline, "onClick_Cancel");
+		SceneKit.Button("btnCancelSaveMap", progress, "Cancel", offline, "onClick_Cancel");
 		progress.SetActive(false);
 		SceneKit.Click(btnOffline, offline, "onClick_openPanel");
 
@@ -125,19 +125,6 @@ public static class GeocachingScene
 		lang.lbl_InputPlaceholderEndereco = (Text)gotoAddr.inputAddr.placeholder;
 	}
 
-	static Button Btn(string name, GameObject parent, string label, UnityEngine.Object target, string method)
-	{
-		Button button = SceneKit.Control<Button>(name, parent);
-		button.GetComponentInChildren<Text>().text = label;
-		SceneKit.Click(button, target, method);
-		return button;
-	}
-
-	static Text Label(string name, GameObject parent)
-	{
-		return SceneKit.Obj(name, parent, typeof(Text)).GetComponent<Text>();
-	}
-
 	// A worksheet on the map: its circle and marker, the label with the name and the button that
 	// opens its questions, the average stars, the comments (WorksheetRate) and the blocker that
 	// closes them.
@@ -153,8 +140,8 @@ public static class GeocachingScene
 		circle.markerImage = SceneKit.Obj("markerImage", go, typeof(Image)).GetComponent<Image>();
 
 		circle.fichaLabel = SceneKit.Obj("fichaLabel", go, typeof(Image));
-		Label("fichaText", circle.fichaLabel);
-		circle.btn_openQuestions = Btn("btn_openQuestions", circle.fichaLabel, "Open worksheet", circle, "onClick_openQuestions");
+		SceneKit.Label("fichaText", circle.fichaLabel);
+		circle.btn_openQuestions = SceneKit.Button("btn_openQuestions", circle.fichaLabel, "Open worksheet", circle, "onClick_openQuestions");
 		// the label stays active (Awake looks its Text up); its button works once the worksheet is
 		// activated (updateColider enables it)
 		circle.btn_openQuestions.enabled = false;
@@ -168,11 +155,11 @@ public static class GeocachingScene
 		rate.SbarComment = SceneKit.Obj("SbarComment", rate.viewComments, typeof(ScrollRect)).GetComponent<ScrollRect>();
 		rate.sViewComment_content = SceneKit.Obj("sViewComment_content", rate.SbarComment.gameObject);
 		rate.SbarComment.content = (RectTransform)rate.sViewComment_content.transform;
-		rate.btnOldMsgs = Btn("btnOldMsgs", rate.sViewComment_content, "Older comments", rate, "onClick_btn_msgsGetMore");
+		rate.btnOldMsgs = SceneKit.Button("btnOldMsgs", rate.sViewComment_content, "Older comments", rate, "onClick_btn_msgsGetMore");
 		circle.userComment.SetActive(false);
 		rate.commentPrefab = CommentPrefab();
 
-		Button blocker = Btn("blocker", go, "Close", circle, "onClick_blocker");
+		Button blocker = SceneKit.Button("blocker", go, "Close", circle, "onClick_blocker");
 		SceneKit.Click(blocker, rate, "onClick_destroyComments");
 		circle.blocker = blocker.gameObject;
 		return go;
@@ -184,9 +171,9 @@ public static class GeocachingScene
 	{
 		GameObject go = Engine.Prefab("Comment");
 		Stars(SceneKit.Obj("stars", go));
-		Label("comment", go);
-		Label("nickname", go);
-		Label("date", go);
+		SceneKit.Label("comment", go);
+		SceneKit.Label("nickname", go);
+		SceneKit.Label("date", go);
 		return go;
 	}
 

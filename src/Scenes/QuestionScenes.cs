@@ -24,11 +24,11 @@ public static class QuestionScenes
 		pq.btn_viewPDF = Btn("btn_viewPDF", root, pq, "onClick_viewPDF");
 		GameObject info = SceneKit.Obj("panel_worksheetInfo", root);
 		pq.panel_worksheetInfo = info;
-		pq.lbl_year = Txt("lbl_year", info);
-		pq.lbl_chapter = Txt("lbl_chapter", info);
-		pq.lbl_theme = Txt("lbl_theme", info);
-		pq.lbl_level = Txt("lbl_level", info);
-		pq.emptyWS_Msg = Txt("emptyWS_Msg", root);
+		pq.lbl_year = SceneKit.Label("lbl_year", info);
+		pq.lbl_chapter = SceneKit.Label("lbl_chapter", info);
+		pq.lbl_theme = SceneKit.Label("lbl_theme", info);
+		pq.lbl_level = SceneKit.Label("lbl_level", info);
+		pq.emptyWS_Msg = SceneKit.Label("emptyWS_Msg", root);
 		pq.emptyWS_Msg.gameObject.SetActive(false);
 
 		// navigation strips
@@ -49,7 +49,7 @@ public static class QuestionScenes
 		pq.leftPDFViewer = Pdf("panel_leftPDF", "leftPDFViewer", root);
 		Btn("btn_expandPDF", pq.leftPDFViewer.transform.parent.gameObject, pq, "ExpandPDF");
 		pq.textResponseScroll = SceneKit.Obj("textResponseScroll", root, typeof(ScrollRect));
-		pq.textResponse = Txt("textResponse", pq.textResponseScroll);
+		pq.textResponse = SceneKit.Label("textResponse", pq.textResponseScroll);
 		Btn("btn_expandText", pq.textResponseScroll, pq, "ExpandText");
 		pq.AudioPlayer = AudioPlayer(root, root.GetComponent<AudioController>());
 
@@ -74,7 +74,7 @@ public static class QuestionScenes
 		{
 			Button option = Btn("btn" + letter, pq.panel_mulChoice, null, null);
 			SceneKit.Click(option, pq, "onClick_btn_mulChoiceOp", option);
-			Label(option).text = letter;
+			SceneKit.Caption(option).text = letter;
 		}
 		pq.panel_true_false = SceneKit.Obj("panel_true_false", root);
 		foreach (string letter in new[] { "V", "F" })
@@ -83,24 +83,24 @@ public static class QuestionScenes
 			SceneKit.Click(option, pq, "onClick_btn_mulChoiceOp", option);
 		}
 		pq.img_chosenOption = SceneKit.Obj("img_chosenOption", root, typeof(RawImage)).GetComponent<RawImage>();
-		Txt("Text", pq.img_chosenOption.gameObject);
+		SceneKit.Label("Text", pq.img_chosenOption.gameObject);
 
 		// points: the input, the submit (also of a chosen option), the empty-points warning
 		pq.inputField_points = SceneKit.Control<InputField>("inputField_points", root);
 		SceneKit.On(pq.inputField_points.onValueChanged, pq, "onValueChanged_inputFieldPoints");
 		pq.btn_submit_points_mulchoice = Btn("btn_submit_points_mulchoice", root, pq, "onClick_btn_submitPoints");
 		pq.panelWarningPoints = SceneKit.Obj("panelWarningPoints", root);
-		Text warningPoints = Txt("txt_pointsConfirmation", pq.panelWarningPoints);
+		Text warningPoints = SceneKit.Label("txt_pointsConfirmation", pq.panelWarningPoints);
 		Btn("btn_confirmPoints", pq.panelWarningPoints, pq, "onClick_btn_confirmPoints");
 		Btn("btn_cancelPoints", pq.panelWarningPoints, pq, "onClick_btn_cancelPoints");
 
 		// self and peer evaluation shown for an answered sub-question
 		pq.panelAssessment = SceneKit.Obj("panelAssessment", root);
-		Text autoTitle = Txt("txt_auto_eval_title", pq.panelAssessment);
+		Text autoTitle = SceneKit.Label("txt_auto_eval_title", pq.panelAssessment);
 		pq.inputField_self_points = SceneKit.Control<InputField>("inputField_self_points", pq.panelAssessment);
 		SceneKit.On(pq.inputField_self_points.onValueChanged, pq, "onValueChange_InputFieldPointsSelf");
 		pq.panelPeerAssessment = SceneKit.Obj("panelPeerAssessment", root);
-		Text peerTitle = Txt("txt_peer_eval_title", pq.panelPeerAssessment);
+		Text peerTitle = SceneKit.Label("txt_peer_eval_title", pq.panelPeerAssessment);
 		pq.inputField_peer_points = SceneKit.Control<InputField>("inputField_peer_points", pq.panelPeerAssessment);
 		pq.inputField_peer_points.gameObject.AddComponent<Image>();
 		pq.inputField_peer_points.targetGraphic = pq.inputField_peer_points.GetComponent<Image>();
@@ -109,25 +109,25 @@ public static class QuestionScenes
 
 		// written answer
 		pq.panel_writeAnswer = SceneKit.Obj("panel_writeAnswer", root);
-		pq.labelTitle_writeAnswer = Txt("labelTitle_writeAnswer", pq.panel_writeAnswer);
+		pq.labelTitle_writeAnswer = SceneKit.Label("labelTitle_writeAnswer", pq.panel_writeAnswer);
 		pq.IF_writeAnswer = SceneKit.Control<InputField>("IF_writeAnswer", pq.panel_writeAnswer);
 		pq.labelPlaceHolder_writeAnswer = (Text)pq.IF_writeAnswer.placeholder;
 		pq.btn_submitWriteAnswer = Btn("btn_submitWriteAnswer", pq.panel_writeAnswer, pq, "onClick_submitWriteAnswer");
-		pq.labelButtonSubmit_writeAnswer = Label(pq.btn_submitWriteAnswer);
+		pq.labelButtonSubmit_writeAnswer = SceneKit.Caption(pq.btn_submitWriteAnswer);
 		Btn("btn_closeWriteAnswer", pq.panel_writeAnswer, pq, "onClick_closeWriteAnswer");
 
 		// file answer: the file selector, whose OK button is the submit
 		pq.panelUploadAnswer = SceneKit.Obj("panelUploadAnswer", root);
-		pq.lbl_PanelTitle = Txt("lbl_PanelTitle", pq.panelUploadAnswer);
+		pq.lbl_PanelTitle = SceneKit.Label("lbl_PanelTitle", pq.panelUploadAnswer);
 		GameObject selectorObj = SceneKit.Obj("uploadFileSelector", pq.panelUploadAnswer, typeof(fileSelector));
 		fileSelector selector = selectorObj.GetComponent<fileSelector>();
 		pq.uploadFileSelector = selector;
 		selector.cenaObj = root;
 		selector.extensions.Add(new SFB.ExtensionFilter("PDF", "pdf"));
-		selector.text_label = Txt("text_label", selectorObj);
+		selector.text_label = SceneKit.Label("text_label", selectorObj);
 		selector.filePath = SceneKit.Control<InputField>("filePath", selectorObj);
 		selector.enterPathText = (Text)selector.filePath.placeholder;
-		selector.openButtonText = Label(Btn("btn_selectFile", selectorObj, selector, "onClick_Select"));
+		selector.openButtonText = SceneKit.Caption(Btn("btn_selectFile", selectorObj, selector, "onClick_Select"));
 		pq.btn_submitUpload = Btn("btn_submitUpload", selectorObj, pq, "onClick_SubmitUploadAnswer");
 		selector.OK = pq.btn_submitUpload;
 		selector.OK.gameObject.SetActive(false);
@@ -142,7 +142,7 @@ public static class QuestionScenes
 		pq.panel_videoPlayer = SceneKit.Obj("panel_videoPlayer", root, typeof(VideoController), typeof(rotationQuadWatchVideo));
 		VideoController video = pq.panel_videoPlayer.GetComponent<VideoController>();
 		video.videoScreen = SceneKit.Obj("QuadWatchVideo", pq.panel_videoPlayer, typeof(RawImage)).GetComponent<RawImage>();
-		video._timeText = Txt("_timeText", pq.panel_videoPlayer);
+		video._timeText = SceneKit.Label("_timeText", pq.panel_videoPlayer);
 		Btn("btn_playVideo", pq.panel_videoPlayer, video, "OnPlayClick");
 		Btn("btn_closeVideo", pq.panel_videoPlayer, video, "close");
 		pq.panel_videoPlayer.SetActive(false);
@@ -157,7 +157,7 @@ public static class QuestionScenes
 		Btn("btn_shrinkInstruction", pq.scrollView_img_Big_side, pq, "ShrinkInstruction");
 		pq.scrollView_img_Big_side.SetActive(false);
 		pq.BigTextResponseScroll = SceneKit.Obj("BigTextResponseScroll", root, typeof(ScrollRect));
-		pq.BigTextResponse = Txt("BigTextResponse", pq.BigTextResponseScroll);
+		pq.BigTextResponse = SceneKit.Label("BigTextResponse", pq.BigTextResponseScroll);
 		Btn("btn_shrinkText", pq.BigTextResponseScroll, pq, "ShrinkText");
 		pq.BigTextResponseScroll.SetActive(false);
 		GameObject bigPdf = SceneKit.Obj("panel_BigPDF", root);
@@ -176,7 +176,7 @@ public static class QuestionScenes
 		rateWorksheet rate = root.GetComponent<rateWorksheet>();
 		rate.panel_rateStars = SceneKit.Obj("panel_rateStars", root);
 		GameObject frame = SceneKit.Obj("rate_frame", rate.panel_rateStars);
-		Text rateTitle = Txt("txt_rate_worksheet", frame);
+		Text rateTitle = SceneKit.Label("txt_rate_worksheet", frame);
 		InputField comment = SceneKit.Control<InputField>("inputField_comment", frame);
 		rate.inputFieldStars = comment.textComponent;
 		GameObject stars = SceneKit.Obj("stars", frame);
@@ -186,7 +186,7 @@ public static class QuestionScenes
 			star.GetComponent<rateStars>().backgroundStars = stars;
 		}
 		Button submitStars = Btn("btn_submitStars", frame, rate, "onClickSubmitStars");
-		rate.txt_warningStars = Txt("txt_warningStars", frame).gameObject;
+		rate.txt_warningStars = SceneKit.Label("txt_warningStars", frame).gameObject;
 		rate.txt_warningStars.SetActive(false);
 		rate.panel_rateStars.SetActive(false);
 
@@ -196,12 +196,12 @@ public static class QuestionScenes
 		pq.btnChat = talk.btnChat;
 
 		// the upload progress, the message panel, the no-connection blocker, the spinner
-		pq.uploadProgressPanel = Progress("uploadProgressPanel", root);
+		pq.uploadProgressPanel = SceneKit.Progress("uploadProgressPanel", root).gameObject;
 		pq.confirmScript = Confirmation(root);
 		selector.msgScript = pq.confirmScript;
 		internetConnection net = root.GetComponent<internetConnection>();
 		net.blocker_connectionError = SceneKit.Obj("blocker_connectionError", root, typeof(Image));
-		Text blockerText = Txt("txt_connectionError", net.blocker_connectionError);
+		Text blockerText = SceneKit.Label("txt_connectionError", net.blocker_connectionError);
 		Btn("btn_retryConnection", net.blocker_connectionError, net, "onClick_btn_blocker_connectionError");
 		net.blocker_connectionError.SetActive(false);
 		SceneKit.Loading(root);
@@ -212,24 +212,24 @@ public static class QuestionScenes
 		// language: only the labels this scene has are set, the rest stay empty as in the scene file.
 		language lang = root.GetComponent<language>();
 		lang.blocker_connectionError = blockerText;
-		lang.txt_btn_sendChat = Label(talk.btnSendChat);
+		lang.txt_btn_sendChat = SceneKit.Caption(talk.btnSendChat);
 		lang.txt_inputField_message = (Text)talk.InputFieldMessage.placeholder;
-		lang.txt_btn_oldMsg = Label(talk.btnOldMsgs);
+		lang.txt_btn_oldMsg = SceneKit.Caption(talk.btnOldMsgs);
 		lang.dropdownChat = talk.DropdownChat;
-		lang.txtPicture = Label(pq.btn_camera_show);
-		lang.txt_conciseVideo = Label(pq.btn_conciseVideo);
-		lang.txt_detailedVideo = Label(pq.btn_detailedVideo);
-		lang.txt_submit_pointsAndMulchoice = Label(pq.btn_submit_points_mulchoice);
+		lang.txtPicture = SceneKit.Caption(pq.btn_camera_show);
+		lang.txt_conciseVideo = SceneKit.Caption(pq.btn_conciseVideo);
+		lang.txt_detailedVideo = SceneKit.Caption(pq.btn_detailedVideo);
+		lang.txt_submit_pointsAndMulchoice = SceneKit.Caption(pq.btn_submit_points_mulchoice);
 		lang.txt_inputField_points = (Text)pq.inputField_points.placeholder;
 		lang.txt_emptyWS_Msg = pq.emptyWS_Msg;
 		lang.txt_questionTitle_nav_panel = pq.navSelectQuestion.title;
 		lang.txt_alineaTitle_nav_panel = pq.navSelectAlinea.title;
-		lang.txt_btn_true = Label(SceneKit.Find("btnV", root).GetComponent<Button>());
-		lang.txt_btn_false = Label(SceneKit.Find("btnF", root).GetComponent<Button>());
+		lang.txt_btn_true = SceneKit.Caption(SceneKit.Find("btnV", root).GetComponent<Button>());
+		lang.txt_btn_false = SceneKit.Caption(SceneKit.Find("btnF", root).GetComponent<Button>());
 		lang.txt_pointsConfirmation = warningPoints;
 		lang.txt_rate_worksheet = rateTitle;
 		lang.txt_enter_comment = (Text)comment.placeholder;
-		lang.txt_btn_submit_rate_worksheet = Label(submitStars);
+		lang.txt_btn_submit_rate_worksheet = SceneKit.Caption(submitStars);
 		lang.txt_warningStars = rate.txt_warningStars.GetComponent<Text>();
 		lang.txt_auto_eval_title = autoTitle;
 		lang.txt_peer_eval_title = peerTitle;
@@ -270,7 +270,7 @@ public static class QuestionScenes
 	{
 		GameObject root = SceneKit.Obj("Canvas", null, typeof(Canvas), typeof(appConstants), typeof(global::VoiceRecorder));
 		global::VoiceRecorder rec = root.GetComponent<global::VoiceRecorder>();
-		rec.txtStatus = Txt("txtStatus", root);
+		rec.txtStatus = SceneKit.Label("txtStatus", root);
 		rec.btnRecord = Btn("btnRecord", root, rec, "startRecording");
 		rec.btnStop = Btn("btnStop", root, rec, "stop");
 		rec.btnSend = Btn("btnSend", root, rec, "send");
@@ -307,28 +307,13 @@ public static class QuestionScenes
 		}
 	}
 
+	// A button captioned with its name, its Image (added after it) the target graphic.
 	static Button Btn(string name, GameObject parent, UnityEngine.Object target, string method, object argument = null)
 	{
-		Button button = SceneKit.Control<Button>(name, parent);
+		Button button = SceneKit.Button(name, parent, null, target, method, argument);
 		button.gameObject.AddComponent<Image>();
 		button.targetGraphic = button.GetComponent<Image>();
-		if (target != null)
-		{
-			SceneKit.Click(button, target, method, argument);
-		}
 		return button;
-	}
-
-	static Text Label(Button button)
-	{
-		return button.transform.Find("Text").GetComponent<Text>();
-	}
-
-	static Text Txt(string name, GameObject parent, string text = "")
-	{
-		Text t = SceneKit.Obj(name, parent, typeof(Text)).GetComponent<Text>();
-		t.text = text;
-		return t;
 	}
 
 	// A scroll view holding an image, zoomed by its ZoomView (the wheel, or the zoom buttons).
@@ -360,7 +345,7 @@ public static class QuestionScenes
 	{
 		GameObject go = SceneKit.Obj(name, parent, typeof(RectTransform), typeof(ScrollRect), typeof(NavSelector));
 		NavSelector nav = go.GetComponent<NavSelector>();
-		nav.title = Txt("title", go);
+		nav.title = SceneKit.Label("title", go);
 		nav.btnPrev = Btn("btnPrev", go, nav, "onClickPrev");
 		GameObject content = SceneKit.Obj("content", go, typeof(RectTransform));
 		nav.btnNext = Btn("btnNext", go, nav, "onClickNext");
@@ -381,10 +366,10 @@ public static class QuestionScenes
 		button.targetGraphic = slot.GetComponent<Image>();
 		NavItem item = slot.AddComponent<NavItem>();
 		item.button = button;
-		item.txtIndex = Txt("txtIndex", slot);
+		item.txtIndex = SceneKit.Label("txtIndex", slot);
 		item.foto = SceneKit.Obj("foto", slot, typeof(RawImage)).GetComponent<RawImage>();
 		item.checkMark = SceneKit.Obj("checkMark", slot, typeof(Image));
-		Txt("tick", item.checkMark, "answered");
+		SceneKit.Label("tick", item.checkMark, "answered");
 		item.selectedMask = SceneKit.Obj("selectedMask", slot, typeof(Image));
 		return slot;
 	}
@@ -394,8 +379,8 @@ public static class QuestionScenes
 	{
 		GameObject player = SceneKit.Obj("AudioPlayer", root);
 		audio.playbut = Btn("playbut", player, audio, "OnPlayClick");
-		audio._playButtonText = Label(audio.playbut);
-		audio._timeText = Txt("_timeText", player);
+		audio._playButtonText = SceneKit.Caption(audio.playbut);
+		audio._timeText = SceneKit.Label("_timeText", player);
 		audio.seek = SceneKit.Obj("seek", player, typeof(Slider), typeof(EventTrigger)).GetComponent<Slider>();
 		SceneKit.On(audio.seek.onValueChanged, audio, "OnPositionChanged");
 		EventTrigger trigger = audio.seek.GetComponent<EventTrigger>();
@@ -414,7 +399,7 @@ public static class QuestionScenes
 		SceneKit.On(audio._rate.onValueChanged, audio, "OnRateChanged");
 		Btn("btn_stopAudio", player, audio, "OnStopClick");
 		audio._snapshot = Btn("_snapshot", player, audio, "OnSnapshotClick");
-		audio._debug = Txt("_debug", player);
+		audio._debug = SceneKit.Label("_debug", player);
 		return player;
 	}
 
@@ -433,7 +418,7 @@ public static class QuestionScenes
 		SceneKit.Click(talk.btnChat, talk, "btnActiveOrDisable_PanelChat");
 		SceneKit.Click(talk.btnChat, talk, "BtnGetChat");
 		talk.PanelChat = SceneKit.Obj("PanelChat", root);
-		talk.txtChatInfo = Txt("txtChatInfo", talk.PanelChat);
+		talk.txtChatInfo = SceneKit.Label("txtChatInfo", talk.PanelChat);
 		talk.DropdownChat = SceneKit.Control<Dropdown>("DropdownChat", talk.PanelChat);
 		talk.DropdownChat.options.Add(new Dropdown.OptionData("PRIVATE"));
 		talk.DropdownChat.options.Add(new Dropdown.OptionData("TEACHER"));
@@ -462,26 +447,15 @@ public static class QuestionScenes
 	static GameObject ChatPrefab(string name, string textName)
 	{
 		GameObject prefab = Engine.Prefab(name);
-		Txt(textName, prefab);
+		SceneKit.Label(textName, prefab);
 		return prefab;
-	}
-
-	static GameObject Progress(string name, GameObject root)
-	{
-		GameObject panel = SceneKit.Obj(name, root, typeof(progress_Indicator));
-		progress_Indicator progress = panel.GetComponent<progress_Indicator>();
-		progress.title = Txt("title", panel);
-		progress.percento = Txt("percento", panel);
-		progress.barra = SceneKit.Obj("barra", panel, typeof(Scrollbar)).GetComponent<Scrollbar>();
-		panel.SetActive(false);
-		return panel;
 	}
 
 	static confirmation Confirmation(GameObject root)
 	{
 		GameObject panel = SceneKit.Obj("panel_confirmation", root, typeof(confirmation));
 		confirmation confirm = panel.GetComponent<confirmation>();
-		confirm.confirmMsg = Txt("confirmMsg", panel);
+		confirm.confirmMsg = SceneKit.Label("confirmMsg", panel);
 		confirm.btnConfirm = Btn("btnConfirm", panel, confirm, "closePanel");
 		confirm.btnCancel = Btn("btnCancel", panel, confirm, "closePanel");
 		panel.SetActive(false);

@@ -1,7 +1,8 @@
 // The scenes in code: what Unity keeps in the scene files, which cannot be written here.
 // SceneKit holds the scene table and the steps every scene shares: making objects and UI
-// controls with their default children, wiring a control to the handler it calls, and the
-// generic fill of the serialized fields that need no structure of their own.
+// controls with their default children (and the labels, buttons, inputs and panels the scene
+// files share), wiring a control to the handler it calls, and the generic fill of the
+// serialized fields that need no structure of their own.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -96,6 +97,70 @@ public static class SceneKit
 	public static void Click(Button button, UnityEngine.Object target, string method, object argument = null)
 	{
 		button.onClick.AddPersistentListener(target, method, argument);
+	}
+
+	// A label: a Text of that name showing the text.
+	public static Text Label(string name, GameObject parent, string text = "")
+	{
+		Text label = Obj(name, parent, typeof(Text)).GetComponent<Text>();
+		label.text = text;
+		return label;
+	}
+
+	// A button's caption: its child Text.
+	public static Text Caption(Button button)
+	{
+		return button.GetComponentInChildren<Text>(true);
+	}
+
+	// A button as Unity's menu makes it (with image, on an object that has its background Image
+	// first), with its caption (none keeps its name) and wired to the handler it calls (if any).
+	public static Button Button(string name, GameObject parent, string caption, UnityEngine.Object target, string method, object argument = null, bool image = false)
+	{
+		Button button = (Button)Control(typeof(Button), image ? Obj(name, parent, typeof(Image)) : Obj(name, parent));
+		if (caption != null)
+		{
+			Caption(button).text = caption;
+		}
+		if (target != null)
+		{
+			Click(button, target, method, argument);
+		}
+		return button;
+	}
+
+	// An input field with its placeholder's text.
+	public static InputField Input(string name, GameObject parent, string placeholder)
+	{
+		InputField input = Control<InputField>(name, parent);
+		((Text)input.placeholder).text = placeholder;
+		return input;
+	}
+
+	// The message panel with its confirm and cancel buttons (with their background images where
+	// buttonImages is set), hidden until a message.
+	public static confirmation Confirmation(GameObject parent, bool buttonImages = false)
+	{
+		GameObject go = Obj("confirmation", parent, typeof(Image), typeof(confirmation));
+		confirmation confirm = go.GetComponent<confirmation>();
+		confirm.confirmMsg = Label("confirmMsg", go);
+		confirm.btnConfirm = Button("btnConfirm", go, "OK", confirm, "closePanel", image: buttonImages);
+		confirm.btnCancel = Button("btnCancel", go, "Cancel", confirm, "closePanel", image: buttonImages);
+		go.SetActive(false);
+		return confirm;
+	}
+
+	// The progress panel of a download or upload (with image, on its background Image), hidden
+	// until one starts.
+	public static progress_Indicator Progress(string name, GameObject parent, bool image = false)
+	{
+		GameObject go = image ? Obj(name, parent, typeof(Image), typeof(progress_Indicator)) : Obj(name, parent, typeof(progress_Indicator));
+		progress_Indicator progress = go.GetComponent<progress_Indicator>();
+		progress.title = Label("title", go);
+		progress.percento = Label("percento", go);
+		progress.barra = Obj("barra", go, typeof(Scrollbar)).GetComponent<Scrollbar>();
+		go.SetActive(false);
+		return progress;
 	}
 
 	// The object every scene has with the LoadingEffect tag; its blocker is up while loading.

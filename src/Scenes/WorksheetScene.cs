@@ -19,96 +19,96 @@ public static class WorksheetScene
 		appColors colors = canvas.AddComponent<appColors>();
 		colors.background_bottom = SceneKit.Obj("background_bottom", canvas, typeof(RawImage)).GetComponent<RawImage>();
 		colors.background_top = SceneKit.Obj("background_top", canvas, typeof(RawImage)).GetComponent<RawImage>();
-		Text title = Label("txt_titleMilage", canvas, "MILAGE");
+		Text title = SceneKit.Label("txt_titleMilage", canvas, "MILAGE");
 
 		// The choice of year, chapter and theme, and the worksheets of the theme.
-		choose.txt_Choose_Theme_Level = Label("txt_Choose_Theme_Level", canvas, "Choose the theme and the level");
-		choose.YearText = Label("YearText", canvas, "Year");
+		choose.txt_Choose_Theme_Level = SceneKit.Label("txt_Choose_Theme_Level", canvas, "Choose the theme and the level");
+		choose.YearText = SceneKit.Label("YearText", canvas, "Year");
 		Dropdown years = SceneKit.Control<Dropdown>("years_dropdown", canvas);
-		choose.ChapterText = Label("ChapterText", canvas, "Chapter");
+		choose.ChapterText = SceneKit.Label("ChapterText", canvas, "Chapter");
 		Dropdown chapters = SceneKit.Control<Dropdown>("chapters_dropdown", canvas);
-		choose.ThemeText = Label("ThemeText", canvas, "Theme");
+		choose.ThemeText = SceneKit.Label("ThemeText", canvas, "Theme");
 		Dropdown themes = SceneKit.Control<Dropdown>("themes_dropdown", canvas);
-		choose.btn_fazerExercicios = Button("btn_fazerExercicios", canvas, "Do exercises", choose, "onClick_btn_fazerExercicios");
+		choose.btn_fazerExercicios = SceneKit.Button("btn_fazerExercicios", canvas, "Do exercises", choose, "onClick_btn_fazerExercicios", image: true);
 		SceneKit.Obj("imgTrue", choose.btn_fazerExercicios.gameObject, typeof(Image));
-		choose.btn_avaliarOutros = Button("btn_avaliarOutros", canvas, "Evaluate others", choose, "onClick_btn_avaliarOutros");
+		choose.btn_avaliarOutros = SceneKit.Button("btn_avaliarOutros", canvas, "Evaluate others", choose, "onClick_btn_avaliarOutros", image: true);
 		SceneKit.Obj("imgTrue", choose.btn_avaliarOutros.gameObject, typeof(Image));
-		choose.txtlabelPoints = Label("txtlabelPoints", canvas, "Points");
-		Label("lbltotalPoints", canvas, string.Empty);
-		choose.WorksheetText = Label("WorksheetText", canvas, "Worksheets");
+		choose.txtlabelPoints = SceneKit.Label("txtlabelPoints", canvas, "Points");
+		SceneKit.Label("lbltotalPoints", canvas, string.Empty);
+		choose.WorksheetText = SceneKit.Label("WorksheetText", canvas, "Worksheets");
 		GameObject worksheets = SceneKit.Obj("worksheets", canvas, typeof(ScrollRect));
 		choose.content_worksheet = SceneKit.Obj("content_worksheet", worksheets);
 		worksheets.GetComponent<ScrollRect>().content = choose.content_worksheet.GetComponent<RectTransform>();
 		choose.prefab_worksheet_lvl = WorksheetButton();
 
 		// The bottom bar.
-		offline.btnOfflineMode = Button("btnOfflineMode", canvas, "Offline mode", offline, "onClick_OfflineMode");
-		choose.btn_geocaching = Button("btn_geocaching", canvas, "Geocaching", choose, "onClick_btn_geocaching");
-		choose.btnRanking = Button("btnRanking", canvas, "Ranking", choose, "btnActiveOrDisable_PanelRanking");
+		offline.btnOfflineMode = SceneKit.Button("btnOfflineMode", canvas, "Offline mode", offline, "onClick_OfflineMode", image: true);
+		choose.btn_geocaching = SceneKit.Button("btn_geocaching", canvas, "Geocaching", choose, "onClick_btn_geocaching", image: true);
+		choose.btnRanking = SceneKit.Button("btnRanking", canvas, "Ranking", choose, "btnActiveOrDisable_PanelRanking", image: true);
 		SceneKit.Click(choose.btnRanking, choose, "add_competition");
 		SceneKit.Click(choose.btnRanking, choose, "call_classifications");
-		choose.btnChat = Button("btnChat", canvas, "Chat", chatScript, "destroyPanelChat");
+		choose.btnChat = SceneKit.Button("btnChat", canvas, "Chat", chatScript, "destroyPanelChat", image: true);
 		SceneKit.Click(choose.btnChat, chatScript, "btnActiveOrDisable_PanelChat");
 		SceneKit.Click(choose.btnChat, chatScript, "BtnGetChat");
-		choose.btnConfiguration = Button("btnConfiguration", canvas, "Settings", choose, "btnActiveOrDisable");
+		choose.btnConfiguration = SceneKit.Button("btnConfiguration", canvas, "Settings", choose, "btnActiveOrDisable", image: true);
 		toggleInfo help = Help(canvas);
 
 		// The configuration panel and the panels it opens.
 		GameObject config = Panel("PanelConfiguration", canvas);
 		choose.PanelConfiguration = config;
-		Button account = Button("btnAccount", config, "Edit the account", choose, "LoadSceneRegisto");
-		Button changePassword = Button("btnChangePassword", config, "Change the password", choose, "btnActiveOrDisable_PanelChangePassword");
-		Button joinSubject = Button("btnJoinSubject", config, "Join a subject", choose, "btnActiveOrDisable_panelSubject");
+		Button account = SceneKit.Button("btnAccount", config, "Edit the account", choose, "LoadSceneRegisto", image: true);
+		Button changePassword = SceneKit.Button("btnChangePassword", config, "Change the password", choose, "btnActiveOrDisable_PanelChangePassword", image: true);
+		Button joinSubject = SceneKit.Button("btnJoinSubject", config, "Join a subject", choose, "btnActiveOrDisable_panelSubject", image: true);
 		SceneKit.Click(joinSubject, choose, "get_Subject_onClick");
-		Button joinGroup = Button("btnJoinGroup", config, "Join a group", choose, "btnActiveOrDisable_panelGroup");
-		Button logout = Button("btnLogout", config, "Log out", choose, "logout");
-		Button quit = Button("btnQuit", config, "Exit", choose, "onClick_Exit");
+		Button joinGroup = SceneKit.Button("btnJoinGroup", config, "Join a group", choose, "btnActiveOrDisable_panelGroup", image: true);
+		Button logout = SceneKit.Button("btnLogout", config, "Log out", choose, "logout", image: true);
+		Button quit = SceneKit.Button("btnQuit", config, "Exit", choose, "onClick_Exit", image: true);
 
 		GameObject password = Panel("PanelChangePassword", config);
 		choose.PanelChangePassword = password;
-		choose.actualPassword = Input("actualPassword", password, "Current password");
-		choose.newPassword = Input("newPassword", password, "New password");
-		choose.repeatPassword = Input("repeatPassword", password, "Repeat the new password");
-		Button submitPassword = Button("btnSubmitNewPassword", password, "Change", choose, "SubmitNewPassword");
+		choose.actualPassword = SceneKit.Input("actualPassword", password, "Current password");
+		choose.newPassword = SceneKit.Input("newPassword", password, "New password");
+		choose.repeatPassword = SceneKit.Input("repeatPassword", password, "Repeat the new password");
+		Button submitPassword = SceneKit.Button("btnSubmitNewPassword", password, "Change", choose, "SubmitNewPassword", image: true);
 		choose.imgWarningAbout = SceneKit.Obj("imgWarningAbout", password, typeof(RawImage)).GetComponent<RawImage>();
-		choose.txtWarningAbout = Label("txtWarningAbout", choose.imgWarningAbout.gameObject, string.Empty);
+		choose.txtWarningAbout = SceneKit.Label("txtWarningAbout", choose.imgWarningAbout.gameObject, string.Empty);
 		choose.warningTrue = SceneKit.Obj("warningTrue", password, typeof(Image)).GetComponent<Image>();
 		choose.warningFalse = SceneKit.Obj("warningFalse", password, typeof(Image)).GetComponent<Image>();
-		choose.txtWarning = Label("txtWarning", password, string.Empty);
+		choose.txtWarning = SceneKit.Label("txtWarning", password, string.Empty);
 
 		GameObject subject = Panel("Panel_joinSubject", config);
 		choose.Panel_joinSubject = subject;
-		Text subjectTitle = Label("title_joinSubject", subject, "Subject");
+		Text subjectTitle = SceneKit.Label("title_joinSubject", subject, "Subject");
 		choose.Dropdown_subject = SceneKit.Control<Dropdown>("Dropdown_subject", subject);
 		SceneKit.On(choose.Dropdown_subject.onValueChanged, choose, "onChange_DropdownSubject");
-		Button addSubject = Button("btnAddSubject", subject, "Add", choose, "onClick_addSubject");
+		Button addSubject = SceneKit.Button("btnAddSubject", subject, "Add", choose, "onClick_addSubject", image: true);
 		Warning(subject, "Subject", out choose.imgWarningSubject, out choose.warningTrueSubject, out choose.warningFalseSubject, out choose.txtWarningSubject);
 
 		GameObject group = Panel("Panel_joinGroup", config);
 		choose.Panel_joinGroup = group;
-		Text groupLabel = Label("txt_iFieldGroup", group, "Group code");
-		choose.InputField_group = Input("InputField_group", group, "Group code");
+		Text groupLabel = SceneKit.Label("txt_iFieldGroup", group, "Group code");
+		choose.InputField_group = SceneKit.Input("InputField_group", group, "Group code");
 		SceneKit.On(choose.InputField_group.onValueChanged, choose, "onChange_InputField_group");
-		Button addGroup = Button("btnAddGroup", group, "Add", choose, "onClick_addGroup");
+		Button addGroup = SceneKit.Button("btnAddGroup", group, "Add", choose, "onClick_addGroup", image: true);
 		Warning(group, "Group", out choose.imgWarningGroup, out choose.warningTrueGroup, out choose.warningFalseGroup, out choose.txtWarningGroup);
 
 		// The rankings: school, country, world and the subject's competition.
 		GameObject ranking = Panel("PanelRanking", canvas);
 		choose.PanelRanking = ranking;
-		Text rankingTitle = Label("txt_ranking", ranking, "Ranking");
-		Text top = Label("txt_listScore_name", ranking, "Top");
+		Text rankingTitle = SceneKit.Label("txt_ranking", ranking, "Ranking");
+		Text top = SceneKit.Label("txt_listScore_name", ranking, "Top");
 		choose.DropdownClassifications = Dropdown("DropdownClassifications", ranking, "School", "Country", "World");
 		SceneKit.On(choose.DropdownClassifications.onValueChanged, choose, "panel_ranking");
-		Text rankPoints = Label("txt_rankPoints", ranking, "Points");
+		Text rankPoints = SceneKit.Label("txt_rankPoints", ranking, "Points");
 		GameObject rankingList = SceneKit.Obj("ranking", ranking, typeof(ScrollRect));
 		choose.content_ranking = SceneKit.Obj("content_ranking", rankingList);
 		rankingList.GetComponent<ScrollRect>().content = choose.content_ranking.GetComponent<RectTransform>();
-		Button("btnCloseRanking", ranking, "Close", choose, "btnActiveOrDisable_PanelRanking");
+		SceneKit.Button("btnCloseRanking", ranking, "Close", choose, "btnActiveOrDisable_PanelRanking", image: true);
 		choose.prefab_panel_jogador = RankingRow();
 
 		Chat(canvas, chatScript, years);
-		choose.confirmScript = offline.confirmScript = Confirmation(canvas);
-		offline.progressScript = Progress(canvas);
+		choose.confirmScript = offline.confirmScript = SceneKit.Confirmation(canvas, buttonImages: true);
+		offline.progressScript = SceneKit.Progress("progress", canvas, image: true);
 		SceneKit.Loading(canvas);
 		choose.OfflineScript = offline;
 		SceneKit.Fill(canvas, choose.prefab_worksheet_lvl, choose.prefab_panel_jogador, chatScript.prefabChatMsg, chatScript.prefabchatDate, chatScript.prefabchatNickname);
@@ -133,25 +133,25 @@ public static class WorksheetScene
 		lang.txt_chapter = choose.ChapterText;
 		lang.txt_theme = choose.ThemeText;
 		lang.txt_worksheet = choose.WorksheetText;
-		lang.txt_btn_fazerExercicios = Caption(choose.btn_fazerExercicios);
-		lang.txt_btn_avaliarOutros = Caption(choose.btn_avaliarOutros);
+		lang.txt_btn_fazerExercicios = SceneKit.Caption(choose.btn_fazerExercicios);
+		lang.txt_btn_avaliarOutros = SceneKit.Caption(choose.btn_avaliarOutros);
 		lang.txt_currentUser_points = choose.txtlabelPoints;
-		lang.txt_btn_geocaching = Caption(choose.btn_geocaching);
-		lang.txt_btnConta = Caption(account);
-		lang.txt_btnChangePassword = Caption(changePassword);
-		lang.txt_btn_joinSubject = Caption(joinSubject);
-		lang.txt_btn_join_group = Caption(joinGroup);
-		lang.txt_logout = Caption(logout);
-		lang.txt_quit = Caption(quit);
+		lang.txt_btn_geocaching = SceneKit.Caption(choose.btn_geocaching);
+		lang.txt_btnConta = SceneKit.Caption(account);
+		lang.txt_btnChangePassword = SceneKit.Caption(changePassword);
+		lang.txt_btn_joinSubject = SceneKit.Caption(joinSubject);
+		lang.txt_btn_join_group = SceneKit.Caption(joinGroup);
+		lang.txt_logout = SceneKit.Caption(logout);
+		lang.txt_quit = SceneKit.Caption(quit);
 		lang.txt_actualPassword = (Text)choose.actualPassword.placeholder;
 		lang.txt_newPassword = (Text)choose.newPassword.placeholder;
 		lang.txt_repeatPassword = (Text)choose.repeatPassword.placeholder;
-		lang.txt_btnSubmitNewPassword = Caption(submitPassword);
+		lang.txt_btnSubmitNewPassword = SceneKit.Caption(submitPassword);
 		lang.title_joinSubject = subjectTitle;
-		lang.txt_btn_addSubject = Caption(addSubject);
+		lang.txt_btn_addSubject = SceneKit.Caption(addSubject);
 		lang.txt_iFieldGroup = groupLabel;
 		lang.txt_pHolder_iFieldGroup = (Text)choose.InputField_group.placeholder;
-		lang.txt_btn_addGroup = Caption(addGroup);
+		lang.txt_btn_addGroup = SceneKit.Caption(addGroup);
 		lang.txt_ranking = rankingTitle;
 		lang.txt_listScore_name = top;
 		lang.txt_rankPoints = rankPoints;
@@ -166,9 +166,9 @@ public static class WorksheetScene
 		lang.txt_difficulty_geocache = help.lblGeoCacheAjuda;
 		lang.txt_difficulty_revision = help.lblRepeatAjuda;
 		lang.dropdownChat = chatScript.DropdownChat;
-		lang.txt_btn_sendChat = Caption(chatScript.btnSendChat);
+		lang.txt_btn_sendChat = SceneKit.Caption(chatScript.btnSendChat);
 		lang.txt_inputField_message = (Text)chatScript.InputFieldMessage.placeholder;
-		lang.txt_btn_oldMsg = Caption(chatScript.btnOldMsgs);
+		lang.txt_btn_oldMsg = SceneKit.Caption(chatScript.btnOldMsgs);
 	}
 
 	// The worksheet button: its label, the notice shown on hover over a blocked one (child 1) and
@@ -178,9 +178,9 @@ public static class WorksheetScene
 		GameObject go = Engine.Prefab("prefab_worksheet_lvl");
 		go.AddComponent<Image>();
 		go.AddComponent<Button>();
-		Label("Text", go, string.Empty);
+		SceneKit.Label("Text", go, string.Empty);
 		GameObject notice = SceneKit.Obj("info", go, typeof(Image));
-		Label("txt_blocked_geocaching", notice, "Blocked: find it on the geocaching map.");
+		SceneKit.Label("txt_blocked_geocaching", notice, "Blocked: find it on the geocaching map.");
 		notice.SetActive(false);
 		RawImage blocked = SceneKit.Obj("blocked", go, typeof(RawImage)).GetComponent<RawImage>();
 		blocked.texture = new Texture2D(16, 16);
@@ -192,9 +192,9 @@ public static class WorksheetScene
 	static GameObject RankingRow()
 	{
 		GameObject go = Engine.Prefab("prefab_panel_jogador");
-		Label("txtRank", go, string.Empty);
-		Label("txtNickName", go, string.Empty);
-		Label("txtPoints", go, string.Empty);
+		SceneKit.Label("txtRank", go, string.Empty);
+		SceneKit.Label("txtNickName", go, string.Empty);
+		SceneKit.Label("txtPoints", go, string.Empty);
 		return go;
 	}
 
@@ -204,21 +204,21 @@ public static class WorksheetScene
 	{
 		GameObject go = SceneKit.Obj("Help", canvas);
 		toggleInfo help = go.AddComponent<toggleInfo>();
-		Button("btnHelp", go, "Help", help, "OnClick_btn_trigger");
+		SceneKit.Button("btnHelp", go, "Help", help, "OnClick_btn_trigger", image: true);
 		help.panel_blocker = SceneKit.Obj("panel_blocker", go, typeof(Image), typeof(Button));
 		SceneKit.Click(help.panel_blocker.GetComponent<Button>(), help, "OnClick_btn_blocker");
 		GameObject panel = help.panel_ajuda = SceneKit.Obj("panel_ajuda", go, typeof(Image));
-		Label("txt_help_worksheet_levels", panel, "Worksheet levels");
-		Label("txt_difficulty_beginner", panel, "Beginner");
-		Label("txt_difficulty_intermediate", panel, "Intermediate");
-		Label("txt_difficulty_advanced", panel, "Advanced");
+		SceneKit.Label("txt_help_worksheet_levels", panel, "Worksheet levels");
+		SceneKit.Label("txt_difficulty_beginner", panel, "Beginner");
+		SceneKit.Label("txt_difficulty_intermediate", panel, "Intermediate");
+		SceneKit.Label("txt_difficulty_advanced", panel, "Advanced");
 		help.iconExamsAjuda = SceneKit.Obj("iconExamsAjuda", panel, typeof(Image)).GetComponent<Image>();
-		help.lblExamsAjuda = Label("lblExamsAjuda", panel, "Exams");
+		help.lblExamsAjuda = SceneKit.Label("lblExamsAjuda", panel, "Exams");
 		help.iconGeoCacheAjuda = SceneKit.Obj("iconGeoCacheAjuda", panel, typeof(Image));
-		help.lblGeoCacheAjuda = Label("lblGeoCacheAjuda", panel, "Geocaching");
+		help.lblGeoCacheAjuda = SceneKit.Label("lblGeoCacheAjuda", panel, "Geocaching");
 		help.iconRepeatAjuda = SceneKit.Obj("iconRepeatAjuda", panel, typeof(Image));
-		help.lblRepeatAjuda = Label("lblRepeatAjuda", panel, "Revision");
-		Label("txt_help_game_rules", panel, "Game rules");
+		help.lblRepeatAjuda = SceneKit.Label("lblRepeatAjuda", panel, "Revision");
+		SceneKit.Label("txt_help_game_rules", panel, "Game rules");
 		return help;
 	}
 
@@ -230,7 +230,7 @@ public static class WorksheetScene
 		GameObject panel = Panel("PanelChat", canvas);
 		script.PanelChat = panel;
 		script.Dropdown_year = years;
-		script.txtChatInfo = Label("txtChatInfo", panel, string.Empty);
+		script.txtChatInfo = SceneKit.Label("txtChatInfo", panel, string.Empty);
 		script.DropdownChat = Dropdown("DropdownChat", panel, "Teacher", "Group");
 		SceneKit.On(script.DropdownChat.onValueChanged, script, "destroyPanelChat");
 		SceneKit.On(script.DropdownChat.onValueChanged, script, "BtnGetChat");
@@ -240,45 +240,23 @@ public static class WorksheetScene
 		scroll.content = script.content_chat.GetComponent<RectTransform>();
 		scroll.verticalScrollbar = SceneKit.Obj("Scrollbar", view, typeof(Scrollbar)).GetComponent<Scrollbar>();
 		SceneKit.On(scroll.onValueChanged, script, "ScroolViewChatOnValueChange");
-		script.btnOldMsgs = Button("btnOldMsgs", script.content_chat, "Older messages", script, "MsgsGetMore");
+		script.btnOldMsgs = SceneKit.Button("btnOldMsgs", script.content_chat, "Older messages", script, "MsgsGetMore", image: true);
 		script.btnOldMsgs.gameObject.SetActive(false);
-		script.InputFieldMessage = Input("InputFieldMessage", panel, "Message");
+		script.InputFieldMessage = SceneKit.Input("InputFieldMessage", panel, "Message");
 		SceneKit.On(script.InputFieldMessage.onValueChanged, script, "onValueChange_inputFieldMessage");
-		script.btnSendChat = Button("btnSendChat", panel, "Send", script, "btn_sendMessage");
+		script.btnSendChat = SceneKit.Button("btnSendChat", panel, "Send", script, "btn_sendMessage", image: true);
 		script.btnSendChat.interactable = false;
-		Button close = Button("btnCloseChat", panel, "Close", script, "btnActiveOrDisable_PanelChat");
+		Button close = SceneKit.Button("btnCloseChat", panel, "Close", script, "btnActiveOrDisable_PanelChat", image: true);
 		SceneKit.Click(close, script, "CancelInvoke");
 		script.btnChat = Find<Button>(canvas, "btnChat");
 
 		script.prefabChatMsg = Engine.Prefab("prefabChatMsg");
 		script.prefabChatMsg.AddComponent<Image>();
-		Label("txtChatMsg", script.prefabChatMsg, string.Empty);
+		SceneKit.Label("txtChatMsg", script.prefabChatMsg, string.Empty);
 		script.prefabchatDate = Engine.Prefab("prefabchatDate");
-		Label("chatDate", script.prefabchatDate, string.Empty);
+		SceneKit.Label("chatDate", script.prefabchatDate, string.Empty);
 		script.prefabchatNickname = Engine.Prefab("prefabchatNickname");
-		Label("chatName", script.prefabchatNickname, string.Empty);
-	}
-
-	// The message panel with its confirm and cancel buttons, hidden until a message.
-	static confirmation Confirmation(GameObject canvas)
-	{
-		GameObject go = Panel("confirmation", canvas);
-		confirmation confirm = go.AddComponent<confirmation>();
-		confirm.confirmMsg = Label("confirmMsg", go, string.Empty);
-		confirm.btnConfirm = Button("btnConfirm", go, "OK", confirm, "closePanel");
-		confirm.btnCancel = Button("btnCancel", go, "Cancel", confirm, "closePanel");
-		return confirm;
-	}
-
-	// The progress panel of the offline download and upload, hidden until one starts.
-	static progress_Indicator Progress(GameObject canvas)
-	{
-		GameObject go = Panel("progress", canvas);
-		progress_Indicator progress = go.AddComponent<progress_Indicator>();
-		progress.title = Label("title", go, string.Empty);
-		progress.percento = Label("percento", go, string.Empty);
-		progress.barra = SceneKit.Obj("barra", go, typeof(Scrollbar)).GetComponent<Scrollbar>();
-		return progress;
+		SceneKit.Label("chatName", script.prefabchatNickname, string.Empty);
 	}
 
 	// A warning of the subject or group panel: its box, icons and text, hidden until a warning.
@@ -287,7 +265,7 @@ public static class WorksheetScene
 		box = SceneKit.Obj("imgWarning" + of, parent, typeof(RawImage)).GetComponent<RawImage>();
 		ok = SceneKit.Obj("warningTrue" + of, parent, typeof(Image)).GetComponent<Image>();
 		fail = SceneKit.Obj("warningFalse" + of, parent, typeof(Image)).GetComponent<Image>();
-		text = Label("txtWarning" + of, parent, string.Empty);
+		text = SceneKit.Label("txtWarning" + of, parent, string.Empty);
 		box.gameObject.SetActive(false);
 		ok.gameObject.SetActive(false);
 		fail.gameObject.SetActive(false);
@@ -300,34 +278,6 @@ public static class WorksheetScene
 		GameObject go = SceneKit.Obj(name, parent, typeof(Image));
 		go.SetActive(false);
 		return go;
-	}
-
-	static Text Label(string name, GameObject parent, string text)
-	{
-		Text label = SceneKit.Obj(name, parent, typeof(Text)).GetComponent<Text>();
-		label.text = text;
-		return label;
-	}
-
-	static Text Caption(Button button)
-	{
-		return button.GetComponentInChildren<Text>(true);
-	}
-
-	// A button with its background image and caption, wired to the handler it calls.
-	static Button Button(string name, GameObject parent, string caption, Object target, string method)
-	{
-		Button button = (Button)SceneKit.Control(typeof(Button), SceneKit.Obj(name, parent, typeof(Image)));
-		Caption(button).text = caption;
-		SceneKit.Click(button, target, method);
-		return button;
-	}
-
-	static InputField Input(string name, GameObject parent, string placeholder)
-	{
-		InputField input = SceneKit.Control<InputField>(name, parent);
-		((Text)input.placeholder).text = placeholder;
-		return input;
 	}
 
 	static Dropdown Dropdown(string name, GameObject parent, params string[] options)
