@@ -1,4 +1,4 @@
-// The scenes geocaching, built in code (see SceneKit).
+// The scene geocaching, built in code (see SceneKit).
 using System;
 using UnityEngine;
 using UnityEngine.UI;
