@@ -39,24 +39,16 @@ namespace UnityScript.Lang
 		public static void Update(IEnumerator e, object newValue) { }
 	}
 
-	// The scripts' shorthand Runtime.RuntimeServices (in files that use UnityScript.Lang): the string
-	// concatenation and coercion of Boo's runtime services.
+	// The scripts' shorthand Runtime.RuntimeServices (in files that use UnityScript.Lang): handed on
+	// to Boo's runtime services.
 	public static class Runtime
 	{
 		public static class RuntimeServices
 		{
-			public static string op_Addition(string lhs, string rhs) => lhs + rhs;
-			public static string op_Addition(string lhs, object rhs) => lhs + rhs;
-			public static string op_Addition(object lhs, string rhs) => lhs + rhs;
-			public static object Coerce(object value, Type toType)
-			{
-				if (value == null || toType.IsInstanceOfType(value)) return value;
-				foreach (Type t in new[] { toType, value.GetType() })
-					foreach (System.Reflection.MethodInfo m in t.GetMethods())
-						if ((m.Name == "op_Implicit" || m.Name == "op_Explicit") && m.ReturnType == toType && m.GetParameters()[0].ParameterType.IsInstanceOfType(value))
-							return m.Invoke(null, new[] { value });
-				return Convert.ChangeType(value, toType, CultureInfo.InvariantCulture);
-			}
+			public static string op_Addition(string lhs, string rhs) => Boo.Lang.Runtime.RuntimeServices.op_Addition(lhs, rhs);
+			public static string op_Addition(string lhs, object rhs) => Boo.Lang.Runtime.RuntimeServices.op_Addition(lhs, rhs);
+			public static string op_Addition(object lhs, string rhs) => Boo.Lang.Runtime.RuntimeServices.op_Addition(lhs, rhs);
+			public static object Coerce(object value, Type toType) => Boo.Lang.Runtime.RuntimeServices.Coerce(value, toType);
 		}
 	}
 }
