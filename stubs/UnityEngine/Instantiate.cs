@@ -77,7 +77,7 @@ namespace UnityEngine
 			for (Type k = type; k != null && !engineBases.Contains(k); k = k.BaseType)
 				foreach (FieldInfo f in k.GetFields(Fields))
 				{
-					if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
+					if (f.IsDefined(typeof(NonSerializedAttribute), false) || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
 					object v = f.GetValue(from);
 					if (v != null && !(v is Object) && !f.FieldType.IsValueType && !(v is string) && !Copyable(v)) continue;
 					f.SetValue(to, Copy(v, map));
