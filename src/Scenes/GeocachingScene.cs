@@ -12,7 +12,7 @@ public static class GeocachingScene
 		GameObject canvas = SceneKit.Obj("Canvas", null, typeof(Canvas));
 
 		// the controller: appConstants, filtros (which adds its refresh_data) and static_maps_control;
-		// language joins after the fill, with only the labels of this scene
+		// language joins at the end, with only the labels of this scene
 		GameObject control = SceneKit.Obj("GameController", canvas, typeof(appConstants), typeof(filtros), typeof(static_maps_control));
 		control.tag = "GameController";
 		filtros filters = control.GetComponent<filtros>();

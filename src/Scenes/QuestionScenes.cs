@@ -1,7 +1,4 @@
 // The scenes play_questions, camera and VoiceRecorder, built in code (see SceneKit).
-using System;
-using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
@@ -234,9 +231,7 @@ public static class QuestionScenes
 		lang.txt_auto_eval_title = autoTitle;
 		lang.txt_peer_eval_title = peerTitle;
 
-		// the PDF viewers' supplier is set by play_questions at its start
-		MonoBehaviour[] empty = { lang, pq.leftPDFViewer, pq.centerPDFViewer, pq.rightPDFViewer, pq.BigPDFViewer, pq.linkPDFViewer };
-		KeepEmpty(empty, () => SceneKit.Fill(root, slot, talk.prefabChatMsg, talk.prefabchatDate, talk.prefabchatNickname));
+		SceneKit.Fill(root, slot, talk.prefabChatMsg, talk.prefabchatDate, talk.prefabchatNickname);
 	}
 
 	// camera: one photo, or several into the photo strip, then back to play_questions.
@@ -275,37 +270,12 @@ public static class QuestionScenes
 		rec.btnStop = Btn("btnStop", root, rec, "stop");
 		rec.btnSend = Btn("btnSend", root, rec, "send");
 		rec.btnCancel = Btn("btnCancel", root, rec, "cancel");
-		KeepEmpty(new MonoBehaviour[] { root.AddComponent<language>() }, () => SceneKit.Fill(root));
+		root.AddComponent<language>();
+		SceneKit.Fill(root);
 	}
 
 
 	// ---- helpers
-
-	// Runs the fill while the scripts' empty object fields are held, so that they stay empty, as in
-	// the scene file: the labels of other scenes (language), what a script sets itself.
-	static void KeepEmpty(MonoBehaviour[] scripts, Action fill)
-	{
-		GameObject held = Engine.Prefab("held");
-		held.AddComponent<Text>();
-		held.AddComponent<Dropdown>();
-		List<KeyValuePair<MonoBehaviour, FieldInfo>> empty = new List<KeyValuePair<MonoBehaviour, FieldInfo>>();
-		foreach (MonoBehaviour script in scripts)
-		{
-			foreach (FieldInfo f in script.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
-			{
-				if (typeof(Component).IsAssignableFrom(f.FieldType) && (UnityEngine.Object)f.GetValue(script) == null)
-				{
-					f.SetValue(script, held.GetComponent(f.FieldType));
-					empty.Add(new KeyValuePair<MonoBehaviour, FieldInfo>(script, f));
-				}
-			}
-		}
-		fill();
-		foreach (KeyValuePair<MonoBehaviour, FieldInfo> e in empty)
-		{
-			e.Value.SetValue(e.Key, null);
-		}
-	}
 
 	// A button captioned with its name, its Image (added after it) the target graphic.
 	static Button Btn(string name, GameObject parent, UnityEngine.Object target, string method, object argument = null)

@@ -175,7 +175,10 @@ public static class SceneKit
 
 	// The generic fill: a null GameObject or Component field of a script gets the object of that
 	// name (in the script's own tree first, then anywhere under the roots), or else a new child
-	// of that name with that component. Scripts made that way are filled in their turn.
+	// of that name with that component. Scripts made that way are filled in their turn. Left
+	// empty, as in the scene files: a field of no particular kind (abstract, or any Component),
+	// which its script sets itself, and language's labels, which each scene sets for the labels
+	// it has (those of the other scenes stay empty).
 	public static void Fill(params GameObject[] roots)
 	{
 		Queue<MonoBehaviour> todo = new Queue<MonoBehaviour>();
@@ -189,11 +192,15 @@ public static class SceneKit
 		while (todo.Count > 0)
 		{
 			MonoBehaviour mb = todo.Dequeue();
+			if (mb is language)
+			{
+				continue;
+			}
 			foreach (FieldInfo field in SerializedFields(mb.GetType()))
 			{
 				Type type = field.FieldType;
 				bool isObject = type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type);
-				if (!isObject || type.IsAbstract || (UnityEngine.Object)field.GetValue(mb) != null)
+				if (!isObject || type.IsAbstract || type == typeof(Component) || (UnityEngine.Object)field.GetValue(mb) != null)
 				{
 					continue;
 				}

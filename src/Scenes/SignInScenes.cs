@@ -1,6 +1,4 @@
 // The scenes splash, login, registration and aderir_disciplina_ou_grupo, built in code (see SceneKit).
-// The language components are added after the generic fill: their many label fields stay empty
-// where the scene has no such label (as in the scene files), instead of getting new objects.
 using System;
 using EnhancedUI.EnhancedScroller;
 using UnityEngine;

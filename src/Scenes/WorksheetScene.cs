@@ -1,8 +1,8 @@
 // The scene choose_worksheet, built in code (see SceneKit): the worksheet screen with its year,
 // chapter and theme dropdowns, the worksheet buttons, the configuration panel (password, subject,
 // group, account, logout), the rankings, the chat, the offline mode and the help panel.
-// refresh_data and language are added after the generic fill: refresh_data's worksheet dropdown
-// stays empty (the worksheets are buttons here), and so do language's labels of other scenes.
+// refresh_data is added after the generic fill: its worksheet dropdown stays empty (the worksheets
+// are buttons here).
 using UnityEngine;
 using UnityEngine.UI;
 
