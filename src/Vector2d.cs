@@ -15,9 +15,4 @@ public struct Vector2d
 			this.x = x;
 			this.y = y;
 		}
-
-		public override string ToString()
-		{
-			return "(" + x + ", " + y + ")";
-		}
 }

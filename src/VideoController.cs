@@ -11,7 +11,7 @@ using UMP;
 /// AudioController does for audio; close stops it and hides the panel.
 /// </summary>
 [Serializable]
-public class VideoController : MonoBehaviour, IMediaListener, IPlayerTimeChangedListener, IPlayerPositionChangedListener {
+public class VideoController : MonoBehaviour, IMediaListener, IPlayerTimeChangedListener {
 
 	public RawImage videoScreen;
 	public Text _timeText;
@@ -19,18 +19,12 @@ public class VideoController : MonoBehaviour, IMediaListener, IPlayerTimeChanged
 	public string videoPath;
 
 	private MediaPlayer _mediaPlayer;
-	private long _mediaLength = 0;
 
 	public virtual void Awake()
 	{
 		_mediaPlayer = new MediaPlayer(this, new GameObject[] { videoScreen.gameObject });
 		_mediaPlayer.Mute = false;
 		AddListeners ();
-	}
-
-	public virtual void Update()
-	{
-		_mediaLength = _mediaPlayer.Length;
 	}
 
 	// Shows the panel (which runs Awake the first time) and plays the video at url.
@@ -73,18 +67,16 @@ public class VideoController : MonoBehaviour, IMediaListener, IPlayerTimeChanged
 	private void AddListeners() {
 		_mediaPlayer.AddMediaListener(this);
 		_mediaPlayer.EventManager.PlayerTimeChangedListener += OnPlayerTimeChanged;
-		_mediaPlayer.EventManager.PlayerPositionChangedListener += OnPlayerPositionChanged;
 	}
 
 	private void RemoveListeners() {
 		_mediaPlayer.EventManager.PlayerTimeChangedListener -= OnPlayerTimeChanged;
-		_mediaPlayer.EventManager.PlayerPositionChangedListener -= OnPlayerPositionChanged;
 		_mediaPlayer.RemoveMediaListener(this);
 	}
 
 	public virtual void SetPlayerTime(long playedTime)
 	{
-		_timeText.text = milis2mmss(playedTime) + " / " + milis2mmss(_mediaLength);
+		_timeText.text = milis2mmss(playedTime) + " / " + milis2mmss(_mediaPlayer.Length);
 	}
 
 	public virtual string milis2mmss (long time)
@@ -103,8 +95,6 @@ public class VideoController : MonoBehaviour, IMediaListener, IPlayerTimeChanged
 
 	public virtual void OnPlayerPlaying()
 	{
-		if ((int)_mediaLength == 0)
-			_mediaLength = _mediaPlayer.Length;
 		Debug.Log("Video playing");
 	}
 
@@ -115,7 +105,6 @@ public class VideoController : MonoBehaviour, IMediaListener, IPlayerTimeChanged
 
 	public virtual void OnPlayerStopped()
 	{
-		_mediaLength = 0;
 		Debug.Log("Video stopped");
 	}
 
@@ -134,9 +123,5 @@ public class VideoController : MonoBehaviour, IMediaListener, IPlayerTimeChanged
 	public virtual void OnPlayerTimeChanged(long time)
 	{
 		SetPlayerTime(time);
-	}
-
-	public virtual void OnPlayerPositionChanged(float position)
-	{
 	}
 }

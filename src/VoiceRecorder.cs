@@ -38,9 +38,8 @@ public class VoiceRecorder : MonoBehaviour
 
 	public virtual void Awake()
 	{
-		// appConstants' server address is the url_main_address preference
 		GLOBALS = GetComponent<appConstants>();
-		URL_main_address = (GLOBALS != null) ? GLOBALS.ServerAddress() : PlayerPrefs.GetString("url_main_address");
+		URL_main_address = GLOBALS.ServerAddress();
 		LANG_SETTINGS = GetComponent<language>();
 	}
 

@@ -33,9 +33,8 @@ public class static_maps_control : MonoBehaviour {
 
 
 	public virtual void Awake () {
-		// appConstants' server address is the url_main_address preference
 		GLOBALS = GetComponent<appConstants>();
-		URL_main_address = (GLOBALS != null) ? GLOBALS.ServerAddress() : PlayerPrefs.GetString("url_main_address");
+		URL_main_address = GLOBALS.ServerAddress();
 
 		geoCirclePrefab.SetActive(false);
 
@@ -45,7 +44,7 @@ public class static_maps_control : MonoBehaviour {
 		person.setController(this);
 		person.setParentMap(map);
 		int idUser = 0;
-		int.TryParse(getIdUser(), out idUser);
+		int.TryParse(filtrosScript.getIdUser(), out idUser);
 		person.setIdUser(idUser);
 
 		if (Input.location.isEnabledByUser)
@@ -190,37 +189,24 @@ public class static_maps_control : MonoBehaviour {
 
 	// GeoPerson: the person walked into the worksheet's circle
 	public virtual IEnumerator upload_isActivatedWS (int idWorksheet, int idUser) {
-		string url = URL_main_address + "upload_worksheet_activated?id_worksheet=" + idWorksheet + "&id_user=" + idUser;
-		print("upload_isActivatedWS:" + url);
-		WWW w = new WWW(url);
-		yield return w;
-		if (w.error != null) {
-			print("upload_isActivatedWS erro:" + w.error);
-			w.Dispose();
-			yield break;
-		}
-		print("upload_isActivatedWS reply:" + w.text);
-		w.Dispose();
+		return upload("upload_isActivatedWS", URL_main_address + "upload_worksheet_activated?id_worksheet=" + idWorksheet + "&id_user=" + idUser);
 	}
 
 	// CalibrarRadius: the radius chosen for the person
 	public virtual IEnumerator upload_radius (string radius) {
-		string url = URL_main_address + "upload_radius?id_user=" + getIdUser() + "&radius=" + WWW.EscapeURL(radius);
-		print("upload_radius:" + url);
-		WWW w = new WWW(url);
-		yield return w;
-		if (w.error != null) {
-			print("upload_radius erro:" + w.error);
-			w.Dispose();
-			yield break;
-		}
-		print("upload_radius reply:" + w.text);
-		w.Dispose();
+		return upload("upload_radius", URL_main_address + "upload_radius?id_user=" + filtrosScript.getIdUser() + "&radius=" + WWW.EscapeURL(radius));
 	}
 
-
-	public virtual string getIdUser () {
-		return PlayerPrefs.GetString("current_id_user");
+	// a GET whose reply is only logged
+	private IEnumerator upload (string what, string url) {
+		print(what + ":" + url);
+		WWW w = new WWW(url);
+		yield return w;
+		if (w.error != null)
+			print(what + " erro:" + w.error);
+		else
+			print(what + " reply:" + w.text);
+		w.Dispose();
 	}
 
 	// UI: back to the worksheet screen

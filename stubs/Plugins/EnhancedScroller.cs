@@ -35,8 +35,6 @@ namespace EnhancedUI.EnhancedScroller
 			{
 				EnhancedScrollerCellView cell = Delegate.GetCellView(this, i, i);
 				if (cell == null) continue;
-				cell.dataIndex = i;
-				cell.cellIndex = i;
 				if (cell.transform.parent != Container) cell.transform.SetParent(Container, false);
 				cell.transform.SetAsLastSibling();
 				cell.gameObject.SetActive(true);
@@ -63,10 +61,6 @@ namespace EnhancedUI.EnhancedScroller
 
 	public class EnhancedScrollerCellView : MonoBehaviour
 	{
-		public string cellIdentifier;
-		[System.NonSerialized] public int dataIndex;
-		[System.NonSerialized] public int cellIndex;
-
 		public virtual void RefreshCellView() { }
 	}
 }

@@ -18,10 +18,6 @@ namespace SFB
 public static class FileDialog
 {
 	static Action<string[]> pending;
-	/// <summary>True while a dialog is open, waiting for Answer.</summary>
-	public static bool IsOpen { get { return pending != null; } }
-	public static string Title = string.Empty;
-	public static string[] Extensions = new string[0];
 
 	internal static void Open(Action<string[]> callback) { pending = callback; }
 
@@ -42,8 +38,8 @@ public class UniFileBrowser
 {
 	public static readonly UniFileBrowser use = new UniFileBrowser();
 
-	public void SetFileExtensions(string[] extensions) { FileDialog.Extensions = extensions ?? new string[0]; }
-	public void SetWindowTitle(string title) { FileDialog.Title = title ?? string.Empty; }
+	public void SetFileExtensions(string[] extensions) { }
+	public void SetWindowTitle(string title) { }
 	public void OpenFileWindow(Action<string[]> onFilesChosen) { FileDialog.Open(onFilesChosen); }
 	public char getPathChar() { return Path.DirectorySeparatorChar; }
 }

@@ -51,15 +51,11 @@ namespace UMP
 		public MediaPlayer(MonoBehaviour monoObject, GameObject[] videoOutputObjects)
 		{
 			owner = monoObject;
-			VideoOutputObjects = videoOutputObjects;
 			State = MediaPlayerState.Empty;
 		}
 
-		public GameObject[] VideoOutputObjects { get; private set; }
 		public MediaPlayerEventManager EventManager { get { return events; } }
-		public MediaPlayerState State { get; private set; }
-		/// <summary>The bytes opened from the data source (null when not opened or not read).</summary>
-		public byte[] Data { get; private set; }
+		MediaPlayerState State { get; set; }
 
 		/// <summary>A Uri or a string (URL or file path). Setting it stops what was playing.</summary>
 		public object DataSource
@@ -68,7 +64,7 @@ namespace UMP
 			set
 			{
 				if (State == MediaPlayerState.Playing || State == MediaPlayerState.Paused) Stop();
-				dataSource = value; opened = false; Data = null; Length = 0; time = 0;
+				dataSource = value; opened = false; Length = 0; time = 0;
 				State = MediaPlayerState.Empty;
 			}
 		}
@@ -80,8 +76,6 @@ namespace UMP
 		public bool AbleToPlay { get { return opened; } }
 		/// <summary>Length in milliseconds, 0 when unknown.</summary>
 		public long Length { get; private set; }
-		/// <summary>Time played in milliseconds.</summary>
-		public long Time { get { return (long)time; } set { time = Math.Max(0, value); ReportClock(); } }
 		/// <summary>Time played as a fraction of Length (0 when the length is unknown).</summary>
 		public float Position
 		{
@@ -125,7 +119,7 @@ namespace UMP
 		{
 			run++;
 			listeners.Clear();
-			opened = false; Data = null; dataSource = null;
+			opened = false; dataSource = null;
 			State = MediaPlayerState.Empty;
 		}
 
@@ -143,22 +137,23 @@ namespace UMP
 			string src = dataSource is Uri ? ((Uri)dataSource).OriginalString : dataSource.ToString();
 			Uri uri;
 			bool isUrl = Uri.TryCreate(src, UriKind.Absolute, out uri);
+			byte[] data = null;
 			if (isUrl && (uri.Scheme == "http" || uri.Scheme == "https"))
 			{
 				WWW w = new WWW(src);
 				yield return w;
 				if (me != run) yield break;
 				if (w.error != null) { Fail(w.error); yield break; }
-				Data = w.bytes;
+				data = w.bytes;
 			}
 			else if (!isUrl || uri.IsFile)
 			{
 				string path = isUrl ? uri.LocalPath : src;
 				if (!File.Exists(path)) { Fail("file not found: " + path); yield break; }
-				Data = File.ReadAllBytes(path);
+				data = File.ReadAllBytes(path);
 			}
 			opened = true;
-			Length = WavLength(Data);
+			Length = WavLength(data);
 			time = 0;
 			StartPlaying();
 		}
