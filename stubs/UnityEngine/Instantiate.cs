@@ -53,7 +53,7 @@ namespace UnityEngine
 			RectTransform from = (RectTransform)source.transform, to = (RectTransform)copy.transform;
 			map[from] = to;
 			to.localPosition = from.localPosition;
-			to.localRotation = from.localRotation;
+			to.rotation = from.rotation;
 			to.localScale = from.localScale;
 			to.sizeDelta = from.sizeDelta;
 			to.pivot = from.pivot;
@@ -61,11 +61,8 @@ namespace UnityEngine
 			foreach (Component c in source.components)
 			{
 				if (c is Transform || c.destroyed) continue;
-				Component n = (Component)Activator.CreateInstance(c.GetType(), true);
-				n.go = copy;
+				Component n = copy.AddComponent(c.GetType());
 				if (c is Behaviour b) ((Behaviour)n).enabled = b.enabled;
-				copy.components.Add(n);
-				Engine.Added(n);
 				map[c] = n;
 			}
 			foreach (Transform child in from.children) CopyTree(child.gameObject, to, map);

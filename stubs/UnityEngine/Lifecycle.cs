@@ -16,7 +16,6 @@ namespace UnityEngine
 	{
 		internal IEnumerator routine;
 		internal MonoBehaviour owner;
-		internal string method;
 		internal object wait;
 		internal int readyFrame;
 		internal double resumeAt;
@@ -74,6 +73,7 @@ namespace UnityEngine
 			roots.Clear();
 			behaviours.Clear();
 			coroutines.Clear();
+			colliders.Clear();
 			invokes.Clear();
 			destroyQueue.Clear();
 			overlaps.Clear();
@@ -82,7 +82,6 @@ namespace UnityEngine
 			gps = null;
 			Input.location.Stop();
 			WebCamTexture.playing.Clear();
-			Microphone.recordings.Clear();
 			time = 0;
 			frameCount = 0;
 			pendingScene = null;
@@ -98,26 +97,38 @@ namespace UnityEngine
 			keysDown.UnionWith(keysPending);
 			keysPending.Clear();
 			RunStarts();
-			foreach (MonoBehaviour b in behaviours.ToList()) if (Running(b)) Call(b, Hooks(b).Update);
+			CallRunning(h => h.Update);
 			RunInvokes();
-			foreach (Coroutine c in coroutines.ToList()) if (!c.done && !c.endOfFrame && Ready(c)) Step(c);
+			for (int i = 0, n = coroutines.Count; i < n; i++)
+			{
+				Coroutine c = coroutines[i];
+				if (!c.done && !c.endOfFrame && Ready(c)) Step(c);
+			}
 			Triggers();
-			foreach (MonoBehaviour b in behaviours.ToList()) if (Running(b)) Call(b, Hooks(b).LateUpdate);
-			foreach (MonoBehaviour b in behaviours.ToList()) if (Running(b)) Call(b, Hooks(b).OnGUI);
-			foreach (Coroutine c in coroutines.ToList()) if (!c.done && c.endOfFrame) { c.endOfFrame = false; Step(c); }
+			CallRunning(h => h.LateUpdate);
+			CallRunning(h => h.OnGUI);
+			for (int i = 0, n = coroutines.Count; i < n; i++)
+			{
+				Coroutine c = coroutines[i];
+				if (!c.done && c.endOfFrame) { c.endOfFrame = false; Step(c); }
+			}
 			ProcessDestroys();
 			if (pendingScene != null) LoadNow();
 			keysDown.Clear();
 			behaviours.RemoveAll(b => b.destroyed);
 			coroutines.RemoveAll(c => c.done);
+			colliders.RemoveAll(c => c.destroyed);
 			time += frameTime;
 			frameCount++;
 		}
 
 		// ---- state ----
+		// behaviours, coroutines and colliders only grow during a frame; the destroyed and done are
+		// dropped at its end.
 		internal static readonly List<GameObject> roots = new List<GameObject>();
 		internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
+		static readonly List<CircleCollider2D> colliders = new List<CircleCollider2D>();
 		internal static readonly List<Invocation> invokes = new List<Invocation>();
 		static readonly List<Object> destroyQueue = new List<Object>();
 		internal static readonly HashSet<KeyCode> keysPending = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>();
@@ -153,8 +164,19 @@ namespace UnityEngine
 
 		static bool Running(MonoBehaviour b) => !b.destroyed && b.enableCalled && b.started;
 
+		// Calls a lifecycle method on the behaviours running now (those added meanwhile are not started yet).
+		static void CallRunning(Func<HookSet, MethodInfo> hook)
+		{
+			for (int i = 0, n = behaviours.Count; i < n; i++)
+			{
+				MonoBehaviour b = behaviours[i];
+				if (Running(b)) Call(b, hook(Hooks(b)));
+			}
+		}
+
 		internal static void Added(Component c)
 		{
+			if (c is CircleCollider2D collider) colliders.Add(collider);
 			if (!(c is MonoBehaviour b)) return;
 			behaviours.Add(b);
 			if (!building && c.gameObject.Live) Wake(b);
@@ -272,9 +294,11 @@ namespace UnityEngine
 
 		// A method by name for BroadcastMessage, Invoke and persistent calls: with one parameter that takes
 		// the value when one is given, else with none.
+		static readonly Dictionary<(Type, string, Type), MethodInfo> methodCache = new Dictionary<(Type, string, Type), MethodInfo>();
 		internal static MethodInfo FindMethod(Type t, string name, object value, Type argType = null)
 		{
 			argType ??= value?.GetType();
+			if (methodCache.TryGetValue((t, name, argType), out MethodInfo found)) return found;
 			MethodInfo none = null, one = null;
 			for (Type k = t; k != null && (one == null || none == null); k = k.BaseType)
 				foreach (MethodInfo m in k.GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
@@ -284,7 +308,7 @@ namespace UnityEngine
 					if (ps.Length == 0) none ??= m;
 					else if (ps.Length == 1 && argType != null && (ps[0].ParameterType.IsAssignableFrom(argType) || Fits(argType, ps[0].ParameterType))) one ??= m;
 				}
-			return one ?? none;
+			return methodCache[(t, name, argType)] = one ?? none;
 		}
 		static bool Fits(Type from, Type to) => from.IsPrimitive && to.IsPrimitive && from != typeof(bool) && to != typeof(bool);
 
@@ -302,7 +326,7 @@ namespace UnityEngine
 		}
 
 		// ---- coroutines ----
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string method = null)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (routine == null) throw new NullReferenceException("routine is null");
 			if (owner.gameObject == null || !owner.gameObject.Live)
@@ -310,7 +334,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
-			Coroutine c = new Coroutine { routine = routine, owner = owner, method = method };
+			Coroutine c = new Coroutine { routine = routine, owner = owner };
 			coroutines.Add(c);
 			Step(c);
 			return c;
@@ -318,7 +342,7 @@ namespace UnityEngine
 
 		internal static void StopCoroutines(Func<Coroutine, bool> which)
 		{
-			foreach (Coroutine c in coroutines.ToList()) if (!c.done && which(c)) c.done = true;
+			foreach (Coroutine c in coroutines) if (!c.done && which(c)) c.done = true;
 		}
 
 		static bool Ready(Coroutine c)
@@ -467,6 +491,12 @@ namespace UnityEngine
 
 		static void Triggers()
 		{
+			// Most scenes have no collider: no walk through their objects then.
+			if (!colliders.Exists(c => !c.destroyed && c.enabled && c.gameObject.Live))
+			{
+				overlaps.Clear();
+				return;
+			}
 			List<CircleCollider2D> all = Roots().SelectMany(r => r.GetComponentsInChildren<CircleCollider2D>())
 				.Where(c => c.enabled && c.gameObject.Live).ToList();
 			HashSet<(int, int)> now = new HashSet<(int, int)>();
@@ -495,7 +525,7 @@ namespace UnityEngine
 		{
 			string name = pendingScene;
 			pendingScene = null;
-			foreach (GameObject r in roots.ToList()) if (!r.dontDestroy) DestroyNow(r);
+			foreach (GameObject r in roots.ToList()) DestroyNow(r);
 			destroyQueue.RemoveAll(d => d.destroyed);
 			sceneName = name;
 			building = true;

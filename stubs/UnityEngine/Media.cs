@@ -3,7 +3,6 @@
 // (no-op), Camera, Canvas and the 2D colliders the trigger check reads.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Runtime.InteropServices;
 using SkiaSharp;
 
@@ -56,7 +55,6 @@ namespace UnityEngine
 			return t;
 		}
 
-		public Color[] GetPixels() => pixels.Select(p => (Color)p).ToArray();
 		public void Apply(bool updateMipmaps) { }
 
 		// Copies from the screen: the camera's grey frame where a camera plays, else black.
@@ -88,7 +86,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		public byte[] EncodeToPNG() => Encode(SKEncodedImageFormat.Png, 100);
 		public byte[] EncodeToJPG() => Encode(SKEncodedImageFormat.Jpeg, 75);
 		byte[] Encode(SKEncodedImageFormat format, int quality)
 		{
@@ -125,34 +122,29 @@ namespace UnityEngine
 
 		public WebCamTexture(string deviceName, int requestedWidth, int requestedHeight, int requestedFPS)
 		{
-			this.deviceName = deviceName ?? devices[0].name;
 			width = requestedWidth;
 			height = requestedHeight;
 		}
 
-		public string deviceName { get; }
 		public bool isPlaying => playing.Contains(this);
 		public int videoRotationAngle => 0;
 		public void Play() => playing.Add(this);
 		public void Stop() => playing.Remove(this);
-		public Color[] GetPixels() => Enumerable.Repeat((Color)Grey, width * height).ToArray();
 	}
 
-	// Silence: a clip keeps the samples it is given, zeros otherwise.
+	// Silence: every sample is zero.
 	public class AudioClip : Object
 	{
-		float[] data;
 		public int samples { get; private set; }
 		public int channels { get; private set; }
 		public int frequency { get; private set; }
-		public float length => frequency == 0 ? 0 : samples / (float)frequency;
 
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-			new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency, data = new float[lengthSamples * channels] };
+			new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
 
 		public bool GetData(float[] buffer, int offsetSamples)
 		{
-			for (int i = 0; i < buffer.Length; i++) buffer[i] = data.Length == 0 ? 0 : data[(offsetSamples * channels + i) % data.Length];
+			Array.Clear(buffer);
 			return true;
 		}
 	}
@@ -160,26 +152,9 @@ namespace UnityEngine
 	// One microphone; it records silence into a clip of the asked length.
 	public static class Microphone
 	{
-		internal sealed class Recording { public AudioClip clip; public double start; public bool loop; }
-		internal static readonly Dictionary<string, Recording> recordings = new Dictionary<string, Recording>();
-		public static string[] devices => new[] { "Microphone" };
-		static string Key(string device) => string.IsNullOrEmpty(device) ? devices[0] : device;
-
-		public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency)
-		{
-			AudioClip clip = AudioClip.Create("Microphone", lengthSec * frequency, 1, frequency, false);
-			recordings[Key(deviceName)] = new Recording { clip = clip, start = Engine.time, loop = loop };
-			return clip;
-		}
-		public static void End(string deviceName) => recordings.Remove(Key(deviceName));
-		public static bool IsRecording(string deviceName) =>
-			recordings.TryGetValue(Key(deviceName), out Recording r) && (r.loop || Position(r) < r.clip.samples);
-		public static int GetPosition(string deviceName) => recordings.TryGetValue(Key(deviceName), out Recording r) ? Position(r) : 0;
-		static int Position(Recording r)
-		{
-			int p = (int)((Engine.time - r.start) * r.clip.frequency);
-			return r.loop ? p % Math.Max(1, r.clip.samples) : Math.Min(p, r.clip.samples);
-		}
+		public static AudioClip Start(string deviceName, bool loop, int lengthSec, int frequency) =>
+			AudioClip.Create("Microphone", lengthSec * frequency, 1, frequency, false);
+		public static void End(string deviceName) { }
 	}
 
 	// Nothing is drawn.
@@ -217,7 +192,6 @@ namespace UnityEngine
 
 	public class Collider2D : Behaviour
 	{
-		public bool isTrigger { get; set; }
 		public Vector2 offset { get; set; }
 	}
 

@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -26,11 +25,6 @@ namespace UnityEngine
 		public static implicit operator bool(Object o) => !Dead(o);
 
 		public static void Destroy(Object obj) => Engine.ScheduleDestroy(obj);
-		public static void DontDestroyOnLoad(Object target)
-		{
-			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-			if (go != null) go.transform.root.gameObject.dontDestroy = true;
-		}
 
 		// A copy of a GameObject (or of a component's object, giving the copy's component): see Instantiate.cs.
 		public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Instantiate(original, null);
@@ -40,7 +34,7 @@ namespace UnityEngine
 	public sealed class GameObject : Object
 	{
 		internal readonly List<Component> components = new List<Component>();
-		internal bool asset, dontDestroy;
+		internal bool asset;
 		bool active = true;
 		readonly Transform tr;
 
@@ -143,7 +137,6 @@ namespace UnityEngine
 			return AllActive().FirstOrDefault(g => g.name == name);
 		}
 		public static GameObject FindWithTag(string tag) => AllActive().FirstOrDefault(g => g.tag == tag);
-		public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
 		static IEnumerable<GameObject> AllActive() =>
 			Engine.Roots().SelectMany(r => r.tr.SelfAndDescendants()).Select(t => t.gameObject).Where(g => g.activeInHierarchy);
 	}
@@ -197,16 +190,6 @@ namespace UnityEngine
 		public static void print(object message) => Debug.Log(message);
 
 		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
-		public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			MethodInfo m = Engine.FindMethod(GetType(), methodName, value);
-			return Engine.Call(this, m, value) is IEnumerator routine ? Engine.StartCoroutine(this, routine, methodName) : null;
-		}
-		public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(c => c == routine);
-		public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(c => c.routine == routine);
-		public void StopCoroutine(string methodName) => Engine.StopCoroutines(c => c.owner == this && c.method == methodName);
-		public void StopAllCoroutines() => Engine.StopCoroutines(c => c.owner == this);
 
 		public void Invoke(string methodName, float time) => Engine.invokes.Add(new Engine.Invocation(this, methodName, time, -1));
 		public void InvokeRepeating(string methodName, float time, float repeatRate) =>
@@ -220,7 +203,6 @@ namespace UnityEngine
 		internal readonly List<Transform> children = new List<Transform>();
 		Transform parentTransform;
 		public Vector3 localPosition { get; set; }
-		public Quaternion localRotation { get; set; } = Quaternion.identity;
 		public Vector3 localScale { get; set; } = Vector3.one;
 
 		public Transform parent { get => parentTransform; set => SetParent(value, true); }
@@ -262,7 +244,6 @@ namespace UnityEngine
 			if (p != null)
 			{
 				p.children.Add(this);
-				g.dontDestroy = false;
 				if (g.asset != p.gameObject.asset) foreach (Transform t in SelfAndDescendants()) t.gameObject.asset = p.gameObject.asset;
 			}
 			else if (!g.asset) Engine.roots.Add(g);
@@ -309,7 +290,7 @@ namespace UnityEngine
 			get => parentTransform == null ? localPosition : parentTransform.TransformPoint(localPosition);
 			set => localPosition = parentTransform == null ? value : parentTransform.InverseTransformPoint(value);
 		}
-		public Quaternion rotation { get => localRotation; set => localRotation = value; }
+		public Quaternion rotation { get; set; } = Quaternion.identity;
 		public Vector3 lossyScale => parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale);
 		public Vector3 TransformPoint(Vector3 p)
 		{

@@ -22,7 +22,6 @@ namespace UnityEngine
 		/// <summary>English unless a test or the player sets another.</summary>
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		public static void Quit() => Engine.quitRequested = true;
-		public static void OpenURL(string url) => Console.Error.WriteLine("OpenURL: " + url);
 	}
 
 	// Kept in PlayerPrefs.json under the data folder, written on every change.
@@ -43,7 +42,7 @@ namespace UnityEngine
 				foreach (JsonProperty p in JsonDocument.Parse(System.IO.File.ReadAllText(File)).RootElement.EnumerateObject())
 				{
 					JsonProperty v = p.Value.EnumerateObject().First();
-					prefs[p.Name] = v.Name == "int" ? v.Value.GetInt32() : v.Name == "float" ? v.Value.GetSingle() : (object)v.Value.GetString();
+					prefs[p.Name] = v.Name == "int" ? v.Value.GetInt32() : (object)v.Value.GetString();
 				}
 				return prefs;
 			}
@@ -57,22 +56,18 @@ namespace UnityEngine
 
 		public static void SetString(string key, string value) => Set(key, value ?? "");
 		public static void SetInt(string key, int value) => Set(key, value);
-		public static void SetFloat(string key, float value) => Set(key, value);
 		public static string GetString(string key) => GetString(key, "");
 		public static string GetString(string key, string defaultValue) => Prefs.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
 		public static int GetInt(string key) => GetInt(key, 0);
 		public static int GetInt(string key, int defaultValue) => Prefs.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
-		public static float GetFloat(string key) => GetFloat(key, 0);
-		public static float GetFloat(string key, float defaultValue) => Prefs.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
 		public static bool HasKey(string key) => Prefs.ContainsKey(key);
 		public static void DeleteKey(string key) { if (Prefs.Remove(key)) Save(); }
-		public static void DeleteAll() { Prefs.Clear(); Save(); }
 
 		public static void Save()
 		{
 			if (prefs == null) return;
 			Directory.CreateDirectory(Engine.dataPath);
-			var doc = prefs.ToDictionary(p => p.Key, p => new Dictionary<string, object> { [p.Value is int ? "int" : p.Value is float ? "float" : "string"] = p.Value });
+			var doc = prefs.ToDictionary(p => p.Key, p => new Dictionary<string, object> { [p.Value is int ? "int" : "string"] = p.Value });
 			string tmp = File + ".tmp";
 			System.IO.File.WriteAllText(tmp, JsonSerializer.Serialize(doc, new JsonSerializerOptions { WriteIndented = true }));
 			System.IO.File.Move(tmp, File, true);
@@ -83,14 +78,11 @@ namespace UnityEngine
 	{
 		public static float time => (float)Engine.time;
 		public static float deltaTime => Engine.frameTime;
-		public static float realtimeSinceStartup => (float)Engine.time;
-		public static int frameCount => Engine.frameCount;
 	}
 
 	public static class Debug
 	{
 		public static void Log(object message) => Console.Error.WriteLine(message == null ? "Null" : message.ToString());
-		public static void LogWarning(object message) => Log(message);
 		public static void LogError(object message) => Log(message);
 		public static void LogException(Exception e) => Console.Error.WriteLine(e);
 	}

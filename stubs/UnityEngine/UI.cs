@@ -36,9 +36,6 @@ namespace UnityEngine.UI
 	public struct ColorBlock
 	{
 		public Color normalColor { get; set; }
-		public Color highlightedColor { get; set; }
-		public Color pressedColor { get; set; }
-		public Color disabledColor { get; set; }
 	}
 
 	public class Selectable : UIBehaviour
@@ -46,8 +43,7 @@ namespace UnityEngine.UI
 		public enum Transition { None, ColorTint, SpriteSwap, Animation }
 		Graphic target;
 		public bool interactable { get; set; } = true;
-		public ColorBlock colors { get; set; } = new ColorBlock
-		{ normalColor = Color.white, highlightedColor = new Color(0.96f, 0.96f, 0.96f), pressedColor = new Color(0.78f, 0.78f, 0.78f), disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f) };
+		public ColorBlock colors { get; set; } = new ColorBlock { normalColor = Color.white };
 		public Transition transition { get; set; } = Transition.ColorTint;
 		/// <summary>The control's graphic; when none was set, the Graphic on the same object (as the editor sets it).</summary>
 		public Graphic targetGraphic { get => target != null ? target : target = GetComponent<Graphic>(); set => target = value; }
@@ -145,12 +141,6 @@ namespace UnityEngine.UI
 			selected = 0;
 			RefreshShownValue();
 		}
-		public void AddOptions(List<OptionData> add)
-		{
-			options.AddRange(add);
-			RefreshShownValue();
-		}
-		public void AddOptions(List<string> add) => AddOptions(add.ConvertAll(s => new OptionData(s)));
 	}
 
 	public class Slider : Selectable
@@ -197,13 +187,14 @@ namespace UnityEngine.UI
 	// larger than the view, it is the content's place in the view, as in Unity: setting it moves the
 	// content and moving the content changes it; on other axes it is a plain value. A change (or a
 	// moved or scaled content) is reported by onValueChanged in the next LateUpdate, as Unity does;
-	// a scrollbar moved by a script moves the view. A scroll of the wheel moves by delta ×
-	// sensitivity pixels of the content's overflow.
+	// a vertical scrollbar moved by a script moves the view. A scroll of the wheel moves by delta
+	// pixels of the content's overflow.
 	public class ScrollRect : UIBehaviour, IScrollHandler
 	{
 		public enum MovementType { Unrestricted, Elastic, Clamped }
 		[Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
-		Vector2 position = new Vector2(0, 1), shown, barsShown;
+		Vector2 position = new Vector2(0, 1), shown;
+		float barShown;
 		Vector3 contentShown, scaleShown;
 		bool started;
 		public RectTransform content { get; set; }
@@ -211,8 +202,6 @@ namespace UnityEngine.UI
 		public bool horizontal { get; set; } = true;
 		public bool vertical { get; set; } = true;
 		public MovementType movementType { get; set; } = MovementType.Elastic;
-		public float scrollSensitivity { get; set; } = 1;
-		public Scrollbar horizontalScrollbar { get; set; }
 		public Scrollbar verticalScrollbar { get; set; }
 		public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
 		public Vector2 normalizedPosition { get => new Vector2(Get(0), Get(1)); set { Set(0, value.x); Set(1, value.y); } }
@@ -251,7 +240,7 @@ namespace UnityEngine.UI
 			RectTransform view = viewport != null ? viewport : transform as RectTransform;
 			Vector2 overflow = content == null ? new Vector2(1, 1) : new Vector2(
 				Math.Max(1, content.rect.width * content.localScale.x - view.rect.width), Math.Max(1, content.rect.height * content.localScale.y - view.rect.height));
-			Vector2 d = data.scrollDelta * scrollSensitivity;
+			Vector2 d = data.scrollDelta;
 			if (vertical && !horizontal) d = new Vector2(0, Math.Abs(d.x) > Math.Abs(d.y) ? d.x : d.y);
 			Vector2 p = normalizedPosition + new Vector2(horizontal ? -d.x / overflow.x : 0, vertical ? d.y / overflow.y : 0);
 			normalizedPosition = movementType == MovementType.Unrestricted ? p : new Vector2(Mathf.Clamp01(p.x), Mathf.Clamp01(p.y));
@@ -259,20 +248,18 @@ namespace UnityEngine.UI
 
 		protected virtual void LateUpdate()
 		{
-			Vector2 bars = new Vector2(horizontalScrollbar != null ? horizontalScrollbar.value : 0, verticalScrollbar != null ? verticalScrollbar.value : 0);
-			if (!started) { started = true; Remember(); barsShown = bars; }
-			if (horizontalScrollbar != null && bars.x != barsShown.x) horizontalNormalizedPosition = bars.x;
-			if (verticalScrollbar != null && bars.y != barsShown.y) verticalNormalizedPosition = bars.y;
+			if (!started) { started = true; Remember(); barShown = Bar; }
+			if (verticalScrollbar != null && Bar != barShown) verticalNormalizedPosition = Bar;
 			Vector2 now = normalizedPosition;
 			if (now.x != shown.x || now.y != shown.y || content != null && (!content.localPosition.Equals(contentShown) || !content.localScale.Equals(scaleShown)))
 			{
-				if (horizontalScrollbar != null) horizontalScrollbar.value = now.x;
 				if (verticalScrollbar != null) verticalScrollbar.value = now.y;
 				onValueChanged.Invoke(now);
 				Remember(); // what the listeners set is not reported again
 			}
-			barsShown = new Vector2(horizontalScrollbar != null ? horizontalScrollbar.value : 0, verticalScrollbar != null ? verticalScrollbar.value : 0);
+			barShown = Bar;
 		}
+		float Bar => verticalScrollbar != null ? verticalScrollbar.value : 0;
 		void Remember()
 		{
 			shown = normalizedPosition;
