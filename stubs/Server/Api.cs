@@ -79,27 +79,27 @@ namespace Server
                     ["teacher"] = new JsonObject { ["status"] = "Wrong email or password" },
                     ["years"] = new JsonArray(),
                 });
-            foreach (var key in new[] { "version", "app", "timestamp", "gps_location", "ip_address", "http_main", "http_secondary" })
-                if (r.Has(key)) u.LastLogin[key] = r[key];
+            var years = store.YearsOf(u);
+            string total = S(store.Total(u));
             var o = new JsonObject
             {
                 ["teacher_status"] = "Ok",
                 ["status"] = "Ok",
-                ["teacher"] = TeacherJson(u),
-                ["classification"] = S(store.Total(u)),
-                ["years"] = JArr(store.YearsOf(u).Select(x => YearJson(x.year, x.code, r.BaseUrl))),
+                ["teacher"] = TeacherJson(u, total),
+                ["classification"] = total,
+                ["years"] = JArr(years.Select(x => YearJson(x.year, x.code, r.BaseUrl))),
                 ["milage_config"] = new JsonObject { ["chat_update_time"] = store.Config.ChatUpdateTime },
             };
             if (IsAll(r))
-                o["worksheets"] = JArr(store.YearsOf(u).SelectMany(x => WorksheetsOf(x.year)).Where(w => w.IsGeocaching).Select(w => WorksheetJson(w, u, u.Id)));
+                o["worksheets"] = JArr(years.SelectMany(x => WorksheetsOf(x.year)).Where(w => w.IsGeocaching).Select(w => WorksheetJson(w, u, u.Id)));
             return Reply.Json(o);
         }
 
-        static bool IsAll(Req r) => string.Equals(r["geocaching"], "ALL", StringComparison.OrdinalIgnoreCase);
+        static bool IsAll(Req r) => r.Is("geocaching", "ALL");
 
         static IEnumerable<WorksheetRec> WorksheetsOf(YearRec y) => y.Chapters.SelectMany(c => c.Themes).SelectMany(t => t.Worksheets);
 
-        JsonObject TeacherJson(UserRec u)
+        JsonObject TeacherJson(UserRec u, string total)
         {
             var school = store.School(u.IdSchool);
             var country = store.Country(school?.CodeCountry ?? "");
@@ -120,7 +120,7 @@ namespace Server
                 ["validated"] = B(u.Validated),
                 ["code_validate_email"] = u.CodeValidateEmail,
                 ["policy"] = B(u.Policy),
-                ["total_points"] = S(store.Total(u)),
+                ["total_points"] = total,
                 ["exams"] = B(u.Exams),
                 ["geocaching"] = B(u.Geocaching),
                 ["revision_worksheet"] = B(u.RevisionWorksheet),
@@ -136,11 +136,10 @@ namespace Server
         JsonObject YearJson(YearRec y, GroupCodeRec g, string baseUrl)
         {
             bool group = g.Kind == "GROUP";
-            var teacher = group ? store.User(S(g.IdTeacher)) : null;
+            var teacher = group ? store.User(g.IdTeacher) : null;
             return new JsonObject
             {
                 ["id_year"] = S(y.IdYear),
-                ["id_subject"] = y.IdSubject,
                 ["year_description"] = y.YearDescription,
                 ["group_code"] = g.GroupCode,
                 ["id_group"] = group ? S(g.IdGroup) : "0",
@@ -160,8 +159,8 @@ namespace Server
         Reply TranslateLanguage(Req r)
         {
             var lang = store.Lang(r["language"]);
-            var o = new JsonObject { ["status"] = "Ok", ["language"] = lang.Language, ["time_stamp"] = lang.TimeStamp };
-            if (!string.Equals(r["what_todo"], "GET_STAMP", StringComparison.OrdinalIgnoreCase))
+            var o = new JsonObject { ["status"] = "Ok", ["time_stamp"] = lang.TimeStamp };
+            if (!r.Is("what_todo", "GET_STAMP"))
             {
                 var labels = new JsonObject();
                 foreach (var kv in lang.Labels) labels[kv.Key] = kv.Value;
@@ -180,9 +179,10 @@ namespace Server
         /// the country (where the country allows it).</summary>
         Reply RegisterUser(Req r)
         {
-            bool edit = string.Equals(r["what_todo"], "EDIT", StringComparison.OrdinalIgnoreCase);
+            bool edit = r.Is("what_todo", "EDIT");
             string email = r["email"].Trim();
             var country = store.Country(r["cod_country"].Trim());
+            bool knownLanguage = !r.Has("language") || store.Languages.Any(l => string.Equals(l.Language, r["language"], StringComparison.OrdinalIgnoreCase));
             if (edit)
             {
                 var u = store.User(r["id_user"]) ?? store.UserByEmail(email);
@@ -195,17 +195,15 @@ namespace Server
                     if (school == null) return Status("wrong parameters");
                     schoolId = school.IdSchool;
                 }
-                if (r.Has("language") && !store.Languages.Any(l => string.Equals(l.Language, r["language"], StringComparison.OrdinalIgnoreCase)))
-                    return Status("wrong parameters");
+                if (!knownLanguage) return Status("wrong parameters");
                 if (r.Has("name")) u.Name = r["name"].Trim();
                 if (r.Has("nickname")) u.Nickname = r["nickname"].Trim();
                 if (r.Has("language")) u.Language = store.Lang(r["language"]).Language;
                 u.IdSchool = schoolId;
-                return Reply.Json(new JsonObject { ["status"] = "Ok", ["id_user"] = S(u.Id) });
+                return Status("Ok");
             }
 
             string name = r["name"].Trim(), nickname = r["nickname"].Trim(), password = r["password"];
-            bool knownLanguage = !r.Has("language") || store.Languages.Any(l => string.Equals(l.Language, r["language"], StringComparison.OrdinalIgnoreCase));
             if (!EmailPattern.IsMatch(email) || password == "" || name == "" || nickname == "" || country == null || !knownLanguage)
                 return Status("wrong parameters");
             if (store.UserByEmail(email) != null) return Status("Email already in use");
@@ -231,7 +229,7 @@ namespace Server
             SendMail(user.Email, "Your validation code",
                 $"Hello {user.Name},\n\nyour account was created. Your validation code is: {user.CodeValidateEmail}\n" +
                 "Enter it in the app after signing in to validate your e-mail.");
-            return Reply.Json(new JsonObject { ["status"] = "Ok", ["id_user"] = S(user.Id) });
+            return Status("Ok");
         }
 
         /// <summary>The chosen school of the country, or the named one (made when new and the country allows it).</summary>
@@ -263,7 +261,7 @@ namespace Server
         {
             var u = store.UserByEmail(r["email"]);
             if (u == null) return Status("Email not found");
-            if (string.Equals(r["what_todo"], "RECOVER_PASSWORD", StringComparison.OrdinalIgnoreCase))
+            if (r.Is("what_todo", "RECOVER_PASSWORD"))
                 SendMail(u.Email, "Password recovery", $"Hello {u.Name},\n\nyou asked for your password. Your password is: {u.Password}");
             else
                 SendMail(u.Email, "Your validation code", $"Hello {u.Name},\n\nyour validation code is: {u.CodeValidateEmail}");
@@ -278,12 +276,12 @@ namespace Server
             if (r.Has("validate_code") && !string.Equals(r["validate_code"].Trim(), u.CodeValidateEmail, StringComparison.OrdinalIgnoreCase))
                 return Status("Wrong validation code");
             u.Validated = true;
-            return Reply.Json(new JsonObject { ["status"] = "Ok", ["validated"] = "true" });
+            return Status("Ok");
         }
 
         /// <summary>what_todo=SET&amp;id_user=N: the user accepts the current policy.
         /// what_todo=GET&amp;language=NAME answers the policy text in that language (English when unknown):
-        /// {"status":"Ok","language":"English","title":"...","date":"YYYY-MM-DD","privacy_policy":"the text"}.</summary>
+        /// {"status":"Ok","privacy_policy":"the text"}.</summary>
         Reply PrivacyPolicy(Req r)
         {
             string todo = r["what_todo"].ToUpperInvariant();
@@ -292,19 +290,12 @@ namespace Server
                 var u = store.User(r["id_user"]);
                 if (u == null) return Status("User not found", 404);
                 u.Policy = true;
-                return Reply.Json(new JsonObject { ["status"] = "Ok", ["policy"] = "true" });
+                return Status("Ok");
             }
             if (todo == "GET")
             {
                 var lang = store.Lang(r["language"]);
-                return Reply.Json(new JsonObject
-                {
-                    ["status"] = "Ok",
-                    ["language"] = lang.Language,
-                    ["title"] = lang.PolicyTitle,
-                    ["date"] = lang.PolicyDate,
-                    ["privacy_policy"] = lang.Policy,
-                });
+                return Reply.Json(new JsonObject { ["status"] = "Ok", ["privacy_policy"] = lang.Policy });
             }
             return WrongParameters();
         }
@@ -346,7 +337,7 @@ namespace Server
                 ["status"] = "Ok",
                 ["schools"] = JArr(store.Schools.Where(s => code == "" || string.Equals(s.CodeCountry, code, StringComparison.OrdinalIgnoreCase))
                     .OrderBy(s => s.SchoolName, StringComparer.Ordinal)
-                    .Select(s => (JsonNode)new JsonObject { ["id_school"] = S(s.IdSchool), ["school_name"] = s.SchoolName, ["code_country"] = s.CodeCountry })),
+                    .Select(s => (JsonNode)new JsonObject { ["id_school"] = S(s.IdSchool), ["school_name"] = s.SchoolName })),
             });
         }
 
@@ -355,13 +346,13 @@ namespace Server
         {
             var list = store.GroupCodes.Where(g => g.Kind == "SUBJECT"
                 && string.Equals(g.CodeCountry, r["code_country"].Trim(), StringComparison.OrdinalIgnoreCase)
-                && (!r.Has("id_subject") || string.Equals(store.Year(S(g.IdYear))?.IdSubject, r["id_subject"], StringComparison.OrdinalIgnoreCase)));
+                && (!r.Has("id_subject") || string.Equals(store.Year(g.IdYear)?.IdSubject, r["id_subject"], StringComparison.OrdinalIgnoreCase)));
             return Reply.Json(new JsonObject
             {
                 ["status"] = "Ok",
                 ["group_codes"] = JArr(list.Select(g => (JsonNode)new JsonObject
                 {
-                    ["group_code"] = g.GroupCode, ["group_description"] = g.GroupDescription, ["id_year"] = S(g.IdYear),
+                    ["group_code"] = g.GroupCode, ["group_description"] = g.GroupDescription,
                 })),
             });
         }
@@ -376,13 +367,7 @@ namespace Server
             if (u == null) return Reply.Json(new JsonObject { ["status"] = "error", ["group_codes"] = "USER DOES NOT EXIST" }, 404);
             bool already = u.GroupCodes.Any(c => string.Equals(c, g.GroupCode, StringComparison.OrdinalIgnoreCase));
             if (!already) u.GroupCodes.Add(g.GroupCode);
-            return Reply.Json(new JsonObject
-            {
-                ["status"] = "Ok",
-                ["group_codes"] = already ? "GROUP CODE ALREADY ADDED" : "GROUP CODE ADDED",
-                ["id_year"] = S(g.IdYear),
-                ["id_group"] = g.Kind == "GROUP" ? S(g.IdGroup) : "0",
-            });
+            return Reply.Json(new JsonObject { ["status"] = "Ok", ["group_codes"] = already ? "GROUP CODE ALREADY ADDED" : "GROUP CODE ADDED" });
         }
 
         // ---- years, chapters, themes, worksheets ----
@@ -397,7 +382,6 @@ namespace Server
             var o = new JsonObject
             {
                 ["status"] = y == null ? "year not found" : "Ok",
-                ["id_year"] = y == null ? "" : S(y.IdYear),
                 ["id_group"] = code != null && code.Kind == "GROUP" ? S(code.IdGroup) : "0",
                 ["classification"] = u == null ? "0" : S(store.Total(u)),
                 ["chapters"] = JArr((y?.Chapters ?? new List<ChapterRec>()).Select(c => (JsonNode)new JsonObject
@@ -437,7 +421,7 @@ namespace Server
             var list = new JsonArray();
             if (t != null)
             {
-                if (string.Equals(r["what_todo"], "PEER_EVALUATION", StringComparison.OrdinalIgnoreCase))
+                if (r.Is("what_todo", "PEER_EVALUATION"))
                 {
                     if (u != null)
                         foreach (var w in t.Worksheets)
@@ -453,7 +437,7 @@ namespace Server
                     foreach (var w in t.Worksheets.Where(w => !IsAll(r) || w.IsGeocaching))
                         list.Add(WorksheetJson(w, u, u?.Id ?? 0));
             }
-            return Reply.Json(new JsonObject { ["status"] = t == null ? "theme not found" : "Ok", ["id_theme"] = t == null ? "" : S(t.IdTheme), ["worksheets"] = list });
+            return Reply.Json(new JsonObject { ["status"] = t == null ? "theme not found" : "Ok", ["worksheets"] = list });
         }
 
         /// <summary>id_assignment names a worksheet given to one user: id_worksheet * 1000 + id_user.</summary>
@@ -461,7 +445,6 @@ namespace Server
 
         JsonObject WorksheetJson(WorksheetRec w, UserRec u, int assignedUser)
         {
-            var ratings = store.Ratings.Count(x => x.IdWorksheet == w.IdWorksheet);
             return new JsonObject
             {
                 ["id_worksheet"] = S(w.IdWorksheet),
@@ -471,11 +454,6 @@ namespace Server
                 ["worksheet_activated"] = B(!w.IsGeocaching || (u != null && u.Activated.Contains(w.IdWorksheet))),
                 ["id_assignment"] = S(Assignment(w, assignedUser)),
                 ["average_rating"] = S(store.AverageRating(w)),
-                ["number_ratings"] = S(ratings),
-                ["number_questions"] = S(w.Questions.Count),
-                ["id_theme"] = S(w.Theme.IdTheme),
-                ["id_chapter"] = S(w.Theme.Chapter.IdChapter),
-                ["id_year"] = S(w.Theme.Chapter.Year.IdYear),
                 ["latitude"] = w.IsGeocaching && w.Latitude.HasValue ? w.Latitude.Value.ToString("R", CultureInfo.InvariantCulture) : "",
                 ["longitude"] = w.IsGeocaching && w.Longitude.HasValue ? w.Longitude.Value.ToString("R", CultureInfo.InvariantCulture) : "",
                 ["radius"] = w.IsGeocaching ? S(w.Radius) : "",
@@ -490,7 +468,7 @@ namespace Server
             var alineas = w.Questions.SelectMany(q => q.Alineas).Where(a => a.IsPeerEvaluable).Select(a => a.IdAlinea).ToHashSet();
             return store.Answers.Where(a => alineas.Contains(a.IdAlinea) && a.IdUser != evaluator.Id
                 && (idAnswerer == null || a.IdUser == idAnswerer)
-                && store.User(S(a.IdUser))?.IsStudent == true
+                && store.User(a.IdUser)?.IsStudent == true
                 && (a.IdEvaluator == 0 || a.IdEvaluator == evaluator.Id));
         }
 
@@ -500,7 +478,7 @@ namespace Server
             var best = PeerAnswers(w, evaluator).GroupBy(a => a.IdUser)
                 .Select(g => new { id = g.Key, pending = g.Count(a => !(a.PeerEvaluated && a.IdEvaluator == evaluator.Id)) })
                 .Where(x => x.pending > 0).OrderByDescending(x => x.pending).ThenBy(x => x.id).FirstOrDefault();
-            return best == null ? null : store.User(S(best.id));
+            return best == null ? null : store.User(best.id);
         }
 
         // ---- questions and their files ----
@@ -514,12 +492,12 @@ namespace Server
             var w = store.Worksheet(r["idworksheet"].Trim());
             var u = store.User(r["iduser"]);
             if (w == null || u == null) return Status(w == null ? "worksheet not found" : "user not found", 404);
-            bool peer = string.Equals(r["what_todo"], "PEER_EVALUATION", StringComparison.OrdinalIgnoreCase);
+            bool peer = r.Is("what_todo", "PEER_EVALUATION");
             var answerer = u;
             if (peer)
             {
                 int aid = r.Int("id_assignment", -1);
-                answerer = aid / 1000 == w.IdWorksheet && aid % 1000 != u.Id ? store.User(S(aid % 1000)) : null;
+                answerer = aid / 1000 == w.IdWorksheet && aid % 1000 != u.Id ? store.User(aid % 1000) : null;
                 answerer ??= PeerCandidate(w, u);
             }
 
@@ -560,12 +538,8 @@ namespace Server
             return Reply.Json(new JsonObject
             {
                 ["status"] = "Ok",
-                ["id_worksheet"] = S(w.IdWorksheet),
-                ["worksheet_description"] = w.WorksheetDescription,
                 ["difficulty"] = S(w.Difficulty),
-                ["link"] = B(w.PdfLink),
                 ["id_user_answer"] = answerer == null ? "0" : S(answerer.Id),
-                ["id_assignment"] = answerer == null ? "0" : S(Assignment(w, answerer.Id)),
                 ["numeroTotalAlineas"] = S(total),
                 ["numeroAlineasTutorial"] = S(tutorials),
                 ["numeroAlineasResolvidas"] = S(done),
@@ -610,8 +584,7 @@ namespace Server
                                        : Reply.File(Files.Png(480, 360, Files.ColorFor(title), true), "image/png");
         }
 
-        /// <summary>whichfile=INSTRUCTIONS (PNG or PDF), CONCISE_VIDEO or DETAILED_VIDEO of a sub-question;
-        /// make_statistics=TRUE counts a view by id_user.</summary>
+        /// <summary>whichfile=INSTRUCTIONS (PNG or PDF), CONCISE_VIDEO or DETAILED_VIDEO of a sub-question.</summary>
         Reply GetAlineaFile(Req r)
         {
             var a = store.Alinea(r["idalinea"].Trim());
@@ -625,14 +598,7 @@ namespace Server
                 return Reply.Text("Empty", 404);
             }
             if ((which == "CONCISE_VIDEO" && a.ConciseVideo) || (which == "DETAILED_VIDEO" && a.DetailedVideo))
-            {
-                if (IsTrue(r["make_statistics"]))
-                {
-                    string key = $"{r["id_user"]}:{a.IdAlinea}:{which}";
-                    store.VideoViews[key] = store.VideoViews.GetValueOrDefault(key) + 1;
-                }
                 return Reply.File(Files.Video(), "video/mp4");
-            }
             return Reply.Text("Empty", 404);
         }
 
@@ -661,15 +627,13 @@ namespace Server
             var u = store.User(r["iduser"]);
             var a = store.Alinea(r["idalinea"].Trim());
             if (u == null || a == null || a.IsTutorial) return WrongParameters();
-            var ans = new AnswerRec { IdUser = u.Id, IdAlinea = a.IdAlinea, Timestamp = r["timestamp"] };
-            foreach (var key in new[] { "ip_address", "gps_address", "gps_location", "worksheet_completed", "what_type_open_answer" })
-                if (r.Has(key)) ans.Extra[key] = r[key];
-            if (string.Equals(r["what_todo"], "MULTIPLECHOICE", StringComparison.OrdinalIgnoreCase))
+            var ans = new AnswerRec { IdUser = u.Id, IdAlinea = a.IdAlinea };
+            if (r.Is("what_todo", "MULTIPLECHOICE"))
             {
                 ans.Choice = r["multiplechoicevalue"].Trim();
                 if (ans.Choice == "") return Status("no choice", 400);
             }
-            else if (string.Equals(r["what_type_open_answer"], "WRITE", StringComparison.OrdinalIgnoreCase))
+            else if (r.Is("what_type_open_answer", "WRITE"))
             {
                 ans.Text = r["text_answer"];
                 if (ans.Text.Trim() == "") return Status("empty answer", 400);
@@ -689,13 +653,7 @@ namespace Server
             }
             store.Answers.RemoveAll(x => x.IdUser == u.Id && x.IdAlinea == a.IdAlinea);
             store.Answers.Add(ans);
-            return Reply.Json(new JsonObject
-            {
-                ["status"] = "Ok",
-                ["id_alinea"] = S(a.IdAlinea),
-                ["already_answered"] = "true",
-                ["number_images_resolution"] = S(Math.Max(1, ans.Data.Count)),
-            });
+            return Status("Ok");
         }
 
         /// <summary>A stored answer: the chosen option as text (MULTIPLECHOICE), the written text, or the
@@ -724,9 +682,9 @@ namespace Server
             int points = r.Int("points", -1);
             if (author == null || evaluator == null || a == null || points < 0) return WrongParameters();
             var ans = store.Answer(author.Id, a.IdAlinea);
-            if (ans == null) return Reply.Json(new JsonObject { ["status"] = "no answer to evaluate", ["points"] = S(store.Total(evaluator)) }, 404);
+            if (ans == null) return Status("no answer to evaluate", 404);
             points = Math.Min(points, a.Points);
-            if (string.Equals(r["what_todo"], "PEER_EVALUATION", StringComparison.OrdinalIgnoreCase))
+            if (r.Is("what_todo", "PEER_EVALUATION"))
             {
                 if (author.Id == evaluator.Id) return Status("cannot evaluate own answer", 400);
                 if (ans.IdEvaluator != 0 && ans.IdEvaluator != evaluator.Id) return Status("evaluated by another user", 409);
@@ -740,7 +698,7 @@ namespace Server
                 if (a.IsChoice) points = string.Equals(ans.Choice, a.Correct, StringComparison.OrdinalIgnoreCase) ? a.Points : 0;
                 ans.SelfPoints = points;
             }
-            return Reply.Json(new JsonObject { ["status"] = "Ok", ["points"] = S(store.Total(evaluator)), ["points_given"] = S(points) });
+            return Reply.Json(new JsonObject { ["status"] = "Ok", ["points"] = S(store.Total(evaluator)) });
         }
 
         /// <summary>Top ten students by total points: of id_school, of code_country, of the world, and of the
@@ -749,25 +707,22 @@ namespace Server
         {
             var students = store.Users.Where(u => u.IsStudent).ToList();
             var year = store.Year(r["id_subject"].Trim());
-            JsonArray Rank(IEnumerable<UserRec> users, YearRec y) =>
-                JArr(users.Select(u => new { u, total = store.Total(u, y) })
+            var overall = students.ToDictionary(u => u, u => store.Total(u));
+            JsonArray Rank(IEnumerable<UserRec> users, Func<UserRec, int> total) =>
+                JArr(users.Select(u => new { u, total = total(u) })
                     .OrderByDescending(x => x.total).ThenBy(x => x.u.Nickname, StringComparer.Ordinal).Take(10)
-                    .Select((x, i) => (JsonNode)new JsonObject
-                    {
-                        ["position"] = S(i + 1), ["nickname"] = x.u.Nickname, ["total_points"] = S(x.total), ["id_user"] = S(x.u.Id),
-                    }));
+                    .Select(x => (JsonNode)new JsonObject { ["nickname"] = x.u.Nickname, ["total_points"] = S(x.total) }));
             string country = r["code_country"].Trim();
             int school = r.Int("id_school", -1);
             return Reply.Json(new JsonObject
             {
                 ["status"] = "Ok",
-                ["school_classifications"] = Rank(students.Where(u => u.IdSchool == school), null),
-                ["country_classifications"] = Rank(students.Where(u => string.Equals(store.School(u.IdSchool)?.CodeCountry, country, StringComparison.OrdinalIgnoreCase)), null),
-                ["global_classifications"] = Rank(students, null),
+                ["school_classifications"] = Rank(students.Where(u => u.IdSchool == school), u => overall[u]),
+                ["country_classifications"] = Rank(students.Where(u => string.Equals(store.School(u.IdSchool)?.CodeCountry, country, StringComparison.OrdinalIgnoreCase)), u => overall[u]),
+                ["global_classifications"] = Rank(students, u => overall[u]),
                 ["competition_classifications"] = year == null || year.Competition == ""
                     ? new JsonArray()
-                    : Rank(students.Where(u => store.YearsOf(u).Any(x => x.year == year)), year),
-                ["competition_name"] = year?.Competition ?? "",
+                    : Rank(students.Where(u => store.YearsOf(u).Any(x => x.year == year)), u => store.Total(u, year)),
             });
         }
 
@@ -786,7 +741,7 @@ namespace Server
                 Date = r.Has("date") ? r["date"] : now.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture),
                 Time = r.Has("time") ? r["time"] : now.ToString("HH:mm:ss", CultureInfo.InvariantCulture),
             });
-            return Reply.Json(new JsonObject { ["status"] = "Ok", ["average_rating"] = S(store.AverageRating(w)) });
+            return Status("Ok");
         }
 
         /// <summary>Items initial..final (1-based, both included) of a newest-first list.</summary>
@@ -806,13 +761,10 @@ namespace Server
             return Reply.Json(new JsonObject
             {
                 ["status"] = "Ok",
-                ["id_worksheet"] = S(w.IdWorksheet),
-                ["average_rating"] = S(store.AverageRating(w)),
-                ["number_ratings"] = S(store.Ratings.Count(x => x.IdWorksheet == w.IdWorksheet)),
                 ["user_comments"] = JArr(Page(list, r).Select(x => (JsonNode)new JsonObject
                 {
                     ["date_stamp"] = x.Date, ["time_stamp"] = x.Time, ["user_comment"] = x.Comment,
-                    ["nickname"] = store.User(S(x.IdUser))?.Nickname ?? "", ["rating"] = S(x.Rating),
+                    ["nickname"] = store.User(x.IdUser)?.Nickname ?? "", ["rating"] = S(x.Rating),
                 })),
             });
         }
@@ -831,14 +783,14 @@ namespace Server
             {
                 WhichChat = which, Msg = r["msg"], IdUser = u.Id,
                 IdTo = which == "PRIVATE" ? (r.Has("id_to") ? r.Int("id_to") : r.Int("id_teacher_group")) : 0,
-                IdGroup = r.Int("id_group"), IdYear = r.Int("id_year"),
+                IdGroup = r.Int("id_group"),
                 IdSchool = r.Has("id_school") ? r.Int("id_school") : u.IdSchool,
                 CodeCountry = r.Has("code_country") ? r["code_country"] : store.School(u.IdSchool)?.CodeCountry ?? "",
                 Date = r.Has("date") ? r["date"] : now.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture),
                 Time = r.Has("time") ? r["time"] : now.ToString("HH:mm:ss", CultureInfo.InvariantCulture),
             };
             store.Chats.Add(c);
-            return Reply.Json(new JsonObject { ["status"] = "Ok", ["id_chat"] = S(store.Chats.Count) });
+            return Status("Ok");
         }
 
         /// <summary>Messages of one chat, newest first, items initial..final. "nickname" is the sender's
@@ -861,7 +813,7 @@ namespace Server
                 ["chats"] = JArr(Page(list, r).Select(c => (JsonNode)new JsonObject
                 {
                     ["date"] = c.Date, ["time"] = c.Time, ["mensagem"] = c.Msg,
-                    ["nickname"] = store.User(S(c.IdUser))?.Name ?? "", ["id_user"] = S(c.IdUser),
+                    ["nickname"] = store.User(c.IdUser)?.Name ?? "",
                 })),
             });
         }
@@ -875,7 +827,7 @@ namespace Server
             int radius = r.Int("radius", -1);
             if (u == null || radius < 1) return WrongParameters();
             u.Radius = Math.Min(radius, store.Config.MaximumRadius);
-            return Reply.Json(new JsonObject { ["status"] = "Ok", ["radius"] = S(u.Radius) });
+            return Status("Ok");
         }
 
         /// <summary>The user reached a geocaching worksheet's place: it is unblocked for them from now on.</summary>
@@ -885,7 +837,7 @@ namespace Server
             var w = store.Worksheet(r["id_worksheet"].Trim());
             if (u == null || w == null) return WrongParameters();
             if (!u.Activated.Contains(w.IdWorksheet)) u.Activated.Add(w.IdWorksheet);
-            return Reply.Json(new JsonObject { ["status"] = "Ok", ["id_worksheet"] = S(w.IdWorksheet), ["worksheet_activated"] = "true" });
+            return Status("Ok");
         }
     }
 }

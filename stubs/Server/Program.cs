@@ -59,6 +59,8 @@ namespace Server
         public Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>(StringComparer.OrdinalIgnoreCase);
         public string this[string name] => Fields.TryGetValue(name, out var v) ? v ?? "" : "";
         public bool Has(string name) => Fields.ContainsKey(name) && Fields[name] != "";
+        /// <summary>Whether the parameter is that value, ignoring case (what_todo=..., geocaching=ALL).</summary>
+        public bool Is(string name, string value) => string.Equals(this[name], value, StringComparison.OrdinalIgnoreCase);
         public int Int(string name, int fallback = 0) => int.TryParse(this[name].Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out var v) ? v : fallback;
     }
 
@@ -222,18 +224,7 @@ namespace Server
         Reply IpLocation(Req r)
         {
             var l = store.Config.IpLocation;
-            return Reply.PlainJson(new JsonObject
-            {
-                ["status"] = "success",
-                ["country"] = l.Country,
-                ["countryCode"] = l.CountryCode,
-                ["regionName"] = l.RegionName,
-                ["city"] = l.City,
-                ["lat"] = l.Lat,
-                ["lon"] = l.Lon,
-                ["timezone"] = l.Timezone,
-                ["query"] = r.ClientAddress,
-            });
+            return Reply.PlainJson(new JsonObject { ["status"] = "success", ["lat"] = l.Lat, ["lon"] = l.Lon, ["query"] = r.ClientAddress });
         }
 
         /// <summary>A blank map image of size=WxH times scale (sides up to 2048, scale 1 to 4, at most 4096 pixels a side).</summary>
@@ -257,8 +248,7 @@ namespace Server
                     results.Add(new JsonObject
                     {
                         ["formatted_address"] = p.FormattedAddress,
-                        ["geometry"] = new JsonObject { ["location"] = new JsonObject { ["lat"] = p.Lat, ["lng"] = p.Lng }, ["location_type"] = "APPROXIMATE" },
-                        ["types"] = new JsonArray("point_of_interest"),
+                        ["geometry"] = new JsonObject { ["location"] = new JsonObject { ["lat"] = p.Lat, ["lng"] = p.Lng } },
                     });
             // No match answers 404, which the app takes as "nothing to go to" and closes its panel.
             Reply reply = Reply.PlainJson(new JsonObject { ["results"] = results, ["status"] = results.Count > 0 ? "OK" : "ZERO_RESULTS" });

@@ -23,17 +23,13 @@ namespace Server
         public IpLocation IpLocation = new IpLocation();
     }
 
-    public class IpLocation
-    {
-        public double Lat, Lon;
-        public string City = "", RegionName = "", Country = "", CountryCode = "", Timezone = "";
-    }
+    public class IpLocation { public double Lat, Lon; }
 
     public class PlaceRec { public string FormattedAddress = ""; public double Lat, Lng; }
 
     public class LangRec
     {
-        public string Language = "", TimeStamp = "", PolicyTitle = "", PolicyDate = "", Policy = "";
+        public string Language = "", TimeStamp = "", Policy = "";
         public Dictionary<string, string> Labels = new Dictionary<string, string>();
     }
 
@@ -113,7 +109,6 @@ namespace Server
         public bool IsStudent = true, Validated, Policy, Exams = true, Geocaching = true, RevisionWorksheet = true, PdfFile = true;
         public List<string> GroupCodes = new List<string>();
         public List<int> Activated = new List<int>();
-        [JsonIgnore] public Dictionary<string, string> LastLogin = new Dictionary<string, string>();
     }
 
     public class StoredFile
@@ -125,13 +120,12 @@ namespace Server
     public class AnswerRec
     {
         public int IdUser, IdAlinea, IdEvaluator;
-        public string Choice = "", Text = "", Timestamp = "";
+        public string Choice = "", Text = "";
         /// <summary>In the seed: kinds of placeholder files (png, pdf, wav) to make.</summary>
         public List<string> Files = new List<string>();
         public int? SelfPoints, PeerPoints;
         public bool PeerEvaluated;
         [JsonIgnore] public List<StoredFile> Data = new List<StoredFile>();
-        [JsonIgnore] public Dictionary<string, string> Extra = new Dictionary<string, string>();
         /// <summary>The points this answer gives its author: the peer's once a peer evaluated it, else the author's own.</summary>
         [JsonIgnore] public int Score => PeerEvaluated && PeerPoints.HasValue ? PeerPoints.Value : SelfPoints ?? 0;
     }
@@ -145,7 +139,7 @@ namespace Server
     public class ChatRec
     {
         public string WhichChat = "", Msg = "", Date = "", Time = "", CodeCountry = "";
-        public int IdUser, IdTo, IdGroup, IdSchool, IdYear;
+        public int IdUser, IdTo, IdGroup, IdSchool;
     }
 
     /// <summary>The whole state: what seed.json holds, plus what the app sends while the server runs.
@@ -175,7 +169,6 @@ namespace Server
         public List<AnswerRec> Answers = new List<AnswerRec>();
         public List<RatingRec> Ratings = new List<RatingRec>();
         public List<ChatRec> Chats = new List<ChatRec>();
-        [JsonIgnore] public Dictionary<string, int> VideoViews = new Dictionary<string, int>();
 
         [JsonIgnore] public List<ChapterRec> AllChapters = new List<ChapterRec>();
         [JsonIgnore] public List<ThemeRec> AllThemes = new List<ThemeRec>();
@@ -226,15 +219,18 @@ namespace Server
                 }
         }
 
+        public UserRec User(int id) => Users.FirstOrDefault(u => u.Id == id);
         public UserRec User(string id) => Users.FirstOrDefault(u => u.Id.ToString(CultureInfo.InvariantCulture) == (id ?? "").Trim());
         public UserRec UserByEmail(string email) => Users.FirstOrDefault(u => string.Equals(u.Email, (email ?? "").Trim(), StringComparison.OrdinalIgnoreCase));
         public SchoolRec School(int id) => Schools.FirstOrDefault(s => s.IdSchool == id);
         public CountryRec Country(string id) => Countries.FirstOrDefault(c => string.Equals(c.Id, id, StringComparison.OrdinalIgnoreCase));
+        public YearRec Year(int id) => Years.FirstOrDefault(y => y.IdYear == id);
         public YearRec Year(string id) => Years.FirstOrDefault(y => y.IdYear.ToString(CultureInfo.InvariantCulture) == id);
         public ChapterRec Chapter(string id) => AllChapters.FirstOrDefault(c => c.IdChapter.ToString(CultureInfo.InvariantCulture) == id);
         public ThemeRec Theme(string id) => AllThemes.FirstOrDefault(t => t.IdTheme.ToString(CultureInfo.InvariantCulture) == id);
         public WorksheetRec Worksheet(string id) => AllWorksheets.FirstOrDefault(w => w.IdWorksheet.ToString(CultureInfo.InvariantCulture) == id);
         public QuestionRec Question(string id) => AllQuestions.FirstOrDefault(q => q.IdQuestion.ToString(CultureInfo.InvariantCulture) == id);
+        public AlineaRec Alinea(int id) => AllAlineas.FirstOrDefault(a => a.IdAlinea == id);
         public AlineaRec Alinea(string id) => AllAlineas.FirstOrDefault(a => a.IdAlinea.ToString(CultureInfo.InvariantCulture) == id);
         public GroupCodeRec GroupCode(string code) => GroupCodes.FirstOrDefault(g => string.Equals(g.GroupCode, (code ?? "").Trim(), StringComparison.OrdinalIgnoreCase));
         public AnswerRec Answer(int idUser, int idAlinea) => Answers.FirstOrDefault(a => a.IdUser == idUser && a.IdAlinea == idAlinea);
@@ -252,7 +248,7 @@ namespace Server
             var result = new List<(YearRec, GroupCodeRec)>();
             foreach (var g in codes)
             {
-                var y = Years.FirstOrDefault(x => x.IdYear == g.IdYear);
+                var y = Year(g.IdYear);
                 if (y == null) continue;
                 int i = result.FindIndex(r => r.Item1 == y);
                 if (i < 0) result.Add((y, g));
@@ -265,7 +261,7 @@ namespace Server
         /// with a year, only what belongs to that year's worksheets counts (the competition).</summary>
         public int Total(UserRec u, YearRec year = null)
         {
-            bool InYear(AnswerRec a) => year == null || Alinea(a.IdAlinea.ToString(CultureInfo.InvariantCulture))?.Question.Worksheet.Theme.Chapter.Year == year;
+            bool InYear(AnswerRec a) => year == null || Alinea(a.IdAlinea)?.Question.Worksheet.Theme.Chapter.Year == year;
             return Answers.Where(a => a.IdUser == u.Id && InYear(a)).Sum(a => a.Score)
                  + Answers.Count(a => a.IdEvaluator == u.Id && a.PeerEvaluated && InYear(a));
         }
@@ -288,7 +284,6 @@ namespace Server
             {
                 case "pdf": return Pdf(title);
                 case "wav": return Wav(1);
-                case "mp4": return Video();
                 default: return Png(320, 240, ColorFor(title), true);
             }
         }
