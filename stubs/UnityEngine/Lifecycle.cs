@@ -389,8 +389,9 @@ namespace UnityEngine
 						if (child.finished) continue;
 						child.waiters.Add(c);
 						return;
-					case CustomYieldInstruction cy:
-						if (!cy.keepWaiting) continue;
+					case CustomYieldInstruction _:
+						// looked at from the next frame on: a request finishes between frames, so
+						// when a coroutine goes on never hangs on how fast the server answered
 						return;
 					case IEnumerator nested:
 						Coroutine n = StartCoroutine(c.owner, nested);
