@@ -6,7 +6,7 @@ using SimpleJSON;
 
 /// <summary>
 /// The privacy-policy panel: shows the policy text of a language, as the server gives it. In login
-/// it sits under panelPrivacyUpdate, whose accept button calls login.onClick_SubmitPrivacy; in
+/// it is on panelPrivacyUpdate, whose accept button calls login.onClick_SubmitPrivacy; in
 /// registration it shows the policy of the chosen language. The accept button can be pressed once
 /// the text is there.
 /// </summary>

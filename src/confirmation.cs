@@ -26,11 +26,11 @@ public virtual void showMsg(string msg, UnityEngine.Events.UnityAction action, U
 		this.gameObject.SetActive(true);
 	}
 public virtual void setLabelConfirm(string lbl) {
-		if (this.labelConfirm == null) this.labelConfirm = btnConfirm.gameObject.GetComponentInChildren<Text>(true);
+		if (this.labelConfirm == null) this.labelConfirm = btnConfirm.gameObject.GetComponentInChildren<Text>();
 		if (lbl != null) this.labelConfirm.text = lbl;
 	}
 public virtual void setLabelCancel(string lbl) {
-		if (this.labelCancel == null) this.labelCancel = btnCancel.gameObject.GetComponentInChildren<Text>(true);
+		if (this.labelCancel == null) this.labelCancel = btnCancel.gameObject.GetComponentInChildren<Text>();
 		if (lbl != null) this.labelCancel.text = lbl;
 	}
 public virtual void Main() {}

@@ -230,7 +230,7 @@ public class login : MonoBehaviour {
 	public virtual  IEnumerator aposLogin () {
 		string status = string.Empty + data["teacher_status"];
 		if(status=="Ok"){
-			((Privacy)panelPrivacyUpdate.GetComponentInChildren(typeof(Privacy), true)).setLang(data["teacher"]["application_language"]);
+			((Privacy)panelPrivacyUpdate.GetComponentInChildren(typeof(Privacy))).setLang(data["teacher"]["application_language"]);
 
 			PlayerPrefs.SetString("total_points"      , data["classification"]);
 			PlayerPrefs.SetString("current_id_user"	   , data["teacher"]["id_teacher"])	;			

@@ -264,11 +264,11 @@ public class play_questions : MonoBehaviour
 
 
 		if (centerZoom == null)
-			centerZoom = scrollView_img_center.GetComponentInChildren<ZoomView>(true) as ZoomView;
+			centerZoom = scrollView_img_center.GetComponentInChildren<ZoomView>() as ZoomView;
 		if (leftZoom == null)
-			leftZoom = scrollView_img_left_side.GetComponentInChildren<ZoomView>(true) as ZoomView;
+			leftZoom = scrollView_img_left_side.GetComponentInChildren<ZoomView>() as ZoomView;
 		if (rightZoom == null)
-			rightZoom = scrollView_img_right_side.GetComponentInChildren<ZoomView>(true) as ZoomView;
+			rightZoom = scrollView_img_right_side.GetComponentInChildren<ZoomView>() as ZoomView;
 
 	}
 
@@ -2703,14 +2703,14 @@ print ("viewState:"+viewState+" sub:"+subViewState);
 		if(isShowInstrucoes == true)
 		{
 			print("view instruction");
-			((Text)((btn_imgShow_instr_ques).GetComponentInChildren(typeof(Text), true))).text = LANG_SETTINGS.showWorkSheet;
-			((Text)((btn_imgShow_instr_ques_Big).GetComponentInChildren(typeof(Text), true))).text = LANG_SETTINGS.showWorkSheet;
+			((Text)((btn_imgShow_instr_ques).GetComponentInChildren(typeof(Text)))).text = LANG_SETTINGS.showWorkSheet;
+			((Text)((btn_imgShow_instr_ques_Big).GetComponentInChildren(typeof(Text)))).text = LANG_SETTINGS.showWorkSheet;
 			if (cacheInstruImg != null) {
 				print ("is in cacheInstruImg");
 				img_right_side.texture = cacheInstruImg;
 				img_Big_side.texture =  cacheInstruImg;
-				scrollView_img_right_side.GetComponentInChildren<ZoomView>(true).resetZoom();
-				scrollView_img_Big_side.GetComponentInChildren<ZoomView>(true).resetZoom();
+				scrollView_img_right_side.GetComponentInChildren<ZoomView>().resetZoom();
+				scrollView_img_Big_side.GetComponentInChildren<ZoomView>().resetZoom();
 				adjustRatio (img_right_side);
 				adjustRatio (img_Big_side);
 			} else {
@@ -2726,13 +2726,13 @@ print ("viewState:"+viewState+" sub:"+subViewState);
 		else
 		{
 			print("view question");
-			((Text)((btn_imgShow_instr_ques).GetComponentInChildren(typeof(Text), true))).text = LANG_SETTINGS.showInstruction;
-			((Text)((btn_imgShow_instr_ques_Big).GetComponentInChildren(typeof(Text), true))).text = LANG_SETTINGS.showInstruction;
+			((Text)((btn_imgShow_instr_ques).GetComponentInChildren(typeof(Text)))).text = LANG_SETTINGS.showInstruction;
+			((Text)((btn_imgShow_instr_ques_Big).GetComponentInChildren(typeof(Text)))).text = LANG_SETTINGS.showInstruction;
 			if (cacheQuestImg != null) {
 				img_right_side.texture = cacheQuestImg;
 				img_Big_side.texture = cacheQuestImg;
-				scrollView_img_Big_side.GetComponentInChildren<ZoomView> (true).resetZoom ();
-				scrollView_img_right_side.GetComponentInChildren<ZoomView> (true).resetZoom ();
+				scrollView_img_Big_side.GetComponentInChildren<ZoomView> ().resetZoom ();
+				scrollView_img_right_side.GetComponentInChildren<ZoomView> ().resetZoom ();
 				adjustRatio (img_right_side);
 				adjustRatio (img_Big_side);
 			} else {

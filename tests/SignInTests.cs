@@ -110,7 +110,7 @@ public class SignInTests
 		using var app = new App(scene: "login");
 		string screen = app.SignIn("eva@example.com", "eva123") + app.Show();
 		Assert.Contains("panelPrivacyUpdate/title_accept_privacy \"Privacy policy updated\"", screen);
-		Assert.Contains("panelPrivacyUpdate/privacy/txtPolicy \"We keep your name", screen);
+		Assert.Contains("panelPrivacyUpdate/txtPolicy \"We keep your name", screen);
 		Assert.Equal("choose_worksheet\n", app.Run("click btnAccept", "scene"));
 
 		app.Restart("login");

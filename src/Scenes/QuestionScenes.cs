@@ -55,7 +55,7 @@ public static class QuestionScenes
 		Btn("btn_expandInstruction", pq.scrollView_img_right_side, pq, "ExpandInstruction");
 		pq.rightPDFViewer = Pdf("panel_rightPDF", "rightPDFViewer", root);
 		Btn("btn_expandPDFInstructions", pq.rightPDFViewer.transform.parent.gameObject, pq, "ExpandPDFInstructions");
-		pq.btn_imgShow_instr_ques = Btn("btn_imgShow_instr_ques", root, pq, "onClick_swap_img_instruction_question");
+		pq.btn_imgShow_instr_ques = SceneKit.TextButton("btn_imgShow_instr_ques", root, "btn_imgShow_instr_ques", pq, "onClick_swap_img_instruction_question");
 
 		// answer buttons
 		GameObject answer = SceneKit.Obj("panel_answer", root);
@@ -150,7 +150,7 @@ public static class QuestionScenes
 		Btn("btn_shrinkImage", pq.left_side_Big_panel, pq, "ShrinkImage");
 		pq.left_side_Big_panel.SetActive(false);
 		pq.scrollView_img_Big_side = ImageView("scrollView_img_Big_side", "img_Big_side", "bigSide", root, out pq.img_Big_side);
-		pq.btn_imgShow_instr_ques_Big = Btn("btn_imgShow_instr_ques_Big", pq.scrollView_img_Big_side, pq, "onClick_swap_img_instruction_question");
+		pq.btn_imgShow_instr_ques_Big = SceneKit.TextButton("btn_imgShow_instr_ques_Big", pq.scrollView_img_Big_side, "btn_imgShow_instr_ques_Big", pq, "onClick_swap_img_instruction_question");
 		Btn("btn_shrinkInstruction", pq.scrollView_img_Big_side, pq, "ShrinkInstruction");
 		pq.scrollView_img_Big_side.SetActive(false);
 		pq.BigTextResponseScroll = SceneKit.Obj("BigTextResponseScroll", root, typeof(ScrollRect));
@@ -194,7 +194,7 @@ public static class QuestionScenes
 
 		// the upload progress, the message panel, the no-connection blocker, the spinner
 		pq.uploadProgressPanel = SceneKit.Progress("uploadProgressPanel", root).gameObject;
-		pq.confirmScript = Confirmation(root);
+		pq.confirmScript = SceneKit.Confirmation(root);
 		selector.msgScript = pq.confirmScript;
 		internetConnection net = root.GetComponent<internetConnection>();
 		net.blocker_connectionError = SceneKit.Obj("blocker_connectionError", root, typeof(Image));
@@ -419,16 +419,5 @@ public static class QuestionScenes
 		GameObject prefab = Engine.Prefab(name);
 		SceneKit.Label(textName, prefab);
 		return prefab;
-	}
-
-	static confirmation Confirmation(GameObject root)
-	{
-		GameObject panel = SceneKit.Obj("panel_confirmation", root, typeof(confirmation));
-		confirmation confirm = panel.GetComponent<confirmation>();
-		confirm.confirmMsg = SceneKit.Label("confirmMsg", panel);
-		confirm.btnConfirm = Btn("btnConfirm", panel, confirm, "closePanel");
-		confirm.btnCancel = Btn("btnCancel", panel, confirm, "closePanel");
-		panel.SetActive(false);
-		return confirm;
 	}
 }

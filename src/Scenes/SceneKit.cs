@@ -137,15 +137,26 @@ public static class SceneKit
 		return input;
 	}
 
-	// The message panel with its confirm and cancel buttons (with their background images where
-	// buttonImages is set), hidden until a message.
-	public static confirmation Confirmation(GameObject parent, bool buttonImages = false)
+	// A button whose graphic is its own caption Text, on the button's object.
+	public static Button TextButton(string name, GameObject parent, string caption, UnityEngine.Object target, string method)
+	{
+		GameObject go = Obj(name, parent, typeof(Text), typeof(Button));
+		Text text = go.GetComponent<Text>();
+		text.text = caption;
+		Button button = go.GetComponent<Button>();
+		button.targetGraphic = text;
+		Click(button, target, method);
+		return button;
+	}
+
+	// The message panel with its confirm and cancel buttons, hidden until a message.
+	public static confirmation Confirmation(GameObject parent)
 	{
 		GameObject go = Obj("confirmation", parent, typeof(Image), typeof(confirmation));
 		confirmation confirm = go.GetComponent<confirmation>();
 		confirm.confirmMsg = Label("confirmMsg", go);
-		confirm.btnConfirm = Button("btnConfirm", go, "OK", confirm, "closePanel", image: buttonImages);
-		confirm.btnCancel = Button("btnCancel", go, "Cancel", confirm, "closePanel", image: buttonImages);
+		confirm.btnConfirm = TextButton("btnConfirm", go, "OK", confirm, "closePanel");
+		confirm.btnCancel = TextButton("btnCancel", go, "Cancel", confirm, "closePanel");
 		go.SetActive(false);
 		return confirm;
 	}

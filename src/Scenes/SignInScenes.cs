@@ -67,7 +67,7 @@ public static class SignInScenes
 		script.panelPrivacyUpdate = privacyUpdate;
 		Text privacyTitle = SceneKit.Label("title_accept_privacy", privacyUpdate, "Privacy policy");
 		Text privacyMsg = SceneKit.Label("panel_privacy_accept", privacyUpdate, "Our privacy policy was updated. Please read it and accept it to continue.");
-		PrivacyPanel("privacy", privacyUpdate, script, "onClick_SubmitPrivacy", "Accept");
+		PrivacyPanel(privacyUpdate, script, "onClick_SubmitPrivacy", "Accept");
 
 		Warning(canvas, "imgLoginWarning", out script.imgLoginWarning, out script.warningTrue, out script.warningFalse, out script.txtWarning);
 		script.confirmScript = SceneKit.Confirmation(canvas);
@@ -128,7 +128,7 @@ public static class SignInScenes
 		Text readPolicy = SceneKit.Label("txt_read_privacy", register, "By registering you accept the privacy policy.");
 		Button openPolicy = SceneKit.Control<Button>("btn_privacy", register);
 		SceneKit.Caption(openPolicy).text = "Privacy policy";
-		reg.privacyController = PrivacyPanel("privacy", register, null, null, "Yes");
+		reg.privacyController = PrivacyPanel(SceneKit.Obj("privacy", register, typeof(Image)), null, null, "Yes");
 		SceneKit.Click(openPolicy, reg.privacyController, "onClick_open");
 		reg.privacyController.gameObject.SetActive(false);
 		reg.btn_register = SceneKit.Button("btn_register", register, "Register", reg, "OnClickRegister");
@@ -316,12 +316,11 @@ public static class SignInScenes
 		return go;
 	}
 
-	// A Privacy panel (see Privacy): the policy text and the accept button, wired to the handler
-	// it calls (the panel's own close where none is given).
-	static Privacy PrivacyPanel(string name, GameObject parent, UnityEngine.Object target, string method, string accept)
+	// A Privacy panel (see Privacy) on the object: the policy text and the accept button, wired to
+	// the handler it calls (the panel's own close where none is given).
+	static Privacy PrivacyPanel(GameObject go, UnityEngine.Object target, string method, string accept)
 	{
-		GameObject go = SceneKit.Obj(name, parent, typeof(Image), typeof(Privacy));
-		Privacy privacy = go.GetComponent<Privacy>();
+		Privacy privacy = go.AddComponent<Privacy>();
 		privacy.txtPolicy = SceneKit.Label("txtPolicy", go, string.Empty);
 		privacy.btnAccept = SceneKit.Button("btnAccept", go, accept, target != null ? target : privacy, method != null ? method : "onClick_close");
 		return privacy;

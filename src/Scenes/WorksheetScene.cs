@@ -107,7 +107,7 @@ public static class WorksheetScene
 		choose.prefab_panel_jogador = RankingRow();
 
 		Chat(canvas, chatScript, years);
-		choose.confirmScript = offline.confirmScript = SceneKit.Confirmation(canvas, buttonImages: true);
+		choose.confirmScript = offline.confirmScript = SceneKit.Confirmation(canvas);
 		offline.progressScript = SceneKit.Progress("progress", canvas, image: true);
 		SceneKit.Loading(canvas);
 		choose.OfflineScript = offline;

@@ -85,7 +85,8 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>() => (T)(object)GetComponentInChildren(typeof(T), false);
 		public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
 		public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
-		public Component GetComponentInChildren(Type type, bool includeInactive) => GetComponentsInChildren(type, includeInactive).FirstOrDefault();
+		// As Unity: the object itself is searched whatever its active state; its children only when active (or includeInactive).
+		public Component GetComponentInChildren(Type type, bool includeInactive) => GetComponent(type) ?? GetComponentsInChildren(type, includeInactive).FirstOrDefault();
 		public T[] GetComponentsInChildren<T>() => GetComponentsInChildren(typeof(T), false).Cast<T>().ToArray();
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
 		public Component[] GetComponentsInChildren(Type type) => GetComponentsInChildren(type, false);
