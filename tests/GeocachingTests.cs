@@ -47,8 +47,15 @@ public class GeocachingTests
 		Assert.Equal(5, map.zoom);
 		Assert.Equal(1.143f, map.scrollView.content.localScale.x, 3);
 
+		// each new image is centred where the view was: only the wheel's own scroll moved it
+		double latitude = map.centerLocation.latitude;
+		Assert.InRange(latitude, 38.7223, 38.7223 + 0.3);
+		app.Run("scroll StaticMap -5");
+		Assert.Equal(4, map.zoom);
+		Assert.Equal(latitude, map.centerLocation.latitude, 6);
+
 		app.Run("click btnZoomIn", "click btnZoomIn");
-		Assert.Equal(6, map.zoom);
+		Assert.Equal(5, map.zoom);
 
 		// the map image fails with no network; retry fetches it again
 		WWW.hosts.Remove("maps.googleapis.com");

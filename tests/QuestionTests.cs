@@ -94,7 +94,9 @@ public class QuestionTests
 		screen = app.Run("click btn_submit_points_mulchoice", "show");
 		Assert.Contains("panelWarningPoints/txt_pointsConfirmation \"You gave no points. Send 0 points?\"", screen);
 		Assert.DoesNotContain("btn_submit_points_mulchoice", screen);
-		screen = app.Run("click btn_cancelPoints", "type inputField_points 25", "show");
+		Assert.Contains("inputField_points [input] \"\"", app.Run("click btn_cancelPoints", "type inputField_points seven", "show"));
+		Assert.Empty(Engine.errors);
+		screen = app.Run("type inputField_points 25", "show");
 		Assert.Contains("inputField_points [input] \"10\"", screen);
 		screen = app.Run("click btn_submit_points_mulchoice", "show");
 		Assert.Contains("inputField_self_points [input] \"10\"", screen);
@@ -104,6 +106,18 @@ public class QuestionTests
 		Assert.Equal("true", (string)saved["already_answered"]);
 		Assert.Equal("10", (string)saved["auto_evaluation"]);
 		Assert.Equal("-3 + 5 = 2", WWW.UnEscapeURL(app.Get("get_resolution_image?iduser=1&idalinea=4&what_todo=OPENANSWER")));
+	}
+
+	// Job 15: a worksheet with no questions shows its message and no answer or points panels.
+	[Fact]
+	public void Answer_AnEmptyWorksheetShowsOnlyItsMessage()
+	{
+		using App app = Open("13");
+		string screen = app.Run("show");
+		Assert.Contains("emptyWS_Msg \"This worksheet has no questions yet.\"", screen);
+		Assert.DoesNotContain("panelAssessment", screen);
+		Assert.DoesNotContain("panelPeerAssessment", screen);
+		Assert.DoesNotContain("navSelectAnswer", screen);
 	}
 
 	// Job 15: the file dialog; a file over the teacher's limit is refused, a PDF is sent and shown.

@@ -256,7 +256,7 @@ public class WorksheetTests
 		Assert.Contains("content_chat/10/txtChatMsg \"I finished Integers - Beginner.\"", screen);
 		Assert.DoesNotContain("Welcome to 7A!", screen);
 		Assert.DoesNotContain("btnOldMsgs", screen);
-		Assert.Contains("content_chat/btnOldMsgs [button]", app.Run("scroll ScrollbarChat -1", "scroll ScrollbarChat 1", "show"));
+		Assert.Contains("content_chat/btnOldMsgs [button]", app.Run("scroll ScrollbarChat 1", "show"));
 		screen = app.Run("click btnOldMsgs", "show");
 		Assert.Contains("content_chat/1/txtChatMsg \"Welcome to 7A! Start with the Integers worksheets.\"", screen);
 		Assert.Single(System.Text.RegularExpressions.Regex.Matches(screen, "I finished Integers"));

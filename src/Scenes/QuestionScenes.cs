@@ -43,6 +43,7 @@ public static class QuestionScenes
 		pq.scrollView_img_left_side = ImageView("scrollView_img_left_side", "img_left_side", "left", root, out pq.img_left_side);
 		Btn("btn_expandImage", pq.scrollView_img_left_side, pq, "ExpandImage");
 		pq.navSelectAnswer = Nav("navSelectAnswer", root, slot);
+		pq.navSelectAnswer.gameObject.SetActive(false);
 		pq.leftPDFViewer = Pdf("panel_leftPDF", "leftPDFViewer", root);
 		Btn("btn_expandPDF", pq.leftPDFViewer.transform.parent.gameObject, pq, "ExpandPDF");
 		pq.textResponseScroll = SceneKit.Obj("textResponseScroll", root, typeof(ScrollRect));
@@ -84,6 +85,7 @@ public static class QuestionScenes
 
 		// points: the input, the submit (also of a chosen option), the empty-points warning
 		pq.inputField_points = SceneKit.Control<InputField>("inputField_points", root);
+		pq.inputField_points.contentType = InputField.ContentType.IntegerNumber;
 		SceneKit.On(pq.inputField_points.onValueChanged, pq, "onValueChanged_inputFieldPoints");
 		pq.btn_submit_points_mulchoice = Btn("btn_submit_points_mulchoice", root, pq, "onClick_btn_submitPoints");
 		pq.panelWarningPoints = SceneKit.Obj("panelWarningPoints", root);
@@ -96,6 +98,7 @@ public static class QuestionScenes
 		Text autoTitle = SceneKit.Label("txt_auto_eval_title", pq.panelAssessment);
 		pq.inputField_self_points = SceneKit.Control<InputField>("inputField_self_points", pq.panelAssessment);
 		SceneKit.On(pq.inputField_self_points.onValueChanged, pq, "onValueChange_InputFieldPointsSelf");
+		pq.panelAssessment.SetActive(false);
 		pq.panelPeerAssessment = SceneKit.Obj("panelPeerAssessment", root);
 		Text peerTitle = SceneKit.Label("txt_peer_eval_title", pq.panelPeerAssessment);
 		pq.inputField_peer_points = SceneKit.Control<InputField>("inputField_peer_points", pq.panelPeerAssessment);
@@ -103,6 +106,7 @@ public static class QuestionScenes
 		pq.inputField_peer_points.targetGraphic = pq.inputField_peer_points.GetComponent<Image>();
 		pq.peer_points = pq.inputField_peer_points.textComponent;
 		SceneKit.On(pq.inputField_peer_points.onValueChanged, pq, "onValueChange_InputFieldPointsPeer");
+		pq.panelPeerAssessment.SetActive(false);
 
 		// written answer
 		pq.panel_writeAnswer = SceneKit.Obj("panel_writeAnswer", root);

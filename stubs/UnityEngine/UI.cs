@@ -79,19 +79,28 @@ namespace UnityEngine.UI
 	{
 		[Serializable] public class OnChangeEvent : UnityEvent<string> { }
 		[Serializable] public class SubmitEvent : UnityEvent<string> { }
+		public enum ContentType { Standard, IntegerNumber }
 		string value = "";
+		public ContentType contentType { get; set; }
 		public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
 		public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
 		public Graphic placeholder { get; set; }
 		public Text textComponent { get; set; }
 
-		/// <summary>Setting a different text shows it in textComponent (placeholder hidden) and fires onValueChanged.</summary>
+		/// <summary>The text is kept to the content type, char by char as Unity validates it (IntegerNumber: digits, a
+		/// leading '-'). Setting a different text shows it in textComponent (placeholder hidden) and fires onValueChanged.</summary>
 		public string text
 		{
 			get => value;
 			set
 			{
 				string v = value ?? "";
+				if (contentType == ContentType.IntegerNumber)
+				{
+					string kept = "";
+					foreach (char c in v) if (char.IsAsciiDigit(c) || c == '-' && kept.Length == 0) kept += c;
+					v = kept;
+				}
 				if (v == this.value) return;
 				this.value = v;
 				if (textComponent != null) textComponent.text = v;
@@ -183,9 +192,10 @@ namespace UnityEngine.UI
 		}
 	}
 
-	// The scroll position (0..1 a side, 1 = top). On an axis where the content (× its scale) is
-	// larger than the view, it is the content's place in the view, as in Unity: setting it moves the
-	// content and moving the content changes it; on other axes it is a plain value. A change (or a
+	// The scroll position (0..1 a side, 1 = top). Setting it places the content in the view, as in
+	// Unity (a content smaller than the view by its pivot). On an axis where the content
+	// (× its scale) is larger than the view, moving the content changes it; on other axes it keeps
+	// the value set. The vertical scrollbar follows it from the start. A change (or a
 	// moved or scaled content) is reported by onValueChanged in the next LateUpdate, as Unity does;
 	// a vertical scrollbar moved by a script moves the view. A scroll of the wheel moves by delta
 	// pixels of the content's overflow.
@@ -228,9 +238,12 @@ namespace UnityEngine.UI
 			? (viewMin - contentMin) / hidden : axis == 0 ? position.x : position.y;
 		void Set(int axis, float value)
 		{
+			if (float.IsNaN(value)) return; // Unity moves nothing then (0/0 from a content that fills the view)
 			if (axis == 0) position.x = value; else position.y = value;
-			if (!Overflow(axis, out RectTransform view, out float viewMin, out float contentMin, out float hidden)) return;
-			float shift = viewMin - value * hidden - contentMin;
+			Overflow(axis, out RectTransform view, out float viewMin, out float contentMin, out float hidden);
+			if (content == null) return;
+			// a content smaller than the view stands by its pivot, as in Unity's bounds padded to the view
+			float shift = viewMin - (hidden < 0 ? (axis == 0 ? content.pivot.x : content.pivot.y) : value) * hidden - contentMin;
 			content.position = view.TransformPoint(view.InverseTransformPoint(content.position) + (axis == 0 ? new Vector3(shift, 0, 0) : new Vector3(0, shift, 0)));
 		}
 
@@ -248,7 +261,7 @@ namespace UnityEngine.UI
 
 		protected virtual void LateUpdate()
 		{
-			if (!started) { started = true; Remember(); barShown = Bar; }
+			if (!started) { started = true; Remember(); if (verticalScrollbar != null) verticalScrollbar.value = shown.y; barShown = Bar; }
 			if (verticalScrollbar != null && Bar != barShown) verticalNormalizedPosition = Bar;
 			Vector2 now = normalizedPosition;
 			if (now.x != shown.x || now.y != shown.y || content != null && (!content.localPosition.Equals(contentShown) || !content.localScale.Equals(scaleShown)))
