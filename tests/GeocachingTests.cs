@@ -229,8 +229,10 @@ public class GeocachingTests
 		Assert.DoesNotContain("panelGoto", app.Run("click Destino(Clone)", "show"));
 		Assert.Equal("38.7139,-9.1335", map.centerLocation.ToString());
 
-		// no match: the panel closes
-		Assert.DoesNotContain("panelGoto", app.Run("click btnGoto", "type inputAddr Atlantis", "show"));
+		// no match: the panel stays, with no destinations
+		string none = app.Run("click btnGoto", "type inputAddr Atlantis Road 99", "show");
+		Assert.Contains("panelGoto/inputAddr [input] \"Atlantis Road 99\"", none);
+		Assert.DoesNotContain("Destino(Clone)", none);
 
 		app.Run("click btnHome");
 		Assert.Equal("38.722301,-9.1393", map.centerLocation.ToString());

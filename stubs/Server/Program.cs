@@ -250,10 +250,7 @@ namespace Server
                         ["formatted_address"] = p.FormattedAddress,
                         ["geometry"] = new JsonObject { ["location"] = new JsonObject { ["lat"] = p.Lat, ["lng"] = p.Lng } },
                     });
-            // No match answers 404, which the app takes as "nothing to go to" and closes its panel.
-            Reply reply = Reply.PlainJson(new JsonObject { ["results"] = results, ["status"] = results.Count > 0 ? "OK" : "ZERO_RESULTS" });
-            reply.Status = results.Count > 0 ? 200 : 404;
-            return reply;
+            return Reply.PlainJson(new JsonObject { ["results"] = results, ["status"] = results.Count > 0 ? "OK" : "ZERO_RESULTS" });
         }
 
         static string Fold(string s)
