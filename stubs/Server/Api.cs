@@ -268,13 +268,11 @@ namespace Server
             return Status("Ok");
         }
 
-        /// <summary>Marks id_user's e-mail as validated (the app checks the code itself; a validate_code sent along is checked too).</summary>
+        /// <summary>Marks id_user's e-mail as validated (the app checks the code itself).</summary>
         Reply ValidateEmail(Req r)
         {
             var u = store.User(r["id_user"]);
             if (u == null) return Status("User not found", 404);
-            if (r.Has("validate_code") && !string.Equals(r["validate_code"].Trim(), u.CodeValidateEmail, StringComparison.OrdinalIgnoreCase))
-                return Status("Wrong validation code");
             u.Validated = true;
             return Status("Ok");
         }
@@ -640,15 +638,10 @@ namespace Server
             }
             else
             {
-                int parts = Math.Max(1, r.Int("problem_resolution_part_count", 1));
-                for (int i = 1; i <= Math.Max(parts, 20); i++)
-                {
-                    byte[] data = null;
-                    if (i == 1) r.Files.TryGetValue("imageAnswer", out data);
-                    else if (!r.Files.TryGetValue("imageAnswer_p" + i, out data)) r.Files.TryGetValue("imageAnswerp" + i, out data);
-                    if (data == null || data.Length == 0) { if (i > parts) break; continue; }
-                    ans.Data.Add(new StoredFile(data));
-                }
+                int parts = r.Int("problem_resolution_part_count", 1);
+                for (int i = 1; i <= parts; i++)
+                    if (r.Files.TryGetValue(i == 1 ? "imageAnswer" : "imageAnswer_p" + i, out var data) && data.Length > 0)
+                        ans.Data.Add(new StoredFile(data));
                 if (ans.Data.Count == 0) return Status("no file", 400);
             }
             store.Answers.RemoveAll(x => x.IdUser == u.Id && x.IdAlinea == a.IdAlinea);
@@ -782,7 +775,7 @@ namespace Server
             var c = new ChatRec
             {
                 WhichChat = which, Msg = r["msg"], IdUser = u.Id,
-                IdTo = which == "PRIVATE" ? (r.Has("id_to") ? r.Int("id_to") : r.Int("id_teacher_group")) : 0,
+                IdTo = which == "PRIVATE" ? r.Int("id_teacher_group") : 0,
                 IdGroup = r.Int("id_group"),
                 IdSchool = r.Has("id_school") ? r.Int("id_school") : u.IdSchool,
                 CodeCountry = r.Has("code_country") ? r["code_country"] : store.School(u.IdSchool)?.CodeCountry ?? "",

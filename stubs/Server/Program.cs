@@ -227,15 +227,12 @@ namespace Server
             return Reply.PlainJson(new JsonObject { ["status"] = "success", ["lat"] = l.Lat, ["lon"] = l.Lon, ["query"] = r.ClientAddress });
         }
 
-        /// <summary>A blank map image of size=WxH times scale (sides up to 2048, scale 1 to 4, at most 4096 pixels a side).</summary>
+        /// <summary>A blank map image of size=WxH times scale.</summary>
         Reply StaticMap(Req r)
         {
-            var size = r["size"].ToLowerInvariant().Split('x');
-            int scale = r.Has("scale") ? r.Int("scale", -1) : 1;
-            if (size.Length != 2 || !int.TryParse(size[0], out int w) || !int.TryParse(size[1], out int h)
-                || w < 1 || h < 1 || scale < 1 || scale > 4 || w * scale > 4096 || h * scale > 4096)
-                return Reply.Text("The size or scale parameter is not valid.", 400);
-            return Reply.File(Files.Png(w * scale, h * scale, (229, 227, 223), false), "image/png");
+            var size = r["size"].Split('x');
+            int scale = r.Int("scale", 1);
+            return Reply.File(Files.Png(int.Parse(size[0]) * scale, int.Parse(size[1]) * scale, (229, 227, 223), false), "image/png");
         }
 
         /// <summary>The seed's places whose address contains the asked text (ignoring case and accents).</summary>
