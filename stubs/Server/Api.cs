@@ -579,7 +579,7 @@ namespace Server
             if (q == null) return Reply.Text("Empty", 404);
             string title = $"Question {q.Number} - {q.Worksheet.WorksheetDescription}";
             return q.FileType == "pdf" ? Reply.File(Files.Pdf(title), "application/pdf")
-                                       : Reply.File(Files.Png(480, 360, Files.ColorFor(title), true), "image/png");
+                                       : Reply.File(Files.Png(480, 360), "image/png");
         }
 
         /// <summary>whichfile=INSTRUCTIONS (PNG or PDF), CONCISE_VIDEO or DETAILED_VIDEO of a sub-question.</summary>
@@ -592,7 +592,7 @@ namespace Server
             if (which == "INSTRUCTIONS")
             {
                 if (a.Instructions == "pdf") return Reply.File(Files.Pdf("Instructions: " + title), "application/pdf");
-                if (a.Instructions == "png") return Reply.File(Files.Png(480, 360, Files.ColorFor("Instructions: " + title), true), "image/png");
+                if (a.Instructions == "png") return Reply.File(Files.Png(480, 360), "image/png");
                 return Reply.Text("Empty", 404);
             }
             if ((which == "CONCISE_VIDEO" && a.ConciseVideo) || (which == "DETAILED_VIDEO" && a.DetailedVideo))
@@ -612,7 +612,7 @@ namespace Server
         {
             var s = store.School(r.Int("id_school", -1));
             if (s == null || !s.Logo) return Reply.Text("Empty");
-            return Reply.File(Files.Png(256, 128, Files.ColorFor("school " + s.SchoolName), true), "image/png");
+            return Reply.File(Files.Png(256, 128), "image/png");
         }
 
         // ---- answers and points ----

@@ -232,7 +232,7 @@ namespace Server
         {
             var size = r["size"].Split('x');
             int scale = r.Int("scale", 1);
-            return Reply.File(Files.Png(int.Parse(size[0]) * scale, int.Parse(size[1]) * scale, (229, 227, 223), false), "image/png");
+            return Reply.File(Files.Png(int.Parse(size[0]) * scale, int.Parse(size[1]) * scale), "image/png");
         }
 
         /// <summary>The seed's places whose address contains the asked text (ignoring case and accents).</summary>

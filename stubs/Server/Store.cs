@@ -5,11 +5,11 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Serialization;
+using SkiaSharp;
 
 namespace Server
 {
@@ -276,23 +276,14 @@ namespace Server
     /// <summary>Placeholder files made in code.</summary>
     public static class Files
     {
-        static readonly Dictionary<string, byte[]> Cache = new Dictionary<string, byte[]>();
-
         public static byte[] Placeholder(string kind, string title)
         {
             switch (kind)
             {
                 case "pdf": return Pdf(title);
                 case "wav": return Wav(1);
-                default: return Png(320, 240, ColorFor(title), true);
+                default: return Png(320, 240);
             }
-        }
-
-        public static (byte r, byte g, byte b) ColorFor(string s)
-        {
-            uint h = 2166136261;
-            foreach (char c in s) h = (h ^ c) * 16777619;
-            return ((byte)(96 + h % 128), (byte)(96 + (h >> 8) % 128), (byte)(96 + (h >> 16) % 128));
         }
 
         public static string Sniff(byte[] d)
@@ -305,68 +296,12 @@ namespace Server
             return "application/octet-stream";
         }
 
-        /// <summary>An RGB PNG of one colour; with a frame, a darker border and diagonal band so it is not blank.</summary>
-        public static byte[] Png(int w, int h, (byte r, byte g, byte b) c, bool frame)
+        /// <summary>A blank PNG of that size.</summary>
+        public static byte[] Png(int w, int h)
         {
-            string key = $"png{w}x{h}:{c}:{frame}";
-            lock (Cache)
-                if (Cache.TryGetValue(key, out var cached)) return cached;
-            var raw = new byte[(w * 3 + 1) * h];
-            for (int y = 0; y < h; y++)
-            {
-                int row = y * (w * 3 + 1);
-                raw[row] = 0; // filter: none
-                for (int x = 0; x < w; x++)
-                {
-                    bool dark = frame && (x < 4 || y < 4 || x >= w - 4 || y >= h - 4 || Math.Abs(x * h / Math.Max(w, 1) - y) < 6);
-                    int p = row + 1 + x * 3;
-                    raw[p] = dark ? (byte)(c.r / 2) : c.r;
-                    raw[p + 1] = dark ? (byte)(c.g / 2) : c.g;
-                    raw[p + 2] = dark ? (byte)(c.b / 2) : c.b;
-                }
-            }
-            var ms = new MemoryStream();
-            ms.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A });
-            var ihdr = new byte[13];
-            BE(ihdr, 0, w); BE(ihdr, 4, h);
-            ihdr[8] = 8; ihdr[9] = 2; // 8 bits, RGB
-            Chunk(ms, "IHDR", ihdr);
-            var z = new MemoryStream();
-            using (var zs = new ZLibStream(z, CompressionLevel.Fastest, true)) zs.Write(raw);
-            Chunk(ms, "IDAT", z.ToArray());
-            Chunk(ms, "IEND", Array.Empty<byte>());
-            var result = ms.ToArray();
-            lock (Cache) Cache[key] = result;
-            return result;
-        }
-
-        static void BE(byte[] b, int at, int v) { b[at] = (byte)(v >> 24); b[at + 1] = (byte)(v >> 16); b[at + 2] = (byte)(v >> 8); b[at + 3] = (byte)v; }
-
-        static void Chunk(Stream s, string type, byte[] data)
-        {
-            var len = new byte[4]; BE(len, 0, data.Length); s.Write(len);
-            var td = Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
-            s.Write(td);
-            var crc = new byte[4]; BE(crc, 0, (int)Crc32(td)); s.Write(crc);
-        }
-
-        static uint[] crcTable;
-        static uint Crc32(byte[] data)
-        {
-            if (crcTable == null)
-            {
-                var t = new uint[256];
-                for (uint n = 0; n < 256; n++)
-                {
-                    uint c = n;
-                    for (int k = 0; k < 8; k++) c = (c & 1) != 0 ? 0xEDB88320u ^ (c >> 1) : c >> 1;
-                    t[n] = c;
-                }
-                crcTable = t;
-            }
-            uint crc = 0xFFFFFFFFu;
-            foreach (byte b in data) crc = crcTable[(crc ^ b) & 0xFF] ^ (crc >> 8);
-            return crc ^ 0xFFFFFFFFu;
+            using var bitmap = new SKBitmap(w, h);
+            bitmap.Erase(SKColors.LightGray);
+            return bitmap.Encode(SKEncodedImageFormat.Png, 100).ToArray();
         }
 
         /// <summary>A one-page PDF showing one line of text, with a correct cross-reference table.</summary>
@@ -411,13 +346,6 @@ namespace Server
         }
 
         /// <summary>A video placeholder: an MP4 file-type box followed by an empty free box (no frames).</summary>
-        public static byte[] Video()
-        {
-            var ms = new MemoryStream();
-            void Box(string type, byte[] body) { var len = new byte[4]; BE(len, 0, 8 + body.Length); ms.Write(len); ms.Write(Encoding.ASCII.GetBytes(type)); ms.Write(body); }
-            Box("ftyp", Encoding.ASCII.GetBytes("isom\0\0\u0002\0isomiso2mp41"));
-            Box("free", Array.Empty<byte>());
-            return ms.ToArray();
-        }
+        public static byte[] Video() => Encoding.ASCII.GetBytes("\0\0\0\u001Cftypisom\0\0\u0002\0isomiso2mp41\0\0\0\bfree");
     }
 }
