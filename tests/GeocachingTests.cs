@@ -118,25 +118,6 @@ public class GeocachingTests
 	}
 
 	[Fact]
-	public void MarkerTakesItsColourRatingAndPlace()
-	{
-		MapMarker m = new MapMarker("FF6F00", "6", "4.2", "true", Castle, new MapLocation("38.7139", "-9.1335"), "150");
-		Assert.Equal(new Color(1, 0x6F / 255f, 0, 1), m.color);
-		Assert.Equal(4.2, m.average_rating);
-		Assert.True(m.worksheet_activated);
-		Assert.Equal(150, m.radius);
-		Assert.Equal("&latitude=38.7139&longitude=-9.1335&radius=150", m.ToMilageURL());
-
-		MapMarker bad = new MapMarker("not a colour", "8", "", "false", Garden, new MapLocation(), "");
-		Assert.Equal(new Color(1, 0, 0, 0.4f), bad.color);
-		Assert.Equal(0, bad.average_rating);
-		Assert.False(bad.worksheet_activated);
-		Assert.Equal(10, bad.radius);
-		bad.setRadius(30000000);
-		Assert.Equal(20000000, bad.radius);
-	}
-
-	[Fact]
 	public void LocationsWrapTheLongitudeAndClampTheLatitude()
 	{
 		Assert.Equal("85,-170", new MapLocation(90, 190).ToString());

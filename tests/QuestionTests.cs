@@ -1,6 +1,6 @@
 // Answering a worksheet (scenes play_questions, camera, VoiceRecorder): moving between questions,
-// every kind of answer, the points, the videos and PDFs, peer evaluation, the rating, a failed
-// upload tried again, and the offline answer record.
+// every kind of answer, the points, the videos and PDFs, peer evaluation, the rating and a failed
+// upload tried again.
 using System.IO;
 using System.Linq;
 using SimpleJSON;
@@ -306,39 +306,5 @@ public class QuestionTests
 		screen = app.Run("click btn_submitWriteAnswer", "show");
 		Assert.Contains("textResponse \"half of six is three\"", screen);
 		Assert.Contains("slider_progressBar [slider 1]", screen);
-	}
-
-	// Offline, answers, points and the rating are kept in the offline record (FichasOffline) and the
-	// answer files, for the upload later.
-	[Fact]
-	public void Offline_AnswersPointsAndRatingAreKeptInTheOfflineRecord()
-	{
-		using App app = new App(scene: "VoiceRecorder");
-		string questions = app.Get("get_questions?idworksheet=7&iduser=1");
-		PlayerPrefs.SetString("FichasOffline", "{\"worksheets\":[{\"id_worksheet\":\"7\",\"questions\":" + questions + "}]}");
-		PlayerPrefs.SetString("QuestionsOffline", questions);
-		string folder = Path.Combine(app.Data, "worksheets", "worksheet_7");
-		Directory.CreateDirectory(folder);
-		Open("7", app: app);
-
-		string screen = app.Run("click btnA", "click btn_submit_points_mulchoice", "click navSelectAlinea/btnNext",
-			"click btn_writeAnswer", "type IF_writeAnswer half of six", "click btn_submitWriteAnswer", "show");
-		Assert.Contains("textResponse \"half of six\"", screen);
-		screen = app.Run("type inputField_points 4", "click btn_submit_points_mulchoice", "show");
-		Assert.Contains("panel_rateStars", screen);
-		app.Run("hover star2", "press star2", "click btn_submitStars");
-
-		Assert.Equal("A", File.ReadAllText(Path.Combine(folder, "answer_17")));
-		Assert.Equal("half of six", File.ReadAllText(Path.Combine(folder, "answer_18")));
-		JSONNode ws = JSON.Parse(PlayerPrefs.GetString("FichasOffline"))["worksheets"][0];
-		JSONNode choice = ws["questions"]["questions"][0]["alineas"][0], text = ws["questions"]["questions"][0]["alineas"][1];
-		Assert.Equal("A", (string)choice["answerData"]["multiplechoicevalue"]);
-		Assert.Contains("points=10&what_todo=SELF_EVALUATION", (string)choice["evalUrlArgs"]);
-		Assert.Equal("WRITE", (string)text["answerData"]["what_type_open_answer"]);
-		Assert.Equal("true", (string)text["answerData"]["worksheet_completed"]);
-		Assert.Contains("points=4&", (string)text["evalUrlArgs"]);
-		Assert.Equal("true", (string)text["already_answered"]);
-		Assert.StartsWith("upload_worksheet_rating?id_worksheet=7&id_user=1&rating=2", (string)ws["ratingUrlArgs"]);
-		Assert.Equal("false", (string)Alinea(app, "7", "1", "18")["already_answered"]);
 	}
 }

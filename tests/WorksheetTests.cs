@@ -264,8 +264,8 @@ public class WorksheetTests
 	}
 
 	// Job 14: the theme's worksheets are downloaded (not the blocked geocaching one) and the screen
-	// is locked to them, also at the next start; a worksheet answered offline is kept until the
-	// upload, which sends per worksheet its rating, then each answer followed by its points, and
+	// is locked to them, also at the next start; a worksheet answered offline is kept (answer files and
+	// the offline record with its points and rating) until the upload, which sends per worksheet its rating, then each answer followed by its points, and
 	// clears the offline data.
 	[Fact]
 	public void Offline_DownloadsAnswersOfflineAndUploadsInOrder()
@@ -290,9 +290,23 @@ public class WorksheetTests
 
 		app.Restart();
 		Assert.Equal("choose_worksheet\n", app.Run("scene"));
-		app.Run("click Fractions - Beginner", "click btnA", "click btn_submit_points_mulchoice", "click navSelectAlinea/btnNext",
-			"click btn_writeAnswer", "type IF_writeAnswer half of six", "click btn_submitWriteAnswer",
-			"type inputField_points 4", "click btn_submit_points_mulchoice", "hover star2", "press star2", "click btn_submitStars", "click btnHome");
+		screen = app.Run("click Fractions - Beginner", "click btnA", "click btn_submit_points_mulchoice", "click navSelectAlinea/btnNext",
+			"click btn_writeAnswer", "type IF_writeAnswer half of six", "click btn_submitWriteAnswer", "show");
+		Assert.Contains("textResponse \"half of six\"", screen);
+		Assert.Contains("panel_rateStars", app.Run("type inputField_points 4", "click btn_submit_points_mulchoice", "show"));
+		app.Run("hover star2", "press star2", "click btn_submitStars");
+		Assert.Equal("A", File.ReadAllText(Path.Combine(worksheets, "worksheet_7", "answer_17")));
+		Assert.Equal("half of six", File.ReadAllText(Path.Combine(worksheets, "worksheet_7", "answer_18")));
+		JsonNode ws = JsonNode.Parse(Pref("FichasOffline"))["worksheets"].AsArray().First(w => (string)w["id_worksheet"] == "7");
+		JsonNode choice = ws["questions"]["questions"][0]["alineas"][0], text = ws["questions"]["questions"][0]["alineas"][1];
+		Assert.Equal("A", (string)choice["answerData"]["multiplechoicevalue"]);
+		Assert.Contains("points=10&what_todo=SELF_EVALUATION", (string)choice["evalUrlArgs"]);
+		Assert.Equal("WRITE", (string)text["answerData"]["what_type_open_answer"]);
+		Assert.Equal("true", (string)text["answerData"]["worksheet_completed"]);
+		Assert.Contains("points=4&", (string)text["evalUrlArgs"]);
+		Assert.Equal("true", (string)text["already_answered"]);
+		Assert.StartsWith("upload_worksheet_rating?id_worksheet=7&id_user=1&rating=2", (string)ws["ratingUrlArgs"]);
+		app.Run("click btnHome");
 		Assert.DoesNotContain("upload_", log.ToString());
 
 		screen = app.Run("click btnOfflineMode", "show");
