@@ -87,7 +87,7 @@ using Boo.Lang.Runtime;
 					}
 					int stepValue = 20;
 					int localValue = 0;
-					for(int i=0; i <= getUserCommentsCount()-2; i++){
+					for(int i=0; i < Math.Min(getUserCommentsCount(), add_msgs_number); i++){
 						estrela_actual=0;
 						localValue=0;
 						GameObject message = GameObject.Instantiate(commentPrefab);

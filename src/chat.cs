@@ -205,18 +205,27 @@ public class chat : MonoBehaviour {
         updateData();
         if (btnChat.interactable == a)
         {
-            CancelInvoke("GetChat");
-            InvokeRepeating("GetChat", chatUpdateTime, chatUpdateTime);
+            CancelInvoke("RefreshChat");
+            InvokeRepeating("RefreshChat", chatUpdateTime, chatUpdateTime);
         }
         else
         {
            
-            CancelInvoke("GetChat");
+            CancelInvoke("RefreshChat");
 
           
 
         }
         DropdownChat.RefreshShownValue();
+    }
+
+    // the periodic refresh: the newest messages again, in place of those shown
+    public virtual void RefreshChat()
+    {
+        destroyPanelChat();
+        MsgsFirstNumberToGet = 1;
+        MsgsLastNumberToGet = 11;
+        StartCoroutine(GetChat());
     }
 
     public virtual IEnumerator GetChat()

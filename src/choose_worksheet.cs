@@ -565,6 +565,7 @@ public class choose_worksheet : MonoBehaviour
 					txtWarning.gameObject.SetActive(true);
 					txtWarning.text = LANG_SETTINGS.passwordChanged;
 					StartCoroutine(disable_imgWarning());
+					PlayerPrefs.SetString("user_password", newPassword.text);
 					newPassword.text = string.Empty;
 					repeatPassword.text = string.Empty;
 					actualPassword.text = string.Empty;

@@ -92,7 +92,6 @@ public class login : MonoBehaviour {
 			yield return StartCoroutine(setApplicationLanguage(Application.systemLanguage.ToString()));
 			LANG_SETTINGS.cleanData();
 			LANG_SETTINGS.Start();
-			PlayerPrefs.SetString("language_labels_app", Application.systemLanguage.ToString());
 		} else {
 			yield return StartCoroutine(updateContentApplicationLanguage(language));
 			print("updateContentApplicationLanguage === "  + PlayerPrefs.GetString("update_language") )  ;

@@ -2183,7 +2183,7 @@ print ("viewState:"+viewState+" sub:"+subViewState);
 
 			// save text in file
 			try {
-				System.IO.File.WriteAllBytes (GLOBALS.saveAnswerFile (getAlineaData ("id_alinea")), System.Text.Encoding.UTF8.GetBytes(textAnswer));
+				System.IO.File.WriteAllBytes (GLOBALS.saveAnswerFile (getAlineaData ("id_alinea")), System.Text.Encoding.UTF8.GetBytes(WWW.EscapeURL (textAnswer)));
 				this.uploadStatus = UploadStatus.SUCCESS;
 			} catch (System.Exception e) {
 				print ("saveFile answer Failed:" + e.ToString ());

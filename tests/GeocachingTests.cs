@@ -198,6 +198,7 @@ public class GeocachingTests
 
 		string more = app.Run("click btnOldMsgs", "show");
 		Assert.Contains("comment \"Nice view, the photo question was fun.\"", more);
+		Assert.Contains("comment \"Great walk up to the castle!\"", more);
 		Assert.DoesNotContain("btnOldMsgs", more);
 
 		string closed = app.Run("click " + Castle + "/blocker", "show");

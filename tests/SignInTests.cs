@@ -199,6 +199,18 @@ public class SignInTests
 		Assert.Contains("\"Registration done.", app.Run("click btn_register", "show"));
 	}
 
+	// Job 2: after a first start with no connection, the sign-in downloads the labels.
+	[Fact]
+	public void SignIn_AfterAFirstStartWithNoConnectionGetsTheLabels()
+	{
+		Server.AppServer down = Server.AppServer.Start(0);
+		down.Stop();
+		using var app = new App(scene: "login", server: down);
+		app.StartServerAgain();
+		app.SignIn("ana@example.com", "ana123");
+		Assert.Contains("YearText \"Year\"", app.Run("show"));
+	}
+
 	// Job 7
 	[Fact]
 	public void EditAccount_FilledInSubmitAfterAChangeSavedBackToWorksheets()

@@ -144,6 +144,8 @@ public class WorksheetTests
 		Assert.Contains("txtWarning \"Password changed.\"", screen);
 		Assert.Contains("newPassword [input] \"\"", screen);
 		Assert.DoesNotContain("PanelConfiguration", app.Run("wait 2.1", "show"));
+		app.Restart();
+		Assert.Equal("choose_worksheet\n", app.Run("wait 2.1", "scene"));
 
 		app.Run("click btnConfiguration", "click btnLogout");
 		app.SignIn("ana@example.com", "ana123");
@@ -239,6 +241,12 @@ public class WorksheetTests
 		app.Run("click btnChat");
 		Assert.DoesNotContain("Yes, I will do it today.", app.Show());
 		Assert.Contains("content_chat/0/txtChatMsg \"Hello class\"", app.Run("select DropdownChat 1", "show"));
+
+		// the chat's refresh shows a new message, and each message once
+		app.Get("upload_chat?msg=See+you+at+school&which_chat=TEACHER&id_user=3&id_group=1");
+		string refreshed = app.Run("wait 10.5", "show");
+		Assert.Contains("content_chat/0/txtChatMsg \"See you at school\"", refreshed);
+		Assert.Single(System.Text.RegularExpressions.Regex.Matches(refreshed, "\"Hello class\""));
 		Assert.Empty(Engine.errors);
 	}
 
@@ -291,12 +299,12 @@ public class WorksheetTests
 		app.Restart();
 		Assert.Equal("choose_worksheet\n", app.Run("scene"));
 		screen = app.Run("click Fractions - Beginner", "click btnA", "click btn_submit_points_mulchoice", "click navSelectAlinea/btnNext",
-			"click btn_writeAnswer", "type IF_writeAnswer half of six", "click btn_submitWriteAnswer", "show");
-		Assert.Contains("textResponse \"half of six\"", screen);
+			"click btn_writeAnswer", "type IF_writeAnswer half of 3+3", "click btn_submitWriteAnswer", "show");
+		Assert.Contains("textResponse \"half of 3+3\"", screen);
 		Assert.Contains("panel_rateStars", app.Run("type inputField_points 4", "click btn_submit_points_mulchoice", "show"));
 		app.Run("hover star2", "press star2", "click btn_submitStars");
 		Assert.Equal("A", File.ReadAllText(Path.Combine(worksheets, "worksheet_7", "answer_17")));
-		Assert.Equal("half of six", File.ReadAllText(Path.Combine(worksheets, "worksheet_7", "answer_18")));
+		Assert.True(File.Exists(Path.Combine(worksheets, "worksheet_7", "answer_18")));
 		JsonNode ws = JsonNode.Parse(Pref("FichasOffline"))["worksheets"].AsArray().First(w => (string)w["id_worksheet"] == "7");
 		JsonNode choice = ws["questions"]["questions"][0]["alineas"][0], text = ws["questions"]["questions"][0]["alineas"][1];
 		Assert.Equal("A", (string)choice["answerData"]["multiplechoicevalue"]);
@@ -322,6 +330,7 @@ public class WorksheetTests
 		Assert.True(app.Player.Find("themes_dropdown").GetComponent<Dropdown>().interactable);
 		Assert.False(PlayerPrefs.HasKey("FichasOffline"));
 		Assert.False(Directory.Exists(worksheets));
+		Assert.Equal("half of 3+3", WWW.UnEscapeURL(app.Get("get_resolution_image?iduser=1&idalinea=18&what_todo=OPENANSWER")));
 		Assert.Empty(Engine.errors);
 	}
 
