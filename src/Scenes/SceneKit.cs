@@ -107,7 +107,7 @@ public static class SceneKit
 		return label;
 	}
 
-	// A button's caption: its child Text.
+	// A button's caption: its Text, on its own object (TextButton) or its child.
 	public static Text Caption(Button button)
 	{
 		return button.GetComponentInChildren<Text>(true);
