@@ -246,7 +246,8 @@ public class choose_worksheet : MonoBehaviour
 
 	public virtual IEnumerator fill_in_worksheet(object id_theme)
 	{
-		bool flag = bool.Parse(dataScript.getSubjectData("subject_peer_evaluation"));
+		bool flag;
+		bool.TryParse(dataScript.getSubjectData("subject_peer_evaluation"), out flag);
 		if (!flag)
 		{
 			PlayerPrefs.SetString("btn_interactable", "false");
@@ -524,9 +525,12 @@ public class choose_worksheet : MonoBehaviour
 		{
 			if (newPassword.text == repeatPassword.text)
 			{
-				string url = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(URL_main_address, "change?id_user="), id_user), "&old="), WWW.EscapeURL(actualPassword.text)), "&new="), WWW.EscapeURL(newPassword.text));
+				string url = RuntimeServices.op_Addition(RuntimeServices.op_Addition(URL_main_address, "change?id_user="), id_user);
+				WWWForm form = new WWWForm();
+				form.AddField("old", actualPassword.text);
+				form.AddField("new", newPassword.text);
 				loadingEffectScript.numImagesLoading++;
-				WWW w = new WWW(url);
+				WWW w = new WWW(url, form);
 				yield return w;
 				loadingEffectScript.numImagesLoading--;
 				if (w.error != null || string.IsNullOrEmpty(w.text))
@@ -605,6 +609,7 @@ public class choose_worksheet : MonoBehaviour
 		imgWarningSubject.gameObject.SetActive(false);
 		imgWarningGroup.gameObject.SetActive(false);
 		txtWarningGroup.gameObject.SetActive(false);
+		txtWarning.gameObject.SetActive(false);
 	}
 
 	public virtual IEnumerator disable_imgWarning2()
@@ -745,7 +750,7 @@ public class choose_worksheet : MonoBehaviour
 		string current_id_user = PlayerPrefs.GetString("current_id_user");
 		if (InputField_group.text != string.Empty)
 		{
-			string url = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(URL_main_address, "add_groupcode?group_code="), InputField_group.text), "&id_user="), current_id_user);
+			string url = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(URL_main_address, "add_groupcode?group_code="), WWW.EscapeURL(InputField_group.text)), "&id_user="), current_id_user);
 			print(RuntimeServices.op_Addition("URL: ", url));
 			loadingEffectScript.numImagesLoading++;
 			WWW w = new WWW(url);
@@ -973,9 +978,11 @@ public class choose_worksheet : MonoBehaviour
 	{
 		string user_email = PlayerPrefs.GetString("user_email");
 		string user_password = PlayerPrefs.GetString("user_password");
-		string URL = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(URL_main_address, "refresh_form_subjects?app=APP&email="), user_email), "&pass="), WWW.EscapeURL(user_password));
+		string URL = RuntimeServices.op_Addition(RuntimeServices.op_Addition(URL_main_address, "refresh_form_subjects?app=APP&email="), WWW.EscapeURL(user_email));
+		WWWForm form = new WWWForm();
+		form.AddField("pass", user_password);
 		loadingEffectScript.numImagesLoading++;
-		WWW w = new WWW(URL);
+		WWW w = new WWW(URL, form);
 		yield return w;
 		loadingEffectScript.numImagesLoading--;
 		if (w.error != null || string.IsNullOrEmpty(w.text))

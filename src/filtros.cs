@@ -124,10 +124,12 @@ using UnityEngine.Events;
 		{
 			string user_email =  PlayerPrefs.GetString("user_email");
 			string user_password = PlayerPrefs.GetString("user_password");
-			string URL = URL_main_address + "refresh_form_subjects?email="+WWW.EscapeURL(user_email)+"&pass="+WWW.EscapeURL(user_password)+"&geocaching=ALL&app=APP";
+			string URL = URL_main_address + "refresh_form_subjects?email="+WWW.EscapeURL(user_email)+"&geocaching=ALL&app=APP";
+			WWWForm form = new WWWForm();
+			form.AddField("pass", user_password);
 			
 			print ("Refreshform1Download= "+URL_main_address + "refresh_form_subjects?email="+WWW.EscapeURL(user_email)+"&geocaching=ALL&app=APP");
-			WWW w = new WWW(URL);
+			WWW w = new WWW(URL, form);
 			yield return w;
 			
 			if(w.error != null)

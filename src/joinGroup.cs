@@ -99,7 +99,7 @@ public class joinGroup : MonoBehaviour {
 		{
             id_user = PlayerPrefs.GetString("current_id_user");
 
-            string url = URL_main_address+"add_groupcode?group_code=" + InputField_group.text + "&id_user="+id_user;
+            string url = URL_main_address+"add_groupcode?group_code=" + WWW.EscapeURL(InputField_group.text) + "&id_user="+id_user;
 
             print("URL: " + url);
 
@@ -108,8 +108,18 @@ public class joinGroup : MonoBehaviour {
 			yield return w;
 			loadingEffectScript.numImagesLoading -=1;
 
-			if( w.error != null)
+			if( w.error != null || string.IsNullOrEmpty(w.text))
+			{
 				print(w.error);
+				txtWarning.gameObject.SetActive(true);
+				imgWarning.gameObject.SetActive(true);
+				txtWarning.text = LANG_SETTINGS.getText(w.text == string.Empty ? "txt_confirm_internet" : "txt_server_down");
+				warningTrue.gameObject.SetActive(false);
+				warningFalse.gameObject.SetActive(true);
+				StartCoroutine(disable_imgWarning());
+				btn_submit.interactable = true;
+				yield break;
+			}
 
             print("w"+w.text);
 			
@@ -193,14 +203,16 @@ public class joinGroup : MonoBehaviour {
 		string user_email = PlayerPrefs.GetString("user_email");
 		string user_password = PlayerPrefs.GetString("user_password");
 		
-		string URL = URL_main_address+"refresh_form_subjects?email=" + WWW.EscapeURL(user_email) + "&pass=" + WWW.EscapeURL(user_password);
+		string URL = URL_main_address+"refresh_form_subjects?email=" + WWW.EscapeURL(user_email);
+		WWWForm form = new WWWForm();
+		form.AddField("pass", user_password);
 
 		loadingEffectScript.numImagesLoading +=1;			
-		WWW w = new WWW(URL);
+		WWW w = new WWW(URL, form);
 		yield return w;
 		loadingEffectScript.numImagesLoading -=1;
 		
-		print ("login: url = " + URL_main_address+"refresh_form_subjects?email=" + WWW.EscapeURL(user_email) + "&pass=***");
+		print ("login: url = " + URL_main_address+"refresh_form_subjects?email=" + WWW.EscapeURL(user_email));
 		
 		if(w.error != null) {
 			print(w.error);

@@ -87,8 +87,10 @@ public class joinSubject : MonoBehaviour {
         yield return w;
 		loadingEffectScript.numImagesLoading -=1;
 		
-		if(w.error != null)
+		if(w.error != null) {
 			Debug.Log(w.error);
+			yield break;
+		}
 		
 		data = SimpleJSON.JSON.Parse(w.text);
 
@@ -154,8 +156,18 @@ public class joinSubject : MonoBehaviour {
 			yield return w;
 			loadingEffectScript.numImagesLoading -=1;
 
-			if( w.error != null)
+			if( w.error != null || string.IsNullOrEmpty(w.text))
+			{
 				print(w.error);
+				txtWarning.gameObject.SetActive(true);
+				imgWarning.gameObject.SetActive(true);
+				txtWarning.text = LANG_SETTINGS.getText(w.text == string.Empty ? "txt_confirm_internet" : "txt_server_down");
+				warningTrue.gameObject.SetActive(false);
+				warningFalse.gameObject.SetActive(true);
+				StartCoroutine(disable_imgWarning());
+				btn_submit.interactable = true;
+				yield break;
+			}
 
             print("w"+w.text);
 			
@@ -211,12 +223,14 @@ public class joinSubject : MonoBehaviour {
 
 		print("user_email"+user_email);
 		
-		string URL = URL_main_address+"refresh_form_subjects?email=" + WWW.EscapeURL(user_email) + "&pass=" + WWW.EscapeURL(user_password);
+		string URL = URL_main_address+"refresh_form_subjects?email=" + WWW.EscapeURL(user_email);
+		WWWForm form = new WWWForm();
+		form.AddField("pass", user_password);
 
-		print ("login: url = " + URL_main_address+"refresh_form_subjects?email=" + WWW.EscapeURL(user_email) + "&pass=***");
+		print ("login: url = " + URL_main_address+"refresh_form_subjects?email=" + WWW.EscapeURL(user_email));
 
 		loadingEffectScript.numImagesLoading +=1;			
-		WWW w = new WWW(URL);
+		WWW w = new WWW(URL, form);
 		yield return w;
 		loadingEffectScript.numImagesLoading -=1;
 		

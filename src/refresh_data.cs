@@ -146,7 +146,7 @@ public class refresh_data : MonoBehaviour {
         if (id_year_array.length > 0)
 		if (years_dropdown.value >= id_year_array.length)
 			yield break;
-		object id_year = id_year_array [years_dropdown.value];
+		object id_year = getIdYear();
 		string URL = URL_main_address + "refreshform2?app=APP&year=" + id_year + "&iduser=" + getIdUser ();
 		++loadingEffectScript.numImagesLoading;
         WWW w = new WWW(URL);
@@ -281,6 +281,7 @@ public class refresh_data : MonoBehaviour {
 			yield break;
 		}
         id_worksheet_array.clear();
+        id_assignment_array.clear();
         worksheets_dropdown.options.Clear();
         
         if (id_theme_array.length > 0) {
@@ -372,15 +373,15 @@ public class refresh_data : MonoBehaviour {
 	public virtual string getWorksheetData(string key) {
 		if (worksheetData == null)
 			return string.Empty;
-		string value = worksheetData["worksheets"][worksheets_dropdown.value][key].ToString();
-		return (value != null) ? value : string.Empty;
+		JSONNode value = worksheetData["worksheets"][worksheets_dropdown.value][key];
+		return (value == null) ? string.Empty : (String)value;
 	}
 
 	public virtual string getWorksheetData(int val, string key) {
 		if (worksheetData == null)
 			return string.Empty;
-		string value = worksheetData["worksheets"][val][key].ToString();
-		return (value != null) ? value : string.Empty;
+		JSONNode value = worksheetData["worksheets"][val][key];
+		return (value == null) ? string.Empty : (String)value;
 	}
 
 	public virtual int getWorksheetCount() {
