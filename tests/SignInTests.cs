@@ -244,15 +244,33 @@ public class SignInTests
 		string screen = app.Run("click btn_join_subject", "show");
 		Assert.Contains("Dropdown_subject [dropdown] Choose a subject {0: Choose a subject | 1: Mathematics - 7th grade | 2: Mathematics - 8th grade}", screen);
 		Assert.Contains("\"Choose a subject\"", app.Run("click btn_submitSubject", "show"));
-		Assert.Contains("\"Subject added.\"", app.Run("wait 2.1", "select Dropdown_subject 1", "click btn_submitSubject", "show"));
+		// with no connection the subject is not added: a warning, the panel stays, Continue stays off
+		app.StopServer();
+		screen = app.Run("wait 2.1", "select Dropdown_subject 1", "click btn_submitSubject", "wait 2.1", "show");
+		Assert.DoesNotContain("Subject added.", screen);
+		Assert.Contains("Panel_joinSubject", screen);
+		Assert.Contains("btn_nextScene [button, disabled] Continue", screen);
+		Assert.Contains("\"Please check your internet connection and try again.\"", app.Run("click btn_submitSubject", "show"));
+		app.StartServerAgain();
+		StringWriter log = new StringWriter();
+		app.Server.Log = log;
+		Assert.Contains("\"Subject added.\"", app.Run("wait 2.1", "click btn_submitSubject", "show"));
 		Assert.Contains("btn_nextScene [button] Continue", app.Run("wait 2.1", "show"));
 
 		screen = app.Run("click btn_join_group", "type InputField_group nope", "click btn_submitGroup", "show");
 		Assert.Contains("InputField_group [input] \"NOPE\"", screen);
 		Assert.Contains("\"This group code does not exist.\"", screen);
-		Assert.Contains("\"Group added.\"", app.Run("wait 2.1", "type InputField_group 7A-MATH", "click btn_submitGroup", "show"));
+		app.StopServer();
+		screen = app.Run("wait 2.1", "type InputField_group 7A-MATH", "click btn_submitGroup", "show");
+		Assert.Contains("\"Please check your internet connection and try again.\"", screen);
+		Assert.DoesNotContain("Group added.", screen);
+		app.StartServerAgain();
+		app.Server.Log = log;
+		Assert.Contains("\"Group added.\"", app.Run("wait 2.1", "click btn_submitGroup", "show"));
 		Assert.Contains("7A-MATH", PlayerPrefs.GetString("recebeDados"));
 		Assert.DoesNotContain("Panel_joinGroup", app.Run("wait 2.1", "show"));
+		Assert.Contains("/refresh_form_subjects?email=gary%40example.com ", log.ToString());
+		Assert.DoesNotContain("pass=", log.ToString());
 		Assert.Equal("choose_worksheet\n", app.Run("click btn_nextScene", "scene"));
 	}
 

@@ -134,6 +134,8 @@ public class WorksheetTests
 	public void Password_WarnsThenChangesItForTheNextSignIn()
 	{
 		using App app = AnaSignedIn();
+		StringWriter log = new StringWriter();
+		app.Server.Log = log;
 		app.Run("click btnConfiguration", "click btnChangePassword");
 		Assert.Contains("txtWarning \"Please fill in all the fields.\"", app.Run("click btnSubmitNewPassword", "show"));
 		Assert.Contains("txtWarning \"The passwords do not match.\"",
@@ -144,6 +146,8 @@ public class WorksheetTests
 		Assert.Contains("txtWarning \"Password changed.\"", screen);
 		Assert.Contains("newPassword [input] \"\"", screen);
 		Assert.DoesNotContain("PanelConfiguration", app.Run("wait 2.1", "show"));
+		Assert.Contains("/change?id_user=1 ", log.ToString());
+		Assert.DoesNotContain("ana123", log.ToString());
 		app.Restart();
 		Assert.Equal("choose_worksheet\n", app.Run("wait 2.1", "scene"));
 
@@ -160,6 +164,8 @@ public class WorksheetTests
 	public void SubjectAndGroup_WarnThenJoinAndRefreshTheYears()
 	{
 		using App app = AnaSignedIn(server: ServerWith(ana => ana["group_codes"] = new JsonArray("7A-MATH")));
+		StringWriter log = new StringWriter();
+		app.Server.Log = log;
 		Assert.Contains("years_dropdown [dropdown] Mathematics - 7th grade {0: Mathematics - 7th grade}", app.Show());
 		app.Run("click btnConfiguration", "click btnJoinSubject");
 		string screen = app.Run("click btnAddSubject", "show");
@@ -183,6 +189,21 @@ public class WorksheetTests
 		Assert.Contains("InputField_group [input] \"\"", screen);
 		Assert.DoesNotContain("Panel_joinGroup", app.Run("wait 2.1", "show"));
 		Assert.Contains("btnChat [button]", app.Run("select years_dropdown 1", "show"));
+		Assert.Contains("/refresh_form_subjects?app=APP&email=ana%40example.com ", log.ToString());
+		Assert.DoesNotContain("pass=", log.ToString());
+		Assert.Empty(Engine.errors);
+	}
+
+	// Job 9: a user with no subject yet gets an empty screen, without errors.
+	[Fact]
+	public void Choose_WithNoSubjectLoadsEmpty()
+	{
+		using App app = new App(scene: "login");
+		app.SignIn("gary@example.com", "gary123");
+		app.Restart("choose_worksheet");
+		string screen = app.Show();
+		Assert.Contains("years_dropdown [dropdown]  {}", screen);
+		Assert.DoesNotContain("btnChat", screen);
 		Assert.Empty(Engine.errors);
 	}
 
