@@ -160,9 +160,10 @@ public class appConstants : MonoBehaviour
             PlayerPrefs.SetString("url_main_address", set_URL_main_address);
             JSONNode data = JSON.Parse(w.text);
             string status = (string)data["status"];
-            if (status == "Ok")
+            if (status == "Ok") {
                 PlayerPrefs.SetString("url_main_address", (string)data["server_configuration"]["primary_http"]);
-            PlayerPrefs.SetString("url_secondary_address", (string)data["server_configuration"]["secondary_http"]);
+                PlayerPrefs.SetString("url_secondary_address", (string)data["server_configuration"]["secondary_http"]);
+            }
         }
         print("setupServerAddress: " + PlayerPrefs.GetString("url_main_address") + "   " + PlayerPrefs.GetString("url_secondary_address"));
     }

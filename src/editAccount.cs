@@ -306,26 +306,38 @@ public class editAccount : MonoBehaviour
     public virtual IEnumerator EditAccount()
     {
         StartCoroutine(InternetConnectionScript.showHide_blockerConnectionError());
-        string text = Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(URL_main_address, "register_user?email="), getUserData("email")), "&name="), WWW.EscapeURL(username.text)), (!school_name.gameObject.activeInHierarchy) ? Runtime.RuntimeServices.op_Addition("&id_school=", (object)int.Parse((string)DropdownSchool.selectedItem["id_school"])) : Runtime.RuntimeServices.op_Addition("&school_name=", WWW.EscapeURL(school_name.text))), "&cod_country="), (string)Dropdown_country.selectedItem["id"]), "&nickname="), WWW.EscapeURL(nickname.text)), "&what_todo=EDIT"), "&id_user="), getUserData("id_teacher")), "&language="), getLanguageData("language", Dropdown_language.value));
+        string text = Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(URL_main_address, "register_user?email="), WWW.EscapeURL(getUserData("email"))), "&name="), WWW.EscapeURL(username.text)), (!school_name.gameObject.activeInHierarchy) ? Runtime.RuntimeServices.op_Addition("&id_school=", (object)int.Parse((string)DropdownSchool.selectedItem["id_school"])) : Runtime.RuntimeServices.op_Addition("&school_name=", WWW.EscapeURL(school_name.text))), "&cod_country="), (string)Dropdown_country.selectedItem["id"]), "&nickname="), WWW.EscapeURL(nickname.text)), "&what_todo=EDIT"), "&id_user="), getUserData("id_teacher")), "&language="), getLanguageData("language", Dropdown_language.value));
         print(Runtime.RuntimeServices.op_Addition("URL:", text));
         WWW wWWRegister = new WWW(text);
         yield return wWWRegister;
         if (wWWRegister.error != null || string.IsNullOrEmpty(wWWRegister.text))
         {
             print(wWWRegister.error);
+            warningTrue.gameObject.SetActive(false);
+            warningFalse.gameObject.SetActive(true);
+            txtWarning.text = LANG_SETTINGS.getText("internal_server_error");
+            btn_back.gameObject.SetActive(true);
+            flagUpdate = true;
         }
         else
         {
             print(Runtime.RuntimeServices.op_Addition("editUser_Reply:", wWWRegister.text));
-            string uRL = Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(URL_main_address, "refresh_form_subjects?email="), getUserData("email")), "&pass="), WWW.EscapeURL(PlayerPrefs.GetString("user_password")));
+            string uRL = Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(URL_main_address, "refresh_form_subjects?email="), WWW.EscapeURL(getUserData("email")));
+            WWWForm form = new WWWForm();
+            form.AddField("pass", PlayerPrefs.GetString("user_password"));
             loadingEffectScript.numImagesLoading++;
-            WWW wWWRefresh = new WWW(uRL);
+            WWW wWWRefresh = new WWW(uRL, form);
             yield return wWWRefresh;
             loadingEffectScript.numImagesLoading--;
             print(Runtime.RuntimeServices.op_Addition("RefreshRecebeDados:", Runtime.RuntimeServices.op_Addition(URL_main_address, "refresh_form_subjects")));
             if (wWWRefresh.error != null)
             {
                 print(wWWRefresh.error);
+                warningTrue.gameObject.SetActive(false);
+                warningFalse.gameObject.SetActive(true);
+                txtWarning.text = LANG_SETTINGS.getText("internal_server_error");
+                btn_back.gameObject.SetActive(true);
+                flagUpdate = true;
             }
             else
             {

@@ -181,10 +181,12 @@ public class login : MonoBehaviour {
 
 
 	public virtual  IEnumerator Login () {
-		string URL = URL_main_address + "refresh_form_subjects?email=" + user_email + "&pass=" + WWW.EscapeURL(user_password) + "&version=7.26&app=APP_ANDROID" + "&timestamp=" + WWW.EscapeURL(getTimeStamp()) + "&gps_location=" + PlayerPrefs.GetString("gpsLocation") + "&ip_address=" + WWW.EscapeURL(PlayerPrefs.GetString("ipAddress"))+ "&http_main=" + PlayerPrefs.GetString("url_main_address") + "&http_secondary=" + PlayerPrefs.GetString("url_secondary_address");
+		string URL = URL_main_address + "refresh_form_subjects?email=" + WWW.EscapeURL(user_email) + "&version=7.26&app=APP_ANDROID" + "&timestamp=" + WWW.EscapeURL(getTimeStamp()) + "&gps_location=" + PlayerPrefs.GetString("gpsLocation") + "&ip_address=" + WWW.EscapeURL(PlayerPrefs.GetString("ipAddress"))+ "&http_main=" + PlayerPrefs.GetString("url_main_address") + "&http_secondary=" + PlayerPrefs.GetString("url_secondary_address");
 		print("login: url = " + URL_main_address + "refresh_form_subjects?email=" + user_email);
+		WWWForm form = new WWWForm();
+		form.AddField("pass", user_password);
 		loadingEffectScript.numImagesLoading= loadingEffectScript.numImagesLoading + 1;
-		var w = new WWW(URL);
+		var w = new WWW(URL, form);
 		yield return w;
 		loadingEffectScript.numImagesLoading= loadingEffectScript.numImagesLoading - 1;
 		if (w.error!=null || string.IsNullOrEmpty(w.text)) {
@@ -216,6 +218,15 @@ public class login : MonoBehaviour {
 		string setPolicyUrl = URL_main_address + "privacy_policy?what_todo=SET&id_user=" + data["teacher"]["id_teacher"];
 		var p = new WWW(setPolicyUrl);
 		yield return p;
+		if (p.error != null || string.IsNullOrEmpty(p.text)) {
+			Debug.Log (p.error);
+			confirmScript.setLabelConfirm(LANG_SETTINGS.getText("status",txt_ok));
+			confirmScript.showMsg(LANG_SETTINGS.getText("txt_confirm_internet",txt_confirm_internet), 
+				() => {
+				
+				} );
+			yield break;
+		}
 		int years_count = data["years"].Count;
 		if (years_count == 0) {
 			SceneManager.LoadScene("aderir_disciplina_ou_grupo");	
@@ -387,7 +398,7 @@ public class login : MonoBehaviour {
 
 	public virtual  IEnumerator validateEmail () { 
 		
-		string url = URL_main_address + "validate_email?id_user=" + getIdUser();
+		string url = URL_main_address + "validate_email?id_user=" + getIdUser() + "&validate_code=" + WWW.EscapeURL(inputFieldValidateCode.text);
 		print("url" + url);	
 		loadingEffectScript.numImagesLoading= loadingEffectScript.numImagesLoading + 1;
 		var w = new WWW(url);
@@ -400,12 +411,19 @@ public class login : MonoBehaviour {
 				() => {
 				
 				} );
+		} else {
+			onValidateCodeReply(string.Empty + JSON.Parse(w.text)["status"]);
 		}
 	}
 	
 	public virtual  void onClick_btn_validateCode () {
 		print(inputFieldValidateCode.text + "_" + codeValidateEmail);
-		if ( inputFieldValidateCode.text != codeValidateEmail ) {
+		StartCoroutine(validateEmail());
+	}
+
+	// The server checks the typed code; its reply status "Ok" means the e-mail is validated.
+	public virtual  void onValidateCodeReply (string status) {
+		if ( status != "Ok" ) {
 			txtWarning.text = LANG_SETTINGS.wrong_validationCode;
 			imgLoginWarning.gameObject.SetActive(true);
 			warningFalse.gameObject.SetActive(true);
@@ -413,7 +431,6 @@ public class login : MonoBehaviour {
 			StartCoroutine(disable_imgLoginWarning());
 			panelValidateAccount.SetActive(true);
 		} else {	
-			StartCoroutine(validateEmail());	
 			txtWarning.text = LANG_SETTINGS.warning_emailValidated;
 			imgLoginWarning.gameObject.SetActive(true);
 			warningTrue.gameObject.SetActive(true);
@@ -429,11 +446,13 @@ public class login : MonoBehaviour {
 		string user_email = PlayerPrefs.GetString("user_emailValidate") ;
 		string user_password =PlayerPrefs.GetString("user_passwordValidate"); 
 		
-		string URL = URL_main_address + "refresh_form_subjects?email=" + user_email + "&pass=" + WWW.EscapeURL(user_password) ;;
+		string URL = URL_main_address + "refresh_form_subjects?email=" + WWW.EscapeURL(user_email) ;;
+		WWWForm form = new WWWForm();
+		form.AddField("pass", user_password);
 		
 		print("login: url = " + URL_main_address + "refresh_form_subjects?email=" + user_email);
 		loadingEffectScript.numImagesLoading= loadingEffectScript.numImagesLoading + 1;
-		var w = new WWW(URL);
+		var w = new WWW(URL, form);
 		yield return w;
 		loadingEffectScript.numImagesLoading= loadingEffectScript.numImagesLoading - 1;
 		if (w.error!=null || string.IsNullOrEmpty (w.text)) {
@@ -474,7 +493,7 @@ public class login : MonoBehaviour {
 
 	public virtual  IEnumerator sendEmail () { 
 
-		string url = URL_main_address + "sendemail?email=" + emailValidateState + "&validate_code=" + codeValidateEmail;
+		string url = URL_main_address + "sendemail?email=" + WWW.EscapeURL(emailValidateState) + "&validate_code=" + codeValidateEmail;
 		print("url" + url);	
 		loadingEffectScript.numImagesLoading= loadingEffectScript.numImagesLoading + 1;
 		var w = new WWW(url);
@@ -488,7 +507,7 @@ public class login : MonoBehaviour {
 				() => {
 				
 				} );
-			
+			yield break;
 		}
 		txtWarning.text = LANG_SETTINGS.warning_sendToEmail;
 		imgLoginWarning.gameObject.SetActive(true);
@@ -514,7 +533,7 @@ public class login : MonoBehaviour {
 		}
 	}
 	public virtual  IEnumerator sendPassword () {
-		string url = URL_main_address + "sendemail?email=" + if_email.text + "&what_todo=RECOVER_PASSWORD";
+		string url = URL_main_address + "sendemail?email=" + WWW.EscapeURL(if_email.text) + "&what_todo=RECOVER_PASSWORD";
 		print("url" + url);	
 		loadingEffectScript.numImagesLoading= loadingEffectScript.numImagesLoading + 1;
 		var w = new WWW(url);
@@ -528,7 +547,7 @@ public class login : MonoBehaviour {
 				() => {
 				
 				} );
-			
+			yield break;
 		}
 		JSONNode       data = JSON.Parse(w.text);
 		

@@ -302,11 +302,14 @@ public class registar : MonoBehaviour {
     print (" 18 = entrou");
 
     string url = URL_main_address + "register_user?" +
-      "email=" + WWW.EscapeURL (email.text) + "&password=" + WWW.EscapeURL (password.text) + "&name=" + WWW.EscapeURL (username.text) + (!school_name.gameObject.activeInHierarchy ? "&id_school=" + int.Parse (DropdownSchool.selectedValue ("id_school")) : "&school_name=" + WWW.EscapeURL (school_name.text)) + "&cod_country=" + Dropdown_country.selectedValue ("id") + "&is_student=True&administrator=10&what_todo=REGISTER" + "&nickname=" + WWW.EscapeURL (nickname.text) + "&language=" + getLanguageData ("language", Dropdown_language.value) + "&policy=true";
+      "email=" + WWW.EscapeURL (email.text) + "&name=" + WWW.EscapeURL (username.text) + (!school_name.gameObject.activeInHierarchy ? "&id_school=" + int.Parse (DropdownSchool.selectedValue ("id_school")) : "&school_name=" + WWW.EscapeURL (school_name.text)) + "&cod_country=" + Dropdown_country.selectedValue ("id") + "&is_student=True&administrator=10&what_todo=REGISTER" + "&nickname=" + WWW.EscapeURL (nickname.text) + "&language=" + getLanguageData ("language", Dropdown_language.value) + "&policy=true";
+
+    WWWForm form = new WWWForm ();
+    form.AddField ("password", password.text);
 
     countLoading_LoadingEffectScript++;
 
-    WWW w = new WWW (url);
+    WWW w = new WWW (url, form);
     yield return w;
 
     countLoading_LoadingEffectScript--;

@@ -143,11 +143,13 @@ public class splashScreen : MonoBehaviour
 		if (maxWait < 1)
 		{
 			print("Timed out");
+			Input.location.Stop();
 			yield break;
 		}
 		if (Input.location.status == LocationServiceStatus.Failed)
 		{
 			print("Unable to determine device location");
+			yield break;
 		}
 		PlayerPrefs.SetString("gpsLocation", ((Input.location.lastData.latitude + ",") + Input.location.lastData.longitude));
 		Input.location.Stop();

@@ -45,6 +45,8 @@ public class SignInTests
 	public void SignIn_WarnsThenOpensWorksheetsAndSignsInAgainAtTheNextStart()
 	{
 		using var app = new App(scene: "login");
+		var log = new StringWriter();
+		app.Server.Log = log;
 		Assert.Contains("imgLoginWarning/txtWarning \"Please fill in all the fields.\"", app.Run("click t_Button_entrar", "show"));
 		Assert.DoesNotContain("txtWarning", app.Run("wait 2.1", "show"));
 		Assert.Contains("\"Wrong e-mail or password.\"", app.SignIn("ana@example.com", "wrong") + app.Show());
@@ -56,6 +58,8 @@ public class SignInTests
 		Assert.Contains("Canvas/selnenixLogo [image", app.Show());
 		Assert.Equal("choose_worksheet\n", app.Run("wait 2.1", "scene"));
 		Assert.Empty(Engine.errors);
+		Assert.Contains("refresh_form_subjects", log.ToString());
+		Assert.DoesNotContain("pass=", log.ToString());
 	}
 
 	[Fact]
@@ -78,6 +82,8 @@ public class SignInTests
 	public void Validate_WrongCodeWarnsSendAgainMailsItRightCodeContinues()
 	{
 		using var app = new App(scene: "login");
+		var log = new StringWriter();
+		app.Server.Log = log;
 		string screen = app.SignIn("diana@example.com", "diana123") + app.Show();
 		Assert.Contains("panelValidateAccount/btnValidateAccount [button] Validate", screen);
 		Assert.Contains("\"Please validate your e-mail with the code we sent you.\"", screen);
@@ -90,6 +96,7 @@ public class SignInTests
 		Assert.Contains("your validation code is: K7Q2XZ", app.Mail);
 
 		Assert.Equal("choose_worksheet\n", app.Run("type InputFieldValidateCode k7q2xz", "click btnValidateAccount", "scene"));
+		Assert.DoesNotContain("pass=", log.ToString());
 		app.Restart("login");
 		Assert.DoesNotContain("panelValidateAccount", app.Show());
 	}
@@ -157,12 +164,16 @@ public class SignInTests
 		Assert.DoesNotContain("Hilltop School", screen);
 
 		app.Run("click DropdownSchool/blocker", "click btnAddSchool", "type school_name Escola Nova");
-		app.Run(Fill("rita@example.com", "rita@example.com", "pw1", "pw1"));
+		app.Run(Fill("rita+1@example.com", "rita+1@example.com", "pw1", "pw1"));
+		var log = new StringWriter();
+		app.Server.Log = log;
 		screen = app.Run("click btn_register", "show");
+		Assert.Contains("register_user", log.ToString());
+		Assert.DoesNotContain("password=", log.ToString());
 		Assert.Contains("\"Registration done. Check your e-mail for the validation code.\"", screen);
 		Assert.Contains("validation code is:", app.Mail);
 		Assert.Equal("login\n", app.Run("wait 2.1", "scene"));
-		Assert.Contains("panelValidateAccount", app.SignIn("rita@example.com", "pw1") + app.Show());
+		Assert.Contains("panelValidateAccount", app.SignIn("rita+1@example.com", "pw1") + app.Show());
 		Assert.Empty(Engine.errors);
 	}
 
@@ -228,10 +239,28 @@ public class SignInTests
 
 		Assert.Contains("btn_register [button] Submit", app.Run("type nickname Ana", "show"));
 		Assert.Contains("btn_register [button, disabled] Submit", app.Run("type nickname AnaS", "show"));
+		app.StopServer();
+		screen = app.Run("type nickname Aninhas", "click btn_register", "show");
+		Assert.Contains("\"Server error. Please try again later.\"", screen);
+		Assert.Contains("btn_back [button]", screen);
+		app.StartServerAgain();
+		var log = new StringWriter();
+		app.Server.Log = log;
 		app.Run("type nickname Aninhas", "select Dropdown_language 1", "click btn_register");
 		Assert.Equal("choose_worksheet\n", app.Run("wait 2.1", "scene"));
 		Assert.Equal("Aninhas", PlayerPrefs.GetString("current_username"));
 		Assert.Equal("Portuguese", PlayerPrefs.GetString("language_labels_app"));
+		Assert.DoesNotContain("pass=", log.ToString());
+
+		// An e-mail with a plus sign
+		app.Get("register_user?email=ana%2B2%40example.com&password=pw&name=Ana&nickname=AnaT&cod_country=PT&id_school=1");
+		PlayerPrefs.SetString("user_email", "logout");
+		app.Restart("login");
+		app.SignIn("ana+2@example.com", "pw");
+		PlayerPrefs.SetString("prevScene", "choose_worksheet");
+		app.Restart("registration");
+		app.Run("type nickname AnaTwo", "click btn_register", "wait 2.1");
+		Assert.Equal("AnaTwo", PlayerPrefs.GetString("current_username"));
 	}
 
 	// Job 8

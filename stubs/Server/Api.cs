@@ -268,11 +268,14 @@ namespace Server
             return Status("Ok");
         }
 
-        /// <summary>Marks id_user's e-mail as validated (the app checks the code itself).</summary>
+        /// <summary>Marks id_user's e-mail as validated when validate_code is the user's code; else the status
+        /// "Wrong validation code".</summary>
         Reply ValidateEmail(Req r)
         {
             var u = store.User(r["id_user"]);
             if (u == null) return Status("User not found", 404);
+            if (!string.Equals(r["validate_code"].Trim(), u.CodeValidateEmail, StringComparison.OrdinalIgnoreCase))
+                return Status("Wrong validation code");
             u.Validated = true;
             return Status("Ok");
         }
