@@ -119,7 +119,7 @@ public class splashScreen : MonoBehaviour
 		yield return StartCoroutine(testGPSPermission());
 		if (!(gpsValidated))
 		{
-			// "-,-" keeps the "latitude,longitude" format when location is disabled or timed out.
+			// "-,-" keeps the "latitude,longitude" format when location is disabled, failed or timed out.
 			PlayerPrefs.SetString("gpsLocation", "-,-");
 		}
 		yield return new WaitForSeconds(2f);
