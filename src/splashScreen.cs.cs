@@ -119,7 +119,7 @@ public class splashScreen : MonoBehaviour
 		yield return StartCoroutine(testGPSPermission());
 		if (!(gpsValidated))
 		{
-			// "-,-" keeps the "latitude,longitude" format when location is disabled or timed out.
+			// "-,-" keeps the "latitude,longitude" format when location is disabled, failed or timed out.
 			PlayerPrefs.SetString("gpsLocation", "-,-");
 		}
 		yield return new WaitForSeconds(2f);
@@ -143,11 +143,13 @@ public class splashScreen : MonoBehaviour
 		if (maxWait < 1)
 		{
 			print("Timed out");
+			Input.location.Stop();
 			yield break;
 		}
 		if (Input.location.status == LocationServiceStatus.Failed)
 		{
 			print("Unable to determine device location");
+			yield break;
 		}
 		PlayerPrefs.SetString("gpsLocation", ((Input.location.lastData.latitude + ",") + Input.location.lastData.longitude));
 		Input.location.Stop();
