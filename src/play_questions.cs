@@ -572,7 +572,7 @@ public class play_questions : MonoBehaviour
 	{
 		string url;
 		if (isOffline) {
-			url = GLOBALS.loadDetailedFile (getAlineaData ("id_alinea"));
+			url = GLOBALS.loadAnswerFile (getAlineaData ("id_alinea"));
 		}
 		else
 			url = URL_main_address + "get_resolution_image?iduser=" + getIdUserAnswer() + "&idalinea=" + getAlineaData("id_alinea") + "&what_todo=" + alineaTypeToString();
@@ -2096,6 +2096,8 @@ print ("viewState:"+viewState+" sub:"+subViewState);
 			if (w.error != null || w.text == string.Empty)
 			{
 				print ("getAswer erro:" + w.error);
+				w.Dispose ();
+				numImagesLoading--;
 				yield break;
 			}
 			answerMultiChoice = w.text;

@@ -77,6 +77,10 @@ public class QuestionTests
 		Assert.Equal("C", app.Get("get_resolution_image?iduser=1&idalinea=2&what_todo=MULTIPLECHOICE"));
 		Assert.Equal("0", (string)Alinea(app, "1", "1", "2")["auto_evaluation"]);
 		Assert.Equal("5", (string)Alinea(app, "1", "1", "3")["auto_evaluation"]);
+
+		// A chosen option that cannot be fetched back leaves the strips usable.
+		app.StopServer();
+		Assert.Contains("navSelectAlinea/content/b [button] b", app.Run("click navSelectAlinea/content/a", "show"));
 	}
 
 	// Job 15: a written answer, then the self-evaluation; empty points give the warning, points
@@ -214,6 +218,12 @@ public class QuestionTests
 		Assert.Contains("navSelectAlinea/content/b/checkMark/tick", screen);
 		Assert.Equal("8", (string)Alinea(app, "1", "1", "7")["auto_evaluation"]);
 		Assert.Equal("", (string)Alinea(app, "1", "1", "6")["auto_evaluation"]);
+
+		// Offline (the worksheet as choose_worksheet leaves it) the answer plays from its downloaded file.
+		PlayerPrefs.SetString("QuestionsOffline", app.Get("get_questions?idworksheet=1&iduser=1"));
+		Open("1", app: app);
+		app.Run("click navSelectQuestion/content/4", "click navSelectAlinea/content/b");
+		Assert.EndsWith(Path.Combine("worksheet_1", "answer_7"), app.Find<AudioController>("Canvas").audioPath);
 	}
 
 	// Job 15: the videos, zoom, expand and shrink, the instructions toggle, the worksheet's PDF and
