@@ -203,6 +203,8 @@ public class CtrlCamera : MonoBehaviour
 	public virtual void CancelFoto ()
 	{
 		camera_screen.texture = m_WebCamTexture;
+		Destroy(freshFotoTex);
+		freshFotoTex = null;
 		cameraState = CameraState.TIRA_FOTO;
 		showHide_cameraState();
 	}
@@ -235,6 +237,8 @@ public class CtrlCamera : MonoBehaviour
 	public virtual void onClick_CancelFotoMulti ()
 	{
 		camera_screen.texture = m_WebCamTexture;
+		Destroy(freshFotoTex);
+		freshFotoTex = null;
 		cameraState = CameraState.TIRA_MULTI_FOTO;
 		showHide_cameraState();
 	}

@@ -20,7 +20,7 @@ public class NavSelector : MonoBehaviour
 		
 		
 		private List<NavItem> navList;
-		private int currentPos;
+		private int currentPos=-1;
 
 		public NavSelector()
 		{
@@ -149,7 +149,7 @@ public class NavSelector : MonoBehaviour
 		public virtual void scrollSnapToSelected()
 		{
 			// Maps the index to 0..1 across the strip. With 5 slots, slot 2 gives 2/4 = 0.5.
-			scrollRect.horizontalNormalizedPosition=currentPos/((float)navList.Count-1);
+			scrollRect.horizontalNormalizedPosition=(navList.Count>1)?currentPos/((float)navList.Count-1):0;
 		}
 
 		public virtual void onClickPrev()

@@ -1437,7 +1437,7 @@ print ("viewState:"+viewState+" sub:"+subViewState);
 		var tmp = inputField_points.onValueChanged;
 		inputField_points.onValueChanged = new InputField.OnChangeEvent();
 		int oldValue = int.Parse(getAlineaData ("number_points"));
-		int newValue = int.Parse(newVal);
+		int newValue = newVal.StartsWith("-") ? 0 : int.Parse(newVal);
 		if (newVal.StartsWith("-"))
 			inputField_points.text = string.Empty;
 		else if (newValue > oldValue)
@@ -1846,7 +1846,7 @@ print ("viewState:"+viewState+" sub:"+subViewState);
 
 			SimpleJSON.JSONNode alData = getAlineaOfflineNode (qData, getAlineaData ("id_alinea"));
 			alData ["already_answered"] = "true";
-			alData ["numeroAlineasResolvidas"] = "" + (int.Parse ((string)this.getFichaData ("numeroAlineasResolvidas")) + 1);
+			getWorksheetOfflineNode (getIdWorksheet ()) ["questions"] ["numeroAlineasResolvidas"] = (string)this.getFichaData ("numeroAlineasResolvidas");
 
 			if (getAlineaData ("number_images_resolution") != null)
 				alData ["number_images_resolution"] = getAlineaData ("number_images_resolution");
