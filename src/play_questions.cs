@@ -572,7 +572,7 @@ public class play_questions : MonoBehaviour
 	{
 		string url;
 		if (isOffline) {
-			url = GLOBALS.loadDetailedFile (getAlineaData ("id_alinea"));
+			url = GLOBALS.loadAnswerFile (getAlineaData ("id_alinea"));
 		}
 		else
 			url = URL_main_address + "get_resolution_image?iduser=" + getIdUserAnswer() + "&idalinea=" + getAlineaData("id_alinea") + "&what_todo=" + alineaTypeToString();
@@ -1437,7 +1437,7 @@ print ("viewState:"+viewState+" sub:"+subViewState);
 		var tmp = inputField_points.onValueChanged;
 		inputField_points.onValueChanged = new InputField.OnChangeEvent();
 		int oldValue = int.Parse(getAlineaData ("number_points"));
-		int newValue = int.Parse(newVal);
+		int newValue = newVal.StartsWith("-") ? 0 : int.Parse(newVal);
 		if (newVal.StartsWith("-"))
 			inputField_points.text = string.Empty;
 		else if (newValue > oldValue)
@@ -1846,7 +1846,7 @@ print ("viewState:"+viewState+" sub:"+subViewState);
 
 			SimpleJSON.JSONNode alData = getAlineaOfflineNode (qData, getAlineaData ("id_alinea"));
 			alData ["already_answered"] = "true";
-			alData ["numeroAlineasResolvidas"] = "" + (int.Parse ((string)this.getFichaData ("numeroAlineasResolvidas")) + 1);
+			getWorksheetOfflineNode (getIdWorksheet ()) ["questions"] ["numeroAlineasResolvidas"] = (string)this.getFichaData ("numeroAlineasResolvidas");
 
 			if (getAlineaData ("number_images_resolution") != null)
 				alData ["number_images_resolution"] = getAlineaData ("number_images_resolution");
@@ -2096,6 +2096,8 @@ print ("viewState:"+viewState+" sub:"+subViewState);
 			if (w.error != null || w.text == string.Empty)
 			{
 				print ("getAswer erro:" + w.error);
+				w.Dispose ();
+				numImagesLoading--;
 				yield break;
 			}
 			answerMultiChoice = w.text;
