@@ -91,7 +91,7 @@ public class GeoCircle : MonoBehaviour, IPointerDownHandler {
     }
 
     public virtual void clearStars(){
-        for(int i = 4; i > 0; i--){
+        for(int i = 4; i >= 0; i--){
             this.rateStars.transform.GetChild(0).GetChild(i).gameObject.GetComponent<Slider>().value = 0;
         }
     }

@@ -63,9 +63,10 @@ public class GotoAddress : MonoBehaviour {
 			w.Dispose();
 
         loadingEffect.isLoading = true;
-		w = new WWW(url);
+		WWW req = w = new WWW(url);
 		print("searchAddress:" + url);
-		yield return w;
+		yield return req;
+		if(req != w) yield break;
 
         loadingEffect.isLoading = false;
 		if(w.error != null){

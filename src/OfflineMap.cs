@@ -98,12 +98,17 @@ print("totalImages:"+totalImages);
    var www = new WWW(hiddenMap.getURL());
    yield return www;//Wait until image has been downloaded
    var path0=mapFolder+baseMapName;
-   writeFile(path0,www.bytes);
+   if(isSaveCanceled || www.error!=null || !writeFile(path0,www.bytes)){
+      Destroy(hiddenMapObj.gameObject);
+      closePanel();
+      yield break;
+   }
  
    //Create a descriptor of this Map view
    var mapState = new StaticMap.MapBounds(targetMap.getViewCenter(),targetMap.zoom);
  
    var ch = mapState.getChildren(hiddenMap);
+   Destroy(hiddenMapObj.gameObject);
 
    print("chLen"+ch.Count());
 

@@ -260,9 +260,11 @@ public virtual IEnumerator RefreshImage()
       //Show connection not found Popup
       if (timeoutPanel != null)
          timeoutPanel.SetActive(true);
+      req.Dispose();
       yield break;
    }
    resetCenterUpdateContent(req.texture);
+   req.Dispose();
    //otherwise we've succesfully loaded; send the call back.
    if(onReceiveImage_CB!=null)
       onReceiveImage_CB(isFirstLoad);

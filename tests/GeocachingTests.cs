@@ -204,6 +204,11 @@ public class GeocachingTests
 		string closed = app.Run("click " + Castle + "/blocker", "show");
 		Assert.DoesNotContain("fichaText", closed);
 		Assert.DoesNotContain("comment", closed);
+
+		// opened again with no rating, no star keeps the earlier one
+		app.Find<GeoCircle>(Castle).getMarker().average_rating = 0;
+		app.Run("press " + Castle);
+		Assert.Equal(0, app.Find<Slider>(Castle + "/rateStars/stars/star0").value);
 	}
 
 	[Fact]
@@ -237,5 +242,11 @@ public class GeocachingTests
 		byte[] png = File.ReadAllBytes(Path.Combine(app.Data, "MapCache", "map.png"));
 		Assert.Equal(0x89, png[0]);
 		Assert.Equal((byte)'P', png[1]);
+		Assert.DoesNotContain("StaticMap(Clone)", saved);
+
+		// with no connection no map image is cached
+		app.StopServer();
+		app.Run("click btnOfflineMap", "click btnSaveMap");
+		Assert.False(File.Exists(Path.Combine(app.Data, "MapCache", "map.png")));
 	}
 }
