@@ -207,8 +207,11 @@ public class DownloadFicha : MonoBehaviour
 								if (w.error != (null) || string.IsNullOrEmpty(w.text))
 								{
 									print("Error reading local answer. code:" + w.error);
+									progressScript.closePanel();
 									w.Dispose();
-									continue;
+									w = null;
+									onFailUpload();
+									yield break;
 								}
 								if (getAlAnswerData(al, ("what_type_open_answer")) == "WRITE")
 								{
@@ -236,7 +239,11 @@ public class DownloadFicha : MonoBehaviour
 									if (w.error != (null) || string.IsNullOrEmpty(w.text))
 									{
 										print("Error reading local answer. code:" + w.error);
+										progressScript.closePanel();
 										w.Dispose();
+										w = null;
+										onFailUpload();
+										yield break;
 									}
 									else
 									{
@@ -294,7 +301,7 @@ public class DownloadFicha : MonoBehaviour
 	{
 		confirmScript.setLabelConfirm((string) LANG_SETTINGS.getText(("txt_yes")));
 		confirmScript.setLabelCancel((string) LANG_SETTINGS.getText(("txt_no")));
-		confirmScript.showMsg((string) LANG_SETTINGS.getText(("txt_discard")), onClick_DiscardOfflineMode);
+		confirmScript.showMsg((string) LANG_SETTINGS.getText(("txt_discard")), onClick_DiscardOfflineMode, null);
 	}
 	
 	public virtual void removeOfflineData()
@@ -384,7 +391,12 @@ public class DownloadFicha : MonoBehaviour
 			if (link_only)
 			{
 				url = URL_main_address + "get_worksheet_pdf_file?id_worksheet=" + id_worksheet;
-				StartCoroutine(saveWWWBytes(url, GLOBALS.saveLinkPDFFile(id_worksheet)));
+				yield return StartCoroutine(saveWWWBytes(url, GLOBALS.saveLinkPDFFile(id_worksheet)));
+				if (uploadStatus != UploadStatus.SUCCESS)
+				{
+					onClick_DiscardOfflineMode();
+					yield break;
+				}
 			}
 			int questions_count = this.worksheetData[("worksheets")][w][("questions")][("questions")].Count;
 			if (questions_count <= 0)
@@ -410,7 +422,7 @@ public class DownloadFicha : MonoBehaviour
 					if (bool.Parse(((string) alData[("exist_instrunctions")])))
 					{
 						url = URL_main_address + "get_alinea_file?idalinea=" + (string) id_alinea + "&whichfile=INSTRUCTIONS";
-						StartCoroutine(saveWWWBytes(url, GLOBALS.saveInstructionsFile(((string) id_alinea))));
+						yield return StartCoroutine(saveWWWBytes(url, GLOBALS.saveInstructionsFile(((string) id_alinea))));
 					}
 					if (bool.Parse(((string) alData[("already_answered")])))
 					{
@@ -495,6 +507,7 @@ public class DownloadFicha : MonoBehaviour
 				confirmScript.setLabelConfirm((string) LANG_SETTINGS.getText(("btn_try_again")));
 				confirmScript.setLabelCancel((string) LANG_SETTINGS.getText(("btn_cancel")));
 				string text_message = (w.text == string.Empty) ? (string) LANG_SETTINGS.getText(("txt_confirm_internet")) : (string) LANG_SETTINGS.getText(("txt_server_down"));
+				w.Dispose();
 				confirmScript.showMsg(text_message, () => { userConfirm = UserConfirm.CONFIRM; }, () => { userConfirm = UserConfirm.CANCEL; });
 				while (userConfirm == UserConfirm.WAIT)
 				{
@@ -529,6 +542,7 @@ public class DownloadFicha : MonoBehaviour
 				confirmScript.setLabelConfirm((string) LANG_SETTINGS.getText(("btn_try_again")));
 				confirmScript.setLabelCancel((string) LANG_SETTINGS.getText(("btn_cancel")));
 				string text_message = (w.text == string.Empty) ? (string) LANG_SETTINGS.getText(("txt_confirm_internet")) : (string) LANG_SETTINGS.getText(("txt_server_down"));
+				w.Dispose();
 				confirmScript.showMsg(text_message, () => { userConfirm = UserConfirm.CONFIRM; }, () => { userConfirm = UserConfirm.CANCEL; });
 				while (userConfirm == UserConfirm.WAIT)
 				{

@@ -78,7 +78,10 @@ public class PDFManager : MonoBehaviour
 
 						delegate(byte[] tex) {
 
-							imageDict.Add (url2, tex);
+							// Kept only while listed in history (not evicted meanwhile) and not
+							// already stored by storeData or another instance's download.
+							if(history.Contains (url2) && !imageDict.ContainsKey (url2))
+								imageDict.Add (url2, tex);
 
 							onCompleteCB2 (tex);
 							inProgress.Remove (url2);
@@ -116,6 +119,8 @@ public class PDFManager : MonoBehaviour
 				// any result.
 				cbFunc(empty);
 
+				w.Dispose();
+				w=null;
 				yield break;
 			}
 

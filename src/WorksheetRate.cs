@@ -50,9 +50,11 @@ using Boo.Lang.Runtime;
 				if(w.error != null)
 				{
 					print("worksheetRate_download error: "+ w.error);
+					w.Dispose();
 					yield break;
 				}
 				data=SimpleJSON.JSON.Parse(w.text);
+				w.Dispose();
 				showComments();
 				yield return 0;
 				
@@ -78,7 +80,7 @@ using Boo.Lang.Runtime;
 				}
 				else{
 					viewComments.SetActive(true);
-					for(int i = 0; i <= getUserCommentsCount(); i++){
+					for(int i = 0; i < getUserCommentsCount(); i++){
 						chatDate_array.push(getUserCommentsData(i,"date_stamp"));
 						chatMessage_array.push(getUserCommentsData(i,"user_comment"));
 						chatTime_array.push(getUserCommentsData(i,"time_stamp"));

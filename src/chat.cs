@@ -273,6 +273,7 @@ public class chat : MonoBehaviour {
         if (w.error != null)
         {
             Debug.Log(w.error);
+            yield break;
         }
 
         data = JSON.Parse(w.text);
@@ -481,7 +482,7 @@ public class chat : MonoBehaviour {
 
 
 
-            if (object.Equals(date, chatDate_array[i + 1]))
+            if (object.Equals(date, chatDate_array[i]))
             {
                 (chatDate_Objs.transform.Find("chatDate").GetComponentInChildren(typeof(Text)) as Text).text = "" + chatTime_array[i];
             }

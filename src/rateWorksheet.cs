@@ -105,6 +105,7 @@ public class rateWorksheet : MonoBehaviour
             if (w.error != null)
             {
                 print("uploadWorksheetRating error:" + w.error);
+                w.Dispose();
                 yield break;
             }
             w.Dispose();

@@ -244,6 +244,14 @@ public class QuestionTests
 
 		Open("3", app: app);
 		Assert.Contains("linkPDFViewer [pdf", app.Run("click btn_viewPDF", "show"));
+		// the same PDF asked by both of the scene's PDF managers at once reaches both
+		string url = PlayerPrefs.GetString("url_main_address") + "get_worksheet_pdf_file?id_worksheet=3&twice";
+		byte[][] got = new byte[2][];
+		PDFManager[] managers = app.Player.Find("Canvas").GetComponents<PDFManager>();
+		managers[0].getPDF(url, pdf => got[0] = pdf);
+		managers[1].getPDF(url, pdf => got[1] = pdf);
+		app.Run("wait 0.1");
+		Assert.All(got, pdf => Assert.NotEmpty(pdf));
 		Assert.DoesNotContain("linkPDFViewer", app.Run("click btnHome", "show"));
 		Assert.Equal("choose_worksheet\n", app.Run("click btnHome", "scene"));
 	}

@@ -274,7 +274,7 @@ public class WorksheetTests
 	// Job 14: the theme's worksheets are downloaded (not the blocked geocaching one) and the screen
 	// is locked to them, also at the next start; a worksheet answered offline is kept (answer files and
 	// the offline record with its points and rating) until the upload, which sends per worksheet its rating, then each answer followed by its points, and
-	// clears the offline data.
+	// clears the offline data; an answer file that cannot be read stops the upload and keeps the offline data.
 	[Fact]
 	public void Offline_DownloadsAnswersOfflineAndUploadsInOrder()
 	{
@@ -317,6 +317,12 @@ public class WorksheetTests
 		app.Run("click btnHome");
 		Assert.DoesNotContain("upload_", log.ToString());
 
+		string answer = Path.Combine(worksheets, "worksheet_7", "answer_18");
+		File.Move(answer, answer + ".away");
+		Assert.Contains("confirmMsg \"The upload failed. Discard the offline work?\"", app.Run("click btnOfflineMode", "click btnConfirm", "show"));
+		app.Run("click btnCancel");
+		Assert.True(PlayerPrefs.HasKey("FichasOffline"));
+		File.Move(answer + ".away", answer);
 		screen = app.Run("click btnOfflineMode", "show");
 		Assert.Contains("confirmMsg \"Send the answers given offline?\"", screen);
 		screen = app.Run("click btnConfirm", "show");
@@ -361,6 +367,7 @@ public class WorksheetTests
 		screen = app.Run("click btnOfflineMode", "click btnConfirm", "show");
 		Assert.Contains("confirmMsg \"The upload failed. Discard the offline work?\"", screen);
 		Assert.Contains("btnConfirm [button] Yes", screen);
+		Assert.Contains("btnCancel [button] No", screen);
 		Assert.True(PlayerPrefs.HasKey("FichasOffline"));
 		app.Run("click btnCancel");
 		Assert.True(PlayerPrefs.HasKey("FichasOffline"));
