@@ -76,8 +76,19 @@ public sealed class App : IDisposable
 
 	public void StartServerAgain()
 	{
+		TextWriter log = Server.Log;
 		Server = AppServer.Start(Server.Port);
 		Server.Mail = mail;
+		Server.Log = log;
+	}
+
+	// From now on the server logs each request (method, path and query) to the writer given back,
+	// also after StartServerAgain.
+	public StringWriter LogRequests()
+	{
+		StringWriter log = new StringWriter();
+		Server.Log = log;
+		return log;
 	}
 
 	public string Mail => mail.ToString();

@@ -124,8 +124,7 @@ public class GeocachingTests
 		Assert.DoesNotContain(Garden, app.Run("select themeDD 2", "select chapterDD 1", "show"));
 
 		// all years again: the password goes in the request's body
-		StringWriter log = new StringWriter();
-		app.Server.Log = log;
+		StringWriter log = app.LogRequests();
 		Assert.Contains(Garden, app.Run("select yearDD 2", "show"));
 		Assert.Contains("/refresh_form_subjects?email=ana%40example.com&geocaching=ALL", log.ToString());
 		Assert.DoesNotContain("pass=", log.ToString());

@@ -45,8 +45,7 @@ public class SignInTests
 	public void SignIn_WarnsThenOpensWorksheetsAndSignsInAgainAtTheNextStart()
 	{
 		using var app = new App(scene: "login");
-		var log = new StringWriter();
-		app.Server.Log = log;
+		StringWriter log = app.LogRequests();
 		Assert.Contains("imgLoginWarning/txtWarning \"Please fill in all the fields.\"", app.Run("click t_Button_entrar", "show"));
 		Assert.DoesNotContain("txtWarning", app.Run("wait 2.1", "show"));
 		Assert.Contains("\"Wrong e-mail or password.\"", app.SignIn("ana@example.com", "wrong") + app.Show());
@@ -82,8 +81,7 @@ public class SignInTests
 	public void Validate_WrongCodeWarnsSendAgainMailsItRightCodeContinues()
 	{
 		using var app = new App(scene: "login");
-		var log = new StringWriter();
-		app.Server.Log = log;
+		StringWriter log = app.LogRequests();
 		string screen = app.SignIn("diana@example.com", "diana123") + app.Show();
 		Assert.Contains("panelValidateAccount/btnValidateAccount [button] Validate", screen);
 		Assert.Contains("\"Please validate your e-mail with the code we sent you.\"", screen);
@@ -165,8 +163,7 @@ public class SignInTests
 
 		app.Run("click DropdownSchool/blocker", "click btnAddSchool", "type school_name Escola Nova");
 		app.Run(Fill("rita+1@example.com", "rita+1@example.com", "pw1", "pw1"));
-		var log = new StringWriter();
-		app.Server.Log = log;
+		StringWriter log = app.LogRequests();
 		screen = app.Run("click btn_register", "show");
 		Assert.Contains("register_user", log.ToString());
 		Assert.DoesNotContain("password=", log.ToString());
@@ -244,8 +241,7 @@ public class SignInTests
 		Assert.Contains("\"Server error. Please try again later.\"", screen);
 		Assert.Contains("btn_back [button]", screen);
 		app.StartServerAgain();
-		var log = new StringWriter();
-		app.Server.Log = log;
+		StringWriter log = app.LogRequests();
 		app.Run("type nickname Aninhas", "select Dropdown_language 1", "click btn_register");
 		Assert.Equal("choose_worksheet\n", app.Run("wait 2.1", "scene"));
 		Assert.Equal("Aninhas", PlayerPrefs.GetString("current_username"));
@@ -281,8 +277,7 @@ public class SignInTests
 		Assert.Contains("btn_nextScene [button, disabled] Continue", screen);
 		Assert.Contains("\"Please check your internet connection and try again.\"", app.Run("click btn_submitSubject", "show"));
 		app.StartServerAgain();
-		StringWriter log = new StringWriter();
-		app.Server.Log = log;
+		StringWriter log = app.LogRequests();
 		Assert.Contains("\"Subject added.\"", app.Run("wait 2.1", "click btn_submitSubject", "show"));
 		Assert.Contains("btn_nextScene [button] Continue", app.Run("wait 2.1", "show"));
 
@@ -294,7 +289,6 @@ public class SignInTests
 		Assert.Contains("\"Please check your internet connection and try again.\"", screen);
 		Assert.DoesNotContain("Group added.", screen);
 		app.StartServerAgain();
-		app.Server.Log = log;
 		Assert.Contains("\"Group added.\"", app.Run("wait 2.1", "click btn_submitGroup", "show"));
 		Assert.Contains("7A-MATH", PlayerPrefs.GetString("recebeDados"));
 		Assert.DoesNotContain("Panel_joinGroup", app.Run("wait 2.1", "show"));

@@ -134,8 +134,7 @@ public class WorksheetTests
 	public void Password_WarnsThenChangesItForTheNextSignIn()
 	{
 		using App app = AnaSignedIn();
-		StringWriter log = new StringWriter();
-		app.Server.Log = log;
+		StringWriter log = app.LogRequests();
 		app.Run("click btnConfiguration", "click btnChangePassword");
 		Assert.Contains("txtWarning \"Please fill in all the fields.\"", app.Run("click btnSubmitNewPassword", "show"));
 		Assert.Contains("txtWarning \"The passwords do not match.\"",
@@ -164,8 +163,7 @@ public class WorksheetTests
 	public void SubjectAndGroup_WarnThenJoinAndRefreshTheYears()
 	{
 		using App app = AnaSignedIn(server: ServerWith(ana => ana["group_codes"] = new JsonArray("7A-MATH")));
-		StringWriter log = new StringWriter();
-		app.Server.Log = log;
+		StringWriter log = app.LogRequests();
 		Assert.Contains("years_dropdown [dropdown] Mathematics - 7th grade {0: Mathematics - 7th grade}", app.Show());
 		app.Run("click btnConfiguration", "click btnJoinSubject");
 		string screen = app.Run("click btnAddSubject", "show");
@@ -300,8 +298,7 @@ public class WorksheetTests
 	public void Offline_DownloadsAnswersOfflineAndUploadsInOrder()
 	{
 		using App app = AnaSignedIn();
-		StringWriter log = new StringWriter();
-		app.Server.Log = log;
+		StringWriter log = app.LogRequests();
 		string screen = app.Run("select themes_dropdown 1", "click btnOfflineMode", "show");
 		Assert.Contains("confirmMsg \"Download these worksheets to work offline?\"", screen);
 		screen = app.Run("click btnConfirm", "show");
