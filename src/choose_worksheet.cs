@@ -260,17 +260,17 @@ public class choose_worksheet : MonoBehaviour
 			btn_avaliarOutros.gameObject.SetActive(true);
 		}
 		totalPoints.text = PlayerPrefs.GetString("total_points");
-		print(RuntimeServices.op_Addition("points GetString ", PlayerPrefs.GetString("total_points")));
+		print("points GetString " + PlayerPrefs.GetString("total_points"));
 		panel_worksheetClear();
-		string uRL = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(URL_main_address, "refreshform4?app=APP&theme="), id_theme), "&iduser="), getIdUser());
+		string uRL = URL_main_address + "refreshform4?app=APP&theme=" + id_theme + "&iduser=" + getIdUser();
 		if (flag_avaliarOutros)
 		{
-			uRL = RuntimeServices.op_Addition(uRL, "&what_todo=PEER_EVALUATION");
-			print(RuntimeServices.op_Addition("avaliarOutros:", uRL));
+			uRL = uRL + "&what_todo=PEER_EVALUATION";
+			print("avaliarOutros:" + uRL);
 		}
 		else
 		{
-			print(RuntimeServices.op_Addition("fazerExercicios:", uRL));
+			print("fazerExercicios:" + uRL);
 		}
 		loadingEffectScript.numImagesLoading++;
 		WWW w = new WWW(uRL);
@@ -278,7 +278,7 @@ public class choose_worksheet : MonoBehaviour
 		loadingEffectScript.numImagesLoading--;
 		if (w.error != null || string.IsNullOrEmpty(w.text))
 		{
-			print(RuntimeServices.op_Addition("fill_worksheet erro:", w.error));
+			print("fill_worksheet erro:" + w.error);
 			confirmScript.setLabelConfirm(LANG_SETTINGS.getText("status"));
 			string text_message;
 			if (w.text == string.Empty)
@@ -297,7 +297,7 @@ public class choose_worksheet : MonoBehaviour
 			yield break;
 		}
 		worksheetData = JSON.Parse(WWW.UnEscapeURL(w.text));
-		print(RuntimeServices.op_Addition("fill_in_worksht_onChooseWS:", w.text));
+		print("fill_in_worksht_onChooseWS:" + w.text);
 		w.Dispose();
 		w = null;
 		panel_worksheet();
@@ -433,19 +433,19 @@ public class choose_worksheet : MonoBehaviour
 
 	public virtual void get_year_chapter_theme_worksheet_dropdownOption(int i)
 	{
-		print(RuntimeServices.op_Addition("id_assignment:", getWorksheetData(i, "id_assignment")));
+		print("id_assignment:" + getWorksheetData(i, "id_assignment"));
 		if (PlayerPrefs.HasKey("FichasOffline"))
 		{
 			PlayerPrefs.SetString("QuestionsOffline", worksheetData["worksheets"][i]["questions"].ToString());
-			PlayerPrefs.SetString("id_year_vista1_5", RuntimeServices.op_Addition(string.Empty, (string)worksheetData["WorksheetInfo"]["years"]["id"]));
-			PlayerPrefs.SetString("id_chapter_vista1_5", RuntimeServices.op_Addition(string.Empty, (string)worksheetData["WorksheetInfo"]["chapters"]["id"]));
-			PlayerPrefs.SetString("id_theme_vista1_5", RuntimeServices.op_Addition(string.Empty, (string)worksheetData["WorksheetInfo"]["themes"]["id"]));
+			PlayerPrefs.SetString("id_year_vista1_5", string.Empty + (string)worksheetData["WorksheetInfo"]["years"]["id"]);
+			PlayerPrefs.SetString("id_chapter_vista1_5", string.Empty + (string)worksheetData["WorksheetInfo"]["chapters"]["id"]);
+			PlayerPrefs.SetString("id_theme_vista1_5", string.Empty + (string)worksheetData["WorksheetInfo"]["themes"]["id"]);
 		}
 		else
 		{
-			PlayerPrefs.SetString("id_year_vista1_5", RuntimeServices.op_Addition(string.Empty, dataScript.getIdYear()));
-			PlayerPrefs.SetString("id_chapter_vista1_5", RuntimeServices.op_Addition(string.Empty, dataScript.getIdChapter()));
-			PlayerPrefs.SetString("id_theme_vista1_5", RuntimeServices.op_Addition(string.Empty, dataScript.getIdTheme()));
+			PlayerPrefs.SetString("id_year_vista1_5", string.Empty + dataScript.getIdYear());
+			PlayerPrefs.SetString("id_chapter_vista1_5", string.Empty + dataScript.getIdChapter());
+			PlayerPrefs.SetString("id_theme_vista1_5", string.Empty + dataScript.getIdTheme());
 			PlayerPrefs.SetInt("years_dropdownValue", dataScript.years_dropdown.value);
 		}
 		PlayerPrefs.SetString("current_year", dataScript.years_dropdown.captionText.text);
@@ -454,9 +454,9 @@ public class choose_worksheet : MonoBehaviour
 		PlayerPrefs.SetString("current_worksheet", getWorksheetData(i, "worksheet_description"));
 		PlayerPrefs.SetString("current_id_worksheet", getWorksheetData(i, "id_worksheet"));
 		PlayerPrefs.SetString("current_id_assignment", getWorksheetData(i, "id_assignment"));
-		print(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("i:", i), " link:"), getWorksheetData(i, "link")));
+		print("i:" + i + " link:" + getWorksheetData(i, "link"));
 		PlayerPrefs.SetString("worksheet_link_PDF", getWorksheetData(i, "link"));
-		PlayerPrefs.SetString("avaliarOutros", RuntimeServices.op_Addition(string.Empty, flag_avaliarOutros));
+		PlayerPrefs.SetString("avaliarOutros", string.Empty + flag_avaliarOutros);
 		play_questions.resetScene();
 		SceneManager.LoadScene("play_questions");
 	}
@@ -525,7 +525,7 @@ public class choose_worksheet : MonoBehaviour
 		{
 			if (newPassword.text == repeatPassword.text)
 			{
-				string url = RuntimeServices.op_Addition(RuntimeServices.op_Addition(URL_main_address, "change?id_user="), id_user);
+				string url = URL_main_address + "change?id_user=" + id_user;
 				WWWForm form = new WWWForm();
 				form.AddField("old", actualPassword.text);
 				form.AddField("new", newPassword.text);
@@ -553,7 +553,7 @@ public class choose_worksheet : MonoBehaviour
 					w = null;
 					yield break;
 				}
-				print(RuntimeServices.op_Addition("w:", w.text));
+				print("w:" + w.text);
 				JSONNode data = JSON.Parse(w.text);
 				string status = (string)data["status"];
 				w.Dispose();
@@ -638,8 +638,8 @@ public class choose_worksheet : MonoBehaviour
 		Dropdown_subject.ClearOptions();
 		Dropdown_subject.options.Add(new Dropdown.OptionData(LANG_SETTINGS.chooseSubject_ddGroupCode));
 		string id_country = PlayerPrefs.GetString("app_language");
-		string url = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(URL_main_address, "get_groupcodes?code_country="), id_country), "&id_subject=MATH");
-		print(RuntimeServices.op_Addition("url", url));
+		string url = URL_main_address + "get_groupcodes?code_country=" + id_country + "&id_subject=MATH";
+		print("url" + url);
 		loadingEffectScript.numImagesLoading++;
 		WWW w = new WWW(url);
 		yield return w;
@@ -689,8 +689,8 @@ public class choose_worksheet : MonoBehaviour
 		string current_id_user = PlayerPrefs.GetString("current_id_user");
 		if (Dropdown_subject.captionText.text != LANG_SETTINGS.chooseSubject_ddGroupCode)
 		{
-			string url = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(URL_main_address, "add_groupcode?group_code="), id_groupCode_array[Dropdown_subject.value]), "&id_user="), current_id_user);
-			print(RuntimeServices.op_Addition("URL: ", url));
+			string url = URL_main_address + "add_groupcode?group_code=" + id_groupCode_array[Dropdown_subject.value] + "&id_user=" + current_id_user;
+			print("URL: " + url);
 			loadingEffectScript.numImagesLoading++;
 			WWW w = new WWW(url);
 			yield return w;
@@ -716,7 +716,7 @@ public class choose_worksheet : MonoBehaviour
 				btnActiveOrDisable_panelSubject();
 				yield break;
 			}
-			print(RuntimeServices.op_Addition("addSubject Reply:", w.text));
+			print("addSubject Reply:" + w.text);
 			w.Dispose();
 			w = null;
 			txtWarningSubject.gameObject.SetActive(true);
@@ -750,8 +750,8 @@ public class choose_worksheet : MonoBehaviour
 		string current_id_user = PlayerPrefs.GetString("current_id_user");
 		if (InputField_group.text != string.Empty)
 		{
-			string url = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(URL_main_address, "add_groupcode?group_code="), WWW.EscapeURL(InputField_group.text)), "&id_user="), current_id_user);
-			print(RuntimeServices.op_Addition("URL: ", url));
+			string url = URL_main_address + "add_groupcode?group_code=" + WWW.EscapeURL(InputField_group.text) + "&id_user=" + current_id_user;
+			print("URL: " + url);
 			loadingEffectScript.numImagesLoading++;
 			WWW w = new WWW(url);
 			yield return w;
@@ -776,7 +776,7 @@ public class choose_worksheet : MonoBehaviour
 				w = null;
 				yield break;
 			}
-			print(RuntimeServices.op_Addition("addGroup Reply:", w.text));
+			print("addGroup Reply:" + w.text);
 			JSONNode data = JSON.Parse(w.text);
 			string status = (string)data["group_codes"];
 			w.Dispose();
@@ -838,7 +838,7 @@ public class choose_worksheet : MonoBehaviour
 	{
 		string id_country = PlayerPrefs.GetString("app_language");
 		string current_id_school = PlayerPrefs.GetString("current_id_school");
-		string url = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(URL_main_address, "get_classifications?code_country="), id_country), "&id_school="), current_id_school), "&id_subject="), dataScript.getIdYear());
+		string url = URL_main_address + "get_classifications?code_country=" + id_country + "&id_school=" + current_id_school + "&id_subject=" + dataScript.getIdYear();
 		loadingEffectScript.numImagesLoading++;
 		WWW w = new WWW(url);
 		yield return w;
@@ -920,7 +920,7 @@ public class choose_worksheet : MonoBehaviour
 				UnityEngine.Object.Destroy(content_ranking.transform.GetChild(i).gameObject);
 			}
 		}
-		print(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("country_classifications_count", country_classifications_count), "_"), school_classifications_count), "_"), global_classifications_count));
+		print("country_classifications_count" + country_classifications_count + "_" + school_classifications_count + "_" + global_classifications_count);
 		int num = default(int);
 		if (DropdownClassifications.value == 0)
 		{
@@ -938,7 +938,7 @@ public class choose_worksheet : MonoBehaviour
 		{
 			num = competition_classifications_count;
 		}
-		print(RuntimeServices.op_Addition("count_all", num));
+		print("count_all" + num);
 		for (int i = 1; i <= num; i++)
 		{
 			GameObject gameObject = UnityEngine.Object.Instantiate(prefab_panel_jogador);
@@ -947,23 +947,23 @@ public class choose_worksheet : MonoBehaviour
 			((Text)gameObject.transform.Find("txtRank").GetComponentInChildren(typeof(Text))).text = i.ToString();
 			if (DropdownClassifications.value == 0)
 			{
-				((Text)gameObject.transform.Find("txtNickName").GetComponentInChildren(typeof(Text))).text = RuntimeServices.op_Addition(string.Empty, nickname_school_array[i - 1]);
-				((Text)gameObject.transform.Find("txtPoints").GetComponentInChildren(typeof(Text))).text = RuntimeServices.op_Addition(string.Empty, total_points_school_array[i - 1]);
+				((Text)gameObject.transform.Find("txtNickName").GetComponentInChildren(typeof(Text))).text = string.Empty + nickname_school_array[i - 1];
+				((Text)gameObject.transform.Find("txtPoints").GetComponentInChildren(typeof(Text))).text = string.Empty + total_points_school_array[i - 1];
 			}
 			else if (DropdownClassifications.value == 1)
 			{
-				((Text)gameObject.transform.Find("txtNickName").GetComponentInChildren(typeof(Text))).text = RuntimeServices.op_Addition(string.Empty, nickname_country_array[i - 1]);
-				((Text)gameObject.transform.Find("txtPoints").GetComponentInChildren(typeof(Text))).text = RuntimeServices.op_Addition(string.Empty, total_points_country_array[i - 1]);
+				((Text)gameObject.transform.Find("txtNickName").GetComponentInChildren(typeof(Text))).text = string.Empty + nickname_country_array[i - 1];
+				((Text)gameObject.transform.Find("txtPoints").GetComponentInChildren(typeof(Text))).text = string.Empty + total_points_country_array[i - 1];
 			}
 			else if (DropdownClassifications.value == 2)
 			{
-				((Text)gameObject.transform.Find("txtNickName").GetComponentInChildren(typeof(Text))).text = RuntimeServices.op_Addition(string.Empty, nickname_global_array[i - 1]);
-				((Text)gameObject.transform.Find("txtPoints").GetComponentInChildren(typeof(Text))).text = RuntimeServices.op_Addition(string.Empty, total_points_global_array[i - 1]);
+				((Text)gameObject.transform.Find("txtNickName").GetComponentInChildren(typeof(Text))).text = string.Empty + nickname_global_array[i - 1];
+				((Text)gameObject.transform.Find("txtPoints").GetComponentInChildren(typeof(Text))).text = string.Empty + total_points_global_array[i - 1];
 			}
 			else if (DropdownClassifications.value == 3)
 			{
-				((Text)gameObject.transform.Find("txtNickName").GetComponentInChildren(typeof(Text))).text = RuntimeServices.op_Addition(string.Empty, nickname_competition_array[i - 1]);
-				((Text)gameObject.transform.Find("txtPoints").GetComponentInChildren(typeof(Text))).text = RuntimeServices.op_Addition(string.Empty, total_points_competition_array[i - 1]);
+				((Text)gameObject.transform.Find("txtNickName").GetComponentInChildren(typeof(Text))).text = string.Empty + nickname_competition_array[i - 1];
+				((Text)gameObject.transform.Find("txtPoints").GetComponentInChildren(typeof(Text))).text = string.Empty + total_points_competition_array[i - 1];
 			}
 		}
 		DropdownClassifications.RefreshShownValue();
@@ -978,7 +978,7 @@ public class choose_worksheet : MonoBehaviour
 	{
 		string user_email = PlayerPrefs.GetString("user_email");
 		string user_password = PlayerPrefs.GetString("user_password");
-		string URL = RuntimeServices.op_Addition(RuntimeServices.op_Addition(URL_main_address, "refresh_form_subjects?app=APP&email="), WWW.EscapeURL(user_email));
+		string URL = URL_main_address + "refresh_form_subjects?app=APP&email=" + WWW.EscapeURL(user_email);
 		WWWForm form = new WWWForm();
 		form.AddField("pass", user_password);
 		loadingEffectScript.numImagesLoading++;
@@ -1010,7 +1010,7 @@ public class choose_worksheet : MonoBehaviour
 		string status = (string)data["teacher_status"];
 		if (status == "Ok")
 		{
-			print(RuntimeServices.op_Addition("refresh:", data.ToString()));
+			print("refresh:" + data.ToString());
 			PlayerPrefs.SetString("recebeDados", w.text);
 			JSONNode total_points = data["teacher"]["total_points"];
 			PlayerPrefs.SetString("total_points", total_points);

@@ -1,5 +1,4 @@
 using System;
-using Boo.Lang.Runtime;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityScript.Lang;
@@ -49,7 +48,7 @@ public class progress_Indicator : MonoBehaviour
 	public virtual void setProgress(float val)
 	{
 		barra.size = val;
-		percento.text = RuntimeServices.op_Addition(UnityBuiltins.parseInt(val * 100), "%");
+		percento.text = UnityBuiltins.parseInt(val * 100) + "%";
 	}
 
 	public virtual void Main()
