@@ -134,7 +134,7 @@ public class choose_worksheet : MonoBehaviour
 
 	public GameObject content_worksheet;
 
-	private Button getButton;
+	private Button worksheet_button;
 
 	private int country_classifications_count;
 
@@ -179,7 +179,6 @@ public class choose_worksheet : MonoBehaviour
 
 	public virtual void Start()
 	{
-		bool flag = true;
 		PlayerPrefs.SetString("prevScene", SceneManager.GetActiveScene().name);
 		if (totalPoints == null)
 		{
@@ -207,11 +206,10 @@ public class choose_worksheet : MonoBehaviour
 		imgWarningAbout.gameObject.SetActive(false);
 		warningTrue.gameObject.SetActive(false);
 		warningFalse.gameObject.SetActive(false);
-		bool flag2 = bool.Parse(PlayerPrefs.GetString("geocaching")) == flag;
-		btn_geocaching.gameObject.SetActive(flag2);
+		btn_geocaching.gameObject.SetActive(bool.Parse(PlayerPrefs.GetString("geocaching")));
 		if (PlayerPrefs.HasKey("FichasOffline"))
 		{
-			base.enabled = false;
+			enabled = false;
 			btn_avaliarOutros.gameObject.SetActive(false);
 			btn_geocaching.gameObject.SetActive(false);
 			btnConfiguration.gameObject.SetActive(false);
@@ -246,9 +244,9 @@ public class choose_worksheet : MonoBehaviour
 
 	public virtual IEnumerator fill_in_worksheet(object id_theme)
 	{
-		bool flag;
-		bool.TryParse(dataScript.getSubjectData("subject_peer_evaluation"), out flag);
-		if (!flag)
+		bool peerEvaluation;
+		bool.TryParse(dataScript.getSubjectData("subject_peer_evaluation"), out peerEvaluation);
+		if (!peerEvaluation)
 		{
 			PlayerPrefs.SetString("btn_interactable", "false");
 			flag_avaliarOutros = false;
@@ -262,18 +260,18 @@ public class choose_worksheet : MonoBehaviour
 		totalPoints.text = PlayerPrefs.GetString("total_points");
 		print("points GetString " + PlayerPrefs.GetString("total_points"));
 		panel_worksheetClear();
-		string uRL = URL_main_address + "refreshform4?app=APP&theme=" + id_theme + "&iduser=" + getIdUser();
+		string url = URL_main_address + "refreshform4?app=APP&theme=" + id_theme + "&iduser=" + getIdUser();
 		if (flag_avaliarOutros)
 		{
-			uRL = uRL + "&what_todo=PEER_EVALUATION";
-			print("avaliarOutros:" + uRL);
+			url = url + "&what_todo=PEER_EVALUATION";
+			print("avaliarOutros:" + url);
 		}
 		else
 		{
-			print("fazerExercicios:" + uRL);
+			print("fazerExercicios:" + url);
 		}
 		loadingEffectScript.numImagesLoading++;
-		WWW w = new WWW(uRL);
+		WWW w = new WWW(url);
 		yield return w;
 		loadingEffectScript.numImagesLoading--;
 		if (w.error != null || string.IsNullOrEmpty(w.text))
@@ -341,21 +339,21 @@ public class choose_worksheet : MonoBehaviour
 		string result;
 		if (worksheetData != null)
 		{
-			JSONNode jSONNode = worksheetData["worksheets"][val][key];
-			object obj;
-			if (jSONNode == null)
+			JSONNode node = worksheetData["worksheets"][val][key];
+			object value;
+			if (node == null)
 			{
-				obj = string.Empty;
+				value = string.Empty;
 			}
 			else
 			{
-				obj = jSONNode;
+				value = node;
 			}
-			if (!(obj is string))
+			if (!(value is string))
 			{
-				obj = RuntimeServices.Coerce(obj, typeof(string));
+				value = RuntimeServices.Coerce(value, typeof(string));
 			}
-			result = (string)obj;
+			result = (string)value;
 		}
 		else
 		{
@@ -398,34 +396,34 @@ public class choose_worksheet : MonoBehaviour
 	public virtual void panel_worksheet()
 	{
 		panel_worksheetClear();
-		int num = getWorksheetCount();
-		for (int i = 0; i < num; i++)
+		int count = getWorksheetCount();
+		for (int i = 0; i < count; i++)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(prefab_worksheet_lvl);
-			gameObject.transform.SetParent(content_worksheet.transform, false);
-			gameObject.name = getWorksheetData(i, "worksheet_description");
-			((Text)gameObject.GetComponentInChildren(typeof(Text))).text = getWorksheetData(i, "worksheet_description");
-			getButton = gameObject.GetComponent<Button>();
-			getButton.image.color = GLOBALS.getColorByValue(getWorksheetData(i, "difficulty"));
-			bool result;
-			if (!bool.TryParse(getWorksheetData(i, "worksheet_activated"), out result))
+			GameObject worksheet_lvl = UnityEngine.Object.Instantiate(prefab_worksheet_lvl);
+			worksheet_lvl.transform.SetParent(content_worksheet.transform, false);
+			worksheet_lvl.name = getWorksheetData(i, "worksheet_description");
+			((Text)worksheet_lvl.GetComponentInChildren(typeof(Text))).text = getWorksheetData(i, "worksheet_description");
+			worksheet_button = worksheet_lvl.GetComponent<Button>();
+			worksheet_button.image.color = GLOBALS.getColorByValue(getWorksheetData(i, "difficulty"));
+			bool worksheetActivated;
+			if (!bool.TryParse(getWorksheetData(i, "worksheet_activated"), out worksheetActivated))
 			{
-				result = true;
+				worksheetActivated = true;
 			}
-			if (result)
+			if (worksheetActivated)
 			{
-				addListener_worksheet(getButton, i);
+				addListener_worksheet(worksheet_button, i);
 			}
 			else
 			{
-				getButton.transform.GetChild(2).gameObject.SetActive(true);
+				worksheet_button.transform.GetChild(2).gameObject.SetActive(true);
 			}
 		}
 	}
 
-	public virtual void addListener_worksheet(Button b, object i)
+	public virtual void addListener_worksheet(Button button, object i)
 	{
-		b.onClick.AddListener(delegate
+		button.onClick.AddListener(delegate
 		{
 			get_year_chapter_theme_worksheet_dropdownOption(RuntimeServices.UnboxInt32(i));
 		});
@@ -921,49 +919,49 @@ public class choose_worksheet : MonoBehaviour
 			}
 		}
 		print("country_classifications_count" + country_classifications_count + "_" + school_classifications_count + "_" + global_classifications_count);
-		int num = default(int);
+		int count = 0;
 		if (DropdownClassifications.value == 0)
 		{
-			num = school_classifications_count;
+			count = school_classifications_count;
 		}
 		else if (DropdownClassifications.value == 1)
 		{
-			num = country_classifications_count;
+			count = country_classifications_count;
 		}
 		else if (DropdownClassifications.value == 2)
 		{
-			num = global_classifications_count;
+			count = global_classifications_count;
 		}
 		else if (DropdownClassifications.value == 3)
 		{
-			num = competition_classifications_count;
+			count = competition_classifications_count;
 		}
-		print("count_all" + num);
-		for (int i = 1; i <= num; i++)
+		print("count_all" + count);
+		for (int i = 1; i <= count; i++)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(prefab_panel_jogador);
-			gameObject.transform.SetParent(content_ranking.transform, false);
-			gameObject.name = i.ToString();
-			((Text)gameObject.transform.Find("txtRank").GetComponentInChildren(typeof(Text))).text = i.ToString();
+			GameObject panel_jogador = UnityEngine.Object.Instantiate(prefab_panel_jogador);
+			panel_jogador.transform.SetParent(content_ranking.transform, false);
+			panel_jogador.name = i.ToString();
+			((Text)panel_jogador.transform.Find("txtRank").GetComponentInChildren(typeof(Text))).text = i.ToString();
 			if (DropdownClassifications.value == 0)
 			{
-				((Text)gameObject.transform.Find("txtNickName").GetComponentInChildren(typeof(Text))).text = string.Empty + nickname_school_array[i - 1];
-				((Text)gameObject.transform.Find("txtPoints").GetComponentInChildren(typeof(Text))).text = string.Empty + total_points_school_array[i - 1];
+				((Text)panel_jogador.transform.Find("txtNickName").GetComponentInChildren(typeof(Text))).text = string.Empty + nickname_school_array[i - 1];
+				((Text)panel_jogador.transform.Find("txtPoints").GetComponentInChildren(typeof(Text))).text = string.Empty + total_points_school_array[i - 1];
 			}
 			else if (DropdownClassifications.value == 1)
 			{
-				((Text)gameObject.transform.Find("txtNickName").GetComponentInChildren(typeof(Text))).text = string.Empty + nickname_country_array[i - 1];
-				((Text)gameObject.transform.Find("txtPoints").GetComponentInChildren(typeof(Text))).text = string.Empty + total_points_country_array[i - 1];
+				((Text)panel_jogador.transform.Find("txtNickName").GetComponentInChildren(typeof(Text))).text = string.Empty + nickname_country_array[i - 1];
+				((Text)panel_jogador.transform.Find("txtPoints").GetComponentInChildren(typeof(Text))).text = string.Empty + total_points_country_array[i - 1];
 			}
 			else if (DropdownClassifications.value == 2)
 			{
-				((Text)gameObject.transform.Find("txtNickName").GetComponentInChildren(typeof(Text))).text = string.Empty + nickname_global_array[i - 1];
-				((Text)gameObject.transform.Find("txtPoints").GetComponentInChildren(typeof(Text))).text = string.Empty + total_points_global_array[i - 1];
+				((Text)panel_jogador.transform.Find("txtNickName").GetComponentInChildren(typeof(Text))).text = string.Empty + nickname_global_array[i - 1];
+				((Text)panel_jogador.transform.Find("txtPoints").GetComponentInChildren(typeof(Text))).text = string.Empty + total_points_global_array[i - 1];
 			}
 			else if (DropdownClassifications.value == 3)
 			{
-				((Text)gameObject.transform.Find("txtNickName").GetComponentInChildren(typeof(Text))).text = string.Empty + nickname_competition_array[i - 1];
-				((Text)gameObject.transform.Find("txtPoints").GetComponentInChildren(typeof(Text))).text = string.Empty + total_points_competition_array[i - 1];
+				((Text)panel_jogador.transform.Find("txtNickName").GetComponentInChildren(typeof(Text))).text = string.Empty + nickname_competition_array[i - 1];
+				((Text)panel_jogador.transform.Find("txtPoints").GetComponentInChildren(typeof(Text))).text = string.Empty + total_points_competition_array[i - 1];
 			}
 		}
 		DropdownClassifications.RefreshShownValue();
