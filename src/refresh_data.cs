@@ -343,21 +343,21 @@ public class refresh_data : MonoBehaviour {
 		return PlayerPrefs.GetString ("current_id_user");
 	}
     public virtual String getIdYear() {
-        object obj = id_year_array.length > 0 ? id_year_array[years_dropdown.value] : null;
-       return (String)(obj as String ?? Boo.Lang.Runtime.RuntimeServices.Coerce(obj, typeof(String)));
+        object id = id_year_array.length > 0 ? id_year_array[years_dropdown.value] : null;
+       return (String)(id as String ?? Boo.Lang.Runtime.RuntimeServices.Coerce(id, typeof(String)));
     }
     public virtual String getIdChapter() {
-        object obj = id_chapter_array.length > 0 ? id_chapter_array[chapters_dropdown.value] : null;
-        return (String)(obj as String ?? Boo.Lang.Runtime.RuntimeServices.Coerce(obj, typeof(String)));
+        object id = id_chapter_array.length > 0 ? id_chapter_array[chapters_dropdown.value] : null;
+        return (String)(id as String ?? Boo.Lang.Runtime.RuntimeServices.Coerce(id, typeof(String)));
     }
     public virtual String getIdTheme() {
 
-        object obj = id_theme_array.length > 0 ? id_theme_array[themes_dropdown.value] : null;
-        return (String)(obj as String ?? Boo.Lang.Runtime.RuntimeServices.Coerce(obj, typeof(String)));
+        object id = id_theme_array.length > 0 ? id_theme_array[themes_dropdown.value] : null;
+        return (String)(id as String ?? Boo.Lang.Runtime.RuntimeServices.Coerce(id, typeof(String)));
     }
     public virtual String getIdWorksheet() {
-        object obj = id_worksheet_array.length > 0 ? id_worksheet_array[worksheets_dropdown.value] : null;
-        return (String)(obj as String ?? Boo.Lang.Runtime.RuntimeServices.Coerce(obj, typeof(String)));
+        object id = id_worksheet_array.length > 0 ? id_worksheet_array[worksheets_dropdown.value] : null;
+        return (String)(id as String ?? Boo.Lang.Runtime.RuntimeServices.Coerce(id, typeof(String)));
     }
     public virtual String getSubjectData(String key) {
 		if (subjectData == null)
