@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using System;
 using System.Collections;
 using Boo.Lang;
+using Boo.Lang.Runtime;
 using UnityEngine.SceneManagement;
 using UnityScript.Lang;
 using SimpleJSON;
@@ -76,7 +77,7 @@ public class editAccount : MonoBehaviour
     }
     public virtual void loadUser()
     {
-        print(Runtime.RuntimeServices.op_Addition("userData:", userData.ToString()));
+        print("userData:" + userData.ToString());
         username.text = getUserData("teacher_name");
         email.text = getUserData("email");
         nickname.text = getUserData("nickname");
@@ -106,7 +107,7 @@ public class editAccount : MonoBehaviour
     public virtual IEnumerator loadLanguages()
     {
         Dropdown_language.options.Clear();
-        string uRL = Runtime.RuntimeServices.op_Addition(URL_main_address, "get_languages?");
+        string uRL = URL_main_address + "get_languages?";
         WWW wWW = new WWW(uRL);
         yield return wWW;
         if (wWW.error != null)
@@ -125,7 +126,7 @@ public class editAccount : MonoBehaviour
     }
     public virtual IEnumerator loadCountries()
     {
-        string uRL = Runtime.RuntimeServices.op_Addition(URL_main_address, "get_countries");
+        string uRL = URL_main_address + "get_countries";
         WWW wWW = new WWW(uRL);
         yield return wWW;
         if (wWW.error != null)
@@ -135,14 +136,14 @@ public class editAccount : MonoBehaviour
         }
 
         countryData = JSON.Parse(WWW.UnEscapeURL(wWW.text));
-        print(Runtime.RuntimeServices.op_Addition("countryData:", countryData.ToString()));
+        print("countryData:" + countryData.ToString());
         IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(countryData["countries"]);
         while (enumerator.MoveNext())
         {
             object current = enumerator.Current;
             if (!(current is JSONNode))
             {
-                current = Runtime.RuntimeServices.Coerce(current, typeof(JSONNode));
+                current = RuntimeServices.Coerce(current, typeof(JSONNode));
             }
 
             JSONNode jSONNode = (JSONNode)current;
@@ -210,8 +211,8 @@ public class editAccount : MonoBehaviour
     }
     public virtual IEnumerator loadSchool(int val)
     {
-        string uRL = Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(URL_main_address, "get_schools?code_country="), getCountryData("id", val));
-        print(Runtime.RuntimeServices.op_Addition("url:", uRL));
+        string uRL = URL_main_address + "get_schools?code_country=" + getCountryData("id", val);
+        print("url:" + uRL);
         WWW wWW = new WWW(uRL);
         yield return wWW;
         if (wWW.error != null)
@@ -230,7 +231,7 @@ public class editAccount : MonoBehaviour
                 object current = enumerator.Current;
                 if (!(current is JSONNode))
                 {
-                    current = Runtime.RuntimeServices.Coerce(current, typeof(JSONNode));
+                    current = RuntimeServices.Coerce(current, typeof(JSONNode));
                 }
 
                 JSONNode jSONNode = (JSONNode)current;
@@ -240,7 +241,7 @@ public class editAccount : MonoBehaviour
                 {
                     jSONNode["isOn"] = (JSONNode)"true";
                     UnityRuntimeServices.Update(enumerator, jSONNode);
-                    print(Runtime.RuntimeServices.op_Addition("loadData:", jSONNode.ToString()));
+                    print("loadData:" + jSONNode.ToString());
                     UnityRuntimeServices.Update(enumerator, jSONNode);
                 }
             }
@@ -257,7 +258,7 @@ public class editAccount : MonoBehaviour
     }
     public virtual void OnClickSubmitEdit()
     {
-        print(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition("selection:", (string)DropdownSchool.selectedItem["id_school"]), " userData:"), getUserData("id_school")));
+        print("selection:" + (string)DropdownSchool.selectedItem["id_school"] + " userData:" + getUserData("id_school"));
         if (username.text != string.Empty && email.text != string.Empty && nickname.text != string.Empty)
         {
             bool schoolChosen = school_name.gameObject.activeInHierarchy
@@ -285,8 +286,8 @@ public class editAccount : MonoBehaviour
     }
     public virtual IEnumerator setApplicationLanguage(string language)
     {
-        string uRL = Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(URL_main_address, "translate_language?language="), language);
-        print(Runtime.RuntimeServices.op_Addition("url", uRL));
+        string uRL = URL_main_address + "translate_language?language=" + language;
+        print("url" + uRL);
         WWW wWW = new WWW(uRL);
         yield return wWW;
         if (wWW.error != null)
@@ -299,15 +300,15 @@ public class editAccount : MonoBehaviour
             yield break;
         }
 
-        print(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition("lang_data: setApplication ", language), "  "), wWW.text));
+        print("lang_data: setApplication " + language + "  " + wWW.text);
         PlayerPrefs.SetString("langData", wWW.text);
         PlayerPrefs.SetString("language_labels_app", language);
     }
     public virtual IEnumerator EditAccount()
     {
         StartCoroutine(InternetConnectionScript.showHide_blockerConnectionError());
-        string text = Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(URL_main_address, "register_user?email="), WWW.EscapeURL(getUserData("email"))), "&name="), WWW.EscapeURL(username.text)), (!school_name.gameObject.activeInHierarchy) ? Runtime.RuntimeServices.op_Addition("&id_school=", (object)int.Parse((string)DropdownSchool.selectedItem["id_school"])) : Runtime.RuntimeServices.op_Addition("&school_name=", WWW.EscapeURL(school_name.text))), "&cod_country="), (string)Dropdown_country.selectedItem["id"]), "&nickname="), WWW.EscapeURL(nickname.text)), "&what_todo=EDIT"), "&id_user="), getUserData("id_teacher")), "&language="), getLanguageData("language", Dropdown_language.value));
-        print(Runtime.RuntimeServices.op_Addition("URL:", text));
+        string text = URL_main_address + "register_user?email=" + WWW.EscapeURL(getUserData("email")) + "&name=" + WWW.EscapeURL(username.text) + ((!school_name.gameObject.activeInHierarchy) ? "&id_school=" + (object)int.Parse((string)DropdownSchool.selectedItem["id_school"]) : "&school_name=" + WWW.EscapeURL(school_name.text)) + "&cod_country=" + (string)Dropdown_country.selectedItem["id"] + "&nickname=" + WWW.EscapeURL(nickname.text) + "&what_todo=EDIT" + "&id_user=" + getUserData("id_teacher") + "&language=" + getLanguageData("language", Dropdown_language.value);
+        print("URL:" + text);
         WWW wWWRegister = new WWW(text);
         yield return wWWRegister;
         if (wWWRegister.error != null || string.IsNullOrEmpty(wWWRegister.text))
@@ -321,15 +322,15 @@ public class editAccount : MonoBehaviour
         }
         else
         {
-            print(Runtime.RuntimeServices.op_Addition("editUser_Reply:", wWWRegister.text));
-            string uRL = Runtime.RuntimeServices.op_Addition(Runtime.RuntimeServices.op_Addition(URL_main_address, "refresh_form_subjects?email="), WWW.EscapeURL(getUserData("email")));
+            print("editUser_Reply:" + wWWRegister.text);
+            string uRL = URL_main_address + "refresh_form_subjects?email=" + WWW.EscapeURL(getUserData("email"));
             WWWForm form = new WWWForm();
             form.AddField("pass", PlayerPrefs.GetString("user_password"));
             loadingEffectScript.numImagesLoading++;
             WWW wWWRefresh = new WWW(uRL, form);
             yield return wWWRefresh;
             loadingEffectScript.numImagesLoading--;
-            print(Runtime.RuntimeServices.op_Addition("RefreshRecebeDados:", Runtime.RuntimeServices.op_Addition(URL_main_address, "refresh_form_subjects")));
+            print("RefreshRecebeDados:" + (URL_main_address + "refresh_form_subjects"));
             if (wWWRefresh.error != null)
             {
                 print(wWWRefresh.error);
@@ -372,7 +373,7 @@ public class editAccount : MonoBehaviour
                     PlayerPrefs.SetString("recebeDados", wWWRefresh.text);
                 }
 
-                print(Runtime.RuntimeServices.op_Addition("RefreshRecebeDados_Reply:", wWWRefresh.text));
+                print("RefreshRecebeDados_Reply:" + wWWRefresh.text);
                 StartCoroutine(voltar());
             }
         }
