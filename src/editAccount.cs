@@ -81,11 +81,11 @@ public class editAccount : MonoBehaviour
         username.text = getUserData("teacher_name");
         email.text = getUserData("email");
         nickname.text = getUserData("nickname");
-        for (int num = 0; num < Dropdown_language.options.Count; num++)
+        for (int i = 0; i < Dropdown_language.options.Count; i++)
         {
-            if (getLanguageData("language", num) == getUserData("application_language"))
+            if (getLanguageData("language", i) == getUserData("application_language"))
             {
-                Dropdown_language.value = num;
+                Dropdown_language.value = i;
                 break;
             }
         }
@@ -107,35 +107,35 @@ public class editAccount : MonoBehaviour
     public virtual IEnumerator loadLanguages()
     {
         Dropdown_language.options.Clear();
-        string uRL = URL_main_address + "get_languages?";
-        WWW wWW = new WWW(uRL);
-        yield return wWW;
-        if (wWW.error != null)
+        string url = URL_main_address + "get_languages?";
+        WWW www = new WWW(url);
+        yield return www;
+        if (www.error != null)
         {
-            UnityEngine.Debug.Log(wWW.error);
+            UnityEngine.Debug.Log(www.error);
             yield break;
         }
 
-        languageData = JSON.Parse(WWW.UnEscapeURL(wWW.text));
-        for (int num = languageData["languages"].Count, num2 = 0; num2 < num; num2++)
+        languageData = JSON.Parse(WWW.UnEscapeURL(www.text));
+        for (int count = languageData["languages"].Count, i = 0; i < count; i++)
         {
-            Dropdown_language.options.Add(new Dropdown.OptionData(getLanguageData("language", num2)));
+            Dropdown_language.options.Add(new Dropdown.OptionData(getLanguageData("language", i)));
         }
 
         Dropdown_language.RefreshShownValue();
     }
     public virtual IEnumerator loadCountries()
     {
-        string uRL = URL_main_address + "get_countries";
-        WWW wWW = new WWW(uRL);
-        yield return wWW;
-        if (wWW.error != null)
+        string url = URL_main_address + "get_countries";
+        WWW www = new WWW(url);
+        yield return www;
+        if (www.error != null)
         {
-            UnityEngine.Debug.Log(wWW.error);
+            UnityEngine.Debug.Log(www.error);
             yield break;
         }
 
-        countryData = JSON.Parse(WWW.UnEscapeURL(wWW.text));
+        countryData = JSON.Parse(WWW.UnEscapeURL(www.text));
         print("countryData:" + countryData.ToString());
         IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(countryData["countries"]);
         while (enumerator.MoveNext())
@@ -146,13 +146,13 @@ public class editAccount : MonoBehaviour
                 current = RuntimeServices.Coerce(current, typeof(JSONNode));
             }
 
-            JSONNode jSONNode = (JSONNode)current;
-            string strB = (string)jSONNode["id"];
-            UnityRuntimeServices.Update(enumerator, jSONNode);
-            if (strB == getUserData("code_country"))
+            JSONNode country = (JSONNode)current;
+            string countryId = (string)country["id"];
+            UnityRuntimeServices.Update(enumerator, country);
+            if (countryId == getUserData("code_country"))
             {
-                jSONNode["isOn"] = (JSONNode)"true";
-                UnityRuntimeServices.Update(enumerator, jSONNode);
+                country["isOn"] = "true";
+                UnityRuntimeServices.Update(enumerator, country);
             }
         }
 
@@ -211,19 +211,18 @@ public class editAccount : MonoBehaviour
     }
     public virtual IEnumerator loadSchool(int val)
     {
-        string uRL = URL_main_address + "get_schools?code_country=" + getCountryData("id", val);
-        print("url:" + uRL);
-        WWW wWW = new WWW(uRL);
-        yield return wWW;
-        if (wWW.error != null)
+        string url = URL_main_address + "get_schools?code_country=" + getCountryData("id", val);
+        print("url:" + url);
+        WWW www = new WWW(url);
+        yield return www;
+        if (www.error != null)
         {
-            UnityEngine.Debug.Log(wWW.error);
+            UnityEngine.Debug.Log(www.error);
             yield break;
         }
 
-        schoolData = JSON.Parse(WWW.UnEscapeURL(wWW.text));
-        string b = (string)Dropdown_country.selectedItem["id"];
-        if (b == getUserData("code_country"))
+        schoolData = JSON.Parse(WWW.UnEscapeURL(www.text));
+        if ((string)Dropdown_country.selectedItem["id"] == getUserData("code_country"))
         {
             IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(schoolData["schools"]);
             while (enumerator.MoveNext())
@@ -234,15 +233,15 @@ public class editAccount : MonoBehaviour
                     current = RuntimeServices.Coerce(current, typeof(JSONNode));
                 }
 
-                JSONNode jSONNode = (JSONNode)current;
-                string strB = (string)jSONNode["id_school"];
-                UnityRuntimeServices.Update(enumerator, jSONNode);
-                if (strB == getUserData("id_school"))
+                JSONNode school = (JSONNode)current;
+                string schoolId = (string)school["id_school"];
+                UnityRuntimeServices.Update(enumerator, school);
+                if (schoolId == getUserData("id_school"))
                 {
-                    jSONNode["isOn"] = (JSONNode)"true";
-                    UnityRuntimeServices.Update(enumerator, jSONNode);
-                    print("loadData:" + jSONNode.ToString());
-                    UnityRuntimeServices.Update(enumerator, jSONNode);
+                    school["isOn"] = "true";
+                    UnityRuntimeServices.Update(enumerator, school);
+                    print("loadData:" + school.ToString());
+                    UnityRuntimeServices.Update(enumerator, school);
                 }
             }
         }
@@ -286,13 +285,13 @@ public class editAccount : MonoBehaviour
     }
     public virtual IEnumerator setApplicationLanguage(string language)
     {
-        string uRL = URL_main_address + "translate_language?language=" + language;
-        print("url" + uRL);
-        WWW wWW = new WWW(uRL);
-        yield return wWW;
-        if (wWW.error != null)
+        string url = URL_main_address + "translate_language?language=" + language;
+        print("url" + url);
+        WWW www = new WWW(url);
+        yield return www;
+        if (www.error != null)
         {
-            UnityEngine.Debug.Log(wWW.error);
+            UnityEngine.Debug.Log(www.error);
             txtWarning.text = "Server temporarily Down for Maintenance.";
             imgWarning.gameObject.SetActive(true);
             warningFalse.gameObject.SetActive(true);
@@ -300,20 +299,20 @@ public class editAccount : MonoBehaviour
             yield break;
         }
 
-        print("lang_data: setApplication " + language + "  " + wWW.text);
-        PlayerPrefs.SetString("langData", wWW.text);
+        print("lang_data: setApplication " + language + "  " + www.text);
+        PlayerPrefs.SetString("langData", www.text);
         PlayerPrefs.SetString("language_labels_app", language);
     }
     public virtual IEnumerator EditAccount()
     {
         StartCoroutine(InternetConnectionScript.showHide_blockerConnectionError());
-        string text = URL_main_address + "register_user?email=" + WWW.EscapeURL(getUserData("email")) + "&name=" + WWW.EscapeURL(username.text) + ((!school_name.gameObject.activeInHierarchy) ? "&id_school=" + (object)int.Parse((string)DropdownSchool.selectedItem["id_school"]) : "&school_name=" + WWW.EscapeURL(school_name.text)) + "&cod_country=" + (string)Dropdown_country.selectedItem["id"] + "&nickname=" + WWW.EscapeURL(nickname.text) + "&what_todo=EDIT" + "&id_user=" + getUserData("id_teacher") + "&language=" + getLanguageData("language", Dropdown_language.value);
-        print("URL:" + text);
-        WWW wWWRegister = new WWW(text);
-        yield return wWWRegister;
-        if (wWWRegister.error != null || string.IsNullOrEmpty(wWWRegister.text))
+        string url = URL_main_address + "register_user?email=" + WWW.EscapeURL(getUserData("email")) + "&name=" + WWW.EscapeURL(username.text) + (!school_name.gameObject.activeInHierarchy ? "&id_school=" + int.Parse((string)DropdownSchool.selectedItem["id_school"]) : "&school_name=" + WWW.EscapeURL(school_name.text)) + "&cod_country=" + (string)Dropdown_country.selectedItem["id"] + "&nickname=" + WWW.EscapeURL(nickname.text) + "&what_todo=EDIT" + "&id_user=" + getUserData("id_teacher") + "&language=" + getLanguageData("language", Dropdown_language.value);
+        print("URL:" + url);
+        WWW wwwRegister = new WWW(url);
+        yield return wwwRegister;
+        if (wwwRegister.error != null || string.IsNullOrEmpty(wwwRegister.text))
         {
-            print(wWWRegister.error);
+            print(wwwRegister.error);
             warningTrue.gameObject.SetActive(false);
             warningFalse.gameObject.SetActive(true);
             txtWarning.text = LANG_SETTINGS.getText("internal_server_error");
@@ -322,18 +321,18 @@ public class editAccount : MonoBehaviour
         }
         else
         {
-            print("editUser_Reply:" + wWWRegister.text);
-            string uRL = URL_main_address + "refresh_form_subjects?email=" + WWW.EscapeURL(getUserData("email"));
+            print("editUser_Reply:" + wwwRegister.text);
+            string refreshUrl = URL_main_address + "refresh_form_subjects?email=" + WWW.EscapeURL(getUserData("email"));
             WWWForm form = new WWWForm();
             form.AddField("pass", PlayerPrefs.GetString("user_password"));
             loadingEffectScript.numImagesLoading++;
-            WWW wWWRefresh = new WWW(uRL, form);
-            yield return wWWRefresh;
+            WWW wwwRefresh = new WWW(refreshUrl, form);
+            yield return wwwRefresh;
             loadingEffectScript.numImagesLoading--;
             print("RefreshRecebeDados:" + (URL_main_address + "refresh_form_subjects"));
-            if (wWWRefresh.error != null)
+            if (wwwRefresh.error != null)
             {
-                print(wWWRefresh.error);
+                print(wwwRefresh.error);
                 warningTrue.gameObject.SetActive(false);
                 warningFalse.gameObject.SetActive(true);
                 txtWarning.text = LANG_SETTINGS.getText("internal_server_error");
@@ -342,38 +341,36 @@ public class editAccount : MonoBehaviour
             }
             else
             {
-                JSONNode jSONNode = JSON.Parse(WWW.UnEscapeURL(wWWRefresh.text));
-                string a = null;
-                a = (string)jSONNode["teacher"]["status"];
-                string str = PlayerPrefs.GetString("current_id_school");
-                if (jSONNode["teacher"]["id_school"] != str)
+                JSONNode data = JSON.Parse(WWW.UnEscapeURL(wwwRefresh.text));
+                string status = (string)data["teacher"]["status"];
+                string currentIdSchool = PlayerPrefs.GetString("current_id_school");
+                if (data["teacher"]["id_school"] != currentIdSchool)
                 {
                     PlayerPrefs.SetString("first_time_upload_logo_school", "true");
                 }
 
-                PlayerPrefs.SetString("app_language", (string)jSONNode["teacher"]["code_country"]);
-                PlayerPrefs.SetString("country_name", (string)jSONNode["teacher"]["country_name"]);
-                string strA = null;
-                strA = PlayerPrefs.GetString("language_labels_app");
-                if (strA == (string)jSONNode["teacher"]["application_language"])
+                PlayerPrefs.SetString("app_language", (string)data["teacher"]["code_country"]);
+                PlayerPrefs.SetString("country_name", (string)data["teacher"]["country_name"]);
+                string labelsLanguage = PlayerPrefs.GetString("language_labels_app");
+                if (labelsLanguage == (string)data["teacher"]["application_language"])
                 {
                     print("Mesma lingua, não faz nada");
                 }
                 else
                 {
-                    yield return StartCoroutine(setApplicationLanguage((string)jSONNode["teacher"]["application_language"]));
+                    yield return StartCoroutine(setApplicationLanguage((string)data["teacher"]["application_language"]));
                 }
 
-                PlayerPrefs.SetString("current_username", (string)jSONNode["teacher"]["nickname"]);
-                PlayerPrefs.SetString("current_id_school", (string)jSONNode["teacher"]["id_school"]);
-                PlayerPrefs.SetString("TeacherData", jSONNode["teacher"].ToString());
+                PlayerPrefs.SetString("current_username", (string)data["teacher"]["nickname"]);
+                PlayerPrefs.SetString("current_id_school", (string)data["teacher"]["id_school"]);
+                PlayerPrefs.SetString("TeacherData", data["teacher"].ToString());
                 teacherScript.cleanData();
-                if (a == "Ok")
+                if (status == "Ok")
                 {
-                    PlayerPrefs.SetString("recebeDados", wWWRefresh.text);
+                    PlayerPrefs.SetString("recebeDados", wwwRefresh.text);
                 }
 
-                print("RefreshRecebeDados_Reply:" + wWWRefresh.text);
+                print("RefreshRecebeDados_Reply:" + wwwRefresh.text);
                 StartCoroutine(voltar());
             }
         }
@@ -394,41 +391,40 @@ public class editAccount : MonoBehaviour
     }
     public virtual void Update()
     {
-        bool operandValue = true;
-        if (flagUpdate == operandValue)
+        if (flagUpdate)
         {
             btn_register.interactable = isModifiedAnyField();
         }
     }
     public virtual bool isModifiedAnyField()
     {
-        bool flag = DropdownSchool.selectedItem != null;
-        if (flag)
+        bool modified = DropdownSchool.selectedItem != null;
+        if (modified)
         {
-            flag = username.text != getUserData("teacher_name");
+            modified = username.text != getUserData("teacher_name");
 
-            if (!flag)
+            if (!modified)
             {
-                flag = nickname.text != getUserData("nickname");
+                modified = nickname.text != getUserData("nickname");
             }
 
-            if (!flag)
+            if (!modified)
             {
-                flag = getLanguageData("language", Dropdown_language.value) != getUserData("application_language");
+                modified = getLanguageData("language", Dropdown_language.value) != getUserData("application_language");
             }
 
-            if (!flag)
+            if (!modified)
             {
-                flag = Dropdown_country.selectedValue("id") != getUserData("code_country");
+                modified = Dropdown_country.selectedValue("id") != getUserData("code_country");
             }
 
-            if (!flag)
+            if (!modified)
             {
-                flag = (school_name.gameObject.activeInHierarchy ? (school_name.text != string.Empty) : (DropdownSchool.selectedValue("id_school") != getUserData("id_school")));
+                modified = (school_name.gameObject.activeInHierarchy ? (school_name.text != string.Empty) : (DropdownSchool.selectedValue("id_school") != getUserData("id_school")));
             }
         }
 
-        return flag;
+        return modified;
     }
     public virtual void Main()
     {
