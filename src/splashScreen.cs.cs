@@ -42,21 +42,20 @@ public class splashScreen : MonoBehaviour
 		{
 			string id_school = PlayerPrefs.GetString("current_id_school");
 			string first_time_upload_logo_school = PlayerPrefs.GetString("first_time_upload_logo_school");
-			string url = default(string);
-			WWW w = default(WWW);
-			Texture2D tex = default(Texture2D);
+			string url = null;
+			WWW w = null;
 			if (first_time_upload_logo_school == "true")
 			{
 				// The flag is set to "false" before the request, so it stays "false" even if this
 				// download fails.
 				PlayerPrefs.SetString("first_time_upload_logo_school", "false");
-				url = (GLOBALS.ServerAddress() + "get_image_school?id_school=") + id_school;
+				url = GLOBALS.ServerAddress() + "get_image_school?id_school=" + id_school;
 				w = new WWW(url);
 				yield return w;
 				print("URL: " + url);
 				if (w.error != null)
 				{
-					print((("failGetImage:" + url + "\nerro:") + w.error));
+					print("failGetImage:" + url + "\nerro:" + w.error);
 				}
 				else
 				{
@@ -65,37 +64,35 @@ public class splashScreen : MonoBehaviour
 					if (w.text == "Empty")
 					{
 						id_school = "5";
-						url = (GLOBALS.ServerAddress() + "get_image_school?id_school=") + id_school;
+						url = GLOBALS.ServerAddress() + "get_image_school?id_school=" + id_school;
 						w = new WWW(url);
 						yield return w;
 					}
-					tex = w.texture;
-					selnenixLogo.texture = tex;
+					selnenixLogo.texture = w.texture;
 					selnenixLogo.gameObject.SetActive(true);
 				}
 			}
 			else
 			{
 				print("upload logo from local file");
-				url = (GLOBALS.ServerAddress() + "get_image_school?id_school=") + id_school;
+				url = GLOBALS.ServerAddress() + "get_image_school?id_school=" + id_school;
 				w = new WWW(url);
 				yield return w;
 				print("URL: " + url);
 				if (w.error != null)
 				{
-					print((("failGetImage:" + url + "\nerro:") + w.error));
+					print("failGetImage:" + url + "\nerro:" + w.error);
 				}
 				else
 				{
 					if (w.text == "Empty")
 					{
 						id_school = "5";
-						url = (GLOBALS.ServerAddress() + "get_image_school?id_school=") + id_school;
+						url = GLOBALS.ServerAddress() + "get_image_school?id_school=" + id_school;
 						w = new WWW(url);
 						yield return w;
 					}
-					tex = w.texture;
-					selnenixLogo.texture = tex;
+					selnenixLogo.texture = w.texture;
 					selnenixLogo.gameObject.SetActive(true);
 				}
 			}
@@ -117,7 +114,7 @@ public class splashScreen : MonoBehaviour
 	{
 		panelValidateGPSPermission.SetActive(false);
 		yield return StartCoroutine(testGPSPermission());
-		if (!(gpsValidated))
+		if (!gpsValidated)
 		{
 			// "-,-" keeps the "latitude,longitude" format when location is disabled, failed or timed out.
 			PlayerPrefs.SetString("gpsLocation", "-,-");
@@ -128,7 +125,7 @@ public class splashScreen : MonoBehaviour
 	
 	public virtual IEnumerator testGPSPermission()
 	{
-		if (!(Input.location.isEnabledByUser))
+		if (!Input.location.isEnabledByUser)
 		{
 			yield break;
 		}
@@ -151,7 +148,7 @@ public class splashScreen : MonoBehaviour
 			print("Unable to determine device location");
 			yield break;
 		}
-		PlayerPrefs.SetString("gpsLocation", ((Input.location.lastData.latitude + ",") + Input.location.lastData.longitude));
+		PlayerPrefs.SetString("gpsLocation", Input.location.lastData.latitude + "," + Input.location.lastData.longitude);
 		Input.location.Stop();
 		gpsValidated = true;
 	}
