@@ -19,7 +19,7 @@ public class internetConnection : MonoBehaviour
 			yield break;
 		}
 
-		WWW w = new UnityEngine.WWW("http://www.google.com");
+		WWW w = new WWW("http://www.google.com");
         yield return w;
 
 		if(w.error != null)
