@@ -112,7 +112,7 @@ public class editAccount : MonoBehaviour
         yield return www;
         if (www.error != null)
         {
-            UnityEngine.Debug.Log(www.error);
+            Debug.Log(www.error);
             yield break;
         }
 
@@ -131,7 +131,7 @@ public class editAccount : MonoBehaviour
         yield return www;
         if (www.error != null)
         {
-            UnityEngine.Debug.Log(www.error);
+            Debug.Log(www.error);
             yield break;
         }
 
@@ -217,7 +217,7 @@ public class editAccount : MonoBehaviour
         yield return www;
         if (www.error != null)
         {
-            UnityEngine.Debug.Log(www.error);
+            Debug.Log(www.error);
             yield break;
         }
 
@@ -291,7 +291,7 @@ public class editAccount : MonoBehaviour
         yield return www;
         if (www.error != null)
         {
-            UnityEngine.Debug.Log(www.error);
+            Debug.Log(www.error);
             txtWarning.text = "Server temporarily Down for Maintenance.";
             imgWarning.gameObject.SetActive(true);
             warningFalse.gameObject.SetActive(true);
