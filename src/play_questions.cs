@@ -264,11 +264,11 @@ public class play_questions : MonoBehaviour
 
 
 		if (centerZoom == null)
-			centerZoom = scrollView_img_center.GetComponentInChildren<ZoomView>() as ZoomView;
+			centerZoom = scrollView_img_center.GetComponentInChildren<ZoomView>();
 		if (leftZoom == null)
-			leftZoom = scrollView_img_left_side.GetComponentInChildren<ZoomView>() as ZoomView;
+			leftZoom = scrollView_img_left_side.GetComponentInChildren<ZoomView>();
 		if (rightZoom == null)
-			rightZoom = scrollView_img_right_side.GetComponentInChildren<ZoomView>() as ZoomView;
+			rightZoom = scrollView_img_right_side.GetComponentInChildren<ZoomView>();
 
 	}
 
@@ -1420,10 +1420,10 @@ print ("viewState:"+viewState+" sub:"+subViewState);
 
 
 		if (isTrueFalse ())
-			((Text)((img_chosenOption).GetComponentInChildren(typeof(Text)))).text  = 
+			((Text)img_chosenOption.GetComponentInChildren(typeof(Text))).text  = 
 				(choice == "V") ? LANG_SETTINGS.txt_true : LANG_SETTINGS.txt_false;
 		else
-			((Text)((img_chosenOption).GetComponentInChildren(typeof(Text)))).text  = choice;
+			((Text)img_chosenOption.GetComponentInChildren(typeof(Text))).text  = choice;
 
 	}
 		
@@ -2705,8 +2705,8 @@ print ("viewState:"+viewState+" sub:"+subViewState);
 		if(isShowInstrucoes == true)
 		{
 			print("view instruction");
-			((Text)((btn_imgShow_instr_ques).GetComponentInChildren(typeof(Text)))).text = LANG_SETTINGS.showWorkSheet;
-			((Text)((btn_imgShow_instr_ques_Big).GetComponentInChildren(typeof(Text)))).text = LANG_SETTINGS.showWorkSheet;
+			((Text)btn_imgShow_instr_ques.GetComponentInChildren(typeof(Text))).text = LANG_SETTINGS.showWorkSheet;
+			((Text)btn_imgShow_instr_ques_Big.GetComponentInChildren(typeof(Text))).text = LANG_SETTINGS.showWorkSheet;
 			if (cacheInstruImg != null) {
 				print ("is in cacheInstruImg");
 				img_right_side.texture = cacheInstruImg;
@@ -2728,8 +2728,8 @@ print ("viewState:"+viewState+" sub:"+subViewState);
 		else
 		{
 			print("view question");
-			((Text)((btn_imgShow_instr_ques).GetComponentInChildren(typeof(Text)))).text = LANG_SETTINGS.showInstruction;
-			((Text)((btn_imgShow_instr_ques_Big).GetComponentInChildren(typeof(Text)))).text = LANG_SETTINGS.showInstruction;
+			((Text)btn_imgShow_instr_ques.GetComponentInChildren(typeof(Text))).text = LANG_SETTINGS.showInstruction;
+			((Text)btn_imgShow_instr_ques_Big.GetComponentInChildren(typeof(Text))).text = LANG_SETTINGS.showInstruction;
 			if (cacheQuestImg != null) {
 				img_right_side.texture = cacheQuestImg;
 				img_Big_side.texture = cacheQuestImg;
@@ -2768,7 +2768,7 @@ print ("viewState:"+viewState+" sub:"+subViewState);
 		float h1 = rectImg.height;
 
 		float ratio = w1/h1;
-		float ratioImg = (0 + (float)tex.texture.width) / tex.texture.height;
+		float ratioImg = (float)tex.texture.width / tex.texture.height;
 
 		if(ratio <= ratioImg){
 			var new_ratio = ratio/ratioImg;
