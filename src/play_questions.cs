@@ -1539,9 +1539,9 @@ print ("viewState:"+viewState+" sub:"+subViewState);
 	//enter rate_worksheet panel? -> after deciding points
 	public bool openRateWorksheet() {
 		if (!isEvalOthers () && findWorksheet_isAllCompleted ()) {
-			if (int.Parse (getQuestionData ("difficulty_level")) == 5 || 
+			if (int.Parse (getQuestionData ("difficulty_level")) == appConstants.WORKSHEET_DIFF_GEOCACHING || 
 				bool.Parse ((string)loginData ["years"] [years_index] ["subject_vote_4_favorites"]) 
-				&& int.Parse (getQuestionData ("difficulty_level")) != 6) {
+				&& int.Parse (getQuestionData ("difficulty_level")) != appConstants.WORKSHEET_DIFF_REPEAT) {
 				if (callBack_setActive_panel_rateStars != null) {
 					confirmState = ConfirmState.RATE_STARS;
 					showHide_alineaState ();
