@@ -1619,8 +1619,7 @@ print ("viewState:"+viewState+" sub:"+subViewState);
     private int getQuestionCount()
     {
 		if (questionData != null){
-			int count = questionData ["questions"].Count;
-			return (count != null) ? count : 0;
+			return questionData ["questions"].Count;
 		}
 		return 0;
     }
@@ -1669,8 +1668,7 @@ print ("viewState:"+viewState+" sub:"+subViewState);
 	private int getAlineaCount()
 	{
 		if (questionData != null){
-			int count = questionData ["questions"][current_question_index]["alineas"].Count;
-			return (count != null) ? count : 0;
+			return questionData ["questions"][current_question_index]["alineas"].Count;
 		}
 		return 0;
 	}
