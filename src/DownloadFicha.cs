@@ -45,9 +45,9 @@ public class DownloadFicha : MonoBehaviour
 	public virtual void StartOffline()
 	{
 		worksheetData = JSON.Parse(PlayerPrefs.GetString("FichasOffline"));
-		dataScript.years_dropdown.captionText.text = (string) worksheetData[("WorksheetInfo")][("years")][("caption")];
-		dataScript.chapters_dropdown.captionText.text = (string) worksheetData[("WorksheetInfo")][("chapters")][("caption")];
-		dataScript.themes_dropdown.captionText.text = (string) worksheetData[("WorksheetInfo")][("themes")][("caption")];
+		dataScript.years_dropdown.captionText.text = (string) worksheetData["WorksheetInfo"]["years"]["caption"];
+		dataScript.chapters_dropdown.captionText.text = (string) worksheetData["WorksheetInfo"]["chapters"]["caption"];
+		dataScript.themes_dropdown.captionText.text = (string) worksheetData["WorksheetInfo"]["themes"]["caption"];
 		dataScript.lockDropdowns(true);
 		chooseScript.setWorksheetData(worksheetData);
 		chooseScript.panel_worksheet();
@@ -66,13 +66,13 @@ public class DownloadFicha : MonoBehaviour
 		{
 			return string.Empty;
 		}
-		JSONNode node = worksheetData[("worksheets")][val][key];
+		JSONNode node = worksheetData["worksheets"][val][key];
 		return (node == null) ? string.Empty : (string) node;
 	}
 	
 	private int getWorksheetCount()
 	{
-		return (worksheetData == (null)) ? (0) : (worksheetData[("worksheets")].Count);
+		return (worksheetData == null) ? 0 : worksheetData["worksheets"].Count;
 	}
 	
 	private string getAlAnswerData(JSONNode data, string key)
@@ -81,21 +81,21 @@ public class DownloadFicha : MonoBehaviour
 		{
 			return string.Empty;
 		}
-		JSONNode node = data[("answerData")][key];
+		JSONNode node = data["answerData"][key];
 		return (node == null) ? string.Empty : (string) node;
 	}
 	
 	public virtual void onClick_OfflineMode()
 	{
-		confirmScript.setLabelConfirm((string) LANG_SETTINGS.getText(("btnsubmitopcaoescolhida")));
-		confirmScript.setLabelCancel((string) LANG_SETTINGS.getText(("btn_cancel")));
-		if (PlayerPrefs.HasKey(("FichasOffline")))
+		confirmScript.setLabelConfirm(LANG_SETTINGS.getText("btnsubmitopcaoescolhida"));
+		confirmScript.setLabelCancel(LANG_SETTINGS.getText("btn_cancel"));
+		if (PlayerPrefs.HasKey("FichasOffline"))
 		{
-			confirmScript.showMsg((string) LANG_SETTINGS.getText(("txt_proceed_upload")), attempUploadWrap, null);
+			confirmScript.showMsg(LANG_SETTINGS.getText("txt_proceed_upload"), attempUploadWrap, null);
 		}
 		else
 		{
-			confirmScript.showMsg((string) LANG_SETTINGS.getText(("txt_proceed_download")), attemptDownloadWrap, null);
+			confirmScript.showMsg(LANG_SETTINGS.getText("txt_proceed_download"), attemptDownloadWrap, null);
 		}
 	}
 	
@@ -104,7 +104,7 @@ public class DownloadFicha : MonoBehaviour
 		removeOfflineData();
 		progressScript.closePanel();
 		print("Online");
-		(btnOfflineMode.GetComponent<Image>()).sprite = downloadSprite;
+		btnOfflineMode.GetComponent<Image>().sprite = downloadSprite;
 		chooseScript.enabled = true;
 		chooseScript.Start();
 		chooseScript.panel_worksheetClear();
@@ -119,7 +119,7 @@ public class DownloadFicha : MonoBehaviour
 	public virtual void onLoadFichas(JSONNode worksheetData)
 	{
 		this.worksheetData = worksheetData;
-		int worksheetCount = (worksheetData == (null)) ? (0) : (worksheetData[("worksheets")].Count);
+		int worksheetCount = (worksheetData == null) ? 0 : worksheetData["worksheets"].Count;
 		print("canWorkOffline:" + can_work_offline);
 		btnOfflineMode.gameObject.SetActive(can_work_offline && worksheetCount > 0);
 	}
@@ -134,13 +134,13 @@ public class DownloadFicha : MonoBehaviour
 		yield return StartCoroutine(GLOBALS.setupServerAddress());
 		URL_main_address = GLOBALS.ServerAddress();
 		int answersTotal = 0;
-		foreach (JSONNode ws in this.worksheetData[("worksheets")].Childs)
+		foreach (JSONNode ws in this.worksheetData["worksheets"].Childs)
 		{
-			foreach (JSONNode qs in ws[("questions")][("questions")].Childs)
+			foreach (JSONNode qs in ws["questions"]["questions"].Childs)
 			{
-				foreach (JSONNode al in qs[("alineas")].Childs)
+				foreach (JSONNode al in qs["alineas"].Childs)
 				{
-					if (al[("answerData")] != null)
+					if (al["answerData"] != null)
 					{
 						answersTotal++;
 					}
@@ -151,15 +151,15 @@ public class DownloadFicha : MonoBehaviour
 		float progressAnswerUnit = 1f / answersTotal;
 		int answersCounter = 0;
 		WWW w;
-		foreach (JSONNode ws in this.worksheetData[("worksheets")].Childs)
+		foreach (JSONNode ws in this.worksheetData["worksheets"].Childs)
 		{
-			GLOBALS.setOfflineWorksheetId(((string) ws[("id_worksheet")]));
-			if (ws[("ratingUrlArgs")] != null)
+			GLOBALS.setOfflineWorksheetId((string) ws["id_worksheet"]);
+			if (ws["ratingUrlArgs"] != null)
 			{
-				print("uploadWorksheetRating:" + URL_main_address + (string) ws[("ratingUrlArgs")]);
-				w = new WWW(URL_main_address + (string) ws[("ratingUrlArgs")]);
+				print("uploadWorksheetRating:" + URL_main_address + (string) ws["ratingUrlArgs"]);
+				w = new WWW(URL_main_address + (string) ws["ratingUrlArgs"]);
 				yield return w;
-				if (w.error != (null) || string.IsNullOrEmpty(w.text))
+				if (w.error != null || string.IsNullOrEmpty(w.text))
 				{
 					print("Error uploading worksheetRating. code:" + w.error);
 					progressScript.closePanel();
@@ -169,42 +169,42 @@ public class DownloadFicha : MonoBehaviour
 					yield break;
 				}
 				w.Dispose();
-				ws[("ratingUrlArgs")] = null;
+				ws["ratingUrlArgs"] = null;
 			}
-			foreach (JSONNode qs in ws[("questions")][("questions")].Childs)
+			foreach (JSONNode qs in ws["questions"]["questions"].Childs)
 			{
-				foreach (JSONNode al in qs[("alineas")].Childs)
+				foreach (JSONNode al in qs["alineas"].Childs)
 				{
-					if (al[("answerData")] != null)
+					if (al["answerData"] != null)
 					{
 						progressScript.setProgress(answersCounter * progressAnswerUnit);
 						progressScript.setTitle("uploading answers\n" + (++answersCounter) + " / " + answersTotal);
 						WWWForm form = new WWWForm();
-						form.AddField("idyear", getAlAnswerData(al, ("idyear")));
-						form.AddField("idchapter", getAlAnswerData(al, ("idchapter")));
-						form.AddField("idtheme", getAlAnswerData(al, ("idtheme")));
-						form.AddField("idworksheet", getAlAnswerData(al, ("idworksheet")));
-						form.AddField("idquestion", getAlAnswerData(al, ("idquestion")));
-						form.AddField("idalinea", getAlAnswerData(al, ("idalinea")));
-						form.AddField("iduser", getAlAnswerData(al, ("iduser")));
-						form.AddField("ip_address", getAlAnswerData(al, ("ip_address")));
-						form.AddField("gps_address", getAlAnswerData(al, ("gps_address")));
-						form.AddField("gps_location", getAlAnswerData(al, ("gps_location")));
-						form.AddField("timestamp", getAlAnswerData(al, ("timestamp")));
-						form.AddField("what_todo", getAlAnswerData(al, ("what_todo")));
-						form.AddField("worksheet_completed", getAlAnswerData(al, ("worksheet_completed")));
-						form.AddField("multiplechoicevalue", getAlAnswerData(al, ("multiplechoicevalue")));
-						if (getAlAnswerData(al, ("what_todo")) == "OPENANSWER")
+						form.AddField("idyear", getAlAnswerData(al, "idyear"));
+						form.AddField("idchapter", getAlAnswerData(al, "idchapter"));
+						form.AddField("idtheme", getAlAnswerData(al, "idtheme"));
+						form.AddField("idworksheet", getAlAnswerData(al, "idworksheet"));
+						form.AddField("idquestion", getAlAnswerData(al, "idquestion"));
+						form.AddField("idalinea", getAlAnswerData(al, "idalinea"));
+						form.AddField("iduser", getAlAnswerData(al, "iduser"));
+						form.AddField("ip_address", getAlAnswerData(al, "ip_address"));
+						form.AddField("gps_address", getAlAnswerData(al, "gps_address"));
+						form.AddField("gps_location", getAlAnswerData(al, "gps_location"));
+						form.AddField("timestamp", getAlAnswerData(al, "timestamp"));
+						form.AddField("what_todo", getAlAnswerData(al, "what_todo"));
+						form.AddField("worksheet_completed", getAlAnswerData(al, "worksheet_completed"));
+						form.AddField("multiplechoicevalue", getAlAnswerData(al, "multiplechoicevalue"));
+						if (getAlAnswerData(al, "what_todo") == "OPENANSWER")
 						{
 							string filename;
-							if (getAlAnswerData(al, ("what_type_open_answer")) == "WRITE" || getAlAnswerData(al, ("what_type_open_answer")) == "UPLOAD_FILE")
+							if (getAlAnswerData(al, "what_type_open_answer") == "WRITE" || getAlAnswerData(al, "what_type_open_answer") == "UPLOAD_FILE")
 							{
-								form.AddField("what_type_open_answer", getAlAnswerData(al, ("what_type_open_answer")));
-								filename = GLOBALS.loadAnswerFile(((string) al[("id_alinea")]));
+								form.AddField("what_type_open_answer", getAlAnswerData(al, "what_type_open_answer"));
+								filename = GLOBALS.loadAnswerFile((string) al["id_alinea"]);
 								print("load:" + filename);
 								w = new WWW(filename);
 								yield return w;
-								if (w.error != (null) || string.IsNullOrEmpty(w.text))
+								if (w.error != null || string.IsNullOrEmpty(w.text))
 								{
 									print("Error reading local answer. code:" + w.error);
 									progressScript.closePanel();
@@ -213,7 +213,7 @@ public class DownloadFicha : MonoBehaviour
 									onFailUpload();
 									yield break;
 								}
-								if (getAlAnswerData(al, ("what_type_open_answer")) == "WRITE")
+								if (getAlAnswerData(al, "what_type_open_answer") == "WRITE")
 								{
 									form.AddField("text_answer", w.text);
 								}
@@ -225,18 +225,18 @@ public class DownloadFicha : MonoBehaviour
 							}
 							else
 							{
-								int numImages = int.Parse(getAlAnswerData(al, ("number_images_resolution")));
+								int numImages = int.Parse(getAlAnswerData(al, "number_images_resolution"));
 								if (numImages > 1)
 								{
 									form.AddField("problem_resolution_part_count", numImages);
 								}
 								for (int i = 1; i <= numImages; i++)
 								{
-									filename = GLOBALS.loadAnswerFile(((string) al[("id_alinea")])) + ((i <= 1) ? string.Empty : "_" + i);
+									filename = GLOBALS.loadAnswerFile((string) al["id_alinea"]) + ((i <= 1) ? string.Empty : "_" + i);
 									print("load:" + filename);
 									w = new WWW(filename);
 									yield return w;
-									if (w.error != (null) || string.IsNullOrEmpty(w.text))
+									if (w.error != null || string.IsNullOrEmpty(w.text))
 									{
 										print("Error reading local answer. code:" + w.error);
 										progressScript.closePanel();
@@ -257,7 +257,7 @@ public class DownloadFicha : MonoBehaviour
 						w = new WWW(URL_main_address + "upload_problem_resolution", form);
 						yield return w;
 						print("reply:" + w.text);
-						if (w.error != (null) || string.IsNullOrEmpty(w.text))
+						if (w.error != null || string.IsNullOrEmpty(w.text))
 						{
 							print("Error uploading answer. code:" + w.error);
 							progressScript.closePanel();
@@ -267,15 +267,15 @@ public class DownloadFicha : MonoBehaviour
 							yield break;
 						}
 						w.Dispose();
-						al[("answerData")] = null;
+						al["answerData"] = null;
 					}
-					if (al[("evalUrlArgs")] != null)
+					if (al["evalUrlArgs"] != null)
 					{
-						print("uploadEval:" + URL_main_address + (string) al[("evalUrlArgs")]);
-						w = new WWW(URL_main_address + (string) al[("evalUrlArgs")]);
+						print("uploadEval:" + URL_main_address + (string) al["evalUrlArgs"]);
+						w = new WWW(URL_main_address + (string) al["evalUrlArgs"]);
 						yield return w;
 						print("reply:" + w.text);
-						if (w.error != (null) || string.IsNullOrEmpty(w.text))
+						if (w.error != null || string.IsNullOrEmpty(w.text))
 						{
 							print("Error uploading evaluation. code:" + w.error);
 							progressScript.closePanel();
@@ -285,10 +285,10 @@ public class DownloadFicha : MonoBehaviour
 							yield break;
 						}
 						JSONNode reply = JSON.Parse(w.text);
-						PlayerPrefs.SetString("total_points", ((string) reply[("points")]));
+						PlayerPrefs.SetString("total_points", (string) reply["points"]);
 						chooseScript.updatePoints();
 						w.Dispose();
-						al[("evalUrlArgs")] = null;
+						al["evalUrlArgs"] = null;
 					}
 				}
 			}
@@ -299,9 +299,9 @@ public class DownloadFicha : MonoBehaviour
 	
 	public virtual void onFailUpload()
 	{
-		confirmScript.setLabelConfirm((string) LANG_SETTINGS.getText(("txt_yes")));
-		confirmScript.setLabelCancel((string) LANG_SETTINGS.getText(("txt_no")));
-		confirmScript.showMsg((string) LANG_SETTINGS.getText(("txt_discard")), onClick_DiscardOfflineMode, null);
+		confirmScript.setLabelConfirm(LANG_SETTINGS.getText("txt_yes"));
+		confirmScript.setLabelCancel(LANG_SETTINGS.getText("txt_no"));
+		confirmScript.showMsg(LANG_SETTINGS.getText("txt_discard"), onClick_DiscardOfflineMode, null);
 	}
 	
 	public virtual void removeOfflineData()
@@ -319,7 +319,7 @@ public class DownloadFicha : MonoBehaviour
 		{
 			print("Error deleting folder:" + folderLoc + ". " + ex);
 		}
-		PlayerPrefs.DeleteKey(("FichasOffline"));
+		PlayerPrefs.DeleteKey("FichasOffline");
 	}
 	
 	public virtual void attemptDownloadWrap()
@@ -331,10 +331,10 @@ public class DownloadFicha : MonoBehaviour
 	public virtual IEnumerator attemptDownload()
 	{
 		JSONNode ficha = new JSONClass();
-		ficha[("years")] = DDToJSON(dataScript.years_dropdown, dataScript.getIdYear());
-		ficha[("chapters")] = DDToJSON(dataScript.chapters_dropdown, dataScript.getIdChapter());
-		ficha[("themes")] = DDToJSON(dataScript.themes_dropdown, dataScript.getIdTheme());
-		worksheetData[("WorksheetInfo")] = ficha;
+		ficha["years"] = DDToJSON(dataScript.years_dropdown, dataScript.getIdYear());
+		ficha["chapters"] = DDToJSON(dataScript.chapters_dropdown, dataScript.getIdChapter());
+		ficha["themes"] = DDToJSON(dataScript.themes_dropdown, dataScript.getIdTheme());
+		worksheetData["WorksheetInfo"] = ficha;
 		progressScript.openPanel();
 		int answers_total = 0;
 		int questions_loaded = 0;
@@ -342,30 +342,30 @@ public class DownloadFicha : MonoBehaviour
 		for (int w = 0; w < getWorksheetCount(); w++)
 		{
 			progressScript.setProgress((float) w / getWorksheetCount());
-			progressScript.setTitle(LANG_SETTINGS.getText(("txt_downloading_worksheets")) + "\n" + w + " / " + getWorksheetCount());
+			progressScript.setTitle(LANG_SETTINGS.getText("txt_downloading_worksheets") + "\n" + w + " / " + getWorksheetCount());
 			print("uploadStatusA:" + uploadStatus);
-			yield return StartCoroutine(getQuestions(getWorksheetData(w, ("id_worksheet")), this.worksheetData[("worksheets")][w]));
-			if (uploadStatus != UploadStatus.SUCCESS || this.worksheetData[("worksheets")][w][("questions")] == null)
+			yield return StartCoroutine(getQuestions(getWorksheetData(w, "id_worksheet"), this.worksheetData["worksheets"][w]));
+			if (uploadStatus != UploadStatus.SUCCESS || this.worksheetData["worksheets"][w]["questions"] == null)
 			{
 				print("uploadStatusD:" + uploadStatus);
-				chooseScript.confirmScript.showMsg(LANG_SETTINGS.getText(("txt_confirm_internet")), null);
+				chooseScript.confirmScript.showMsg(LANG_SETTINGS.getText("txt_confirm_internet"), null);
 				onFailDownload();
 				yield break;
 			}
-			if (int.Parse(getWorksheetData(w, ("difficulty"))) == appConstants.WORKSHEET_DIFF_GEOCACHING)
+			if (int.Parse(getWorksheetData(w, "difficulty")) == appConstants.WORKSHEET_DIFF_GEOCACHING)
 			{
 				bool worksheetActivated = true;
-				if (!bool.TryParse(getWorksheetData(w, ("worksheet_activated")), out worksheetActivated))
+				if (!bool.TryParse(getWorksheetData(w, "worksheet_activated"), out worksheetActivated))
 				{
 					worksheetActivated = true;
 				}
 				if (!worksheetActivated)
 				{
-					this.worksheetData[("worksheets")].Remove(w--);
+					this.worksheetData["worksheets"].Remove(w--);
 					continue;
 				}
 			}
-			answers_total += this.worksheetData[("worksheets")][w][("questions")][("questions")].Count;
+			answers_total += this.worksheetData["worksheets"][w]["questions"]["questions"].Count;
 		}
 		progressScript.openPanel();
 		int worksheets_count = getWorksheetCount();
@@ -374,12 +374,12 @@ public class DownloadFicha : MonoBehaviour
 		for (int w = 0; w < worksheets_count; w++)
 		{
 			progressScript.setProgress(progressUnit * w);
-			string id_worksheet = getWorksheetData(w, ("id_worksheet"));
+			string id_worksheet = getWorksheetData(w, "id_worksheet");
 			string folderLoc = GLOBALS.setOfflineWorksheetId(id_worksheet);
 			try
 			{
 				Directory.CreateDirectory(folderLoc);
-				print(getWorksheetData(w, ("worksheet_description")) + ", Created folder:" + folderLoc);
+				print(getWorksheetData(w, "worksheet_description") + ", Created folder:" + folderLoc);
 			}
 			catch (Exception ex)
 			{
@@ -387,7 +387,7 @@ public class DownloadFicha : MonoBehaviour
 				continue;
 			}
 			bool link_only = false;
-			bool.TryParse((string) this.worksheetData[("worksheets")][w][("link")], out link_only);
+			bool.TryParse((string) this.worksheetData["worksheets"][w]["link"], out link_only);
 			if (link_only)
 			{
 				url = URL_main_address + "get_worksheet_pdf_file?id_worksheet=" + id_worksheet;
@@ -398,7 +398,7 @@ public class DownloadFicha : MonoBehaviour
 					yield break;
 				}
 			}
-			int questions_count = this.worksheetData[("worksheets")][w][("questions")][("questions")].Count;
+			int questions_count = this.worksheetData["worksheets"][w]["questions"]["questions"].Count;
 			if (questions_count <= 0)
 			{
 				continue;
@@ -406,61 +406,61 @@ public class DownloadFicha : MonoBehaviour
 			float progressUnitQs = progressUnit / questions_count;
 			for (int q = 0; q < questions_count; q++)
 			{
-				progressScript.setTitle(LANG_SETTINGS.getText(("txt_downloading_questions")) + "\n" + (++questions_loaded) + " / " + answers_total);
+				progressScript.setTitle(LANG_SETTINGS.getText("txt_downloading_questions") + "\n" + (++questions_loaded) + " / " + answers_total);
 				progressScript.setProgress((progressUnit * w) + (progressUnitQs * q));
-				JSONNode qsData = this.worksheetData[("worksheets")][w][("questions")][("questions")][q];
+				JSONNode qsData = this.worksheetData["worksheets"][w]["questions"]["questions"][q];
 				print("qsData:" + qsData);
-				JSONNode id_question = qsData[("id_question")];
+				JSONNode id_question = qsData["id_question"];
 				url = URL_main_address + "get_question_image?idquestion=" + (string) id_question;
-				yield return StartCoroutine(saveWWWBytes(url, GLOBALS.saveQuestionFile(((string) id_question))));
-				int alineas_count = qsData[("alineas")].Count;
+				yield return StartCoroutine(saveWWWBytes(url, GLOBALS.saveQuestionFile((string) id_question)));
+				int alineas_count = qsData["alineas"].Count;
 				for (int a = 0; a < alineas_count; a++)
 				{
-					JSONNode alData = qsData[("alineas")][a];
+					JSONNode alData = qsData["alineas"][a];
 					print("alData:" + alData);
-					JSONNode id_alinea = alData[("id_alinea")];
-					if (bool.Parse(((string) alData[("exist_instrunctions")])))
+					JSONNode id_alinea = alData["id_alinea"];
+					if (bool.Parse((string) alData["exist_instrunctions"]))
 					{
 						url = URL_main_address + "get_alinea_file?idalinea=" + (string) id_alinea + "&whichfile=INSTRUCTIONS";
-						yield return StartCoroutine(saveWWWBytes(url, GLOBALS.saveInstructionsFile(((string) id_alinea))));
+						yield return StartCoroutine(saveWWWBytes(url, GLOBALS.saveInstructionsFile((string) id_alinea)));
 					}
-					if (bool.Parse(((string) alData[("already_answered")])))
+					if (bool.Parse((string) alData["already_answered"]))
 					{
-						string what_type_open_answer = ((string) alData[("what_type_open_answer")]);
+						string what_type_open_answer = (string) alData["what_type_open_answer"];
 						if (what_type_open_answer == "WRITE")
 						{
 							url = URL_main_address + "get_resolution_image?iduser=" + getIdUser() + "&idalinea=" + (string) id_alinea + "&what_todo=OPENANSWER&what_type_open_answer=WRITE";
-							yield return StartCoroutine(saveWWWBytes(url, GLOBALS.saveAnswerFile(((string) id_alinea))));
+							yield return StartCoroutine(saveWWWBytes(url, GLOBALS.saveAnswerFile((string) id_alinea)));
 						}
 						else if (what_type_open_answer == "UPLOAD_FILE")
 						{
 							url = URL_main_address + "get_resolution_image?iduser=" + getIdUser() + "&idalinea=" + (string) id_alinea + "&what_todo=OPENANSWER";
-							yield return StartCoroutine(saveWWWBytes(url, GLOBALS.saveAnswerFile(((string) id_alinea))));
+							yield return StartCoroutine(saveWWWBytes(url, GLOBALS.saveAnswerFile((string) id_alinea)));
 						}
 						else
 						{
-							int numImages = int.Parse(((string) alData[("number_images_resolution")]));
+							int numImages = int.Parse((string) alData["number_images_resolution"]);
 							for (int i = 1; i <= numImages; i++)
 							{
-								bool ls = bool.Parse(((string) alData[("is_multiple_question")]));
+								bool ls = bool.Parse((string) alData["is_multiple_question"]);
 								if (!ls)
 								{
-									ls = bool.Parse(((string) alData[("is_true_false")]));
+									ls = bool.Parse((string) alData["is_true_false"]);
 								}
 								url = URL_main_address + "get_resolution_image?iduser=" + getIdUser() + "&idalinea=" + (string) id_alinea + "&what_todo=" + ((!ls) ? "OPENANSWER" : "MULTIPLECHOICE") + ((i <= 1) ? string.Empty : "&image_number=" + i);
-								yield return StartCoroutine(saveWWWBytes(url, GLOBALS.saveAnswerFile(((string) id_alinea)) + ((i <= 1) ? string.Empty : "_" + i)));
+								yield return StartCoroutine(saveWWWBytes(url, GLOBALS.saveAnswerFile((string) id_alinea) + ((i <= 1) ? string.Empty : "_" + i)));
 							}
 						}
 					}
-					if (bool.Parse(((string) alData[("exist_concise_video")])))
+					if (bool.Parse((string) alData["exist_concise_video"]))
 					{
 						url = URL_main_address + "get_alinea_file?idalinea=" + (string) id_alinea + "&whichfile=CONCISE_VIDEO&make_statistics=TRUE&id_user=" + getIdUser();
-						yield return StartCoroutine(saveWWWBytes(url, GLOBALS.saveConciseFile(((string) id_alinea))));
+						yield return StartCoroutine(saveWWWBytes(url, GLOBALS.saveConciseFile((string) id_alinea)));
 					}
-					if (bool.Parse(((string) alData[("exist_detailed_video")])))
+					if (bool.Parse((string) alData["exist_detailed_video"]))
 					{
 						url = URL_main_address + "get_alinea_file?idalinea=" + (string) id_alinea + "&whichfile=DETAILED_VIDEO&make_statistics=TRUE&id_user=" + getIdUser();
-						yield return StartCoroutine(saveWWWBytes(url, GLOBALS.saveDetailedFile(((string) id_alinea))));
+						yield return StartCoroutine(saveWWWBytes(url, GLOBALS.saveDetailedFile((string) id_alinea)));
 					}
 					if (uploadStatus != UploadStatus.SUCCESS)
 					{
@@ -470,7 +470,7 @@ public class DownloadFicha : MonoBehaviour
 				}
 			}
 		}
-		PlayerPrefs.SetString(("FichasOffline"), worksheetData.ToString());
+		PlayerPrefs.SetString("FichasOffline", worksheetData.ToString());
 		print("FichasOffline:" + this.worksheetData.ToString());
 		progressScript.closePanel();
 		chooseScript.Start();
@@ -485,9 +485,9 @@ public class DownloadFicha : MonoBehaviour
 	private JSONNode DDToJSON(Dropdown DD, string id)
 	{
 		JSONNode ddJSON = new JSONClass();
-		ddJSON[("value")] = string.Empty + DD.value;
-		ddJSON[("caption")] = DD.captionText.text;
-		ddJSON[("id")] = id;
+		ddJSON["value"] = string.Empty + DD.value;
+		ddJSON["caption"] = DD.captionText.text;
+		ddJSON["id"] = id;
 		return ddJSON;
 	}
 	
@@ -498,15 +498,15 @@ public class DownloadFicha : MonoBehaviour
 			string url = URL_main_address + "get_questions?idworksheet=" + id + "&iduser=" + getIdUser();
 			WWW w = new WWW(url);
 			yield return w;
-			if (w.error != (null) || w.text == string.Empty)
+			if (w.error != null || w.text == string.Empty)
 			{
 				print("get_Questions erro:" + w.error);
-				data[("questions")] = null;
+				data["questions"] = null;
 				uploadStatus = UploadStatus.FAIL;
 				userConfirm = UserConfirm.WAIT;
-				confirmScript.setLabelConfirm((string) LANG_SETTINGS.getText(("btn_try_again")));
-				confirmScript.setLabelCancel((string) LANG_SETTINGS.getText(("btn_cancel")));
-				string text_message = (w.text == string.Empty) ? (string) LANG_SETTINGS.getText(("txt_confirm_internet")) : (string) LANG_SETTINGS.getText(("txt_server_down"));
+				confirmScript.setLabelConfirm(LANG_SETTINGS.getText("btn_try_again"));
+				confirmScript.setLabelCancel(LANG_SETTINGS.getText("btn_cancel"));
+				string text_message = (w.text == string.Empty) ? LANG_SETTINGS.getText("txt_confirm_internet") : LANG_SETTINGS.getText("txt_server_down");
 				w.Dispose();
 				confirmScript.showMsg(text_message, () => { userConfirm = UserConfirm.CONFIRM; }, () => { userConfirm = UserConfirm.CANCEL; });
 				while (userConfirm == UserConfirm.WAIT)
@@ -516,7 +516,7 @@ public class DownloadFicha : MonoBehaviour
 			}
 			else
 			{
-				data[("questions")] = JSON.Parse(w.text);
+				data["questions"] = JSON.Parse(w.text);
 				print("getQuestions:" + w.text);
 				uploadStatus = UploadStatus.SUCCESS;
 				w.Dispose();
@@ -533,15 +533,15 @@ public class DownloadFicha : MonoBehaviour
 		{
 			WWW w = new WWW(url);
 			yield return w;
-			if (w.error != (null) || w.text == string.Empty)
+			if (w.error != null || w.text == string.Empty)
 			{
 				print("error Url:" + url);
 				print("error code:" + w.error);
 				uploadStatus = UploadStatus.FAIL;
 				userConfirm = UserConfirm.WAIT;
-				confirmScript.setLabelConfirm((string) LANG_SETTINGS.getText(("btn_try_again")));
-				confirmScript.setLabelCancel((string) LANG_SETTINGS.getText(("btn_cancel")));
-				string text_message = (w.text == string.Empty) ? (string) LANG_SETTINGS.getText(("txt_confirm_internet")) : (string) LANG_SETTINGS.getText(("txt_server_down"));
+				confirmScript.setLabelConfirm(LANG_SETTINGS.getText("btn_try_again"));
+				confirmScript.setLabelCancel(LANG_SETTINGS.getText("btn_cancel"));
+				string text_message = (w.text == string.Empty) ? LANG_SETTINGS.getText("txt_confirm_internet") : LANG_SETTINGS.getText("txt_server_down");
 				w.Dispose();
 				confirmScript.showMsg(text_message, () => { userConfirm = UserConfirm.CONFIRM; }, () => { userConfirm = UserConfirm.CANCEL; });
 				while (userConfirm == UserConfirm.WAIT)
