@@ -442,12 +442,12 @@ public class DownloadFicha : MonoBehaviour
 							int numImages = int.Parse((string) alData["number_images_resolution"]);
 							for (int i = 1; i <= numImages; i++)
 							{
-								bool ls = bool.Parse((string) alData["is_multiple_question"]);
-								if (!ls)
+								bool isMultipleChoice = bool.Parse((string) alData["is_multiple_question"]);
+								if (!isMultipleChoice)
 								{
-									ls = bool.Parse((string) alData["is_true_false"]);
+									isMultipleChoice = bool.Parse((string) alData["is_true_false"]);
 								}
-								url = URL_main_address + "get_resolution_image?iduser=" + getIdUser() + "&idalinea=" + (string) id_alinea + "&what_todo=" + ((!ls) ? "OPENANSWER" : "MULTIPLECHOICE") + ((i <= 1) ? string.Empty : "&image_number=" + i);
+								url = URL_main_address + "get_resolution_image?iduser=" + getIdUser() + "&idalinea=" + (string) id_alinea + "&what_todo=" + ((!isMultipleChoice) ? "OPENANSWER" : "MULTIPLECHOICE") + ((i <= 1) ? string.Empty : "&image_number=" + i);
 								yield return StartCoroutine(saveWWWBytes(url, GLOBALS.saveAnswerFile((string) id_alinea) + ((i <= 1) ? string.Empty : "_" + i)));
 							}
 						}
