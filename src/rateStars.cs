@@ -20,8 +20,7 @@ public class rateStars : MonoBehaviour, IPointerDownHandler, IPointerEnterHandle
 		rateWorksheet.isRated = false;
 		setStarsColorWhite();
 		int siblingIndex = transform.GetSiblingIndex();
-		int i;
-		for (i = siblingIndex; i >= 0; i += -1)
+		for (int i = siblingIndex; i >= 0; i--)
 		{
 			backgroundStars.transform.GetChild(i).gameObject.GetComponent<RawImage>().color = Color.yellow;
 		}
@@ -42,8 +41,7 @@ public class rateStars : MonoBehaviour, IPointerDownHandler, IPointerEnterHandle
 
 	public virtual void setStarsColorWhite()
 	{
-		int i;
-		for (i = 4; i >= 0; i += -1)
+		for (int i = 4; i >= 0; i--)
 		{
 			backgroundStars.transform.GetChild(i).gameObject.GetComponent<RawImage>().color = Color.white;
 		}
