@@ -198,12 +198,11 @@ public class chat : MonoBehaviour {
     {
         //Reset values for messages 
 
-        var a = true;
         MsgsFirstNumberToGet = 1;
         MsgsLastNumberToGet = 11;
         btnOldMsgs.gameObject.SetActive(false);
         updateData();
-        if (btnChat.interactable == a)
+        if (btnChat.interactable == true)
         {
             CancelInvoke("RefreshChat");
             InvokeRepeating("RefreshChat", chatUpdateTime, chatUpdateTime);
