@@ -9,12 +9,12 @@ public class language : MonoBehaviour
 
  JSONNode  lang_data ;
 
-[HeaderAttribute("all_scene")]
+[Header("all_scene")]
 public UnityEngine.UI.Text txt_titleMilage ;
 
 public UnityEngine.UI.Text blocker_connectionError ;
 
-[HeaderAttribute("aderir_disciplina")]
+[Header("aderir_disciplina")]
 public UnityEngine.UI.Text lbl_SubmitSubject ;
 
 public UnityEngine.UI.Text lbl_JoinSubject ;
@@ -29,7 +29,7 @@ public UnityEngine.UI.Text lbl_InputfieldGroup ;
 
 public UnityEngine.UI.Text lbl_InputPlaceHolderGroup ;
 
-[HeaderAttribute("chat")]
+[Header("chat")]
 public UnityEngine.UI.Text txt_btn_sendChat ;
 
 public UnityEngine.UI.Text txt_inputField_message ;
@@ -38,7 +38,7 @@ public UnityEngine.UI.Text txt_btn_oldMsg ;
 
 public UnityEngine.UI.Dropdown dropdownChat ;
 
-[HeaderAttribute("scene_login")]
+[Header("scene_login")]
 public UnityEngine.UI.Text txt_inputField_email ;
 
 public UnityEngine.UI.Text txt_inputField_password ;
@@ -91,7 +91,7 @@ public UnityEngine.UI.Text panel_privacy_accept ;
 
 public  string txt ;
 
-[HeaderAttribute("scene_register")]
+[Header("scene_register")]
 public UnityEngine.UI.Text txt_inputField_username ;
 
 public UnityEngine.UI.Text txt_inputField_nickname ;
@@ -154,7 +154,7 @@ public UnityEngine.UI.Text txt_read_privacy ;
 
 public UnityEngine.UI.Text txt_btn_privacy ;
 
-[HeaderAttribute("scene_geocaching")]
+[Header("scene_geocaching")]
 public UnityEngine.UI.Text lbl_dd_year ;
 
 public UnityEngine.UI.Text lbl_dd_chapter ;
@@ -175,7 +175,7 @@ public UnityEngine.UI.Text lbl_radius ;
 
 public  string txt_dd_opTodos ;
 
-[HeaderAttribute("scene_choose_worksheet")]
+[Header("scene_choose_worksheet")]
 public UnityEngine.UI.Text txt_btn_fazerExercicios ;
 
 public UnityEngine.UI.Text txt_btn_avaliarOutros ;
@@ -274,7 +274,7 @@ public string fillFields ;
 
 public string DropdownClassifications ;
 
-[HeaderAttribute("scene_play_questions")]
+[Header("scene_play_questions")]
 public UnityEngine.UI.Text txtBeginner ;
 
 public UnityEngine.UI.Text txtIntermediate ;
