@@ -29,7 +29,7 @@ public class GeoCircle : MonoBehaviour, IPointerDownHandler {
         this.fichaText = fichaLabel.GetComponentInChildren<Text>();
         this.circleCollider = gameObject.GetComponent<CircleCollider2D>();
 
-        this.blocker.gameObject.SetActive(false);
+        this.blocker.SetActive(false);
 
     }
 	// Use this for initialization
@@ -131,8 +131,7 @@ public class GeoCircle : MonoBehaviour, IPointerDownHandler {
 
     public virtual void updateColider()
     {
-	bool ws_activated = true;
-        if (this.marker.worksheet_activated == ws_activated){
+        if (this.marker.worksheet_activated){
             if (circleCollider != null) circleCollider.enabled = false;
             fichaLabel.GetComponentInChildren<Button>().enabled = true;
             fichaLabel.GetComponent<Image>().color = Color.green;
@@ -141,13 +140,13 @@ public class GeoCircle : MonoBehaviour, IPointerDownHandler {
 
     public virtual void updateMarkerScale(float invScale)
     {
-        (markerImage).transform.localScale = new Vector3(invScale, invScale, 1);
+        markerImage.transform.localScale = new Vector3(invScale, invScale, 1);
         fichaLabel.transform.localScale = new Vector3(invScale, invScale, 1);
         blocker.transform.localScale = new Vector3(invScale, invScale, 1);
     }
     
     public virtual void showHideCircle(bool flag) { circleImage.gameObject.SetActive(flag); }
-    public virtual void showHideMarker(bool flag) { (markerImage).gameObject.SetActive(flag); }
+    public virtual void showHideMarker(bool flag) { markerImage.gameObject.SetActive(flag); }
 
     public virtual void onClick_openQuestions()
     {

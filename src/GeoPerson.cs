@@ -41,7 +41,7 @@ public class GeoPerson : MonoBehaviour{
         if (parentMap == null) return;
         print("personLoc:" + this.loc);
         gameObject.transform.localPosition = parentMap.XYAtLocation(loc);
-        personCollider.radius = (float)(parentMap.LonToViewX(MapLocation.XToLon(MapLocation.LonToX((parentMap.ViewXToLon(gameObject.transform.localPosition.x))) + geoRadius)) - gameObject.transform.localPosition.x);
+        personCollider.radius = (float)(parentMap.LonToViewX(MapLocation.XToLon(MapLocation.LonToX(parentMap.ViewXToLon(gameObject.transform.localPosition.x)) + geoRadius)) - gameObject.transform.localPosition.x);
 
         float diametro = 2.0f * personCollider.radius;
         (personCircle.gameObject.transform as RectTransform).sizeDelta = new Vector2(diametro, diametro);
@@ -49,11 +49,11 @@ public class GeoPerson : MonoBehaviour{
 
     public virtual void updateMarkerScale(float invScale)
     {
-        (personImage).transform.localScale = new Vector3(invScale, invScale, 1);
+        personImage.transform.localScale = new Vector3(invScale, invScale, 1);
     }
 
     public virtual void OnTriggerEnter2D(Collider2D circle){
-		MapMarker mark = (circle).GetComponent<GeoCircle>().getMarker();
+		MapMarker mark = circle.GetComponent<GeoCircle>().getMarker();
 		print("colidedWithMarker:" + mark.label);
 		
 		if(!mark.worksheet_activated){
