@@ -84,8 +84,7 @@ public class CalibrarRadius : MonoBehaviour {
     }
     public virtual void onDropdownChanged_radius(int val)
     {
-        string r = radiusDD.captionText.text;
-        person.geoRadius = int.Parse(r);
+        person.geoRadius = int.Parse(radiusDD.captionText.text);
         person.updatePositionOnView();
     }
 

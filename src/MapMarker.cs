@@ -37,7 +37,7 @@ public class MapMarker {
 		this.label = lbl;
 		this.idWorkSheet = int.Parse(idWsheet);
         double.TryParse(avRate, NumberStyles.Any, CultureInfo.InvariantCulture, out this.average_rating);
-        System.Boolean.TryParse(ws_activated, out this.worksheet_activated);
+        bool.TryParse(ws_activated, out this.worksheet_activated);
 			
 		this.location = loc;
 		this.setRadius(r);

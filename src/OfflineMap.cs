@@ -137,8 +137,7 @@ public virtual  byte[] readFile ( string subPath  )
 {
  
         var readPath = Application.persistentDataPath+subPath+".png";
-        var readPath2=readPath.Replace(" ","%20");
-        print("readPath:"+readPath2);
+        print("readPath:"+readPath.Replace(" ","%20"));
         byte[] p=null;
          try {
             p=System.IO.File.ReadAllBytes(readPath);

@@ -232,7 +232,7 @@ public virtual string getURL()
    query += "center=" + WWW.EscapeURL(centerLocation.ToString());
    query += "&zoom=" + zoom;
    query += "&size=" + String.Format("{0}x{1}", tileSize.x, tileSize.y);
-   query += "&scale=" + ""+2;
+   query += "&scale=" + 2;
    var temp = GoogleURL+query;
    print("url Len:"+temp.Length+" "+"Query:"+query);
    return temp;
@@ -247,9 +247,8 @@ public virtual IEnumerator RefreshImage()
 {
    //we'll attempt to download from URL
    if (rawImage != null){
-      var alpha = alphaOnLoad;
       var tempColor = rawImage.color;
-      tempColor.a = alpha;
+      tempColor.a = alphaOnLoad;
       rawImage.color=tempColor;
    }
    var req = new WWW(getURL());

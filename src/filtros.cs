@@ -197,8 +197,7 @@ using UnityEngine.Events;
 		// returns data["worksheets"]
 		public SimpleJSON.JSONNode GetWorksheets (SimpleJSON.JSONNode data) {
 			if (data != null) {
-				SimpleJSON.JSONNode worksheets = data ["worksheets"];
-				return worksheets;
+				return data ["worksheets"];
 			} else {
 				return null;
 			}
