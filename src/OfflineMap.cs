@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
-using System.Linq;
  
 [System.Serializable]
 public class OfflineMap : MonoBehaviour{
@@ -63,7 +62,7 @@ public virtual void  closePanel (){
  
  
 public virtual IEnumerator  saveMap (){
-   var basePath= Application.persistentDataPath+"/MapCache";
+   var basePath= Application.persistentDataPath+mapFolder;
    saveMapPanel.SetActive(false);
    progressScript.gameObject.SetActive(true);
    progressScript.setProgress(0.01f);
@@ -107,13 +106,13 @@ print("totalImages:"+totalImages);
    //Create a descriptor of this Map view
    var mapState = new StaticMap.MapBounds(targetMap.getViewCenter(),targetMap.zoom);
  
-   var ch = mapState.getChildren(hiddenMap);
+   var children = mapState.getChildren(hiddenMap);
    Destroy(hiddenMapObj.gameObject);
 
-   print("chLen"+ch.Count());
+   print("chLen"+children.Count);
 
-   if(ch.Count>0)
-      print( "ct:"+mapState.center+" p1:"+ch[0].center);
+   if(children.Count>0)
+      print( "ct:"+mapState.center+" p1:"+children[0].center);
 
    closePanel();
  
@@ -138,15 +137,15 @@ public virtual  byte[] readFile ( string subPath  )
  
         var readPath = Application.persistentDataPath+subPath+".png";
         print("readPath:"+readPath.Replace(" ","%20"));
-        byte[] p=null;
+        byte[] bytes=null;
          try {
-            p=System.IO.File.ReadAllBytes(readPath);
+            bytes=System.IO.File.ReadAllBytes(readPath);
          }
          catch(System.Exception e){
             print("IO.ReadFailed:"+e);
             return null;            
          }
-         return p;
+         return bytes;
 }
  
 }
