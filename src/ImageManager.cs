@@ -52,40 +52,36 @@ public class ImageManager : MonoBehaviour
 		public virtual void getImage(string url,Callback<Texture2D>.void1 onCompleteCB)
 		{
 
-			string url2 = url;
-			Callback<Texture2D>.void1 onCompleteCB2 = onCompleteCB;
-
-
-			if (imageDict.ContainsKey (url2))
+			if (imageDict.ContainsKey (url))
 			{
-				history.Remove (url2);
+				history.Remove (url);
 				// Moving a hit to the end means recently used entries are evicted last.
-				history.Add (url2);
+				history.Add (url);
 
-				onCompleteCB2 (imageDict[url2]);
+				onCompleteCB (imageDict[url]);
 			}
-			else if(inProgress.Contains (url2))
+			else if(inProgress.Contains (url))
 			{
 				// A URL that is already downloading gets no texture right away, not the later
 				// result.
-				onCompleteCB2 (null);
+				onCompleteCB (null);
 			}else{
-				inProgress.Add (url2);
+				inProgress.Add (url);
 
 				StartCoroutine(
 
-					downloadImage(url2,
+					downloadImage(url,
 
 						delegate(Texture2D tex) {
 
-							inProgress.Remove (url2);
+							inProgress.Remove (url);
 
 							// A failed download is not cached, so the next request tries again
 							// and storeImage can still put the uploaded answer under that URL.
 							if(tex!=null)
-								addToCache(url2, tex);
+								addToCache(url, tex);
 
-							onCompleteCB2 (tex);
+							onCompleteCB (tex);
 
 				}));
 

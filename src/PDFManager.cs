@@ -52,43 +52,39 @@ public class PDFManager : MonoBehaviour
 		public virtual void getPDF(string url,Callback<byte[]>.void1 onCompleteCB)
 		{
 
-			string url2 = url;
-			Callback<byte[]>.void1 onCompleteCB2 = onCompleteCB;
-
-
-			if (imageDict.ContainsKey (url2))
+			if (imageDict.ContainsKey (url))
 			{
-				history.Remove (url2);
+				history.Remove (url);
 				// Moving a hit to the end means recently used entries are evicted last.
-				history.Add (url2);
+				history.Add (url);
 
-				onCompleteCB2 (imageDict[url2]);
+				onCompleteCB (imageDict[url]);
 			}
-			else if(inProgress.Contains (url2))
+			else if(inProgress.Contains (url))
 			{
 				// A URL that is already downloading gets the empty array right away, not the later
 				// result.
-				onCompleteCB2 (empty);
+				onCompleteCB (empty);
 			}else{
-				inProgress.Add (url2);
+				inProgress.Add (url);
 				
 				StartCoroutine(
 
-					downloadImage(url2,
+					downloadImage(url,
 
-						delegate(byte[] tex) {
+						delegate(byte[] data) {
 
 							// Kept only while listed in history (not evicted meanwhile) and not
 							// already stored by storeData or another instance's download.
-							if(history.Contains (url2) && !imageDict.ContainsKey (url2))
-								imageDict.Add (url2, tex);
+							if(history.Contains (url) && !imageDict.ContainsKey (url))
+								imageDict.Add (url, data);
 
-							onCompleteCB2 (tex);
-							inProgress.Remove (url2);
+							onCompleteCB (data);
+							inProgress.Remove (url);
 
 				}));
 
-				history.Add(url2);
+				history.Add(url);
 				// The URL counts toward the limit when requested, so eviction can run before its
 				// download finishes.
 				if(history.Count>maxImages){
