@@ -70,9 +70,9 @@ public class ScrollerController : MonoBehaviour, IEnhancedScrollerDelegate {
 
 		//SE não houver node, uma pseudo lista vai com item vazio (ScrollerController.emptyItem), para evitar crash do scrollerView
 		if (data != null) {
-			int iii=0;
+			int dataIndex=0;
 			foreach (JSONNode item in data.Childs) {
-				item["_dataIndex"] = ""+iii++;//Save index of data
+				item["_dataIndex"] = ""+dataIndex++;//Save index of data
 
 				if (item ["isOn"] != null && bool.Parse (item ["isOn"]))
 					selectedItem = item;
