@@ -42,7 +42,7 @@ public class NavSelector : MonoBehaviour
 			Callback<int>.void1_void2 func)
 		{
 				
-			GameObject tgt=((GameObject)(GameObject.Instantiate(itemPrefab)));
+			GameObject tgt=GameObject.Instantiate(itemPrefab);
 			// Passing false keeps the prefab's local layout under content instead of its world
 			// position.
 			tgt.transform.SetParent(content,false);
@@ -179,7 +179,7 @@ public class NavSelector : MonoBehaviour
 		public virtual NavItem addEmptyFoto(Callback<int>.void1_void2 func)
 		{
 			
-			GameObject tgt=((GameObject)(GameObject.Instantiate(itemPrefab)));
+			GameObject tgt=GameObject.Instantiate(itemPrefab);
 			tgt.transform.SetParent(content,false);
 			
 			tgt.name=navList.Count.ToString();

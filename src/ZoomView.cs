@@ -161,7 +161,7 @@ public class ZoomView : MonoBehaviour, UnityEngine.EventSystems.IScrollHandler
 			
 			// How far the content's min corner sits from the view's corner once delta is
 			// cancelled.
-			Vector2 offset = (Vector2)viewCorner-(Vector2)(content.TransformPoint(content.rect.min)-(Vector3)delta);
+			Vector2 offset = viewCorner-(Vector2)(content.TransformPoint(content.rect.min)-(Vector3)delta);
 			
 			// The Scroll rect's view transform; the area that the content can move within and still remain visible.
 			Vector3[] viewWorldCorners = new Vector3[4];

@@ -17,7 +17,7 @@ public class rotationQuadWatchVideo : MonoBehaviour {
 	}
 
 	public void Main () {
-		_t = ((Transform)GameObject.Find ("QuadWatchVideo").GetComponent (typeof(Transform))).transform;
+		_t = GameObject.Find ("QuadWatchVideo").transform;
 	}
 
 }
