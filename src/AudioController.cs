@@ -30,8 +30,7 @@ public class AudioController : MonoBehaviour, IMediaListener, IPlayerTimeChanged
 	{
 		_mediaPlayer = new MediaPlayer(this, renderTarget);
 		_mediaPlayer.Mute = false;
-		int tempVol = (int)(_volume.value);
-		_mediaPlayer.Volume = tempVol;
+		_mediaPlayer.Volume = (int)(_volume.value);
 		AddListeners ();
 	}
 	
@@ -104,8 +103,7 @@ public class AudioController : MonoBehaviour, IMediaListener, IPlayerTimeChanged
 	
 	public void OnVolumeChanged()
 	{
-		int tempVol = (int)(_volume.value);
-		_mediaPlayer.Volume = tempVol;
+		_mediaPlayer.Volume = (int)(_volume.value);
 	}
 	
 	public void OnRateChanged()
@@ -168,12 +166,10 @@ public class AudioController : MonoBehaviour, IMediaListener, IPlayerTimeChanged
 		mm = ss / 60;
 		ss %= 60;
 
-		string x = string.Format ("{0:#0}:{1:00}",
+		return string.Format ("{0:#0}:{1:00}",
 		                          Mathf.Floor (mm),
 		                          Mathf.Floor (ss)
 		);
-
-		return x;
 	}
 	
 	public void OnPlayerOpening()

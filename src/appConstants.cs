@@ -149,8 +149,7 @@ public class appConstants : MonoBehaviour
                 PlayerPrefs.SetString("url_main_address", set_URL_secondary_address);
             
                 JSONNode data = JSON.Parse(w.text);
-                string status = null;
-                status = (string)data["status"];
+                string status = (string)data["status"];
                 if (status == "Ok")
                     PlayerPrefs.SetString("url_secondary_address", (string)data["server_configuration"]["secondary_http"]);
             }

@@ -139,8 +139,7 @@ public class fileSelector : MonoBehaviour
 		if(KO != null)
 			KO.gameObject.SetActive(false);
 
-		int hasMultiFiles = filename.IndexOf(";");
-		if(hasMultiFiles == -1)
+		if(filename.IndexOf(";") == -1)
 		{
 			if(!loadFile(currentFolder + filename))
 			{
