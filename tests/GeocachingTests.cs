@@ -1,4 +1,4 @@
-// Geocaching (job 18): the map, the filters, the markers, the person and radius, activation by
+// Geocaching: the map, the filters, the markers, the person and radius, activation by
 // walking into a circle, a marker's comments, addresses and the offline map.
 using System;
 using System.IO;

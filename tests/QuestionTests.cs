@@ -42,7 +42,7 @@ public class QuestionTests
 
 	static readonly string[] Photo = { "click btn_camera_show", "click btn_TakeFotoSingle", "click btn_okFoto" };
 
-	// Job 15: the strips, the question image, multiple choice and true/false with the points given
+	// The strips, the question image, multiple choice and true/false with the points given
 	// by the chosen option, the progress of answered sub-questions.
 	[Fact]
 	public void Answer_MovesBetweenQuestionsAndScoresTheChosenOption()
@@ -83,7 +83,7 @@ public class QuestionTests
 		Assert.Contains("navSelectAlinea/content/b [button] b", app.Run("click navSelectAlinea/content/a", "show"));
 	}
 
-	// Job 15: a written answer, then the self-evaluation; empty points give the warning, points
+	// A written answer, then the self-evaluation; empty points give the warning, points
 	// above the sub-question's are cut down to them.
 	[Fact]
 	public void Answer_WrittenAnswerThenSelfPointsWithTheEmptyPointsWarning()
@@ -112,7 +112,7 @@ public class QuestionTests
 		Assert.Equal("-3 + 5 = 2", WWW.UnEscapeURL(app.Get("get_resolution_image?iduser=1&idalinea=4&what_todo=OPENANSWER")));
 	}
 
-	// Job 15: a worksheet with no questions shows its message and no answer or points panels.
+	// A worksheet with no questions shows its message and no answer or points panels.
 	[Fact]
 	public void Answer_AnEmptyWorksheetShowsOnlyItsMessage()
 	{
@@ -124,7 +124,7 @@ public class QuestionTests
 		Assert.DoesNotContain("navSelectAnswer", screen);
 	}
 
-	// Job 15: the file dialog; a file over the teacher's limit is refused, a PDF is sent and shown.
+	// The file dialog; a file over the teacher's limit is refused, a PDF is sent and shown.
 	[Fact]
 	public void Answer_FileOverTheLimitIsRefusedAndAPdfIsSentAndShownBack()
 	{
@@ -147,7 +147,7 @@ public class QuestionTests
 		Assert.Equal("true", (string)Alinea(app, "1", "1", "5")["already_answered"]);
 	}
 
-	// Job 15: one photo when the subject allows one (take, retake, confirm), sent and shown back.
+	// One photo when the subject allows one (take, retake, confirm), sent and shown back.
 	[Fact]
 	public void Answer_OnePhotoFromTheCamera()
 	{
@@ -170,7 +170,7 @@ public class QuestionTests
 		Assert.Equal("7", (string)Alinea(app, "1", "1", "6")["auto_evaluation"]);
 	}
 
-	// Job 15: several photos where subject and teacher allow them (4): add up to the limit, preview,
+	// Several photos where subject and teacher allow them (4): add up to the limit, preview,
 	// delete, confirm; sent and shown one by one in the answer strip.
 	[Fact]
 	public void Answer_SeveralPhotosUpToTheLimitShownOneByOne()
@@ -197,7 +197,7 @@ public class QuestionTests
 		Assert.Equal("3", (string)Alinea(app, "10", "1", "22")["number_images_resolution"]);
 	}
 
-	// Job 15: the voice answer: recorded and sent by VoiceRecorder, then play_questions marks the
+	// The voice answer: recorded and sent by VoiceRecorder, then play_questions marks the
 	// same sub-question answered and plays it back.
 	[Fact]
 	public void Answer_VoiceIsRecordedSentAndPlayedBack()
@@ -226,7 +226,7 @@ public class QuestionTests
 		Assert.EndsWith(Path.Combine("worksheet_1", "answer_7"), app.Find<AudioController>("Canvas").audioPath);
 	}
 
-	// Job 15: the videos, zoom, expand and shrink, the instructions toggle, the worksheet's PDF and
+	// The videos, zoom, expand and shrink, the instructions toggle, the worksheet's PDF and
 	// home back to the screen it came from.
 	[Fact]
 	public void Answer_VideosZoomExpandInstructionsPdfAndHome()
@@ -266,7 +266,7 @@ public class QuestionTests
 		Assert.Equal("choose_worksheet\n", app.Run("click btnHome", "scene"));
 	}
 
-	// Job 16: another student's answers, given points that the server stores for them.
+	// Another student's answers, given points that the server stores for them.
 	[Fact]
 	public void EvaluateOthers_GivesPointsThatTheServerStores()
 	{
@@ -286,7 +286,7 @@ public class QuestionTests
 		Assert.Equal("1", (string)bruno["id_user_evaluator"]);
 	}
 
-	// Job 17: after the last sub-question the rating panel opens; no stars warns, stars and a
+	// After the last sub-question the rating panel opens; no stars warns, stars and a
 	// comment are sent.
 	[Fact]
 	public void Rate_AfterTheLastSubQuestionWarnsWithoutStarsThenSendsStarsAndComment()

@@ -16,7 +16,6 @@ public class SignInTests
 		"type password " + password, "type confirmpassword " + confirmPassword,
 	};
 
-	// Job 1
 	[Fact]
 	public void Start_SetsUpTheServerChecksGpsAndOpensLogin()
 	{
@@ -40,7 +39,7 @@ public class SignInTests
 		Assert.Equal("38.5,-9.25", PlayerPrefs.GetString("gpsLocation"));
 	}
 
-	// Job 2, and the school logo and the saved sign-in at the next start
+	// The sign-in, the school logo and the saved sign-in at the next start
 	[Fact]
 	public void SignIn_WarnsThenOpensWorksheetsAndSignsInAgainAtTheNextStart()
 	{
@@ -76,7 +75,6 @@ public class SignInTests
 		Assert.True(app.Player.Quit);
 	}
 
-	// Job 3
 	[Fact]
 	public void Validate_WrongCodeWarnsSendAgainMailsItRightCodeContinues()
 	{
@@ -108,7 +106,6 @@ public class SignInTests
 		Assert.DoesNotContain("panelValidateAccount", app.Run("type t_InputField_email ana@example.com", "show"));
 	}
 
-	// Job 4
 	[Fact]
 	public void Privacy_UpdatedPolicyIsShownAndAcceptedOnce()
 	{
@@ -122,7 +119,6 @@ public class SignInTests
 		Assert.Equal("choose_worksheet\n", app.Run("scene"));
 	}
 
-	// Job 5
 	[Fact]
 	public void RecoverPassword_WarnsOnEmptyAndUnknownMailsAKnownOne()
 	{
@@ -141,7 +137,6 @@ public class SignInTests
 		Assert.DoesNotContain("panelforgotPassword", app.Run("click btn_recoverPassword", "click btn_cancel", "show"));
 	}
 
-	// Job 6
 	[Fact]
 	public void Register_WithANewSchoolGoesBackToLogin()
 	{
@@ -207,7 +202,7 @@ public class SignInTests
 		Assert.Contains("\"Registration done.", app.Run("click btn_register", "show"));
 	}
 
-	// Job 2: after a first start with no connection, the sign-in downloads the labels.
+	// After a first start with no connection, the sign-in downloads the labels.
 	[Fact]
 	public void SignIn_AfterAFirstStartWithNoConnectionGetsTheLabels()
 	{
@@ -219,7 +214,6 @@ public class SignInTests
 		Assert.Contains("YearText \"Year\"", app.Run("show"));
 	}
 
-	// Job 7
 	[Fact]
 	public void EditAccount_FilledInSubmitAfterAChangeSavedBackToWorksheets()
 	{
@@ -259,7 +253,6 @@ public class SignInTests
 		Assert.Equal("AnaTwo", PlayerPrefs.GetString("current_username"));
 	}
 
-	// Job 8
 	[Fact]
 	public void Join_SubjectThenGroupThenContinue()
 	{

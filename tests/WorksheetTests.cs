@@ -41,7 +41,6 @@ public class WorksheetTests
 		catch (PlayerException) { return false; }
 	}
 
-	// Job 9
 	[Fact]
 	public void Choose_FillsTheDropdownsColoursTheLevelsBlocksAndOpensAWorksheet()
 	{
@@ -129,7 +128,6 @@ public class WorksheetTests
 		Assert.Empty(Engine.errors);
 	}
 
-	// Job 10
 	[Fact]
 	public void Password_WarnsThenChangesItForTheNextSignIn()
 	{
@@ -158,7 +156,6 @@ public class WorksheetTests
 		Assert.Empty(Engine.errors);
 	}
 
-	// Job 11
 	[Fact]
 	public void SubjectAndGroup_WarnThenJoinAndRefreshTheYears()
 	{
@@ -192,7 +189,7 @@ public class WorksheetTests
 		Assert.Empty(Engine.errors);
 	}
 
-	// Job 9: a user with no subject yet gets an empty screen, without errors.
+	// A user with no subject yet gets an empty screen, without errors.
 	[Fact]
 	public void Choose_WithNoSubjectLoadsEmpty()
 	{
@@ -205,7 +202,6 @@ public class WorksheetTests
 		Assert.Empty(Engine.errors);
 	}
 
-	// Job 12
 	[Fact]
 	public void Rankings_BySchoolCountryWorldAndCompetition()
 	{
@@ -229,7 +225,6 @@ public class WorksheetTests
 		Assert.Empty(Engine.errors);
 	}
 
-	// Job 13
 	[Fact]
 	public void Chat_ReadsBothScopesAndSendsWithText()
 	{
@@ -269,7 +264,7 @@ public class WorksheetTests
 		Assert.Empty(Engine.errors);
 	}
 
-	// Job 13: at the top of a long chat, the older messages are loaded above.
+	// At the top of a long chat, the older messages are loaded above.
 	[Fact]
 	public void Chat_LoadsTheOlderMessagesAtTheTop()
 	{
@@ -290,7 +285,7 @@ public class WorksheetTests
 		Assert.Empty(Engine.errors);
 	}
 
-	// Job 14: the theme's worksheets are downloaded (not the blocked geocaching one) and the screen
+	// The theme's worksheets are downloaded (not the blocked geocaching one) and the screen
 	// is locked to them, also at the next start; a worksheet answered offline is kept (answer files and
 	// the offline record with its points and rating) until the upload, which sends per worksheet its rating, then each answer followed by its points, and
 	// clears the offline data; an answer file that cannot be read stops the upload and keeps the offline data.
@@ -358,7 +353,7 @@ public class WorksheetTests
 		Assert.Empty(Engine.errors);
 	}
 
-	// Job 14: with the server down, a download asks to try again or cancel, and cancel discards;
+	// With the server down, a download asks to try again or cancel, and cancel discards;
 	// an upload that fails asks whether to discard the offline answers.
 	[Fact]
 	public void Offline_ServerDownAsksToTryAgainOrDiscard()
