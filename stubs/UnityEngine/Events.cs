@@ -79,7 +79,6 @@ namespace UnityEngine.Events
 	{
 		readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
 		public void AddListener(UnityAction<T0> call) => calls.Add(call);
-		public void RemoveAllListeners() => calls.Clear();
 		public void Invoke(T0 arg0)
 		{
 			List<UnityAction<T0>> runtime = calls.ToList();

@@ -30,12 +30,9 @@ namespace UnityEngine
 		byte[] body;
 		string failure;
 
-		public string url { get; }
-
 		public WWW(string url) : this(url, null) { }
 		public WWW(string url, WWWForm form)
 		{
-			this.url = url;
 			started++;
 			byte[] postData = form?.data;
 			string target = Map(url);
@@ -132,7 +129,6 @@ namespace UnityEngine
 				return s.Length > 0 && s[0] == '\uFEFF' ? s.Substring(1) : s;
 			}
 		}
-		public float progress => done ? 1 : 0;
 		public float uploadProgress => done ? 1 : 0;
 		/// <summary>A new texture of the downloaded image each time; bytes that are no image give Unity's 8×8 "?" texture.</summary>
 		public Texture2D texture
