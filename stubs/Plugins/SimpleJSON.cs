@@ -1,6 +1,6 @@
 // Stand-in for the SimpleJSON plug-in: JSON text <-> a tree of string values (JSONNode and its kinds).
 // Every value is a string: numbers and booleans keep their text ("5", "true"); JSON null is a JSONData whose Value is null.
-// A key or index that is not there reads as a JSONMissing node that equals null, and assigning into it creates it in its parent.
+// A key or index that is not there reads as a JSONLazyCreator node that equals null, and assigning into it creates it in its parent.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,8 +10,8 @@ namespace SimpleJSON
 {
 	public abstract class JSONNode : IEnumerable
 	{
-		public virtual JSONNode this[string key] { get { return new JSONMissing(this, key, -1); } set { } }
-		public virtual JSONNode this[int index] { get { return new JSONMissing(this, null, index); } set { } }
+		public virtual JSONNode this[string key] { get { return new JSONLazyCreator(this, key, -1); } set { } }
+		public virtual JSONNode this[int index] { get { return new JSONLazyCreator(this, null, index); } set { } }
 		/// <summary>The text of a value; the JSON text of an object or array; null for a missing node or JSON null.</summary>
 		public virtual string Value { get { return ToString(); } set { } }
 		public virtual int Count { get { return 0; } }
@@ -25,7 +25,7 @@ namespace SimpleJSON
 		internal abstract void Write(StringBuilder sb);
 
 		internal virtual JSONNode Resolved { get { return this; } }
-		internal static bool IsNull(JSONNode n) { n = (object)n == null ? null : n.Resolved; return (object)n == null || n is JSONMissing || (n is JSONData && n.Value == null); }
+		internal static bool IsNull(JSONNode n) { n = (object)n == null ? null : n.Resolved; return (object)n == null || n is JSONLazyCreator || (n is JSONData && n.Value == null); }
 
 		public static implicit operator JSONNode(string s) { return new JSONData(s); }
 		public static implicit operator string(JSONNode n) { return IsNull(n) ? null : n.Value; }

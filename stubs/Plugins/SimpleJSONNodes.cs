@@ -12,12 +12,12 @@ namespace SimpleJSON
 
 		public override JSONNode this[string key]
 		{
-			get { JSONNode n; return key != null && map.TryGetValue(key, out n) ? n : new JSONMissing(this, key, -1); }
+			get { JSONNode n; return key != null && map.TryGetValue(key, out n) ? n : new JSONLazyCreator(this, key, -1); }
 			set { Add(key, value); }
 		}
 		public override JSONNode this[int index]
 		{
-			get { return index >= 0 && index < keys.Count ? map[keys[index]] : new JSONMissing(this, null, index); }
+			get { return index >= 0 && index < keys.Count ? map[keys[index]] : new JSONLazyCreator(this, null, index); }
 			set { if (index >= 0 && index < keys.Count) map[keys[index]] = Own(value); else Add(null, value); }
 		}
 		public override int Count { get { return keys.Count; } }
@@ -48,7 +48,7 @@ namespace SimpleJSON
 		internal static JSONNode Own(JSONNode item)
 		{
 			if ((object)item == null) return new JSONData(null);
-			return item.Resolved is JSONMissing ? new JSONData(null) : item.Resolved;
+			return item.Resolved is JSONLazyCreator ? new JSONData(null) : item.Resolved;
 		}
 	}
 
@@ -59,7 +59,7 @@ namespace SimpleJSON
 
 		public override JSONNode this[int index]
 		{
-			get { return index >= 0 && index < list.Count ? list[index] : new JSONMissing(this, null, index); }
+			get { return index >= 0 && index < list.Count ? list[index] : new JSONLazyCreator(this, null, index); }
 			set { if (index >= 0 && index < list.Count) list[index] = JSONClass.Own(value); else list.Add(JSONClass.Own(value)); }
 		}
 		public override JSONNode this[string key] { set { Add(value); } }
@@ -94,14 +94,14 @@ namespace SimpleJSON
 	/// What a key or index that is not there reads as: equals null, Count 0, no children, (string) null.
 	/// Assigning into it (a key, an index, Add) first creates it in its parent, as an object or an array.
 	/// </summary>
-	public class JSONMissing : JSONNode
+	public class JSONLazyCreator : JSONNode
 	{
 		readonly JSONNode parent;
 		readonly string key;
 		readonly int index;
 		JSONNode made;
 
-		public JSONMissing(JSONNode parent, string key, int index) { this.parent = parent; this.key = key; this.index = index; }
+		public JSONLazyCreator(JSONNode parent, string key, int index) { this.parent = parent; this.key = key; this.index = index; }
 
 		JSONNode Make(JSONNode fresh)
 		{
@@ -114,12 +114,12 @@ namespace SimpleJSON
 		internal override JSONNode Resolved { get { return (object)made != null ? made : this; } }
 		public override JSONNode this[string k]
 		{
-			get { return (object)made != null ? made[k] : new JSONMissing(this, k, -1); }
+			get { return (object)made != null ? made[k] : new JSONLazyCreator(this, k, -1); }
 			set { Make(new JSONClass())[k] = value; }
 		}
 		public override JSONNode this[int i]
 		{
-			get { return (object)made != null ? made[i] : new JSONMissing(this, null, i); }
+			get { return (object)made != null ? made[i] : new JSONLazyCreator(this, null, i); }
 			set { Make(new JSONArray())[i] = value; }
 		}
 		public override string Value { get { return (object)made != null ? made.Value : null; } set { } }
