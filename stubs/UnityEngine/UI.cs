@@ -5,10 +5,13 @@ using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
-namespace UnityEngine.UI
+namespace UnityEngine
 {
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+}
 
+namespace UnityEngine.UI
+{
 	public class Graphic : UIBehaviour
 	{
 		public Color color { get; set; } = Color.white;
