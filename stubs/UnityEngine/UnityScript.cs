@@ -38,17 +38,4 @@ namespace UnityScript.Lang
 		// UnityScript wrote back changed loop values into arrays; nothing to write back here.
 		public static void Update(IEnumerator e, object newValue) { }
 	}
-
-	// The scripts' shorthand Runtime.RuntimeServices (in files that use UnityScript.Lang): handed on
-	// to Boo's runtime services.
-	public static class Runtime
-	{
-		public static class RuntimeServices
-		{
-			public static string op_Addition(string lhs, string rhs) => Boo.Lang.Runtime.RuntimeServices.op_Addition(lhs, rhs);
-			public static string op_Addition(string lhs, object rhs) => Boo.Lang.Runtime.RuntimeServices.op_Addition(lhs, rhs);
-			public static string op_Addition(object lhs, string rhs) => Boo.Lang.Runtime.RuntimeServices.op_Addition(lhs, rhs);
-			public static object Coerce(object value, Type toType) => Boo.Lang.Runtime.RuntimeServices.Coerce(value, toType);
-		}
-	}
 }
