@@ -1,13 +1,14 @@
 using System;
 
 /// <summary>
-/// Delegate types that take one T. void1 is the completion callback of PDFManager, ImageManager
-/// and ZoomView; void1_void2 is the change callback of NavSelector and its slots (NavItem).
+/// Delegate types that take one T. OnResult hands back a value: the download of PDFManager and
+/// ImageManager, the new scale of ZoomView; OnSelect hands on the index of a NavSelector slot
+/// (NavSelector's change, NavItem's click).
 /// </summary>
 [Serializable]
 public class Callback<T>
 {
-		public delegate void void1(T arg);
+		public delegate void OnResult(T arg);
 
-		public delegate void void1_void2(T arg);
+		public delegate void OnSelect(T arg);
 }

@@ -49,7 +49,7 @@ public class ImageManager : MonoBehaviour
 		}
 
 
-		public virtual void getImage(string url,Callback<Texture2D>.void1 onCompleteCB)
+		public virtual void getImage(string url,Callback<Texture2D>.OnResult onCompleteCB)
 		{
 
 			if (imageDict.ContainsKey (url))
@@ -91,7 +91,7 @@ public class ImageManager : MonoBehaviour
 		}
 
 
-		public virtual IEnumerator downloadImage(string url,Callback<Texture2D>.void1 cbFunc)
+		public virtual IEnumerator downloadImage(string url,Callback<Texture2D>.OnResult cbFunc)
 		{
 
 			WWW w=new WWW(url);

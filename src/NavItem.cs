@@ -26,7 +26,7 @@ public class NavItem : MonoBehaviour
 		[NonSerialized]
 		public int index;
 
-		private Callback<int>.void1_void2 onClick_Callback;
+		private Callback<int>.OnSelect onClick_Callback;
 		// a texture given by setFoto belongs to the slot and is destroyed by dispose
 		private Texture2D ownFoto;
 
@@ -36,7 +36,7 @@ public class NavItem : MonoBehaviour
 			int i,
 			string name,
 			Color col,
-			Callback<int>.void1_void2 func)
+			Callback<int>.OnSelect func)
 		{
 			index = i;
 			txtIndex.text = name;
@@ -51,7 +51,7 @@ public class NavItem : MonoBehaviour
 		// empty photo slot: numbered from 1, no photo yet
 		public virtual void setData(
 			int i,
-			Callback<int>.void1_void2 func)
+			Callback<int>.OnSelect func)
 		{
 			setIndex(i);
 
@@ -64,7 +64,7 @@ public class NavItem : MonoBehaviour
 			setSelectedMask(false);
 		}
 
-		private void setClick(Callback<int>.void1_void2 func)
+		private void setClick(Callback<int>.OnSelect func)
 		{
 			onClick_Callback = func;
 

@@ -39,7 +39,7 @@ public class NavSelector : MonoBehaviour
 		public virtual NavItem addItem(
 			string name,
 			Color col,
-			Callback<int>.void1_void2 func)
+			Callback<int>.OnSelect func)
 		{
 				
 			GameObject tgt=GameObject.Instantiate(itemPrefab);
@@ -144,7 +144,7 @@ public class NavSelector : MonoBehaviour
 			}
 		}
 
-		public Callback<int>.void1_void2 onChange_Callback;
+		public Callback<int>.OnSelect onChange_Callback;
 		
 		public virtual void scrollSnapToSelected()
 		{
@@ -176,7 +176,7 @@ public class NavSelector : MonoBehaviour
 		}
 
 
-		public virtual NavItem addEmptyFoto(Callback<int>.void1_void2 func)
+		public virtual NavItem addEmptyFoto(Callback<int>.OnSelect func)
 		{
 			
 			GameObject tgt=GameObject.Instantiate(itemPrefab);

@@ -49,7 +49,7 @@ public class PDFManager : MonoBehaviour
 		}
 
 
-		public virtual void getPDF(string url,Callback<byte[]>.void1 onCompleteCB)
+		public virtual void getPDF(string url,Callback<byte[]>.OnResult onCompleteCB)
 		{
 
 			if (imageDict.ContainsKey (url))
@@ -100,7 +100,7 @@ public class PDFManager : MonoBehaviour
 		}
 
 		
-		public virtual IEnumerator downloadImage(string url,Callback<byte[]>.void1 cbFunc)
+		public virtual IEnumerator downloadImage(string url,Callback<byte[]>.OnResult cbFunc)
 		{
 
 			WWW w=new WWW(url);

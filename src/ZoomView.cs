@@ -25,8 +25,8 @@ public class ZoomView : MonoBehaviour, UnityEngine.EventSystems.IScrollHandler
 			midNormPos=new Vector2(0.5f,0.5f);
 		}
 		
-		private Callback<float>.void1 onZoom_CB;
-		public virtual void setOnZoom_CallBack(Callback<float>.void1 func)
+		private Callback<float>.OnResult onZoom_CB;
+		public virtual void setOnZoom_CallBack(Callback<float>.OnResult func)
 		{
 			onZoom_CB=func;
 		}
